@@ -1,0 +1,204 @@
+using Zensatec.ClientModel;
+using Zensatec.Configuration;
+using PeldeRen.ClientLibrary.Service;
+using Torlatro.Injection;
+using IO.Swagger.Model;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace AccountManagement
+{
+    /// <summary>
+    /// Manager responsible for user login/log-off operations
+    /// </summary>
+    internal partial class UserManager : GeneralInjected, IUserManager
+    {
+        /// <summary>
+        /// 修改用户的显示昵称
+        /// </summary>
+        /// <param name="screenName"></param>
+        /// <returns></returns>
+        public async Task<bool> UpdateUserScreenName(string screenName)
+        {
+            // Any failure, including a network error, is logged and turned into false; callers
+            // never see the exception and cannot tell why it failed.
+            try
+            {
+                await ServiceFactory.UserService.UpdateScreenName(
+                    new UpdateScreenNameRequest(screenName));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Service.ErrorFormat(ex, "---- Update screen name failed ----");
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// 修改用户的密码
+        /// </summary>
+        /// <param name="oldPassword"></param>
+        /// <param name="newPassword"></param>
+        /// <returns></returns>
+        public async Task<bool> UpdateUserPassword(string oldPassword, string newPassword)
+        {
+            // Same pattern as the nickname update: every exception becomes false after logging, so
+            // a wrong old password and a lost connection look the same to the caller.
+            try
+            {
+                await ServiceFactory.UserService.UpdatePassword(
+                    new UpdatePasswordRequest(oldPassword, newPassword));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Service.ErrorFormat(ex, "---- Update password error ----");
+                return false;
+            }
+        }
+
+        public string GetAuthenticationUrl(OAuthType authenticationType, Guid authenticationCode)
+        {
+            switch (authenticationType)
+            {
+                case OAuthType.QQ:
+                    // Only QQ and Weibo get a sign-in link; any other OAuthType falls to the
+                    // default and returns null, so callers must check for null before opening the
+                    // link.
+                    return (string)GetLoginPageUrl2(authenticationClient, Resources2.StringResources.GetString(50002), authenticationCode);
+                case OAuthType.Weibo:
+                    return (string)GetLoginPageUrl2(authenticationClient, Resources2.StringResources.GetString(50016), authenticationCode);
+                default:
+                    return null;
+            }
+        }
+
+        public string GetAuthenticationQueryUrl(Guid authenticationCode)
+        {
+            // Pass the same authenticationCode that built the sign-in link, so this query page
+            // reports on that sign-in attempt.
+            return (string)GetLoginQueryPageUrl2(authenticationClient, authenticationCode);
+        }
+
+        public void LogOff()
+        {
+            LogInfo(Resources2.StringResources.GetString(50154));
+            // Nulling the token before saving means the next start of the program does not come
+            // back signed in.
+            GlobalConfig.User.Config.JwtToken = null;
+            SaveUserSettings(GlobalConfig.User);
+            cachedUserToken = "";
+            // Cleared after the saved config and the cached token, so all three places drop the
+            // token; clearing only one would leave requests still signed with the old token.
+            IO.Swagger.Client.Configuration.Default.JwtToken = null;
+
+            // LogOff always reports LoginFailed, so anything watching the status treats a sign-out
+            // the same as a failed sign-in.
+            Status.LoginStatus = LoginStatus.LoginFailed;
+        }
+
+        public async Task<List<UserPlayHistoryAnime>> RefreshPlayHistory(DateTime fromDate, DateTime toDate)
+        {
+            // Unlike the nickname and password updates, errors here and in the fetch and favorite
+            // calls below are not caught and reach the caller.
+            var result = await ServiceFactory.UserService.GetPlayHistory(fromDate, toDate);
+
+            return result;
+        }
+
+        public async Task<BangumiDetails> GetBangumiDetails(int animeId)
+        {
+            var details = await ServiceFactory.AnimeService.GetBangumiInfo(animeId);
+            return details;
+        }
+
+        public async Task<bool> AddPlayHistory(long episodeId)
+        {
+            var request = new AddPlayHistoryRequest(episodeId);
+            bool result = await ServiceFactory.UserService.AddPlayHistory(request);
+            return result;
+        }
+
+        /// <summary>
+        /// Has no body and returns a task that is already finished, so awaiting it does not wait
+        /// for any change in login status.
+        /// </summary>
+        public async Task WaitForStableLoginStatus()
+        {
+        }
+
+        public async Task<HomepageResponseV2> GetHomepage()
+        {
+            var result = await ServiceFactory.AnimeService.GetHomepage();
+            return result;
+        }
+
+        public async Task<BangumiIntro[]> GetShinBangumiList()
+        {
+            var result = await ServiceFactory.AnimeService.GetShinBangumiList();
+            return result;
+        }
+
+        public async Task<BangumiIntro[]> GetSeasonBangumiList(int year, int month)
+        {
+            var result = await ServiceFactory.AnimeService.GetSpecificShinBangumiList(year, month);
+            return result;
+        }
+
+        public async Task<BangumiQueueIntroResponseV2> GetBangumiQueueIntro()
+        {
+            var result = await ServiceFactory.AnimeService.GetBangumiQueueIntro();
+            return result;
+        }
+
+        public async Task<BangumiQueueDetailsResponseV2> GetBangumiQueueDetails()
+        {
+            var details = await ServiceFactory.AnimeService.GetBangumiQueueDetails();
+            return details;
+        }
+
+        /// <summary>
+        /// With the default true, only favorites still on air are returned; pass false to get the
+        /// whole list.
+        /// </summary>
+        public async Task<List<UserFavoriteItem>> GetFavorites(bool onlyOnAir = true)
+        {
+            var result = await ServiceFactory.UserService.GetFavorites(onlyOnAir);
+            return result;
+        }
+
+        /// <summary>
+        /// Add favorite with particular type of item.
+        /// </summary>
+        /// <param name="animeId"></param>
+        /// <param name="favoriteStatus"></param>
+        /// <param name="rating"></param>
+        /// <param name="comment"></param>
+        /// <returns></returns>
+        public async Task<bool> AddFavorite(int animeId, FavoriteStatus? favoriteStatus = null, int rating = 0, string comment = null)
+        {
+            // When no values are given, favoriteStatus goes to the request as null, rating as 0
+            // and comment as null.
+            var request = new AddFavoriteRequest(animeId, favoriteStatus, rating, comment);
+            bool result = await ServiceFactory.UserService.AddFavorite(request);
+            return result;
+        }
+
+        /// <summary>
+        /// Delete a particular item from Favorites list
+        /// </summary>
+        /// <param name="animeId"></param>
+        /// <returns></returns>
+        public async Task<bool> DeleteFavorite(int animeId)
+        {
+            var request = new DeleteFavoriteRequest(animeId);
+            bool result = await ServiceFactory.UserService.DeleteFavorite(request);
+            return result;
+        }
+    }
+}

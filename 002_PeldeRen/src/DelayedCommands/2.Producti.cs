@@ -1,0 +1,35 @@
+namespace DelayedCommands
+{
+    internal partial class DelayedCommand : Zensatec.ClientModel.IBackgroundCommand
+    {
+        // 命令显示名称
+        public string Name
+        {
+            get { return (string)Resources2.StringResources.uAdqZpf9GZ4(54008); }
+        }
+        // 执行后台命令
+        public async System.Threading.Tasks.Task Execute(object a)
+        {
+        }
+
+        // 判断是否能执行
+        async public System.Threading.Tasks.Task<bool> CanExecute(object a)
+        {
+            // Always allowed to run, with no condition checked.
+            bool value = true;
+            return value;
+        }
+
+        public DelayedCommand()
+        {
+            // The warmup runs before the registration call below, so it is in place whenever an
+            // instance is built.
+            RunBootstrap();
+            OOQYkqysjuCQRFNOK8oB(this);
+        }
+		
+		static void RunBootstrap() {
+			Account.Startup.Bootstrapper2.Warmup();
+		}
+    }
+}

@@ -1,0 +1,32 @@
+using System.Windows;
+using System.Windows.Controls;
+
+using UpdateSettings;
+
+namespace PeldeRen.Client.Pages.Settings
+{
+    /// <summary>
+    /// Connection.xaml 的交互逻辑
+    /// </summary>
+    public partial class Connection : UserControl
+    {
+        #region Feilds
+        #endregion
+        
+        #region Constructor and destructor
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="Connection"/> class.
+        /// </summary>
+        public Connection()
+        {
+            InitializeComponent();
+            // Each Connection page creates its own UpdateSettingsViewModel, so separate instances
+            // never share settings state. Markup bindings resolve against this data context once
+            // it is set.
+            this.DataContext = new UpdateSettingsViewModel();
+        }
+        #endregion
+        
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Zensatec.ClientModel;
+using Zensatec.Model.WebApi;
+using Zensatec.Utils;
+using Zensatec.Utils.Collections;
+using Zensatec.Utils.Log;
+using System.Windows;
+using System.Windows.Threading;
+using System.Windows.Media.Animation;
+using FirstFloor.ModernUI.Presentation;
+using FirstFloor.ModernUI.Windows;
+using FirstFloor.ModernUI.Windows.Controls;
+using FirstFloor.ModernUI.Windows.Navigation;
+using Torlatro.Injection;
+using PeldeRen;
+using Torlatro.Injection.ModernUI;
+using PeldeRen.ClientModel;
+using System.Runtime.CompilerServices;
+using Zensatec.ClientModel.Models.View;
+using Torlatro.EventService.Event;
+using Zensatec.Utils.ApplicationConfiguration;
+using Torlatro.ModernUI;
+using Torlatro.EventService;
+using Application = System.Windows.Application;
+using Zensatec.Entity;
+
+namespace PeldeRen.Client.Pages
+{
+    public partial class WelcomeViewModel : InjectedNotifyPropertyChanged
+    {
+        public async void LoginWithQQ()
+        {
+            await LoginWithOAuthAsync(OAuthType.QQ);
+        }
+
+        public async void LoginWithWeibo()
+        {
+            await LoginWithOAuthAsync(OAuthType.Weibo);
+        }
+
+        private async Task LoginWithOAuthAsync(OAuthType oauthType)
+        {
+            if (!oauthType.IsLoginSupported())
+            {
+                return;
+            }
+            var tsk = UserManager.TryLogin();
+            await tsk;
+        }
+
+        private async Task InitializeLibrary()
+        {
+            // GetCommandLineArgs puts the executable path first, so it is dropped to leave only
+            // user arguments; on an empty list nothing is removed.
+            var args = Environment.GetCommandLineArgs().ToList();
+            if (args.Count > 0)
+                args.RemoveAt(0);
+
+            // Arguments carrying the filter-tag prefix are applied first and then removed, so only
+            // the remaining arguments reach LoadEvent as files to open.
+            var filterTags = args.Where(arg => arg.StartsWith(BangumiFilterDelegates.GetResourceText(21186))).ToList();
+            await ApplyFilterTagsAsync(filterTags);
+            args.RemoveAll(arg => arg.StartsWith(BangumiFilterDelegates.GetResourceText(21186)));
+
+            // When files were passed in, homepage refreshing stays off until LoadEvent has opened
+            // them.
+            if (args.Any())
+                DisableHomepageRefreshing = true;
+
+            // Login starts here without waiting, so it runs alongside library initialization and
+            // file loading.
+            Task loginTask = UserManager.TryLogin();
+
+            await LibraryManager.Initialize();
+
+            await new LoadEvent(args.ToArray()).Invoke(null);
+            DisableHomepageRefreshing = false;
+
+            // Favorites and queued commands run only after the login attempt has finished.
+            await Task.WhenAll(loginTask);
+            await Task.WhenAll(LoadFavoritesAsync(), CommandManager.RunCommands(null));
+        }
+    }
+}

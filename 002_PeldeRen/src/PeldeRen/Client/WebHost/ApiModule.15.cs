@@ -1,0 +1,51 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Threading;
+using Nancy;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
+using Nancy.Responses;
+using Torlatro.Injection;
+using Torlatro.EventService;
+using PeldeRen.Client.Player.Danmaku;
+using PeldeRen.Client.Player;
+using Zensatec.ClientModel;
+using App.UiDispatch;
+namespace PeldeRen.Client.WebHost
+{
+    public partial class ApiModule : NancyModule
+    {
+        public ApiModule()
+        {
+            Get["/video/list", true] = async (parameters, ct) =>
+            {
+                ILibraryManager library = InjectionContext.Default.GetObject<ILibraryManager>();
+                // Awaited before reading VideoFiles so the list reflects an initialized library.
+                await library.Initialize();
+                return this.Response
+                  .AsJson(library.VideoFiles.ToArray(), HttpStatusCode.OK);
+            };
+
+            // POST /api/{method} responds 200 for any method value, including unknown ones; the
+            // command is only queued, so the status never reflects whether it ran.
+            Post["/api/{method}", true] = async (parameters, ct) =>
+            {
+                string method = parameters.method;
+                // Queued without waiting, so the request returns before the player acts, and
+                // errors inside the lambda never reach the HTTP response.
+                DispatcherHelpers.DispatcherInvoker.BeginInvokeOnUiThread(new Action(async () =>
+                {
+                    // Matching is exact and case-sensitive; any other name enqueues nothing.
+                    if (method == "previous") await EventHub.Enqueue("player-control", PlayerControlEvent.GoPrevious, null);
+                    if (method == "next") await EventHub.Enqueue("player-control", PlayerControlEvent.GoNext, null);
+                    if (method == "play") await EventHub.Enqueue("player-control", PlayerControlEvent.Play, null);
+                    if (method == "pause") await EventHub.Enqueue("player-control", PlayerControlEvent.Pause, null);
+                    if (method == "stop") await EventHub.Enqueue("player-control", PlayerControlEvent.Stop, null);
+                }), DispatcherPriority.Normal);
+                return 200;
+            };
+
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Nancy;
+
+namespace PeldeRen.Client.WebHost
+{
+    public partial class ApiModule : NancyModule
+    {
+    }
+}

@@ -1,0 +1,97 @@
+using System;
+using System.Runtime.CompilerServices;
+using Nancy;
+using Zensatec.Configuration;
+
+namespace PeldeRen.Client.WebHost
+{
+    public partial class ApiModule : NancyModule
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public ApiModule() : base((string)GetResourceString(16240))
+        {
+            // Runs before every route below, so each handler is reached only after the token check
+            // passes or is skipped.
+            Before.AddItemToEndOfPipeline(AuthorizeRequest);
+
+            Get[(string)GetResourceString(16258), true] = SaveParametersAsync;
+            Get[(string)GetResourceString(16278), true] = HandleRouteOne;
+            Get[(string)GetResourceString(16308), true] = HandleRouteTwo;
+            Get[(string)GetResourceString(16354), true] = HandleRouteFourteen;
+            Get[(string)GetResourceString(16432), true] = HandleRouteThree;
+            Get[(string)GetResourceString(16490), true] = RefreshParametersAsync;
+            Get[(string)GetResourceString(16528), true] = RunParametersAsync;
+            Get[(string)GetResourceString(16556), true] = ValidateParametersAsync;
+            Get[(string)GetResourceString(16586), true] = HandleRouteSixteen;
+            Get[(string)GetResourceString(16618), true] = HandleRouteSeventeen;
+            Get[(string)GetResourceString(16652), true] = ProcessRequestAsync;
+            Get[(string)GetResourceString(16682), true] = ExecuteCommandAsync;
+            Get[(string)GetResourceString(16714), true] = HandleRouteFifteen;
+            Get[(string)GetResourceString(16746), true] = HandleRouteFour;
+            Get[(string)GetResourceString(16782), true] = HandleRouteTen;
+            Get[(string)GetResourceString(16816), true] = HandleRouteEleven;
+            Get[(string)GetResourceString(16852), true] = HandleRouteTwelve;
+            Get[(string)GetResourceString(16894), true] = HandleRouteThirteen;
+            Get[(string)GetResourceString(16936), true] = HandleRouteFive;
+            Get[(string)GetResourceString(16958), true] = HandleRouteSix;
+            Get[(string)GetResourceString(16992), true] = HandleRouteSeven;
+            Get[(string)GetResourceString(17044), true] = HandleRouteEight;
+            Get[(string)GetResourceString(17114), true] = HandleRouteNine;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private Response AuthorizeRequest(NancyContext session)
+        {
+            // With no token configured, every request passes unchecked; a null return lets Nancy
+            // continue to the route.
+            if (string.IsNullOrEmpty(GlobalConfig.WebHost.Config.ApiToken))
+            {
+                return null;
+            }
+
+            var auth = session.Request.Headers.Authorization;
+            if (string.IsNullOrEmpty(auth))
+            {
+                // An empty or missing header falls back to the query value, so clients that cannot
+                // set headers can still authenticate.
+                auth = (string)session.Request.Query[(string)GetResourceString(17174)];
+            }
+            else if (auth.StartsWith((string)GetResourceString(17156), StringComparison.InvariantCultureIgnoreCase))
+            {
+                // Only the scheme prefix is stripped; any whitespace left after it stays and makes
+                // the comparison fail.
+                auth = auth.Substring(((string)GetResourceString(17156)).Length);
+            }
+            else
+            {
+                // A header with another scheme is rejected outright, without trying the query
+                // value.
+                return CreateUnauthorizedResponse(true);
+            }
+
+            // Ordinal, case-sensitive match against the configured token; a null value from a
+            // missing query entry never matches, since the token is non-empty here.
+            if (auth != GlobalConfig.WebHost.Config.ApiToken)
+            {
+                // A wrong token gets 401 without the challenge header, unlike an unsupported
+                // scheme.
+                return CreateUnauthorizedResponse(false);
+            }
+            return null;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private Response CreateUnauthorizedResponse(bool auth = true)
+        {
+            var response = new Response();
+            response.StatusCode = HttpStatusCode.Unauthorized;
+            if (auth)
+            {
+                // Added only when the caller asks for it, so the client is told which scheme to
+                // use.
+                response.Headers.Add((string)GetResourceString(17188), (string)GetResourceString(17224));
+            }
+            return response;
+        }
+    }
+}

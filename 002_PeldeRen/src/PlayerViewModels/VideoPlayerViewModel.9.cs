@@ -1,0 +1,76 @@
+using Zensatec.ClientModel;
+using Zensatec.Entity.ServiceEntity;
+using Zensatec.Player;
+using Torlatro.EventService;
+using Torlatro.EventService.Event;
+using Torlatro.Injection.ModernUI;
+using Torlatro.Log;
+using System;
+using System.Threading.Tasks;
+using System.Windows;
+using Zensatec.Download;
+using PeldeRen.Client.Player;
+using Zensatec.Configuration;
+using LibraryViewModels;
+
+namespace PlayerViewModels
+{
+    internal partial class VideoPlayerViewModel : InjectedNotifyPropertyChanged, IDisposable, IVideoPlayerViewModel {
+		private async void CloseVideo(object from)
+		{
+			// While the player can still pause, closing only pauses playback and the story and
+			// returns; the video stays open.
+			if (mediaPlayer.Pausable) {
+				if (mediaPlayer.Status != MediaStatus.PlayingVideo && mediaPlayer.Status != MediaStatus.PlayingVideoWithStory)
+					mediaPlayer.Pause();
+				Story.Pause();
+				return;
+			}
+
+			// Only the two recognised sources close the video: one asks for confirmation first,
+			// the other closes at once; any other source, including null, does nothing.
+			if (from?.ToString() == Resources2.StringResources.GetString(72294)) {
+				var sendEvent = new MessageBoxEvent("关闭视频", "是否继续关闭操作？", MessageBoxButton.YesNo);
+				await sendEvent.Invoke();
+				if (sendEvent.MessageBoxResult == MessageBoxResult.Yes)
+					Dispose2();
+			}
+			else if (from?.ToString() == Resources2.StringResources.GetString(72272)) {
+				Dispose2();
+			}
+		}
+		private async Task SetValue(float shift)
+		{
+			ApplyPlaybackRate(shift);
+		}
+		private async Task UpdatePlayHistory()
+		{
+			if (Context.CurrentMatch != null && Context.CurrentMatch.IsNormalMatch())
+			{
+				// A failed history upload is logged and swallowed so the library step below still
+				// runs.
+				try
+				{
+					await apiClient.AddPlayHistory(int.Parse(Context.CurrentMatch.EpisodeId));
+				}
+				catch (Exception e)
+				{
+					Logger.Warning(e, "当前资源未能保存至历史记录");
+				}
+			}
+
+			if (Context.CurrentUri != null && (GlobalConfig.Library.Config.AutoAddToLibrary))
+			{
+				var aniLib = InjectionContext.GetObject<LibraryViewModel>();
+				// The library is refreshed before the current file is added to it.
+				await aniLib.RefreshAsync();
+				await aniLib.AddToLibraryFromLocal(new string[] { Context.CurrentFile.FilePath });
+			}
+		}
+		private async Task ChangeVolume(int Volume2)
+		{
+			Volume = Volume2;
+			await EventHub.Enqueue(Resources2.StringResources.GetString(20082), VolumeText);
+		}
+	}
+}

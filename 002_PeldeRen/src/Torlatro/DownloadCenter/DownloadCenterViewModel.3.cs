@@ -1,0 +1,271 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Xml.Serialization;
+using Zensatec.Download;
+using Torlatro.Injection.ModernUI;
+using Torlatro.Log;
+using Microsoft.Win32;
+
+namespace Torlatro.DownloadCenter
+{
+    public partial class DownloadCenterViewModel : InjectedNotifyPropertyChanged
+    {
+        public int DownloadingTaskCount
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                return wYP5k9PGMA.Values.Count(item => item.DownloadState == DownloadState.Downloading);
+            }
+        }
+
+        public List<string> DownloadingFilePaths
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                // Takes a snapshot with ToArray before filtering, so the query works on a copy of
+                // the values. Only tasks that are downloading or seeding, and that have a
+                // downloader, add their file paths.
+                return wYP5k9PGMA.Values.ToArray().Where(task => task.Downloader != null)
+                    .Where(task => task.DownloadState == DownloadState.Downloading || task.DownloadState == DownloadState.Seeding)
+                    .Select(task => task.Downloader.GetFiles())
+                    .SelectMany(files => files.Select(file => file.Path)).ToList();
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void ExportTaskFile(object a)
+        {
+            var taskItem = a as TaskItem;
+            if (taskItem == null)
+            {
+                return;
+            }
+            var filePath = Path.Combine(dataDirectory, (string)GetIndexedValue(7734), taskItem.DownloadId + ".torrent");
+            // Nothing happens when the task has no stored torrent file, so the dialog never opens
+            // in that case.
+            if (!File.Exists(filePath))
+            {
+                return;
+            }
+            var versionDialog = new SaveFileDialog
+            {
+                DefaultExt = ".torrent",
+                Filter = "服务0文件" + "|*.torrent|所有文件|*.*",
+                Title = (string)GetIndexedValue(5116),
+                AddExtension = true,
+                FileName = taskItem.Name + ".torrent"
+            };
+            if (versionDialog.ShowDialog() == true)
+            {
+                // Overwrites an existing file at the chosen path. Nothing is copied when the
+                // dialog is cancelled.
+                File.Copy(filePath, versionDialog.FileName, true);
+            }
+        }
+
+        /// <summary>
+        /// 停止下载时保存任务
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Shutdown()
+        {
+            //获取文件信息
+            foreach (var t in wYP5k9PGMA.Values)
+            {
+                if (t.Downloader != null)
+                {
+                    // Refreshes the file list from the live downloader so that the saved task
+                    // carries its current file state.
+                    t.Files = t.Downloader.GetFiles();
+                }
+            }
+
+            //保存任务信息
+            SaveTasks();
+        }
+
+        /// <summary>
+        /// 保存任务信息
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void SaveTasks()
+        {
+            try
+            {
+                Directory.CreateDirectory(dataDirectory);
+                var path = Path.Combine(dataDirectory, (string)GetIndexedValue(8232));
+                // Taken around both writing and reading so that a save and a load never touch the
+                // task file at the same time.
+                lock (fileLock)
+                {
+                    var serializer = new XmlSerializer(typeof(List<TaskItem>));
+                    // FileMode.Create truncates an existing file. If serialization throws partway,
+                    // the file is left partly written and the error is only logged.
+                    using (var outputStream = new FileStream(path, FileMode.Create))
+                    {
+                        serializer.Serialize(outputStream, wYP5k9PGMA.Values.ToList());
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Warning(ex, "保存下载任务时发生错误", ".\\Modules\\DownloadModule.cs", 861);
+            }
+        }
+
+        /// <summary>
+        /// 加载保存的任务
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void LoadTasks()
+        {
+            var path = Path.Combine(dataDirectory, (string)GetIndexedValue(8232));
+            if (!File.Exists(path))
+            {
+                return;
+            }
+            try
+            {
+                lock (fileLock)
+                {
+                    List<TaskItem> taskList;
+                    var serializer = new XmlSerializer(typeof(List<TaskItem>));
+                    using (var outputStream = File.OpenRead(path))
+                    {
+                        taskList = (List<TaskItem>)serializer.Deserialize(outputStream);
+                    }
+                    foreach (var task in taskList)
+                    {
+                        // Tasks whose LazyLoad is already true are restored without a downloader,
+                        // and their Downloader stays null. Downloading, DownloadingFilePaths and
+                        // Shutdown all skip tasks whose Downloader is null.
+                        if (!task.LazyLoad)
+                        {
+                            var torrentPath = Path.Combine(dataDirectory, (string)GetIndexedValue(7734), task.DownloadId + ".torrent");
+                            task.Downloader = downloadEngine.CreateDownloader(torrentPath, task.SavePath,
+                                new Dictionary<string, string> { { (string)GetIndexedValue(7814), task.IgnorePattern } });
+                            task.Files = task.Downloader.GetFiles();
+                            // After this the task counts as loaded. It is saved that way by the
+                            // SaveTasks call below, so the next start skips this step for it.
+                            task.LazyLoad = true;
+                        }
+
+                        task.IgnorePattern = task.IgnorePattern ?? "";
+
+                        // Only the four listed states become Stopped, so none of them survive a
+                        // restart, and every other saved state is kept as it was.
+                        if (task.DownloadState == DownloadState.Downloading
+                            || task.DownloadState == DownloadState.Preparing
+                            || task.DownloadState == DownloadState.Seeding
+                            || task.DownloadState == DownloadState.Waiting)
+                        {
+                            task.DownloadState = DownloadState.Stopped;
+                        }
+
+                        // Gives a missing CreatedTime a value so that sorting by time has one for
+                        // every restored task.
+                        task.CreatedTime = task.CreatedTime ?? DateTime.Now;
+                        // Entries are keyed by DownloadId, so a duplicate id in the file replaces
+                        // the earlier entry and the later task wins.
+                        wYP5k9PGMA[task.DownloadId] = task;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Warning(ex, "加载保存的任务时发生错误", ".\\Modules\\DownloadModule.cs", 911);
+            }
+            // This runs even after a load error, so the in-memory list, which may hold only the
+            // tasks read before the failure, overwrites the file. It also stores the Stopped
+            // states and defaults set above.
+            SaveTasks();
+            RefreshTaskCollection();
+        }
+
+        /// <summary>
+        /// 排序并更新
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void RefreshTaskCollection()
+        {
+            IEnumerable<TaskItem> itemsOnUi;
+            switch (SelectedTaskFilter)
+            {
+                case 0:
+                    itemsOnUi = wYP5k9PGMA.Values;
+                    break;
+                case 1:
+                    itemsOnUi = wYP5k9PGMA.Values.Where(item => item.DownloadState == DownloadState.Downloading);
+                    break;
+                case 2:
+                    itemsOnUi = wYP5k9PGMA.Values.Where(item => item.DownloadState != DownloadState.Downloading);
+                    break;
+                case 3:
+                    itemsOnUi = wYP5k9PGMA.Values.Where(item => item.Type == TaskType.Bt);
+                    break;
+                case 4:
+                    itemsOnUi = wYP5k9PGMA.Values.Where(MatchesSearch);
+                    break;
+                default:
+                    // Filter values outside 0 to 4 are rejected by throwing instead of falling
+                    // back to the full list.
+                    throw new ArgumentException();
+            }
+            switch (SortType)
+            {
+                case TaskSortType.Time:
+                    itemsOnUi = itemsOnUi.OrderBy(item => item.CreatedTime);
+                    break;
+                case TaskSortType.Type:
+                    itemsOnUi = itemsOnUi.OrderBy(item => item.Type.ToString());
+                    break;
+                case TaskSortType.Name:
+                    itemsOnUi = itemsOnUi.OrderBy(item => item.Name);
+                    break;
+                case TaskSortType.Status:
+                    // Sorts by the enum's numeric value with the highest first, so the order
+                    // follows how DownloadState is declared, not the state names.
+                    itemsOnUi = itemsOnUi.OrderByDescending(item => item.DownloadState);
+                    break;
+                case TaskSortType.Size:
+                    itemsOnUi = itemsOnUi.OrderBy(item => item.UncompleteSize);
+                    break;
+                default:
+                    throw new ArgumentOutOfRangeException();
+            }
+
+            if (SortAsAsc == false)
+            {
+                // Reverse runs after the sort, so a descending order flips the sort's own
+                // direction. For Status, ascending shows the highest state value first and
+                // descending shows the lowest.
+                itemsOnUi = itemsOnUi.Reverse();
+            }
+
+            TaskCollectionOnUi = new System.Collections.ObjectModel.ObservableCollection<TaskItem>(itemsOnUi);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void RestartTaskItem(object a)
+        {
+            StartTasks(new TaskItem[] { (TaskItem)a });
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void DeleteTaskOnly(object a)
+        {
+            DeleteTask(a as TaskItem, false, false);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void DeleteTaskAndFiles(object a)
+        {
+            DeleteTask(a as TaskItem, true, false);
+        }
+    }
+}

@@ -1,0 +1,363 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Interop;
+using System.Windows.Threading;
+using Zensatec.ClientModel;
+using Zensatec.Download;
+using FirstFloor.ModernUI.Presentation;
+using Torlatro.Zensatec.Provider;
+using Torlatro.EventService;
+using Torlatro.Injection;
+using Torlatro.Injection.ModernUI;
+using Microsoft.Win32;
+using Zensatec.Configuration;
+
+namespace Torlatro.DownloadCenter
+{
+    // ReSharper disable once ClassNeverInstantiated.Global
+    public partial class DownloadCenterViewModel : InjectedNotifyPropertyChanged
+    {
+        [Inject]
+        public IContext CurrentContext { get; set; }
+
+        [Inject]
+        public IUserManager UserManager { get; set; }   
+
+        public DownloadCenterViewModel()
+        {
+            // Keyed by task id, so adding a task with an existing id replaces the earlier entry
+            // instead of duplicating it.
+            taskDictionary = new ConcurrentDictionary<string, TaskItem>();
+            // Default filter index shown when the screen opens.
+            taskFilterIndex = 1;
+            fileLock = new object();
+            // Falls back to the user's Videos folder when no save directory is set or it no longer
+            // exists. The fallback is persisted so later runs reuse it.
+            if (string.IsNullOrWhiteSpace(GlobalConfig.Connection.Config.DownloadSaveDirectory) ||
+                !Directory.Exists(GlobalConfig.Connection.Config.DownloadSaveDirectory))
+            {
+                GlobalConfig.Connection.Config.DownloadSaveDirectory =
+                    Environment.GetFolderPath(Environment.SpecialFolder.MyVideos);
+                GlobalConfig.Connection.SaveLocalSettings();
+            }
+            // Task data lives under the process working directory, not the executable folder, so
+            // launching from another directory sees a different task set.
+            dataDirectory = Path.Combine(Directory.GetCurrentDirectory(), "Torrent");
+            downloadEngine = this.GetObject<IDownloadEngine>();
+            downloadEngine.LoadExistingTask(dataDirectory, new DownloadEngineSettings()
+            {
+                EnableFastResume = GlobalConfig.Connection.Config.EnableStreamMode,
+                ReportPort = (ushort) GlobalConfig.Connection.Config.BtEnginePort,
+                IsAllowPublicPeersInLocalPeerDiscovery = false,
+                EnableDht = GlobalConfig.Connection.Config.EnableDht,
+                EnableCustomTracker = GlobalConfig.Connection.Config.EnableCustomTracker,
+                EnableHoleServer = GlobalConfig.Connection.Config.EnableHoleServer,
+                EnableUpnp = GlobalConfig.Connection.Config.EnableUpnp,
+                EnableLocalDiscovery = GlobalConfig.Connection.Config.EnableLocalDiscovery,
+            });
+            // Existing tasks must be loaded before the speed limits are applied, and before the
+            // timer first fires one second later, so the first refresh already sees them.
+            LoadTasks();
+            downloadEngine.ChangeDownloadSpeedLimit(GlobalConfig.Connection.Config.DownloadSpeedLimit,
+                GlobalConfig.Connection.Config.UploadSpeedLimit);
+            StartCommand = new RelayCommand(RestartTaskItem);
+            PauseCommand = new RelayCommand(NotifyTaskAsync);
+            // The timer is created before the event handlers are registered, so a tick can run
+            // while construction is still going on.
+            refreshTimer = new Timer(RefreshAllTasksStatus, null, 1000, 1000);
+            DeleteCommand = new RelayCommand(DeleteTaskOnly);
+            DeleteWithFileCommand = new RelayCommand(DeleteTaskAndFiles);
+            AddMagnetTaskCommand = new RelayCommand(AddMagnetLink);
+            AddBtTaskCommand = new RelayCommand(BrowseTorrentFile);
+            SaveTorrentCommand = new RelayCommand(ExportTaskFile);
+            Torlatro.EventService.EventHub.RegisterEventHandler<string>("RequestCancelTask", DispatchUrlAsync);
+            Torlatro.EventService.EventHub.RegisterEventHandler<string>("RequestPauseTask", DispatchUrlInBackgroundAsync);
+            Torlatro.EventService.EventHub.RegisterEventHandler<AddDownloadTaskEvent>("OnAddDownloadTask", OnAddDownloadTaskAsync);
+            Torlatro.EventService.EventHub.RegisterEventHandler<ChangeDownloadSettingsEvent>("ChangeDownloadSettings", OnChangeDownloadSettingsAsync);
+            Torlatro.EventService.EventHub.RegisterEventHandler<TaskItem>("ProcessTask", ProcessTaskAsync2);
+        }
+
+        private readonly IDownloadEngine downloadEngine;
+
+        private readonly Timer refreshTimer;
+
+        private readonly ConcurrentDictionary<string, TaskItem> taskDictionary;
+
+        private readonly string dataDirectory;
+
+        private int pendingCount;
+
+        private ObservableCollection<TaskItem> taskCollection;
+
+        private long downloadSpeedBytes;
+
+        private long uploadSpeedBytes;
+
+        private int taskFilterIndex;
+
+        private TaskSortType sortType;
+
+        private bool sortAscending;
+
+        private string searchKeyword;
+
+        private ICommand addBtTaskCommandBacking;
+
+        private ICommand addMagnetTaskCommandBacking;
+
+        private ICommand startCommandBacking;
+
+        private ICommand pauseCommandBacking;
+
+        private ICommand deleteCommandBacking;
+
+        private ICommand deleteWithFileCommandBacking;
+
+        private ICommand saveTorrentCommandBacking;
+
+        private volatile bool isRefreshing;
+
+        private readonly object fileLock;
+
+        public async Task AddDownloadTask(AddDownloadTaskEvent e)
+        {
+            try
+            {
+                // Placeholder that is replaced when the payload matches one of the two branches.
+                // For any other payload it stays in place, and a task with a null engine task is
+                // still announced and added to the UI list.
+                TaskItem newTask = new TaskItem(null);
+                // Raw torrent data is used only when no file name is given. A string payload, such
+                // as a link, takes the second branch.
+                if (string.IsNullOrWhiteSpace(e.FileName) && e.PayLoad is RawPayloadData r)
+                {
+                    try
+                    {
+                        newTask = new TaskItem(downloadEngine.CreateTask(r, dataDirectory))
+                        {
+                            DoneDate = GlobalConfig.Connection.Config.DownloadSaveDirectory
+                        };
+                        taskDictionary[newTask.Id] = newTask;
+                    }
+                    catch (Exception ex)
+                    {
+                        // On failure the placeholder is marked but never added to the dictionary
+                        // or the UI, and no ready event is sent.
+                        newTask.Status = EngineTaskStatus.TaskCreateCommit;
+                        newTask.Name = "添加任务失败";
+                        newTask.Size = 0;
+                        Debug.Assert(false);
+                        return;
+                    }
+                }
+                else if (e.PayLoad is string s)
+                {
+                    newTask = new TaskItem(downloadEngine.CreateTask(s, dataDirectory))
+                    {
+                        DoneDate = GlobalConfig.Connection.Config.DownloadSaveDirectory
+                    };
+                    taskDictionary[newTask.Id] = newTask;
+                }
+
+                // Listeners get the task id before it appears in the visible list. The Add below
+                // changes an ObservableCollection, which must happen on the UI thread.
+                Torlatro.EventService.EventHub.NotifyEvent("OnTaskReady",
+                    new TaskCreatedEvent {Payload = e.PayLoad, TaskId = newTask.Id});
+                TaskCollectionOnUi.Add(newTask);
+            }
+            catch (Exception ex)
+            {
+                CurrentContext.Logger.Log(ex.ToString(), Category.Exception, Priority.High);
+            }
+        }
+
+        public ICommand AddBtTaskCommand
+        {
+            get { return addBtTaskCommandBacking; }
+            set { addBtTaskCommandBacking = value; }
+        }
+
+        public ICommand AddMagnetTaskCommand
+        {
+            get { return addMagnetTaskCommandBacking; }
+            set { addMagnetTaskCommandBacking = value; }
+        }
+
+        public ICommand StartCommand
+        {
+            get { return startCommandBacking; }
+            set { startCommandBacking = value; }
+        }
+
+        public ICommand PauseCommand
+        {
+            get { return pauseCommandBacking; }
+            set { pauseCommandBacking = value; }
+        }
+
+        public ICommand DeleteCommand
+        {
+            get { return deleteCommandBacking; }
+            set { deleteCommandBacking = value; }
+        }
+
+        public ICommand DeleteWithFileCommand
+        {
+            get { return deleteWithFileCommandBacking; }
+            set { deleteWithFileCommandBacking = value; }
+        }
+
+        public ICommand SaveTorrentCommand
+        {
+            get { return saveTorrentCommandBacking; }
+            set { saveTorrentCommandBacking = value; }
+        }
+
+        public ObservableCollection<TaskItem> TaskCollectionOnUi
+        {
+            get { return taskCollection; }
+            set
+            {
+                taskCollection = value;
+                this.OnPropertyChanged(nameof(TaskCollectionOnUi));
+            }
+        }
+
+        public ReadOnlyCollection<TaskItem> AllTasks
+        {
+            // Returns a snapshot copy, so callers can enumerate it while tasks change.
+            get { return taskDictionary.Values.ToList().AsReadOnly(); }
+        }
+
+        public long TotalDownloadSpeed
+        {
+            get { return downloadSpeedBytes; }
+            set
+            {
+                downloadSpeedBytes = value;
+                OnPropertyChanged("TotalDownloadSpeed");
+            }
+        }
+
+        public long TotalUploadSpeed
+        {
+            get { return uploadSpeedBytes; }
+            set
+            {
+                uploadSpeedBytes = value;
+                OnPropertyChanged("TotalUploadSpeed");
+            }
+        }
+
+        /// <summary>
+        /// Runs on a threading timer thread every second, not on the UI thread. The volatile
+        /// isRefreshing flag makes a tick that starts while the previous one is still running
+        /// return at once, so refreshes never overlap. Every exit path must clear the flag again,
+        /// or refreshing stops for good.
+        /// </summary>
+        public void RefreshAllTasksStatus(object a = null)
+        {
+            if (isRefreshing) return;
+            isRefreshing = true;
+            long totalDownload = 0;
+            long totalUpload = 0;
+            // ConcurrentDictionary enumeration does not throw when tasks are added or removed
+            // concurrently, but it may or may not include those changes.
+            foreach (TaskItem item in taskDictionary.Values)
+            {
+                RefreshSingleTaskStatus(item, true);
+                totalDownload += item.DlSpeed;
+                totalUpload += item.UpSpeed;
+            }
+            TotalDownloadSpeed = totalDownload;
+            TotalUploadSpeed = totalUpload;
+            // When the running count is already at or above the configured limit, no waiting task
+            // is started on this tick. The totals above are still published first.
+            if (DownloadingTaskCount >= GlobalConfig.Connection.Config.MaxDownloadTaskCount)
+            {
+                isRefreshing = false;
+                return;
+            }
+            // Starts at most as many waiting tasks as there are free slots. For example, with a
+            // limit of 3 and 1 task downloading, Take(2) picks the first two waiting tasks.
+            // Dictionary order is not insertion order, so which waiting tasks start first is not
+            // fixed.
+            var waitingTasks = taskDictionary.Values
+                .Where(v => TaskStatusHelper.IsWaitingTask(v.Status))
+                .Take(GlobalConfig.Connection.Config.MaxDownloadTaskCount -
+                      DownloadingTaskCount)
+                .ToArray();
+            if (!waitingTasks.Any())
+            {
+                isRefreshing = false;
+                return;
+            }
+            StartTasks(waitingTasks);
+            isRefreshing = false;
+        }
+
+        public int SelectedTaskFilter
+        {
+            get { return taskFilterIndex; }
+            set
+            {
+                taskFilterIndex = value;
+                OnPropertyChanged(nameof(SelectedTaskFilter));
+                // Every filter change rebuilds the visible collection, even when the value is the
+                // same.
+                RefreshTaskCollection();
+            }
+        }
+
+        public TaskSortType SortType
+        {
+            get { return sortType; }
+            set
+            {
+                // Equal values return early to avoid redundant change notifications and rebuilds.
+                if (sortType == value) return;
+                sortType = value;
+                OnPropertyChanged(nameof(SortType));
+                RefreshTaskCollection();
+            }
+        }
+
+        public bool SortAsAsc
+        {
+            get { return sortAscending; }
+            set
+            {
+                if (sortAscending == value) return;
+                sortAscending = value;
+                OnPropertyChanged(nameof(SortAsAsc));
+                RefreshTaskCollection();
+            }
+        }
+
+        public string SearchText
+        {
+            get { return searchKeyword; }
+            set
+            {
+                searchKeyword = value;
+                OnPropertyChanged(nameof(SearchText));
+                // Any search text, including clearing it, switches the filter to index 4, and that
+                // setter rebuilds the list. Searching therefore replaces whatever filter was
+                // selected.
+                SelectedTaskFilter = 4;
+            }
+        }
+    }
+}

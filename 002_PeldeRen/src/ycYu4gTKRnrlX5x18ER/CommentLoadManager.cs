@@ -1,0 +1,106 @@
+using Zensatec.ClientModel;
+using Zensatec.Configuration.GlobalConfig;
+using Zensatec.Entity;
+using Zensatec.Entity.ServiceEntity;
+using PeldeRen.Client.AppWindow;
+using FirstFloor.ModernUI;
+using Torlatro.Injection;
+using Torlatro.Log;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace ycYu4gTKRnrlX5x18ER
+{
+    partial class CommentLoadManager : GeneralInjected, ILoadManager
+    {
+        public async Task<MatchResult> MatchUrl(Uri uri)
+        {
+            Logger.Info("手动匹配网络视频：" + uri?.ToString());
+            ChooseMatchWindowViewModel vm = new ChooseMatchWindowViewModel(new List<MatchResult>(0), null, true);
+            new ChooseMatchWindow(vm).ShowDialogEx();
+            MatchResult result = (MatchResult)vm.Result;
+            // An empty match means the user chose nothing, so the status is no match rather than a
+            // selection.
+            Status.MatchType = (result.IsEmptyMatch()) ? MatchType.NoMatch : MatchType.UserSelected;
+            return result;
+        }
+
+        public async Task<MatchResult> Match(FileInformation fileInfo, MatchContext context,bool supressWindow = false)
+        {
+            MatchResult result = null;
+            try
+            {
+                var matches = await MatchProvider.GetMatches(fileInfo, true, GlobalConfig.Connection.Config.EnableMatchService, ServiceForceMatchMode.Force, true);
+                Logger.Info("匹配结果数量：" + matches.Count.ToString());
+                if (matches.Count == 1)
+                {
+                    result = matches[0];
+                    Status.MatchType = (result.IsEmptyMatch()) ? MatchType.NoMatch : MatchType.AutoMatching;
+                    await MatchProvider.AddOrUpdateMatch(result, fileInfo, false);
+                }
+                else if (matches.Count > 1)
+                {
+                    // With several candidates, a choice remembered in the context is tried first;
+                    // a hit is saved with the third argument true, unlike the single-hit save.
+                    result = FindContextMatch(context, fileInfo.ToVideoInformation().FileName, matches);
+                    if (result != null)
+                    {
+                        Status.MatchType = MatchType.AutoMatching;
+                        await MatchProvider.AddOrUpdateMatch(result, fileInfo, true);
+                    }
+                    else
+                    {
+                        ChooseMatchWindowViewModel vm = new ChooseMatchWindowViewModel(matches, fileInfo, false);
+                        // When the window is suppressed, the result is whatever the view model
+                        // holds without user input.
+                        if (!supressWindow)
+                        {
+                            new ChooseMatchWindow(vm).ShowDialogEx();
+                        }
+                        result = (MatchResult)vm.Result;
+                        Status.MatchType = (result.IsEmptyMatch()) ? MatchType.NoMatch : MatchType.UserSelected;
+                    }
+                }
+                else
+                {
+                    Status.MatchType = MatchType.NoMatch;
+                }
+            }
+            catch (Exception ex)
+            {
+                // Any failure counts as no match, and the result stays null unless it was assigned
+                // before the exception.
+                Status.MatchType = MatchType.NoMatch;
+                if (ex is AggregateException exs)
+                {
+                    // Every inner exception is marked handled, so Handle never rethrows; each logs
+                    // the outer exception.
+                    exs.Handle(e =>
+                    {
+                        Logger.Warning(ex, WarningLevel.RUNTIME_WARNING, WarningPath.LOAD_MGR, 693);
+                        return true;
+                    });
+                }
+                else
+                {
+                    Logger.Warning(ex, WarningLevel.RUNTIME_WARNING, WarningPath.LOAD_MGR, 699);
+                }
+            }
+            // A null result is logged as failure, but an empty match is non-null and is logged as
+            // a success with its fields.
+            Logger.Info(result == null ? "匹配失败" : $"匹配成功，ID: {result.EpisodeId}, 匹配结果：{result.AnimeTitle}: {result.EpisodeTitle}");
+            // Only a real match is remembered for later files; a null or empty result clears the
+            // context so no stale choice is reused.
+            if (result != null && !result.IsEmptyMatch())
+            {
+                context.Update(fileInfo.ToVideoInformation().FileName, result);
+            }
+            else
+            {
+                context.Clear();
+            }
+            return result;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Zensatec.ClientModel
+{
+    /// <summary>
+    /// Playlist playback order and repeat behaviour.
+    /// </summary>
+    public enum LoopMode
+    {
+        Sequence,
+        Single,
+        SingleLoop,
+        ListLoop,
+        Random
+    }
+}

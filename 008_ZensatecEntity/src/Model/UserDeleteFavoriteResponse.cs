@@ -1,0 +1,9 @@
+namespace Zensatec.Entity.Model
+{
+    /// <summary>
+    /// Carries no fields beyond those inherited from ResponseBase.
+    /// </summary>
+    public class UserDeleteFavoriteResponse : ResponseBase
+    {
+    }
+}

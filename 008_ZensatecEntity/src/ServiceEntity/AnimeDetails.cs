@@ -1,0 +1,40 @@
+using System;
+using System.Xml.Serialization;
+
+namespace Zensatec.Entity.ServiceEntity
+{
+	[XmlRoot("Animes")]
+	public class AnimeListResponse
+	{
+		/// <summary>
+		/// Anime elements sit directly under the Animes root, and each carries all its values as
+		/// attributes rather than child elements.
+		/// </summary>
+		[XmlElement("Anime")]
+		public AnimeDetails[] Animes { get; set; }
+	}
+
+	public class AnimeDetails
+	{
+		[XmlAttribute]
+		public int AnimeId { get; set; }
+
+		[XmlAttribute]
+		public string AnimeTitle { get; set; }
+
+		[XmlAttribute]
+		public int TypeId { get; set; }
+
+		[XmlAttribute]
+		public DateTime? StartDate { get; set; }
+
+		[XmlAttribute]
+		public string ImageUrl { get; set; }
+
+		[XmlAttribute]
+		public int EpisodeCount { get; set; }
+
+		[XmlAttribute]
+		public bool IsFavorited { get; set; }
+	}
+}

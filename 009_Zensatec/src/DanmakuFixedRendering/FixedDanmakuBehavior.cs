@@ -1,0 +1,93 @@
+using Zensatec.Player;
+using Zensatec.Player.Controls;
+using Torlatro.DmEngine;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Drawing;
+using System.Windows.Media.Animation;
+using DanmakuLayout;
+using DanmakuLayout.Lanes;
+using Zensatec.Playback;
+using Playback;
+using FontFamily = System.Windows.Media.FontFamily;
+
+
+namespace DanmakuFixedRendering
+{
+    class FixedDanmakuBehavior : DanmakuRendererBase
+    {
+        public override void RenderBatch(VisualDmItem[] d, float e, double f, FontFamily g, double h, double l, RectangleF o, int s)
+        {
+            // Row count is the area height divided by one row's height, font size times line
+            // spacing plus one pixel. A 100-pixel area with f 20 and spacing 1.2 gives 4 rows.
+            int t = (int)(o.Height / (f * g.LineSpacing + 1));
+            // A zero row count from a short area or large font falls back to s, so layout always
+            // has rows to place into.
+            if (t == 0)
+            {
+                t = s;
+            }
+
+            var q = new LaneEngine();
+            q.X = 5;
+            q.Y = f;
+            q.Size = h;
+            q.MaxCount = t;
+
+            // MinBottom takes the same per-screen cap s that the zero-row fallback uses.
+            q.MinBottom = s; // 限制一屏幕内的弹幕数
+
+            q.dmMask = d;
+        }
+
+        public override void RenderItem(VisualDmItem d, double e, double f, double g, RectangleF h)
+        {
+            var t = d.FormalItem as DmText;
+            if (t == null)
+            {
+                return;
+            }
+
+            t.Height = 1 + App.Instance.Config.FontSize * t.Font.LineSpacing;
+            t.FontSize = t.Height * d.Item.ZoomFactor;
+
+            // The item starts hidden; the clock built in CreateAnimation shows it.
+            t.Visibility = Visibility.Hidden;
+            t.Font = System.Windows.SystemFonts.MessageFontFamily;
+            Panel.SetZIndex(t, 999);
+
+            Canvas.SetTop(t, h.Y + t.Height * d.Row);
+            // Centring reads ActualWidth, so it is only right once the element has been measured.
+            Canvas.SetLeft(t, h.X + (h.Width - t.ActualWidth) / 2);
+        }
+
+        public override IPlaybackController CreateAnimation(VisualDmItem d, double e, double f, float g)
+        {
+            var l = d.FormalItem as DmText;
+
+            // Visible at zero seconds and Hidden at five gives the fixed five-second display.
+            var q = new DiscreteObjectKeyFrame(Visibility.Visible, new System.TimeSpan(0, 0, 0));
+            var q2 = new DiscreteObjectKeyFrame(Visibility.Hidden, new System.TimeSpan(0, 0, 5));
+
+            ObjectAnimationUsingKeyFrames i = new ObjectAnimationUsingKeyFrames();
+            i.Duration = TimeSpan.FromSeconds(5);
+            i.KeyFrames.Add(q);
+            i.KeyFrames.Add(q2);
+            var b = i.CreateClock();
+            l.ApplyAnimationClock(UIElement.VisibilityProperty, b);
+
+            return new PlaybackController(b);
+        }
+
+        /// <summary>
+        /// Always five seconds, matching the visibility animation's duration.
+        /// </summary>
+        public override float ComputeOffset(VisualDmItem d, float e)
+        {
+            // VisibleTime 秒是弹幕的显示时间
+            return 5;
+        }
+    }
+}

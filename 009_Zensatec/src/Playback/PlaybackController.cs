@@ -1,0 +1,58 @@
+using System;
+using Zensatec.Playback;
+
+namespace Playback
+{
+    /// <summary>
+    /// Adapts five delegates to IPlaybackController so different playback engines can be driven the
+    /// same way.
+    /// </summary>
+    internal class PlaybackController : IPlaybackController
+    {
+        private readonly Action begin;
+        private readonly Action pause;
+        private readonly Action resume;
+        private readonly Action<TimeSpan> seek;
+        private readonly Action stop;
+
+        /// <summary>
+        /// Arguments are stored unchecked; a null delegate throws only when its method is called.
+        /// </summary>
+        public PlaybackController(Action begin, Action stop, Action resume, Action pause, Action<TimeSpan> seek)
+        {
+            this.begin = begin;
+            this.stop = stop;
+            this.resume = resume;
+            this.pause = pause;
+            this.seek = seek;
+        }
+
+        public void Begin()
+        {
+            begin();
+        }
+
+        public void Stop()
+        {
+            stop();
+        }
+
+        public void Resume()
+        {
+            resume();
+        }
+
+        public void Pause()
+        {
+            pause();
+        }
+
+        /// <summary>
+        /// The position is passed through unchanged; any range checks belong to the seek delegate.
+        /// </summary>
+        public void Seek(TimeSpan position)
+        {
+            seek(position);
+        }
+    }
+}

@@ -1,0 +1,27 @@
+namespace Zensatec.Player
+{
+    /// <summary>
+    /// Describes an audio output device by identifier and readable description. Both properties
+    /// start null and accept any value, including null or duplicates.
+    /// </summary>
+    public class AudioDevice
+    {
+        string id;
+        public            string            Id{	get {	return            this.id;	}
+            set
+            {
+                this.id=value;
+            }
+        }
+        string description;
+        public            string            Description{	get {	return            this.description;	}
+            set
+            {
+                this.description=value;
+            }
+        }
+        public  AudioDevice()
+        {
+        }
+    }
+}

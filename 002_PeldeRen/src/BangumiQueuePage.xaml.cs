@@ -1,6 +1,6 @@
 using Zensatec.Bangumi.Queue;
 using Zensatec.ClientModel;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using PeldeRen.Client.Pages.Search;
 using Torlatro.EventService;
 using Torlatro.EventService.Event;

@@ -2,7 +2,7 @@ using Zensatec.ClientModel;
 using Zensatec.Configuration;
 using PeldeRen.ClientLibrary.Service;
 using Torlatro.Injection;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 using FirstFloor.ModernUI.Windows.Controls;
 using IO.Swagger.Api;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using PeldeRen.ClientLibrary.Service;
 using Torlatro.EventService;
 using Torlatro.EventService.Event;

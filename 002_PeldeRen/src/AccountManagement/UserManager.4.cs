@@ -6,7 +6,7 @@ using Zensatec.Configuration;
 using AccountManagement.service;
 using IO.Swagger.Api;
 using IO.Swagger.Client;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using Torlatro;
 using PeldeRen.ClientLibrary;
 using PeldeRen.ClientLibrary.Service;

@@ -1,5 +1,5 @@
 using Zensatec.ClientModel;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using PeldeRen.ClientLibrary.Tool;
 using Torlatro.Injection;
 using Torlatro.Log;

@@ -13,28 +13,28 @@ namespace AccountManagement
         /// Returns an empty list, never null, when not logged in, when the request reports failure,
         /// or when the history array is null.
         /// </summary>
-        public async Task<List<IO.Swagger.Model.UserPlayHistoryAnime>> GetUserWatchHistory(DateTime fromDate, DateTime toDate)
+        public async Task<List<Zensatec.Entity.Model.UserPlayHistoryAnime>> GetUserWatchHistory(DateTime fromDate, DateTime toDate)
         {
             // Waits so a login still in progress is not treated as logged out.
             await WaitForStableLoginStatus();
-            List<IO.Swagger.Model.UserPlayHistoryAnime> ans;
+            List<Zensatec.Entity.Model.UserPlayHistoryAnime> ans;
             if (Status.LoginStatus == LoginStatus.Success)
             {
                 var result = await playHistoryApi.PlayHistoryGetUserPlayHistoryAsync(fromDate, toDate);
                 if (result.success && result.playHistoryAnimes != null) ans = result.playHistoryAnimes.ToList();
-                else ans = new List<IO.Swagger.Model.UserPlayHistoryAnime>(0);
+                else ans = new List<Zensatec.Entity.Model.UserPlayHistoryAnime>(0);
             }
             else
             {
-                ans = new List<IO.Swagger.Model.UserPlayHistoryAnime>();
+                ans = new List<Zensatec.Entity.Model.UserPlayHistoryAnime>();
             }
 
             return ans;
         }
 
-        public async Task<IO.Swagger.Model.BangumiDetails> GetAnimeDetail(int animeId)
+        public async Task<Zensatec.Entity.Model.BangumiDetails> GetAnimeDetail(int animeId)
         {
-            IO.Swagger.Model.BangumiDetails ans = null;
+            Zensatec.Entity.Model.BangumiDetails ans = null;
             // Ids of zero or below skip the request and yield null.
             if (animeId > 0)
             {
@@ -52,13 +52,13 @@ namespace AccountManagement
         public async Task<bool> AddUserWatchHistory(long episodeId)
         {
             await WaitForStableLoginStatus();
-            IO.Swagger.Model.UserAddPlayHistoryRequest request;
+            Zensatec.Entity.Model.UserAddPlayHistoryRequest request;
             if (Status.LoginStatus == LoginStatus.Success)
             {
                 // A non-positive episode id returns false without calling the server.
                 if (episodeId > 0)
                 {
-                    request = new IO.Swagger.Model.UserAddPlayHistoryRequest();
+                    request = new Zensatec.Entity.Model.UserAddPlayHistoryRequest();
                     request.episodeIdList = new long[] { episodeId };
                     // Whether the show is also favourited follows the global AutoAddToFavorite
                     // setting, not the caller.

@@ -3,7 +3,7 @@ using Torlatro.Injection;
 using System;
 using System.Threading.Tasks;
 
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using IO.Swagger.Api;
 
 namespace AccountManagement
@@ -27,14 +27,14 @@ namespace AccountManagement
             await WaitForStableLoginStatus();
             return await homepageApi.HomepageGetHomepageAsync(PeldeRen.Client.App.IsUwp);
         }
-        public async Task<IO.Swagger.Model.BangumiIntro[]> GetAnimeOnAir(int year, int month)
+        public async Task<Zensatec.Entity.Model.BangumiIntro[]> GetAnimeOnAir(int year, int month)
         {
             await WaitForStableLoginStatus();
             var ret = await bangumiApi.BangumiGetSeasonBangumiOfAnimeAsync(year, month, PeldeRen.Client.App.IsUwp);
             // A null response or null list becomes an empty array, so callers never get null.
             return ret?.bangumiList ?? new BangumiIntro[0];
         }
-        public async Task<IO.Swagger.Model.BangumiIntro[]> GetAnimeShinBan()
+        public async Task<Zensatec.Entity.Model.BangumiIntro[]> GetAnimeShinBan()
         {
             await WaitForStableLoginStatus();
             var ret = await bangumiApi.BangumiGetShinBangumiAsync(PeldeRen.Client.App.IsUwp);

@@ -14,7 +14,7 @@ using Zensatec.ClientModel.Protocol;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using Zensatec.Download;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using System.Net.Http.Headers;
 using Newtonsoft.Json;
 

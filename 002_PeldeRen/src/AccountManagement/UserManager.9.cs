@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Zensatec.ClientModel;
 using IO.Swagger.Api;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 
 namespace AccountManagement
 {

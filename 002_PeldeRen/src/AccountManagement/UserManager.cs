@@ -5,7 +5,7 @@ using System.Text;
 using System.Threading.Tasks;
 using IO.Swagger.Api;
 using IO.Swagger.Client;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using Torlatro.Injection;
 using IUserManager = Zensatec.ClientModel.IUserManager;
 using LoginResult = Zensatec.ClientModel.LoginResult;

@@ -1,5 +1,5 @@
 using FirstFloor.ModernUI.Presentation;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using System;
 
 namespace AnimeList
@@ -166,7 +166,7 @@ namespace AnimeList
         /// IsFavorited.
         /// </summary>
         private bool isFavorited = true;
-        private IO.Swagger.Model.FavoriteStatus favoriteStatus;
+        private Zensatec.Entity.Model.FavoriteStatus favoriteStatus;
         private int userRating;
         private decimal rating;
         private DateTime favoriteDate;

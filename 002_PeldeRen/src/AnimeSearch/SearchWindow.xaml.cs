@@ -11,7 +11,7 @@ using FirstFloor.ModernUI.Windows.Navigation;
 using Zensatec.ClientModel;
 using Zensatec.Entity;
 using Zensatec.Download;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using Hardcodet.Wpf.TaskbarNotification;
 using Torlatro.Injection.ModernUI;
 using Torlatro.Injection;

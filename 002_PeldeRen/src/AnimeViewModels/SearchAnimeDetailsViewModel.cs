@@ -7,13 +7,13 @@ namespace AnimeViewModels
     /// <summary>
     /// 检索条目的返回结果
     /// </summary>
-    internal class SearchAnimeDetailsViewModel : IO.Swagger.Model.SearchAnimeDetails, INotifyPropertyChanged
+    internal class SearchAnimeDetailsViewModel : Zensatec.Entity.Model.SearchAnimeDetails, INotifyPropertyChanged
     {
         /// <summary>
         /// 从检索结果进行初始化
         /// </summary>
         /// <param name="result"></param>
-        public SearchAnimeDetailsViewModel(IO.Swagger.Model.SearchAnimeDetails result)
+        public SearchAnimeDetailsViewModel(Zensatec.Entity.Model.SearchAnimeDetails result)
         {
             // Every field of the search result is copied so this view model can stand in for the
             // base model wherever one is expected.

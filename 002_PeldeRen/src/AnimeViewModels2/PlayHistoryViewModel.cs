@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using FirstFloor.ModernUI.Presentation;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using log4net;
 using Torlatro.EventService;
 using Torlatro.EventService.Event;
@@ -277,7 +277,7 @@ namespace AnimeViewModels2
         /// Episodes are listed in ascending episodeId order, which is not necessarily the order
         /// they were watched in.
         /// </summary>
-        EpisodeItem[] GetOrderedEpisode(IO.Swagger.Model.BangumiEpisode[] eps)
+        EpisodeItem[] GetOrderedEpisode(Zensatec.Entity.Model.BangumiEpisode[] eps)
         {
             return eps.Select(e => new EpisodeItem(e)).OrderBy(i => i.episodeId).ToArray();
         }
@@ -286,7 +286,7 @@ namespace AnimeViewModels2
         /// Max over a nullable sequence skips nulls and returns null when no episode has a
         /// lastWatched value or the array is empty.
         /// </summary>
-        DateTime? GetMaxTime(IO.Swagger.Model.BangumiEpisode[] eps)
+        DateTime? GetMaxTime(Zensatec.Entity.Model.BangumiEpisode[] eps)
         {
             return eps.Select(ep => ep.lastWatched).Max();
         }

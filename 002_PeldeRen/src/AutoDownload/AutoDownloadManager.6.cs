@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using Zensatec.ClientModel;
 using Zensatec.Configuration;
 using IO.Swagger.Api;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using Torlatro.Injection;
 using Torlatro.Log;
 
@@ -32,7 +32,7 @@ namespace AutoDownload
 
             Logger.Info("Start to sync auto download.");
             var localRules = GlobalConfig.Connection.Config.AutoDownloadRules ?? new List<Zensatec.Configuration.AutoDownloadRule>(0);
-            List<IO.Swagger.Model.AutoDownloadRule> remoteRules;
+            List<Zensatec.Entity.Model.AutoDownloadRule> remoteRules;
             var removedRuleIds = new List<string>();
             //获取服务器下载规则
             try
@@ -46,7 +46,7 @@ namespace AutoDownload
                 // When success is false, this returns without resetting the sync state raised
                 // above, and the exception path also skips that reset.
                 if (!response.success) return;
-                remoteRules = response?.rules?.ToList() ?? new List<IO.Swagger.Model.AutoDownloadRule>(0);
+                remoteRules = response?.rules?.ToList() ?? new List<Zensatec.Entity.Model.AutoDownloadRule>(0);
                 removedRuleIds = response?.removedRuleIds?.ToList() ?? new List<string>(0);
             }
             catch (Exception e)

@@ -4,7 +4,7 @@ using Zensatec.ClientModel;
 using Zensatec.Configuration;
 using Torlatro.Injection;
 using Torlatro.Log;
-using RemoteAutoDownloadRule = IO.Swagger.Model.AutoDownloadRule;
+using RemoteAutoDownloadRule = Zensatec.Entity.Model.AutoDownloadRule;
 
 namespace AutoDownload
 {

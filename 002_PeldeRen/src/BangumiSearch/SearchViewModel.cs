@@ -13,7 +13,7 @@ using Zensatec.Configuration;
 using Zensatec.Entity.ServiceEntity;
 using FirstFloor.ModernUI;
 using FirstFloor.ModernUI.Presentation;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using PeldeRen.Client.Properties;
 using PeldeRen.ClientLibrary.Tool;
 using Torlatro.EventService;

@@ -1,6 +1,6 @@
 using Zensatec.ClientModel;
 using FirstFloor.ModernUI.Presentation;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using PeldeRen.Client;
 using Torlatro.Cache;
 using Torlatro.Injection;

@@ -5,7 +5,7 @@ using Zensatec.ClientModel;
 using Zensatec.Configuration;
 using Zensatec.Entity.ServiceEntity;
 using IO.Swagger.Api;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using Torlatro.Injection;
 using QRCoder;
 using AutoDownloadRule = Zensatec.Configuration.AutoDownloadRule;

@@ -11,7 +11,7 @@ using Zensatec.ClientModel;
 using Zensatec.Entity.ServiceEntity;
 using IO.Swagger.Api;
 using IO.Swagger.Client;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using PeldeRen.ClientLibrary.Service;
 using Torlatro.DmEngine;
 using Torlatro.Injection;

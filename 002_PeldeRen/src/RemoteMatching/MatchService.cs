@@ -11,7 +11,7 @@ using Zensatec.Cache.Entity;
 using Zensatec.ClientModel;
 using Zensatec.Entity.ServiceEntity;
 using IO.Swagger.Api;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using Torlatro.Injection;
 using Torlatro.Log;
 using MatchResult = Zensatec.Entity.ServiceEntity.MatchResult;

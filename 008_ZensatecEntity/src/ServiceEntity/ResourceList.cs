@@ -19,5 +19,11 @@ namespace Zensatec.Entity.ServiceEntity
 		/// </summary>
 		[XmlElement("Resource")] 
 		public ResourceInfo[] Resources { get; set; }
+
+		/// <summary>
+		/// 获取或设置附加资源列表的内容
+		/// </summary>
+		[XmlElement("ExtraResource")]
+		public ResourceInfo[] ExtraResources { get; set; } = new ResourceInfo[0];
 	}
 }

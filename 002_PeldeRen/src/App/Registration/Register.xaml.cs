@@ -4,7 +4,7 @@ using System;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using Torlatro.EventService.Event;
 using Torlatro.Injection;
 using Torlatro.Injection.ModernUI;
@@ -94,7 +94,7 @@ namespace App.Registration
 
             try
             {
-                IO.Swagger.Model.LoginResponse result = await this.UserManager.RegisterMainUser(this.UserNameTextBox.Text, this.PasswordTextBox.Password, this.EmailTextBox.Text, this.ScreenNameTextBox.Text);
+                Zensatec.Entity.Model.LoginResponse result = await this.UserManager.RegisterMainUser(this.UserNameTextBox.Text, this.PasswordTextBox.Password, this.EmailTextBox.Text, this.ScreenNameTextBox.Text);
                 if (result.success == true)
                 {
                     // The result is kept before closing so the opener can read it through

@@ -1,5 +1,5 @@
 using FirstFloor.ModernUI.Presentation;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

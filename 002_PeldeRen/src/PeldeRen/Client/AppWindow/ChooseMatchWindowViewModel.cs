@@ -16,7 +16,7 @@ using Torlatro.EventService.Event;
 using Torlatro.Injection;
 using Torlatro.Injection.ModernUI;
 using Torlatro.Log;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 
 namespace PeldeRen.Client.AppWindow
 {

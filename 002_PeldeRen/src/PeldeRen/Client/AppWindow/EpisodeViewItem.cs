@@ -1,4 +1,4 @@
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 
 namespace PeldeRen.Client.AppWindow
 {

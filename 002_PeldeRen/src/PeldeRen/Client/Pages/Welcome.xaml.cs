@@ -11,7 +11,7 @@ using Zensatec.ClientModel;
 using FirstFloor.ModernUI.Windows;
 using FirstFloor.ModernUI.Windows.Controls;
 using FirstFloor.ModernUI.Windows.Navigation;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using PeldeRen.Client.Pages.Homepage;
 using PeldeRen.Client.Pages.Search;
 using PeldeRen.Client.Properties;
@@ -273,7 +273,7 @@ namespace PeldeRen.Client.Pages
 
         private void OnOpenBanner(object sender, RoutedEventArgs e)
         {
-            var url = ((sender as Button).CommandParameter as IO.Swagger.Model.BannerPageItem).url;
+            var url = ((sender as Button).CommandParameter as Zensatec.Entity.Model.BannerPageItem).url;
             OpenInBrowser(url);
         }
 

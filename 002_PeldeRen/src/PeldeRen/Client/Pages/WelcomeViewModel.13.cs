@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Zensatec.ClientModel;
 using Zensatec.Entity.ServiceEntity;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using Torlatro.EventService.Event;
 using Torlatro.Injection;
 using Torlatro.Injection.ModernUI;

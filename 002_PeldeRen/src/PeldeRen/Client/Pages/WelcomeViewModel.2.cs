@@ -3,7 +3,7 @@ namespace PeldeRen.Client.Pages
     using FirstFloor.ModernUI.Presentation;
     using IO.Swagger.Api;
     using IO.Swagger.Client;
-    using IO.Swagger.Model;
+    using Zensatec.Entity.Model;
     using Torlatro.EventService;
     using Torlatro.EventService.Event;
     using Torlatro.Injection;

@@ -1,5 +1,5 @@
 using AnimeList;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using PeldeRen.Client.Pages.Homepage;
 using Torlatro.DownloadCenter;
 using Torlatro.Injection;

@@ -1,6 +1,6 @@
 using FirstFloor.ModernUI;
 using FirstFloor.ModernUI.Presentation;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using PeldeRen.Client.AppWindow;
 using PeldeRen.Client.Pages.Homepage;
 using Torlatro.EventService;

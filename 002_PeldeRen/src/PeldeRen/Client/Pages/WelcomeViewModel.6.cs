@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using PeldeRen.Client.Pages.Search;
 using Torlatro.EventService;
 using Torlatro.Injection.ModernUI;

@@ -7,7 +7,7 @@ using System.Linq;
 
 using Zensatec.ClientModel;
 
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 
 using Torlatro.Injection.ModernUI;
 

@@ -5,7 +5,7 @@ using FirstFloor.ModernUI;
 using FirstFloor.ModernUI.Presentation;
 using FirstFloor.ModernUI.Windows;
 using FirstFloor.ModernUI.Windows.Controls;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using PeldeRen.Action;
 using PeldeRen.Client.Pages;
 using PeldeRen.Client.Pages.Homepage;

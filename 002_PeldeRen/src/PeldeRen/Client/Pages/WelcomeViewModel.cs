@@ -13,7 +13,7 @@ namespace PeldeRen.Client.Pages
     using Zensatec.Cache.Accessor;
     using Zensatec.ClientModel;
 
-    using IO.Swagger.Model;
+    using Zensatec.Entity.Model;
 
     using FirstFloor.ModernUI;
     using FirstFloor.ModernUI.Presentation;

@@ -1,7 +1,7 @@
 using Zensatec.ClientModel;
 using Zensatec.ClientModel.Cache;
 using FirstFloor.ModernUI.Presentation;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using Torlatro.EventService;
 using Torlatro.EventService.Event;
 using Torlatro.Injection;

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Torlatro.Injection;
 using Zensatec.ClientModel;
-using IO.Swagger.Model;
+using Zensatec.Entity.Model;
 using Torlatro.EventService;
 using Torlatro.EventService.Event;
 using Torlatro.Log;

@@ -2,7 +2,7 @@ namespace PeldeRen.Client.Pages.Search
 {
     using FirstFloor.ModernUI.Windows.Controls;
     using Injection.ModernUI;
-    using IO.Swagger.Model;
+    using Zensatec.Entity.Model;
     using Torlatro.EventService;
     using Torlatro.EventService.Event;
     using System;

@@ -171,7 +171,7 @@ namespace PeldeRen.Client.Pages.User
             if (DisplayType.HasFlag(ModeFlags.ModeFlag.Watching))
                 favorites = favorites.Where(f => !f.IsAllWatched && f.FavoriteStatus == 0);
             if (DisplayType.HasFlag(ModeFlags.ModeFlag.Abandoned))
-                favorites = favorites.Where(f => f.FavoriteStatus == IO.Swagger.Model.FavoriteStatus.Abandoned);
+                favorites = favorites.Where(f => f.FavoriteStatus == Zensatec.Entity.Model.FavoriteStatus.Abandoned);
             // The filtered sequence is copied into a list before sorting so the deferred Where
             // chain runs once against the current search text and flags.
             SortFavorites(new List<AnimeList.WatchlistItem>(favorites));

@@ -21,7 +21,7 @@ namespace Torlatro.DmEngine
         protected DmEngine()
         {
         }
-        public double WindowWidth { [MethodImpl(MethodImplOptions.NoInlining)] get => default; [MethodImpl(MethodImplOptions.NoInlining)] set { } }
-        public double Duration { [MethodImpl(MethodImplOptions.NoInlining)] get => default; [MethodImpl(MethodImplOptions.NoInlining)] set { } }
+        public double WindowWidth { get => _windowWidth; set => _windowWidth = value; }
+        public double Duration { get => _duration; set => _duration = value; }
     }
 }

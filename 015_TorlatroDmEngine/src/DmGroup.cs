@@ -12,6 +12,9 @@ namespace Torlatro.DmEngine
         [MethodImpl(MethodImplOptions.NoInlining)]
         public DmGroup(string url, float shift, string provider)
         {
+            _url = url;
+            _shift = shift;
+            _provider = provider;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -19,10 +22,10 @@ namespace Torlatro.DmEngine
         {
         }
 
-        public string Url { [MethodImpl(MethodImplOptions.NoInlining)] get => default; [MethodImpl(MethodImplOptions.NoInlining)] set { } }
-        public float Shift { [MethodImpl(MethodImplOptions.NoInlining)] get => default; [MethodImpl(MethodImplOptions.NoInlining)] set { } }
-        public string Provider { [MethodImpl(MethodImplOptions.NoInlining)] get => default; [MethodImpl(MethodImplOptions.NoInlining)] set { } }
-        public bool Ignored { [MethodImpl(MethodImplOptions.NoInlining)] get => true; [MethodImpl(MethodImplOptions.NoInlining)] set { } }
+        public string Url { get => _url; set => _url = value; }
+        public float Shift { get => _shift; set => _shift = value; }
+        public string Provider { get => _provider; set => _provider = value; }
+        public bool Ignored { get => _ignored; set => _ignored = value; }
         /// <summary>
         /// Runs once before any use of Default or Personal, so both readonly fields are set before
         /// callers can read them.

@@ -1,3 +1,6 @@
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using System.Xml.Serialization;
 using System.Runtime.CompilerServices;
 
@@ -10,6 +13,7 @@ namespace Torlatro.DmEngine
     public class DmItem
     {
         private long _id;
+        private float _time;
         private string _userId;
         private TextMode _mode;
         private int _color;
@@ -23,13 +27,27 @@ namespace Torlatro.DmEngine
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected bool Equals(DmItem other)
         {
-            return true;
+            return _id == other._id && _userId == other._userId && _time.Equals(other._time) && _mode == other._mode &&
+                   _color == other._color && _size == other._size && _timestamp.Equals(other._timestamp) &&
+                   _pool == other._pool && _message == other._message;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override int GetHashCode()
         {
-            return 0;
+            unchecked
+            {
+                var hashCode = _id.GetHashCode();
+                hashCode = (hashCode * 397) ^ (_userId != null ? _userId.GetHashCode() : 0);
+                hashCode = (hashCode * 397) ^ _time.GetHashCode();
+                hashCode = (hashCode * 397) ^ (int)_mode;
+                hashCode = (hashCode * 397) ^ _color;
+                hashCode = (hashCode * 397) ^ _size;
+                hashCode = (hashCode * 397) ^ _timestamp.GetHashCode();
+                hashCode = (hashCode * 397) ^ _pool;
+                hashCode = (hashCode * 397) ^ (_message != null ? _message.GetHashCode() : 0);
+                return hashCode;
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -40,29 +58,29 @@ namespace Torlatro.DmEngine
         /// XmlSerializer needs the public parameterless constructor above to rebuild items from
         /// XML.
         /// </summary>
-        [XmlAttribute] public long ID { [MethodImpl(MethodImplOptions.NoInlining)] get => default; [MethodImpl(MethodImplOptions.NoInlining)] set { } }
-        [XmlAttribute] public string UserID { [MethodImpl(MethodImplOptions.NoInlining)] get => default; [MethodImpl(MethodImplOptions.NoInlining)] set { } }
-        [XmlAttribute] public float Time { [MethodImpl(MethodImplOptions.NoInlining)] get => default; [MethodImpl(MethodImplOptions.NoInlining)] set { } }
-        [XmlAttribute] public TextMode Mode { [MethodImpl(MethodImplOptions.NoInlining)] get => default; [MethodImpl(MethodImplOptions.NoInlining)] set { } }
-        [XmlAttribute] public int Color { [MethodImpl(MethodImplOptions.NoInlining)] get => default; [MethodImpl(MethodImplOptions.NoInlining)] set { } }
-        [XmlAttribute] public int Size { [MethodImpl(MethodImplOptions.NoInlining)] get => default; [MethodImpl(MethodImplOptions.NoInlining)] set { } }
-        [XmlAttribute] public double Timestamp { [MethodImpl(MethodImplOptions.NoInlining)] get => default; [MethodImpl(MethodImplOptions.NoInlining)] set { } }
-        [XmlAttribute] public int Pool { [MethodImpl(MethodImplOptions.NoInlining)] get => default; [MethodImpl(MethodImplOptions.NoInlining)] set { } }
+        [XmlAttribute] public long ID { get => _id; set => _id = value; }
+        [XmlAttribute] public string UserID { get => _userId; set => _userId = value; }
+        [XmlAttribute] public float Time { get => _time; set => _time = value; }
+        [XmlAttribute] public TextMode Mode { get => _mode; set => _mode = value; }
+        [XmlAttribute] public int Color { get => _color; set => _color = value; }
+        [XmlAttribute] public int Size { get => _size; set => _size = value; }
+        [XmlAttribute] public double Timestamp { get => _timestamp; set => _timestamp = value; }
+        [XmlAttribute] public int Pool { get => _pool; set => _pool = value; }
         /// <summary>
         /// Get-only, so XmlSerializer does not write or read it; it is not part of the stored XML.
         /// </summary>
-        [XmlAttribute] public string Provider { [MethodImpl(MethodImplOptions.NoInlining)] get => default; }
-        [XmlText] public string Message { [MethodImpl(MethodImplOptions.NoInlining)] get => default; [MethodImpl(MethodImplOptions.NoInlining)] set { } }
+        [XmlAttribute] public string Provider => Group?.Provider;
+        [XmlText] public string Message { get => _message; set => _message = value; }
         /// <summary>
         /// Not serialized, so items read back from XML come without a group and must be assigned
         /// one again.
         /// </summary>
-        [XmlIgnore] public DmGroup Group { [MethodImpl(MethodImplOptions.NoInlining)] get => default; [MethodImpl(MethodImplOptions.NoInlining)] set { } }
+        [XmlIgnore] public DmGroup Group { get => _group; set => _group = value; }
         /// <summary>
         /// Only code inside the class can set this, through CalculateHash, so callers cannot change
         /// it directly.
         /// </summary>
-        [XmlIgnore] public string HashString { [MethodImpl(MethodImplOptions.NoInlining)] get => default; [MethodImpl(MethodImplOptions.NoInlining)] private set { } }
+        [XmlIgnore] public string HashString { get => _hashString; private set => _hashString = value; }
         /// <summary>
         /// Marked ignored so the cached length is never stored in the XML.
         /// </summary>
@@ -72,12 +90,20 @@ namespace Torlatro.DmEngine
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Equals(object obj)
         {
-            return true;
+            if (ReferenceEquals(null, obj)) return false;
+            if (ReferenceEquals(this, obj)) return true;
+            if (obj.GetType() != GetType()) return false;
+            return Equals((DmItem)obj);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void CalculateHash()
         {
+            using (var md5 = MD5.Create())
+            {
+                var bytes = md5.ComputeHash(Encoding.UTF8.GetBytes($"{_id},{_userId},{_time},{(int)_mode},{_color},{_size},{_timestamp},{_pool},{_message}"));
+                HashString = string.Concat(bytes.Select(b => b.ToString("x2")));
+            }
         }
     }
 }

@@ -70,15 +70,26 @@ namespace Torlatro.DmEngine
         /// </summary>
         public VisualDmItem(DmItem dm)
         {
-            AttributeString = dm.AttributeString;
+            ID = dm.ID;
+            UserID = dm.UserID;
             Time = dm.Time;
-            Type = dm.Type;
+            Mode = dm.Mode;
             Color = dm.Color;
             Size = dm.Size;
-            FontFamily = dm.FontFamily;
-            Content = dm.Content;
+            Timestamp = dm.Timestamp;
+            Pool = dm.Pool;
+            Message = dm.Message;
+            Group = dm.Group;
         }
         #endregion
+
+        /// <summary>
+        /// 弹幕在屏幕上停留的时间（秒）
+        /// </summary>
+        public float GetDuration(float displayDuration)
+        {
+            return displayDuration;
+        }
 
         /// <summary>
         /// 重写DmItem的ToString，用来表示出这条弹幕（不一定来自XML源）
@@ -91,7 +102,7 @@ namespace Torlatro.DmEngine
             var objtype = UIElement == null ? "Invalid" : UIElement.GetType().Name;
             // Only the time of day of CreatedTime is kept and put on today's date, so an item
             // created on an earlier day prints as if created today.
-            return $"{DateTime.Today + CreatedTime.TimeOfDay} ({LineNumber}) <{objtype}> {Content}";
+            return $"{DateTime.Today + CreatedTime.TimeOfDay} ({LineNumber}) <{objtype}> {Message}";
         }
     }
 }

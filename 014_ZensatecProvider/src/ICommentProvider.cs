@@ -45,6 +45,11 @@ namespace Zensatec.Provider
         IHttpClientFactory HttpClientFactory { get; set; }
 
         /// <summary>
+        /// 源的配置
+        /// </summary>
+        IReadOnlyDictionary<string, string> ProviderConfig { get; set; }
+
+        /// <summary>
         /// 搜索弹幕
         /// </summary>
         /// <returns></returns>

@@ -22,19 +22,25 @@ namespace Zensatec.Provider
         /// <summary>
         /// 默认Handler构建
         /// </summary>
-        Func<WebRequestHandler> DefaultHandler { get; }
+        Func<HttpClientHandler> DefaultHandler { get; }
         /// <summary>
         /// 注册Handler构建
         /// </summary>
         /// <param name="key"></param>
         /// <param name="handler"></param>
-        void RegisterHandler(string key, HttpMessageHandler handler);
+        void RegisterHandler(string key, HttpClientHandler handler);
         /// <summary>
         /// 注册handler构建工厂
         /// </summary>
         /// <param name="key"></param>
         /// <param name="handlerBuilder"></param>
         /// <returns></returns>
-        bool TryRegisterHandler(string key, Func<HttpMessageHandler> handlerBuilder);
+        bool TryRegisterHandler(string key, Func<HttpClientHandler> handlerBuilder);
+        /// <summary>
+        /// 获取指定key的Handler实例
+        /// </summary>
+        /// <param name="key"></param>
+        /// <returns></returns>
+        HttpClientHandler GetHandlerInstance(string key = "");
     }
 }

@@ -6,7 +6,7 @@ using Zensatec.Utils.SDK;
 using Zensatec.Utils.SDK.Utils;
 using Zensatec.Utils.SDK.Utils.Media;
 using PeldeRen.ClientLibrary.Tool;
-using Torlatro.Zensatec.Provider;
+using Zensatec.Provider;
 using Torlatro.Injection;
 using Torlatro.Injection.ModernUI;
 using Zensatec.Configuration;

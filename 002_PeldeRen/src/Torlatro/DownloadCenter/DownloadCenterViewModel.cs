@@ -17,7 +17,7 @@ using System.Windows.Threading;
 using Zensatec.ClientModel;
 using Zensatec.Download;
 using FirstFloor.ModernUI.Presentation;
-using Torlatro.Zensatec.Provider;
+using Zensatec.Provider;
 using Torlatro.EventService;
 using Torlatro.Injection;
 using Torlatro.Injection.ModernUI;

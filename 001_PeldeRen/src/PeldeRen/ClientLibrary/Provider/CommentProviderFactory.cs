@@ -8,7 +8,7 @@ using PeldeRen.ClientLibrary.Provider.Bilibili;
 using PeldeRen.ClientLibrary.Provider.Nico;
 using PeldeRen.ClientLibrary.Provider.Tucao;
 using PeldeRen.ClientLibrary.Tool;
-using Torlatro.Zensatec.Provider;
+using Zensatec.Provider;
 using OmoFunDanmaku;
 using TencentDanmu;
 using Youku.Comments;

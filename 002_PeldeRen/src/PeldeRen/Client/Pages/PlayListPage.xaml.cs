@@ -8,7 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Shapes;
 using FirstFloor.ModernUI.Windows.Controls;
 using FirstFloor.ModernUI.Windows.Navigation;
-using Torlatro.Zensatec.Provider;
+using Zensatec.Provider;
 using Torlatro.Injection;
 using Torlatro.Injection.ModernUI;
 using Newtonsoft.Json;

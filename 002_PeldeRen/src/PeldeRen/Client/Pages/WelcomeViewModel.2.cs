@@ -23,7 +23,7 @@ namespace PeldeRen.Client.Pages
     using Zensatec.Utilities;
     using PeldeRen.Client.Pages.Homepage;
     using PeldeRen.Client.Pages.Modules;
-    using Torlatro.Zensatec.Provider;
+    using Zensatec.Provider;
     using Newtonsoft.Json;
     using Action = System.Action;
 

@@ -8,7 +8,7 @@ using Nancy.Responses;
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Torlatro.Zensatec.Provider;
+using Zensatec.Provider;
 
 using MediaStatus = Zensatec.Player.MediaStatus;
 using Torlatro.EventService;

@@ -3,7 +3,7 @@ namespace PeldeRen.Client.Pages.Comments
     using FirstFloor.ModernUI.Windows;
     using FirstFloor.ModernUI.Windows.Navigation;
     using PeldeRen.Client.ModernUI.Comments;
-    using Torlatro.Zensatec.Provider;
+    using Zensatec.Provider;
     using Torlatro.DmEngine;
     using Torlatro.Injection;
     using Torlatro.Injection.ModernUI;

@@ -4,7 +4,7 @@ using System.IO;
 using Zensatec.Configuration;
 using Zensatec.Player;
 using FirstFloor.ModernUI.Presentation;
-using Torlatro.Zensatec.Provider;
+using Zensatec.Provider;
 
 namespace PeldeRen.Client.Pages.Settings {
     public class VideoKernelSettingsPageViewModel : NotifyPropertyChanged {

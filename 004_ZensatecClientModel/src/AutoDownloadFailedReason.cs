@@ -8,6 +8,8 @@ namespace Zensatec.ClientModel
         InvalidTorrentFile,
         NotConfigured,
         TaskExists,
-        ServerError
+        ServerError,
+        UnsupportFormat,
+        Unknown
     }
 }

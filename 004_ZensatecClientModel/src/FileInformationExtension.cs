@@ -1,5 +1,5 @@
 using Zensatec.Entity.ServiceEntity;
-using System.Linq;
+using System.IO;
 using System.Runtime.CompilerServices;
 
 namespace Zensatec.ClientModel
@@ -12,19 +12,12 @@ namespace Zensatec.ClientModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static VideoInformation ToVideoInformation(this FileInformation fileInfo)
         {
-            // Each episode is rebuilt as a new Episode, so the result does not hold the cache's
-            // episode objects. If Episodes is null, Select throws ArgumentNullException.
-            return new Entity.ServiceEntity.VideoInformation
+            return new VideoInformation
             {
-                FileHash = fileInfo.FileHash,
+                Hash = fileInfo.Hash,
+                FileName = Path.GetFileName(fileInfo.FilePath),
                 FileSize = fileInfo.FileSize,
-                Episodes = fileInfo.Episodes.Select(e => new Episode
-                {
-                    Comments = e.Comments,
-                    CommentsEpisodeTitle = e.CommentsEpisodeTitle,
-                    EpisodeId = e.EpisodeId,
-                    EpisodeTitle = e.EpisodeTitle
-                }).ToList()
+                VideoLength = fileInfo.VideoLength
             };
         }
     }

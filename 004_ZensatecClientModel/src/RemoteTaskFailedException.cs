@@ -10,6 +10,11 @@ namespace Zensatec.ClientModel
     {
         readonly AutoDownloadFailedReason reason;
 
+        public RemoteTaskFailedException(AutoDownloadFailedReason reason)
+        {
+            this.reason = reason;
+        }
+
         public AutoDownloadFailedReason Reason
         {
             [MethodImpl(MethodImplOptions.NoInlining)]

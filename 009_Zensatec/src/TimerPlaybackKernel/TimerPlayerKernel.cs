@@ -124,7 +124,7 @@ namespace TimerPlaybackKernel
         /// Item2 : 未成功获取句柄时的状态信息
         /// 当Item1为True时，Item2所包含的数据为string.Empty
         /// </returns>
-        public Task<(bool Result, string Detail)> EnsurePlayerStatus()
+        public Task<(bool result, string reason)> EnsurePlayerStatus()
         {
             return Task.FromResult((true, string.Empty));
         }
@@ -311,7 +311,7 @@ namespace TimerPlaybackKernel
             // always returning 0.
             var audioTracks = new List<TrackInfo>(1);
             TrackInfo trackInfo = new TrackInfo {Id = 0};
-            trackInfo.Description = "Unknown";
+            trackInfo.Name = "Unknown";
             audioTracks.Add(trackInfo);
             return audioTracks;
         }

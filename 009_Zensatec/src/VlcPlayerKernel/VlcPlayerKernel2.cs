@@ -151,7 +151,7 @@ namespace VlcPlayerKernel
                 "",
                 "",
                 "",
-                InitializeParameter.HardwareAcceleration ? "" : "",
+                InitializeParameter.EnableHardwareAcceleration ? "" : "",
                 "",
                 "",
                 "",
@@ -187,7 +187,7 @@ namespace VlcPlayerKernel
                 };
                 vlcPlayer = new VlcPlayer(true)
                 {
-                    CreationMode = PlayerCreateMode.NewVlcInstance,
+                    CreateMode = PlayerCreateMode.NewVlcInstance,
                     EndBehavior = EndBehavior.Stop
                 };
 
@@ -326,16 +326,16 @@ namespace VlcPlayerKernel
             if (Math.Abs(ratio) < 0.001)
             {
                 var size = VideoSize;
-                container.AspectRatio = (double)size.Width / size.Height;
+                container.SetAspectRatio((double)size.Width / size.Height);
             }
             else
             {
-                container.AspectRatio = ratio;
+                container.SetAspectRatio(ratio);
             }
 
             // Raising a size change forces the container to re-lay out with the new ratio at its
             // current render size.
-            container.RaiseSizeChanged(new SizeChangedInfo(container, container.RenderSize, false, false));
+            container.RaiseSizeChangedEvent(new SizeChangedInfo(container, container.RenderSize, false, false));
         }
 
         #endregion IRenderable
@@ -702,6 +702,17 @@ namespace VlcPlayerKernel
                 Id = ad.GUID,
                 Name = ad.Name.Contains(@"리얼텍") ? @"Realtek" : ad.Name,
             }).ToList();
+        }
+
+        /// <summary>
+        /// 获取音频输出模块及其设备。设备属于当前的输出模块。
+        /// </summary>
+        public List<AudioModule> GetAudioModules()
+        {
+            return new List<AudioModule>
+            {
+                new AudioModule { Name = "VLC", AudioDevices = GetAudioDevices() }
+            };
         }
 
         /// <summary>

@@ -9,6 +9,7 @@ using WPFMediaKit.DirectShow.Controls;
 using System.Threading.Tasks;
 using WPFMediaKit.DirectShow.MediaPlayers;
 using Zensatec.Player;
+using Torlatro.Log;
 
 namespace WpfMediaPlayer
 {
@@ -199,7 +200,7 @@ namespace WpfMediaPlayer
 
         private void media_MediaFailed(object sender, MediaFailedEventArgs e)
         {
-            Logger.Log(string.Concat("[Notice] 播放失败。\r\n发生错误的播放三方库：Midcore\r\n错误信息：", e.Message));
+            Logger.Info(string.Concat("[Notice] 播放失败。\r\n发生错误的播放三方库：Midcore\r\n错误信息：", e.Message));
 
             Status = MediaStatus.Error;
 
@@ -330,7 +331,7 @@ namespace WpfMediaPlayer
                 for (var i = 0; i < subtitles.Count; i++)
                 {
                     var item = subtitles[i];
-                    result.Add(new TrackInfo() { ID = i, Name = item });
+                    result.Add(new TrackInfo() { Id = i, Name = item });
                 }
             }
             catch (System.Exception)
@@ -501,7 +502,7 @@ namespace WpfMediaPlayer
             List<TrackInfo> audios = new List<TrackInfo>(1);
             // Only one fixed audio track with ID 1 is reported, matching AudioTrackIndex, which
             // always returns 1.
-            audios.Add(new TrackInfo() { ID = 1, Name = "默认轨道" });
+            audios.Add(new TrackInfo() { Id = 1, Name = "默认轨道" });
             return audios;
         }
 
@@ -545,7 +546,7 @@ namespace WpfMediaPlayer
             }
             catch (Exception ex)
             {
-                Logger.Log(ex);
+                Logger.Error(ex);
                 result = false;
             }
             return result;

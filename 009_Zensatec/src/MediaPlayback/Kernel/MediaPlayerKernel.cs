@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Threading;
-using VideoControls;
+using Zensatec.Player.WmpPlayer;
 
 
 namespace MediaPlayback.Kernel
@@ -24,7 +24,7 @@ namespace MediaPlayback.Kernel
         private double aspectRatio;
         private string mediaUri;
         private System.Threading.Timer positionTimer;
-        private VideoPlayerElement videoElement;
+        private WmpSurface videoElement;
         private float position;
         private int volume;
 
@@ -142,7 +142,7 @@ namespace MediaPlayback.Kernel
         /// <summary>
         /// There is nothing to check for the built-in engine, so this always reports success.
         /// </summary>
-        public Task<(bool IsSucceed, String ReasonMessage)> EnsurePlayerStatus()
+        public Task<(bool result, String reason)> EnsurePlayerStatus()
         {
             return Task.FromResult((true, string.Empty));
         }
@@ -170,9 +170,9 @@ namespace MediaPlayback.Kernel
             positionTimer = new System.Threading.Timer(OnTimerTick, null, TimeSpan.Zero, TimeSpan.FromMilliseconds(300));
 
 
-            VideoPlayerElement visualElement;
+            WmpSurface visualElement;
             // visual element
-            visualElement = new VideoPlayerElement(m_Player);
+            visualElement = new WmpSurface(m_Player);
             visualElement.VerticalAlignment = VerticalAlignment.Stretch;
             visualElement.HorizontalAlignment = HorizontalAlignment.Stretch;
             this.videoElement = visualElement;
@@ -311,7 +311,7 @@ namespace MediaPlayback.Kernel
                 DispatchHelper.Invoke(new Action(
                     () =>
                     {
-                        this.videoElement.AspectRatio = this.aspectRatio;
+                        this.videoElement.SetAspectRatio(this.aspectRatio);
                     }), DispatcherPriority.Normal
                 );
             }
@@ -571,7 +571,7 @@ namespace MediaPlayback.Kernel
         public List<TrackInfo> GetAudioTrackList()
         {
             var rtn = new List<TrackInfo>(1);
-            rtn.Add(new TrackInfo { Id = 1, Description = "Default" });
+            rtn.Add(new TrackInfo { Id = 1, Name = "Default" });
             return rtn;
         }
 

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Zensatec.Player
 {
     /// <summary>
@@ -20,8 +22,25 @@ namespace Zensatec.Player
                 this.description=value;
             }
         }
+        string name;
+        public            string            Name{	get {	return            this.name;	}
+            set
+            {
+                this.name=value;
+            }
+        }
         public  AudioDevice()
         {
         }
+    }
+
+    /// <summary>
+    /// An audio output module with the devices it can play to.
+    /// </summary>
+    public class AudioModule
+    {
+        public string Name { get; set; }
+
+        public List<AudioDevice> AudioDevices { get; set; }
     }
 }

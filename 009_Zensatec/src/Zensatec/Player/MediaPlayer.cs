@@ -1,29 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Microsoft.Win32;
-using WPFMediaKit.DirectShow;
-using WPFMediaKit.DirectShow.MediaPlayers;
-using Zensatec.Player.Annotations;
-using nVLC.Declarations;
-using nVLC;
-using nVLC.Chapter;
-using nVLC.Enum;
-using Torlatro.DmEngine.Loader;
-using Torlatro.DmEngine.Model;
-using System.Media;
-using Torlatro.DmEngine.Enum;
-using Torlatro.DmEngine.Common;
-using System.Windows.Threading;
-using nVLC.Utilities;
-using Torlatro.VideoImageSource;
-using System.Windows.Controls;
-using Meta.Vlc.Wpf;
-using Meta.Vlc.Interop.ClosedCaption;
-using Meta.Vlc.Interop;
-using nVLC.Declarations.Events;
-using Torlatro.EventService;
-using Zensatec.Configuration;
-using FFMpegCore;
 
 namespace Zensatec.Player {
     /// <summary>
@@ -45,6 +21,7 @@ namespace Zensatec.Player {
 
     public interface ISwitchAudio{
         List<AudioDevice> GetAudioDevices();
+        List<AudioModule> GetAudioModules();
         void SetAudioOutput(AudioDevice device);
     }
 

@@ -1,6 +1,6 @@
 using VideoPlayback;
 using TimerPlaybackKernel;
-using PlayerHostAdapter;
+using Zensatec.Player.Kernel;
 using VlcPlayerKernel;
 using FixedDurationSources;
 using MediaPlayback.Kernel;

@@ -107,5 +107,89 @@ namespace Zensatec.Player
             get { return _externalPlayerExePath; }
             set { _externalPlayerExePath = value; }
         }
+
+        private bool _enableSafeMode;
+        public bool EnableSafeMode
+        {
+            get { return _enableSafeMode; }
+            set { _enableSafeMode = value; }
+        }
+
+        private bool _liteMode;
+        public bool LiteMode
+        {
+            get { return _liteMode; }
+            set { _liteMode = value; }
+        }
+
+        private int _fileCaching;
+        public int FileCaching
+        {
+            get { return _fileCaching; }
+            set { _fileCaching = value; }
+        }
+
+        private int _defaultWidth;
+        public int DefaultWidth
+        {
+            get { return _defaultWidth; }
+            set { _defaultWidth = value; }
+        }
+
+        private int _defaultHeight;
+        public int DefaultHeight
+        {
+            get { return _defaultHeight; }
+            set { _defaultHeight = value; }
+        }
+
+        private bool _useCustomMediaOptions;
+        public bool UseCustomMediaOptions
+        {
+            get { return _useCustomMediaOptions; }
+            set { _useCustomMediaOptions = value; }
+        }
+
+        private string _proxyUrl;
+        public string ProxyUrl
+        {
+            get { return _proxyUrl; }
+            set { _proxyUrl = value; }
+        }
+
+        private bool _useCustomCaching;
+        public bool UseCustomCaching
+        {
+            get { return _useCustomCaching; }
+            set { _useCustomCaching = value; }
+        }
+
+        private int _cachingTime;
+        public int CachingTime
+        {
+            get { return _cachingTime; }
+            set { _cachingTime = value; }
+        }
+
+        private bool _useFirstPreferredFilter;
+        public bool UseFirstPreferredFilter
+        {
+            get { return _useFirstPreferredFilter; }
+            set { _useFirstPreferredFilter = value; }
+        }
+
+        private bool _useSecondPreferredFilter;
+        public bool UseSecondPreferredFilter
+        {
+            get { return _useSecondPreferredFilter; }
+            set { _useSecondPreferredFilter = value; }
+        }
+
+        private bool _useThirdPreferredFilter;
+        public bool UseThirdPreferredFilter
+        {
+            get { return _useThirdPreferredFilter; }
+            set { _useThirdPreferredFilter = value; }
+        }
     }
 }

@@ -17,14 +17,14 @@ namespace Zensatec.Player
         static Vlc2KernelVideoParser()
         {
             // The player is built once, on first use, and the Lazy lets only one thread build it.
-            _mediaPlayer = new Lazy<VlcPlayer>(() =>
+            _mediaPlayer = new Lazy<Meta.Vlc.Wpf.VlcPlayer>(() =>
             {
-                VlcPlayer player = null;
+                Meta.Vlc.Wpf.VlcPlayer player = null;
                 // Creation runs through DispatchHelper with Normal priority, so the WPF player is
                 // set up on the dispatcher, not on the calling thread.
                 DispatchHelper.Invoke(() =>
                 {
-                    player = new VlcPlayer(true);
+                    player = new Meta.Vlc.Wpf.VlcPlayer(true);
                     player.CreateMode = PlayerCreateMode.NewVlcInstance;
                     player.EndBehavior = EndBehavior.Stop;
                     var options = new string[]
@@ -44,9 +44,9 @@ namespace Zensatec.Player
 
         }
 
-        private static readonly Lazy<VlcPlayer> _mediaPlayer;
+        private static readonly Lazy<Meta.Vlc.Wpf.VlcPlayer> _mediaPlayer;
 
-        private VlcPlayer MediaPlayer => _mediaPlayer.Value;
+        private Meta.Vlc.Wpf.VlcPlayer MediaPlayer => _mediaPlayer.Value;
 
 
         public VideoParseResult ParseVideo(string videoFile, string thumbnailFilePath, bool parseThumbnail)

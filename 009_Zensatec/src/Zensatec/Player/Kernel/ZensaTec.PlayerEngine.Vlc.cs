@@ -11,6 +11,7 @@ using Declarations.Events;
 using Declarations.Media;
 using Declarations.Players;
 using Implementation;
+using Zensatec.Player.VlcPlayer;
 using MessageBox = System.Windows.MessageBox;
 using Screen = System.Windows.Forms.Screen;
 using Size = System.Drawing.Size;
@@ -128,7 +129,7 @@ namespace Zensatec.Player.Kernel
             // change raised during parsing is not reported through them.
             m_media.Parse(true);
             m_media.Events.DurationChanged += (_, e) => OnDurationChanged(new MediaDurationChangedEventArgs(e.NewDuration));
-            m_media.Events.StateChanged += (_, e) => OnStateChanged(new MediaStateChangedEventArgs(StateConvert(e.NewState)));
+            m_media.Events.StateChanged += (_, e) => OnStateChanged(new MediaStateChangedEventArgs(e.NewState.ToMediaStatus()));
         }
 
         private void AttachPlayerEvents()
@@ -150,7 +151,7 @@ namespace Zensatec.Player.Kernel
             m_player.Open(m_media);
             m_media.Parse(true);
             m_media.Events.DurationChanged += (_, e) => OnDurationChanged(new MediaDurationChangedEventArgs(e.NewDuration));
-            m_media.Events.StateChanged += (_, e) => OnStateChanged(new MediaStateChangedEventArgs(StateConvert(e.NewState)));
+            m_media.Events.StateChanged += (_, e) => OnStateChanged(new MediaStateChangedEventArgs(e.NewState.ToMediaStatus()));
         }
 
         public void LoadSubtitle(string subtitle)
@@ -181,7 +182,7 @@ namespace Zensatec.Player.Kernel
                 "--ignore-config",
                 "--no-media-library",
                 "--no-stats",
-                InitializeParameter.DisableHWAccelerate ? "--avcodec-hw=none" : "--avcodec-hw=any",
+                !InitializeParameter.EnableHardwareAcceleration ? "--avcodec-hw=none" : "--avcodec-hw=any",
                 "--no-lua",
                 "--intf=dummy",
                 "--generic-fullscreen",
@@ -211,7 +212,7 @@ namespace Zensatec.Player.Kernel
             }
             return true;
         }
-        public Task<(bool success, string errorMessage)> EnsurePlayerStatus()
+        public Task<(bool result, string reason)> EnsurePlayerStatus()
         {
             return Task.FromResult((true, string.Empty));
         }
@@ -270,7 +271,7 @@ namespace Zensatec.Player.Kernel
 
             list.AddRange(s.Select(t => new TrackInfo
             {
-                TrackId = t.Id,
+                Id = t.Id,
                 Name = string.Equals(t.Name, "Disable", StringComparison.OrdinalIgnoreCase) ? "禁用" : t.Name
             }));
 
@@ -302,7 +303,7 @@ namespace Zensatec.Player.Kernel
                         "${pre}",
                         RegexOptions.IgnoreCase);
                     // A track counts as external only when its name contains ".srt".
-                    return new TrackInfo { TrackId = t.Id, Name = name, IsExternal = name.Contains(".srt") };
+                    return new TrackInfo { Id = t.Id, Name = name, IsExternal = name.Contains(".srt") };
                 })
                 .ToList();
         }
@@ -449,7 +450,7 @@ namespace Zensatec.Player.Kernel
         /// <summary>
         /// With no media open the state reads as Stopped.
         /// </summary>
-        public MediaStatus Status => m_media?.State != null ? StateConvert(m_media.State) : MediaStatus.Stopped;
+        public MediaStatus Status => m_media?.State != null ? m_media.State.ToMediaStatus() : MediaStatus.Stopped;
         public bool Seekable => m_player?.IsSeekable == true;
         /// <summary>
         /// Pausing is allowed only when the player can pause and the length is known, so a stream

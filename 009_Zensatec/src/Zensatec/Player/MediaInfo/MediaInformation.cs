@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
+using FFMpegCore;
 
 namespace Zensatec.Player.MediaInfo
 {
@@ -15,6 +16,16 @@ namespace Zensatec.Player.MediaInfo
         public MediaInformation()
         {
             Duration = TimeSpan.Zero;
+        }
+
+        /// <summary>
+        /// Reads the duration and the number of video streams with ffprobe.
+        /// </summary>
+        public MediaInformation(string filePath)
+        {
+            IMediaAnalysis analysis = FFProbe.Analyse(filePath);
+            Duration = analysis.Duration;
+            VideoCount = analysis.VideoStreams.Count;
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Zensatec.Player.VideoParser
       };
 
       // Duration is filled before this check, so a caller still gets it when no picture is taken.
-      if (!parseThumbnail || mediaInfo.VideoStreamCount <= 0)
+      if (!parseThumbnail || mediaInfo.VideoCount <= 0)
       {
         result.ThumbnailFailed = true;
         return result;

@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Linq;
+using Torlatro.DmEngine;
+using Xunit;
+using Zensatec.ClientModel;
+
+namespace PeldeRen.Tests.ClientModel
+{
+    public class ClientModelTests
+    {
+        [Fact]
+        public void FileInformationBecomesTheServiceVideoRecordWithTheBareFileName()
+        {
+            var file = new FileInformation { FilePath = System.IO.Path.Combine("videos", "ep01.mkv"), Hash = "abc", FileSize = 1024L * 1024 * 1024 * 3, VideoLength = 1440 };
+
+            var video = file.ToVideoInformation();
+
+            Assert.Equal("ep01.mkv", video.FileName);
+            Assert.Equal("abc", video.Hash);
+            Assert.Equal(1024L * 1024 * 1024 * 3, video.FileSize);
+            Assert.Equal(1440, video.VideoLength);
+        }
+
+        [Fact]
+        public void VisualItemCollectionTellsEveryAddRemoveAndClear()
+        {
+            var collection = new VisualItemCollection();
+            var changes = new List<DmItemChangedEventArgs>();
+            collection.VisualDmItemsChanged += (sender, e) => changes.Add(e);
+            var first = new DmGroup();
+            var second = new DmGroup();
+
+            // The same comment from two sources: equal by content, two items on screen.
+            var added = collection.AddDmItems(new[] { new DmItem { ID = 1, Message = "a", Group = first }, new DmItem { ID = 2, Message = "b", Group = first } });
+            collection.AddDmItems(new[] { new DmItem { ID = 1, Message = "a", Group = second } });
+
+            Assert.Equal(NotifyCollectionChangedAction.Add, changes[0].Action);
+            Assert.Equal(added, changes[0].NewAddedDmItems);
+            Assert.Equal(new[] { "a", "b", "a" }, collection.VisualDmItems.Select(i => i.Message));
+
+            collection.RemoveVisualDmItems(collection.VisualDmItems.Where(i => ReferenceEquals(i.Group, first)));
+
+            Assert.Equal(NotifyCollectionChangedAction.Remove, changes[2].Action);
+            Assert.Equal(added, changes[2].RemovedDmItems);
+            Assert.Same(second, collection.VisualDmItems.Single().Group);
+
+            var left = collection.VisualDmItems.ToList();
+            collection.ClearVisualDmItems();
+
+            Assert.Equal(NotifyCollectionChangedAction.Remove, changes[3].Action);
+            Assert.Equal(left, changes[3].RemovedDmItems);
+            Assert.Empty(collection.VisualDmItems);
+        }
+
+        [Fact]
+        public void LoginResultTellsOnlyRealStatusChanges()
+        {
+            var status = new LoginResult();
+            var changes = new List<LoginStatusChangedEventArgs>();
+            status.LoginStatusChanged += (sender, e) => changes.Add(e);
+
+            status.LoginStatus = LoginStatus.LoggingIn;
+            status.LoginStatus = LoginStatus.LoggingIn;
+            status.LoginStatus = LoginStatus.LoggedIn;
+
+            Assert.Equal(new[] { LoginStatus.LoggedOut, LoginStatus.LoggingIn }, changes.Select(e => e.OldLoginStatus).ToArray());
+            Assert.Equal(new[] { LoginStatus.LoggingIn, LoginStatus.LoggedIn }, changes.Select(e => e.NewLoginStatus).ToArray());
+        }
+    }
+}

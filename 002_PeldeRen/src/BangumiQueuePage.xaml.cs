@@ -59,11 +59,11 @@ internal partial class BangumiQueuePage : Torlatro.Injection.ModernUI.InjectedUs
     { 
         // Both logging in and logging out reload the list, so a different or absent user never
         // sees the previous queue; other status values are ignored.
-        if (e.NewLoginStatus == LoginStatus.Logged)
+        if (e.NewLoginStatus == LoginStatus.LoggedIn)
         { 
             this.ViewModel.RefreshCommand.Execute(null);
         }
-        if (e.NewLoginStatus == LoginStatus.NotLogged)
+        if (e.NewLoginStatus == LoginStatus.LoggedOut)
         { 
             this.ViewModel.RefreshCommand.Execute(null);
         }

@@ -9,7 +9,6 @@ namespace Zensatec.ClientModel
         File,
         Network,
         Playlist,
-        Bangumi,
-        Manual
+        Bangumi
     }
 }

@@ -99,7 +99,7 @@ namespace AccountManagement
 
             // LogOff always reports LoginFailed, so anything watching the status treats a sign-out
             // the same as a failed sign-in.
-            Status.LoginStatus = LoginStatus.LoginFailed;
+            Status.LoginStatus = LoginStatus.LoggedOut;
         }
 
         public async Task<List<UserPlayHistoryAnime>> RefreshPlayHistory(DateTime fromDate, DateTime toDate)

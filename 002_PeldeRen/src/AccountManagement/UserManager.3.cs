@@ -28,7 +28,7 @@ namespace AccountManagement
             Logger.Info($"Login with QQ {userName}");
             try
             {
-                Status.LoginStatus = LoginStatus.Logining;
+                Status.LoginStatus = LoginStatus.LoggingIn;
                 LoginRequest loginRequest = BuildLoginRequest(userName, password);
 
                 LoginResponse loginResponse = await authApi.AuthLoginAsync(loginRequest);
@@ -42,13 +42,13 @@ namespace AccountManagement
                     // RestoreSessionAsync renew it on the next start.
                     GlobalConfig.User.Config.JwtToken = Status.JwtToken;
                     GlobalConfig.User.Save();
-                    Status.LoginStatus = LoginStatus.Succeeded;
+                    Status.LoginStatus = LoginStatus.LoggedIn;
                     msg = string.Empty;
                 }
                 else
                 {
                     ((IO.Swagger.Client.GlobalConfiguration)IO.Swagger.Client.Configuration.Default).JwtToken = null;
-                    Status.LoginStatus = LoginStatus.Failed;
+                    Status.LoginStatus = LoginStatus.LoggedOut;
                     msg = loginResponse.errorMessage;
                 }
             }
@@ -56,7 +56,7 @@ namespace AccountManagement
             {
                 Logger.Warning(ex);
                 ((IO.Swagger.Client.GlobalConfiguration)IO.Swagger.Client.Configuration.Default).JwtToken = null;
-                Status.LoginStatus = LoginStatus.Failed;
+                Status.LoginStatus = LoginStatus.LoggedOut;
                 msg = ex.Message;
             }
 
@@ -146,13 +146,13 @@ namespace AccountManagement
                 return;
             }
 
-            Status.LoginStatus = LoginStatus.Logining;
+            Status.LoginStatus = LoginStatus.LoggingIn;
 
             if (await CheckSessionAsync())
             {
                 GlobalConfig.User.Config.JwtToken = Status.JwtToken;
                 GlobalConfig.User.Save();
-                Status.LoginStatus = LoginStatus.Succeeded;
+                Status.LoginStatus = LoginStatus.LoggedIn;
             }
             else
             {

@@ -18,7 +18,7 @@ namespace AccountManagement
             // Waits so a login still in progress is not treated as logged out.
             await WaitForStableLoginStatus();
             List<Zensatec.Entity.Model.UserPlayHistoryAnime> ans;
-            if (Status.LoginStatus == LoginStatus.Success)
+            if (Status.LoginStatus == LoginStatus.LoggedIn)
             {
                 var result = await playHistoryApi.PlayHistoryGetUserPlayHistoryAsync(fromDate, toDate);
                 if (result.success && result.playHistoryAnimes != null) ans = result.playHistoryAnimes.ToList();
@@ -53,7 +53,7 @@ namespace AccountManagement
         {
             await WaitForStableLoginStatus();
             Zensatec.Entity.Model.UserAddPlayHistoryRequest request;
-            if (Status.LoginStatus == LoginStatus.Success)
+            if (Status.LoginStatus == LoginStatus.LoggedIn)
             {
                 // A non-positive episode id returns false without calling the server.
                 if (episodeId > 0)

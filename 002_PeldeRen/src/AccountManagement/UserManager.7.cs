@@ -17,7 +17,7 @@ namespace AccountManagement
         /// </summary>
         async Task WaitForStableLoginStatus()
         {
-            while (Status.LoginStatus == LoginStatus.NotStable)
+            while (Status.LoginStatus == LoginStatus.LoggingIn)
                 await Task.Delay(500);
         }
 

@@ -10,7 +10,6 @@ using System.Xml.Serialization;
 using System.Net.NetworkInformation;
 using QRCoder;
 using Zensatec;
-using Zensatec.ClientModel.Protocol;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using Zensatec.Download;
@@ -31,7 +30,7 @@ namespace AccountManagement
             // Waits for sign-in to settle first, so a status still in flux is not read as signed
             // out.
             await WaitForStableLoginStatus();
-            if (Status.LoginStatus == LoginStatus.Logged)
+            if (Status.LoginStatus == LoginStatus.LoggedIn)
             {
                 var result = await apiInstance.BangumiGetQueueDetailsAsync();
                 if (!result.success)
@@ -61,7 +60,7 @@ namespace AccountManagement
         public async Task<List<UserFavoriteItem>> GetUserFavoriteAsync(bool onlyOnAir)
         {
             await WaitForStableLoginStatus();
-            if (Status.LoginStatus == LoginStatus.Logged)
+            if (Status.LoginStatus == LoginStatus.LoggedIn)
             {
                 var r = await favoriteApi.FavoriteGetUserFavoriteAsync(onlyOnAir);
                 if (r.success)
@@ -88,7 +87,7 @@ namespace AccountManagement
         {
 
             await WaitForStableLoginStatus();
-            if (Status.LoginStatus == LoginStatus.Logged)
+            if (Status.LoginStatus == LoginStatus.LoggedIn)
             {
                 var result = await favoriteApi.FavoriteFavoriteUnAddAsync(animeId);
                 if (result.success)

@@ -13,7 +13,7 @@ namespace AccountManagement
             // Waits for sign-in to settle first, so a call made while login is still in progress
             // sees its final result instead of being refused early.
             await WaitForStableLoginStatus();
-            if (Status.LoginStatus != LoginStatus.LoginSuccess) return false;
+            if (Status.LoginStatus != LoginStatus.LoggedIn) return false;
             // Ids of zero or below are refused locally and never reach the service; the caller
             // just gets false.
             if (animeId <= 0) return false;
@@ -24,7 +24,7 @@ namespace AccountManagement
         public async Task<bool> AddFavoriteAsync(int animeId, FavoriteStatus? favoriteStatus = null, int rating = 0, string comment = null)
         {
             await WaitForStableLoginStatus();
-            if (Status.LoginStatus != LoginStatus.LoginSuccess) return false;
+            if (Status.LoginStatus != LoginStatus.LoggedIn) return false;
             if (animeId <= 0) return false;
             // A null status, zero rating or null comment is still sent as given.
             var res = await ((IFavoriteApi)favoriteApi).FavoriteAddFavoriteAsync(new UserAddFavoriteRequest()

@@ -51,7 +51,7 @@ namespace AccountManagement
             // during registration can still see a null Status.
             RegisterInstance(this);
             // Status begins as NotLogin until a sign-in reply is applied.
-            Status = new LoginResult() {Status = LoginStatus.NotLogin};
+            Status = new LoginResult() {LoginStatus = LoginStatus.LoggedOut};
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]

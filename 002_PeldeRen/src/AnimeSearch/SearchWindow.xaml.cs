@@ -65,7 +65,7 @@ namespace AnimeSearch
             var item = new SearchAnimeDetailsViewModel(i);
             // Login status is read once, when the item is created, so signing in or out afterwards
             // only shows after the next search.
-            item.IsUserLoggedIn = UserManager.Status.LoginStatus == LoginStatus.Online;
+            item.IsUserLoggedIn = UserManager.Status.LoginStatus == LoginStatus.LoggedIn;
             item.AddFavoriteCommand = new RelayCommand(async o =>
             {
                 MaskGrid.Visibility = Visibility.Visible;

@@ -211,7 +211,7 @@ namespace AnimeViewModels2
         {
             // A user who is not logged in sees an empty list, and this early return leaves the
             // refreshing flag untouched.
-            if (this.UserManager.Status.LoginStatus != LoginStatus.StatusSuccess)
+            if (this.UserManager.Status.LoginStatus != LoginStatus.LoggedIn)
             {
                 this.PlayHistories?.Clear();
                 return;
@@ -232,7 +232,7 @@ namespace AnimeViewModels2
                 var playHistory = await UserManager.RefreshPlayHistory(startTime, currentTime);
                 // The login state is checked again because the user may have logged out while the
                 // request was running; in that case the stale result is dropped.
-                if (UserManager.Status.LoginStatus == LoginStatus.StatusSuccess)
+                if (UserManager.Status.LoginStatus == LoginStatus.LoggedIn)
                 {
                     // Replacing the whole collection, rather than clearing and refilling it,
                     // raises a single PlayHistories change for the bound view.

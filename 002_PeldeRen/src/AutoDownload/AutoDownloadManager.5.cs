@@ -30,7 +30,7 @@ namespace AutoDownload
                 // hash.
                 if (status.FirstOrDefault(filter.MatchesHash) != null)
                 {
-                    throw new RemoteTaskFailedException(AutoDownloadFailedReason.TaskAlreadyExists);
+                    throw new RemoteTaskFailedException(AutoDownloadFailedReason.TaskExists);
                 }
                 var gidTask = await manager.AddTorrent(filePath);
                 // The session is saved only after the torrent was added, so the new task is in the

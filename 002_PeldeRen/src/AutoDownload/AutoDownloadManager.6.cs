@@ -20,7 +20,7 @@ namespace AutoDownload
         /// <returns></returns>
         public async Task SyncAutoDownloadRules()
         {
-            if (UserManager.Status.LoginStatus == LoginStatus.NotLoggedIn)
+            if (UserManager.Status.LoginStatus == LoginStatus.LoggedOut)
             {
                 Logger.Info("Login status is not succeed, will cancel.");
                 return;

@@ -38,7 +38,7 @@ namespace AutoDownload
         public async Task SyncAutoDownloadRule(AutoDownloadRule localRule)
         {
             // Returns without uploading or raising sync events when nobody is signed in.
-            if (UserManager.UserStatus.LoginStatus == LoginStatus.NotLoggedIn) return;
+            if (UserManager.UserStatus.LoginStatus == LoginStatus.LoggedOut) return;
             // Waits for the login state to settle so the upload runs under a stable session.
             await UserManager.GetStableLoginStatusAsync();
             var remoteRule = new RemoteAutoDownloadRule

@@ -584,7 +584,7 @@ namespace BangumiSearch
         private SearchAnimeDetailsViewModel InflateFavoriteStatus(SearchAnimeDetails b)
         {
             var item = new SearchAnimeDetailsViewModel(b);
-            item.IsUserLoggedIn = UserManager.Status.LoginStatus == LoginStatus.Logined;
+            item.IsUserLoggedIn = UserManager.Status.LoginStatus == LoginStatus.LoggedIn;
             item.AddFavoriteCommand = new RelayCommand(async (o) =>
             {
                 // 收藏

@@ -99,7 +99,7 @@ namespace BangumiSearch2
             // IsLoading is set only after this await returns and is cleared again right after the
             // types are mapped, so it does not cover the request itself. A failed request throws
             // out of this method to the caller.
-            var config = await MatchManager.SearchAdvancedConfig();
+            var config = await MatchManager.GetSearchAdvancedConfig();
             IsLoading = true;
             TypeList = config.types.Select(t => new Tuple<int, string>(t.key, t.value)).ToList();
             IsLoading = false;

@@ -78,19 +78,19 @@ namespace CommentInjection
             {
                 // The match tip is only shown for manual or cloud matches, and only when the match
                 // service is enabled.
-                if ((Context.MatchType == Zensatec.ClientModel.MatchType.Manual || Context.MatchType == Zensatec.ClientModel.MatchType.Clound)
+                if ((Context.MatchType == Zensatec.ClientModel.MatchType.MatchDirectly || Context.MatchType == Zensatec.ClientModel.MatchType.Normal)
                     && Zensatec.Configuration.GlobalConfig.Connection.Config.EnableMatchService)
                 {
                     string subTitle = string.Empty;
                     string buttonText = string.Empty;
                     var matchType = Context.MatchType;
-                    if (matchType == Zensatec.ClientModel.MatchType.Manual)
+                    if (matchType == Zensatec.ClientModel.MatchType.MatchDirectly)
                     {
                         subTitle = StringResources.GetLocalizedString(70552) + Context.CurrentMatch.AnimeTitle +
                             StringResources.GetLocalizedString(46966) + Context.CurrentMatch.EpisodeTitle;
                         buttonText = StringResources.GetLocalizedString(70566);
                     }
-                    else if (matchType == Zensatec.ClientModel.MatchType.Clound)
+                    else if (matchType == Zensatec.ClientModel.MatchType.Normal)
                     {
                         subTitle = StringResources.GetLocalizedString(70578);
                         buttonText = StringResources.GetLocalizedString(70606);

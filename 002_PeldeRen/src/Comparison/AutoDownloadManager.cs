@@ -30,7 +30,7 @@ AutoDownload
             GlobalConfig.Connection.Save();
             // The online delete runs only when the user is not fully signed out, after local
             // removal is saved, so a failed sync never brings the rule back locally.
-            if (UserManager.Status.LoginStatus != LoginStatus.NotLoggedIn)
+            if (UserManager.Status.LoginStatus != LoginStatus.LoggedOut)
             {
                 await UserManager.WaitForStableLoginStatus();
                 try

@@ -47,7 +47,7 @@ namespace DanmakuComments
         {
             // Local loads send straight to the service with no caching, so a failed send there is
             // logged and lost.
-            if (Context.GetLoadType() == LoadType.Local)
+            if (Context.GetLoadType() == LoadType.File)
             {
                 await SendCommentLocally(dmItem);
                 return;
@@ -148,7 +148,7 @@ namespace DanmakuComments
                     }
 
                     var fileInformation = new FileInformation { FilePath = cacheEntity.FileName };
-                    var matches = await MatchManager.GetMatches(fileInformation, true, true, ServiceForceMatchMode.None, false);
+                    var matches = await MatchManager.GetMatches(fileInformation, true, true, ServiceForceMatchMode.All, false);
                     MatchResult match = null;
                     // Exactly one match is used directly; with several, the caller decides through
                     // chooseMatch, given the candidates and the file path.

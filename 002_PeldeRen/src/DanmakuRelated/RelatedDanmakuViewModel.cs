@@ -42,7 +42,7 @@ namespace DanmakuRelated
         [MethodImpl(MethodImplOptions.NoInlining)]
         public async Task LoadRelatedDetailsAsync()
         {
-            if (Context.GetLoadType() == LoadType.Online)
+            if (Context.GetLoadType() == LoadType.Network)
             {
                 // Items are grouped by their DmGroup, giving one row per source; groups without a
                 // URL or marked Ignored get no row.

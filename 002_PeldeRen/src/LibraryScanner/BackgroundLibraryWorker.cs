@@ -325,7 +325,7 @@ namespace LibraryScanner
                     FileSize = videoFile.Size,
                     Hash = videoFile.Hash,
                     VideoLength = (videoFile.Duration ?? 0)
-                }, true, true, ServiceForceMatchMode.ForceRefreshAndAddReputation, this.ProcessMatchPreferCache);
+                }, true, true, ServiceForceMatchMode.All, this.ProcessMatchPreferCache);
             }
             catch (Exception ex)
             {

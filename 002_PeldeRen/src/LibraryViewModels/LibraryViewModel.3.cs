@@ -42,7 +42,7 @@ namespace LibraryViewModels
                 matchResults = await MatchManager.GetMatches(
                     fileInfo,
                     false,
-                    true, ServiceForceMatchMode.None, false);
+                    true, ServiceForceMatchMode.All, false);
             }
             catch (Exception ex) { Logger.Warning(ex); }
             MatchResult matchresult = null;

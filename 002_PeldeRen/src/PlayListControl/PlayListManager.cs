@@ -86,7 +86,7 @@ namespace PlayListControl
 
             switch (LoopMode)
             {
-                case LoopMode.Shuffle:
+                case LoopMode.Random:
                     // A new Random seeded with TickCount can return the same index on calls made
                     // within the same tick.
                     index = new Random(Environment.TickCount).Next(0, PlayList.Count);
@@ -122,7 +122,7 @@ namespace PlayListControl
 
             switch (LoopMode)
             {
-                case LoopMode.Shuffle:
+                case LoopMode.Random:
                     index = new Random(Environment.TickCount).Next(0, PlayList.Count);
                     break;
                 default:

@@ -56,7 +56,7 @@ namespace PlayerViewModels
             }
             // If the user is not logged in, nothing is sent even after the login page is opened,
             // and the user must post again.
-            if (this.userManager.Status.LoginStatus != LoginStatus.Logined)
+            if (this.userManager.Status.LoginStatus != LoginStatus.LoggedIn)
             {
                 var loginMessageBox = new MessageBoxEvent((string)StringResources.GetString(72076),
                                     (string)StringResources.GetString(72188),
@@ -77,7 +77,7 @@ namespace PlayerViewModels
             // The local copy appears one second after the current story time.
             dmitem.Time = this.story.CurrentTime + 1f;
             dmitem.Timestamp = 0;
-            if (this.userManager.Status.LoginStatus == LoginStatus.Logined)
+            if (this.userManager.Status.LoginStatus == LoginStatus.LoggedIn)
                 dmitem.UserID = this.userManager.Status.UserId.ToString();
             else
                 dmitem.UserID = (string)StringResources.GetString(20492);

@@ -91,14 +91,14 @@ namespace PlayerViewModels
                     return;
                 }
 
-                if (playListManager.LoopMode == LoopMode.PlayOnce)
+                if (playListManager.LoopMode == LoopMode.Single)
                 {
                     return;
                 }
 
                 // RepeatOne reloads the same file only for local loads. Other load types fall
                 // through to the next item.
-                if (playListManager.LoopMode == LoopMode.RepeatOne && context.GetLoadType() == LoadType.Local)
+                if (playListManager.LoopMode == LoopMode.SingleLoop && context.GetLoadType() == LoadType.File)
                 {
                     await playerController.LoadFile(context.CurrentFile.FilePath);
                     return;

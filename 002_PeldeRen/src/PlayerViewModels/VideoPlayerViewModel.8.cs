@@ -68,7 +68,7 @@ namespace PlayerViewModels
         private async Task UpdateRecentPlayAsync() {
             // Recent-play entries are kept only when the setting is on, a player exists and the
             // source was loaded from a video path.
-            if (!Zensatec.Configuration.GlobalConfig.Appearance.Config.SaveRecentPlay || mediaPlayer == null || context.GetLoadType() != LoadType.VideoPath)
+            if (!Zensatec.Configuration.GlobalConfig.Appearance.Config.SaveRecentPlay || mediaPlayer == null || context.GetLoadType() != LoadType.File)
                 return;
 
             // A position within the first or last 1% counts as not started or finished, so the

@@ -38,7 +38,7 @@ namespace ProductUpdates
 		{
 			Bootstrapper2.Warmup();
 			InjectDependencies(this);
-			Status = ProductUpdateStatus.NotChecked;
+			Status = ProductUpdateStatus.Idle;
 			appDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			updateTempDirectory = Path.Combine(Environment.CurrentDirectory, LookupString(6864), LookupString(49970));
 			updatePackagePath = Path.Combine(Environment.CurrentDirectory, LookupString(6864), LookupString(11000));
@@ -73,18 +73,18 @@ namespace ProductUpdates
 			{
 				return;
 			}
-			if (Status == ProductUpdateStatus.GettingLocalProductUpdateStatus || Status == ProductUpdateStatus.Downloading || Status == ProductUpdateStatus.Installing || Status == ProductUpdateStatus.ReadyToInstall)
+			if (Status == ProductUpdateStatus.Checking || Status == ProductUpdateStatus.Downloading || Status == ProductUpdateStatus.Installing || Status == ProductUpdateStatus.Installed)
 			{
 				return;
 			}
 			if (File.Exists(updatePackagePath))
 			{
-				Status = ProductUpdateStatus.ReadyToInstall;
+				Status = ProductUpdateStatus.Installed;
 				return;
 			}
 			UpdateChannel updateChannel = (GlobalConfig.Connection.Config.UpdateChannel == 0) ? UpdateChannel.Production : UpdateChannel.Beta;
 			Logger.Info(LookupString(90822) + updateChannel);
-			Status = ProductUpdateStatus.GettingLocalProductUpdateStatus;
+			Status = ProductUpdateStatus.Checking;
 
 			ProductUpdateResult result;
 			try
@@ -94,7 +94,7 @@ namespace ProductUpdates
 			catch (Exception exception)
 			{
 				Logger.Warning(exception, LookupString(90880), LookupString(90936), 72);
-				Status = ProductUpdateStatus.Failed;
+				Status = ProductUpdateStatus.UpdateFailed;
 				return;
 			}
 
@@ -104,17 +104,17 @@ namespace ProductUpdates
 			if (currentVersion < newVersion)
 			{
 				pendingUpdate = result;
-				Status = ProductUpdateStatus.WaitingForInstall;
+				Status = ProductUpdateStatus.WaitForDownloading;
 			}
 			else
 			{
-				Status = ProductUpdateStatus.NoNeedUpdate;
+				Status = ProductUpdateStatus.NoUpdate;
 			}
 		}
 
 		public async Task ExecuteUpdate()
 		{
-			if (Status != ProductUpdateStatus.WaitingForInstall)
+			if (Status != ProductUpdateStatus.WaitForDownloading)
 			{
 				return;
 			}
@@ -166,12 +166,12 @@ namespace ProductUpdates
 					File.Copy(sourceFile, Path.Combine(LookupString(10948), Path.GetFileName(sourceFile)), true);
 				}
 				Directory.Delete(updateTempDirectory, true);
-				Status = ProductUpdateStatus.ReadyToInstall;
+				Status = ProductUpdateStatus.Installed;
 				Logger.Info(LookupString(91410));
 			}
 			else
 			{
-				Status = ProductUpdateStatus.Failed;
+				Status = ProductUpdateStatus.UpdateFailed;
 			}
 		}
 

@@ -72,7 +72,7 @@ namespace TvChannels
         {
             // Deleting needs the user id and token, so a signed-out user gets a message and no
             // request is sent.
-            if (UserManager.Status.LoginStatus != LoginStatus.Success)
+            if (UserManager.Status.LoginStatus != LoginStatus.LoggedIn)
             {
                 ModernDialog.ShowMessage(GetResourceString(72382), GetResourceString(22600), MessageBoxButton.OK);
                 return;
@@ -97,7 +97,7 @@ namespace TvChannels
 
         private void AddChannel(object a)
         {
-            if (UserManager.Status.LoginStatus != LoginStatus.Success)
+            if (UserManager.Status.LoginStatus != LoginStatus.LoggedIn)
             {
                 ModernDialog.ShowMessage(GetResourceString(22578), GetResourceString(22600), MessageBoxButton.OK);
                 return;
@@ -374,7 +374,7 @@ namespace TvChannels
             TvChannelItemVM channel = new TvChannelItemVM(item);
             // Ownership is computed once, when the item is built. After a sign-in or sign-out the
             // flag is stale until the next refresh.
-            channel.IsMyChannel = UserManager.Status.LoginStatus == LoginStatus.Success
+            channel.IsMyChannel = UserManager.Status.LoginStatus == LoginStatus.LoggedIn
                                   && UserManager.Status.UserId == channel.UserId;
             return channel;
         }

@@ -30,7 +30,7 @@ namespace UpdateCommands
                 // Refresh before reading Status, since the status it compares is only current
                 // after this call completes.
                 await  UpdateManager.RefreshProductUpdateStatus();
-                return UpdateManager.Status == ProductUpdateStatus.CanDownloadPackage;
+                return UpdateManager.Status == ProductUpdateStatus.WaitForDownloading;
             }
             Logger.Info("Auto update is disabled");
             return false;

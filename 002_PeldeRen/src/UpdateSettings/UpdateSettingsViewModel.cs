@@ -50,7 +50,7 @@ namespace UpdateSettings
             this.CheckUpdateCommand = new RelayCommand(async a =>
             {
                 await CheckAndInstallUpdate();
-            }, a => UpdateStatus == ProductUpdateStatus.None || UpdateStatus == ProductUpdateStatus.Available || UpdateStatus == ProductUpdateStatus.UpdateAvailable);
+            }, a => UpdateStatus == ProductUpdateStatus.Idle || UpdateStatus == ProductUpdateStatus.WaitForDownloading);
         }
 
         /// <summary>

@@ -22,7 +22,7 @@ namespace ycYu4gTKRnrlX5x18ER
             MatchResult result = (MatchResult)vm.Result;
             // An empty match means the user chose nothing, so the status is no match rather than a
             // selection.
-            Status.MatchType = (result.IsEmptyMatch()) ? MatchType.NoMatch : MatchType.UserSelected;
+            Status.MatchType = (result.IsEmptyMatch()) ? MatchType.MatchNone : MatchType.MatchDirectly;
             return result;
         }
 
@@ -31,12 +31,12 @@ namespace ycYu4gTKRnrlX5x18ER
             MatchResult result = null;
             try
             {
-                var matches = await MatchProvider.GetMatches(fileInfo, true, GlobalConfig.Connection.Config.EnableMatchService, ServiceForceMatchMode.Force, true);
+                var matches = await MatchProvider.GetMatches(fileInfo, true, GlobalConfig.Connection.Config.EnableMatchService, ServiceForceMatchMode.All, true);
                 Logger.Info("匹配结果数量：" + matches.Count.ToString());
                 if (matches.Count == 1)
                 {
                     result = matches[0];
-                    Status.MatchType = (result.IsEmptyMatch()) ? MatchType.NoMatch : MatchType.AutoMatching;
+                    Status.MatchType = (result.IsEmptyMatch()) ? MatchType.MatchNone : MatchType.Normal;
                     await MatchProvider.AddOrUpdateMatch(result, fileInfo, false);
                 }
                 else if (matches.Count > 1)
@@ -46,7 +46,7 @@ namespace ycYu4gTKRnrlX5x18ER
                     result = FindContextMatch(context, fileInfo.ToVideoInformation().FileName, matches);
                     if (result != null)
                     {
-                        Status.MatchType = MatchType.AutoMatching;
+                        Status.MatchType = MatchType.Normal;
                         await MatchProvider.AddOrUpdateMatch(result, fileInfo, true);
                     }
                     else
@@ -59,19 +59,19 @@ namespace ycYu4gTKRnrlX5x18ER
                             new ChooseMatchWindow(vm).ShowDialogEx();
                         }
                         result = (MatchResult)vm.Result;
-                        Status.MatchType = (result.IsEmptyMatch()) ? MatchType.NoMatch : MatchType.UserSelected;
+                        Status.MatchType = (result.IsEmptyMatch()) ? MatchType.MatchNone : MatchType.MatchDirectly;
                     }
                 }
                 else
                 {
-                    Status.MatchType = MatchType.NoMatch;
+                    Status.MatchType = MatchType.MatchNone;
                 }
             }
             catch (Exception ex)
             {
                 // Any failure counts as no match, and the result stays null unless it was assigned
                 // before the exception.
-                Status.MatchType = MatchType.NoMatch;
+                Status.MatchType = MatchType.MatchNone;
                 if (ex is AggregateException exs)
                 {
                     // Every inner exception is marked handled, so Handle never rethrows; each logs

@@ -278,7 +278,7 @@ namespace ycYu4gTKRnrlX5x18ER {
 									// matching.
 									loadType = GetLoadType10(owner.Context);
 									switch (loadType) {
-									case LoadType.LocalFile:
+									case LoadType.File:
 										// The context is kept in a field because the match result
 										// is stored after a possible suspension.
 										context3 = owner.Context;
@@ -291,7 +291,7 @@ namespace ycYu4gTKRnrlX5x18ER {
 										}
 										step = 9;
 										break;
-									case LoadType.NetworkStream:
+									case LoadType.Network:
 										context3 = owner.Context;
 										matchResultAwaiter = owner.MatchUriAsync((Uri)GetCurrentUri(owner.Context), (MatchContext)owner.matchContext).GetAwaiter();
 										if (!matchResultAwaiter.IsCompleted) {
@@ -316,7 +316,7 @@ namespace ycYu4gTKRnrlX5x18ER {
 									owner.Progress = 50;
 									changeTextAction((string)GetResourceString(88320));
 									switch (loadType) {
-									case LoadType.LocalFile:
+									case LoadType.File:
 										// The cache key is a fixed prefix plus the upper-cased
 										// path, so paths that differ only in letter case share one
 										// cached list.
@@ -338,7 +338,7 @@ namespace ycYu4gTKRnrlX5x18ER {
 										}
 										step = 11;
 										break;
-									case LoadType.NetworkStream:
+									case LoadType.Network:
 										danmakuAwaiter = owner.FetchDanmakuAsync((MatchResult)GetCurrentMatch(owner.Context), (FileInformation)GetCurrentFile(owner.Context)).GetAwaiter();
 										if (!danmakuAwaiter.IsCompleted) {
 											state = State = 12;
@@ -399,7 +399,7 @@ namespace ycYu4gTKRnrlX5x18ER {
 									awaiter.GetResult();
 									// Only local files are recorded in the recently played list.
 									// Streams are not.
-									if (loadType == LoadType.LocalFile) {
+									if (loadType == LoadType.File) {
 										awaiter = GetTaskAwaiter(AddLastPlayedItem(owner.lastPlayedItems, GetFilePath(GetCurrentFile(owner.Context))));
 										if (!awaiter.IsCompleted) {
 											state = State = 15;

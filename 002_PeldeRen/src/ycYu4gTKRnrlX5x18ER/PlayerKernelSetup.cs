@@ -189,7 +189,7 @@ namespace ycYu4gTKRnrlX5x18ER
                     // kernel; the on-screen comments and match state are reset to match.
                     owner.Context.PlayerKernel = null;
                     owner.Context.VisualItemCollection.ClearVisualDmItems();
-                    owner.Context.MatchType = MatchType.Unmatched;
+                    owner.Context.MatchType = MatchType.MatchNone;
                 }
                 catch (Exception e)
                 {

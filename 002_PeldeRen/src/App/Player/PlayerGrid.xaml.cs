@@ -69,7 +69,7 @@ namespace App.Player
                 return;
             }
 
-            if (ls9T2fdQhO.GetLoadType() == LoadType.Manual
+            if (ls9T2fdQhO.GetLoadType() == LoadType.Network
                 && MatchResultExtensions.IsBigScreenUri(ls9T2fdQhO.CurrentUri))
             {
                 // The overlay canvas is taken out of this grid before the window receives it,

@@ -159,11 +159,11 @@ namespace PeldeRen.Client
             LoginStatus newLoginStatus = e.NewLoginStatus;
             // Only NotLoggedIn and Normal publish a user name. An empty string clears it, and any
             // other status changes nothing.
-            if (newLoginStatus == LoginStatus.NotLoggedIn)
+            if (newLoginStatus == LoginStatus.LoggedOut)
             {
                 await EventHub.Enqueue(EventHubEvents.UserNameChanged, string.Empty);
             }
-            else if (newLoginStatus == LoginStatus.Normal)
+            else if (newLoginStatus == LoginStatus.LoggedIn)
             {
                 await EventHub.Enqueue(EventHubEvents.UserNameChanged, UserManager.Status.ScreenName);
             }
@@ -316,7 +316,7 @@ namespace PeldeRen.Client
                 // next file starts. This is why the remembered choice in processNext can apply to
                 // the files that follow.
                 Torlatro.Log.Logger.Info("Loading comment file:" + filenames[index]);
-                await LoadManager.LoadCommentFile(filenames[index], (file, dmItems, dmGroup) =>
+                await LoadManager.LoadLocalCommentFileAsync(filenames[index], (file, dmItems, dmGroup) =>
                 {
                     // processNext stays null until the user ticks the follow option. After that,
                     // later files skip the dialog. A true value accepts each file with the

@@ -178,7 +178,7 @@ namespace Torlatro.DownloadCenter
                         if (shootState == "Punch")
                         {
                             IsAccelerationAvailable = true;
-                            IsAccelerationChecked = UserManager.Status.LoginStatus == LoginStatus.Logined && GlobalConfig.Connection.Config.AutoEnterAcceleration;
+                            IsAccelerationChecked = UserManager.Status.LoginStatus == LoginStatus.LoggedIn && GlobalConfig.Connection.Config.AutoEnterAcceleration;
                             break;
                         }
                         else
@@ -228,13 +228,13 @@ namespace Torlatro.DownloadCenter
                 {
                     switch (e.Reason)
                     {
-                        case AutoDownloadFailedReason.ConnectFailed:
+                        case AutoDownloadFailedReason.ServerError:
                             await EventBaseExtension.Invoke(new MessageBoxEvent("无法连接至迅雷离线下载服务器\n该原因可能是由于路由器防火墙配置问题或远程设备网络波动导致，请重试", "任务创建失败", MessageBoxButton.OK));
                             break;
                         case AutoDownloadFailedReason.UnsupportFormat:
                             await EventBaseExtension.Invoke(new MessageBoxEvent("该种子暂不支持迅雷离线下载", "任务创建失败", MessageBoxButton.OK));
                             break;
-                        case AutoDownloadFailedReason.InvalidTorrent:
+                        case AutoDownloadFailedReason.InvalidTorrentFile:
                             await EventBaseExtension.Invoke(new MessageBoxEvent("无法打开该种子文件，请检查", "任务创建失败", MessageBoxButton.OK));
                             break;
                         default:
@@ -365,7 +365,7 @@ namespace Torlatro.DownloadCenter
                 if (value)
                 {
 
-                    if (UserManager.Status.LoginStatus == LoginStatus.Logined)
+                    if (UserManager.Status.LoginStatus == LoginStatus.LoggedIn)
                     {
                         isAccelerationChecked = true;
                     }
@@ -475,7 +475,7 @@ namespace Torlatro.DownloadCenter
                 return false;
             }
             if (torrents.Any(t => t.Publisher == "ed2k hash") && IsAccelerationAvailable &&
-                UserManager.Status.LoginStatus != LoginStatus.Logined)
+                UserManager.Status.LoginStatus != LoginStatus.LoggedIn)
             {
                 await EventBaseExtension.Invoke(new MessageBoxEvent("使用ed2k协议进行下载，必须登录后方可使用", "提示",
                         MessageBoxButton.OK));

@@ -59,7 +59,7 @@ namespace Torlatro.DownloadCenter
             if (taskItem.EnableAcceleration)
             {
                 var error = this.UserManager.Status.LoginStatus;
-                if (error != LoginStatus.Logged)
+                if (error != LoginStatus.LoggedIn)
                 {
                     taskItem.EnteredAcceleration = false;
                     return null;

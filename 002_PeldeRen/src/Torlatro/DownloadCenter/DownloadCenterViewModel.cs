@@ -179,7 +179,7 @@ namespace Torlatro.DownloadCenter
             }
             catch (Exception ex)
             {
-                CurrentContext.Logger.Log(ex.ToString(), Category.Exception, Priority.High);
+                Torlatro.Log.Logger.Warning(ex);
             }
         }
 

@@ -83,7 +83,7 @@ namespace PeldeRen.Client.AppWindow
 
             if (!this.Matches.Any())
             {
-                MatchManager.GetMatches(fileInfo, false, true, ServiceForceMatchMode.Auto, false).ContinueWith((t) =>
+                MatchManager.GetMatches(fileInfo, false, true, ServiceForceMatchMode.All, false).ContinueWith((t) =>
                 {
                     // The match request completes off the UI thread, so the result is applied on
                     // the dispatcher because TypeList and MatchResults are bound to the view.

@@ -40,7 +40,7 @@ namespace PeldeRen.Client.AppWindow
             _videoPath = filePath;
             InitializeComponent();
             Buttons = null;
-            if (CurrentContext.GetLoadType() != LoadType.Online)
+            if (CurrentContext.GetLoadType() != LoadType.Network)
             {
                 Title = $"{Resources.LoadingWindow} - {Path.GetFileName(filePath)}";
             }
@@ -106,7 +106,7 @@ namespace PeldeRen.Client.AppWindow
 
                 // Local-path loads that are not served through the local video server keep waiting
                 // with a plain buffering message and are never stopped by the timeout.
-                if (CurrentContext.GetLoadType() == LoadType.FromLocalPath
+                if (CurrentContext.GetLoadType() == LoadType.File
                     && CurrentContext.CurrentUri?.IsLocalVideoServer() != true) // 尝试检测是否播放本地直链视频发送器
                 {
                     this.textProgress.Text = "正在缓冲视频数据...";

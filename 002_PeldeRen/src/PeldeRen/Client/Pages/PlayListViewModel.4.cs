@@ -27,7 +27,7 @@ namespace PeldeRen.Client.Pages
                     currentItem.IsCaching = true;
                     PlayListSelectedIndex = currentIndex;
                     string filePath = currentItem.FilePath;
-                    await LoadManager.PreloadComments(filePath, matchContext, false);
+                    await LoadManager.LoadCommentsAsync(filePath, matchContext, false);
                     await CacheItemAsync(currentIndex);
                     currentItem.IsCaching = false;
                 }

@@ -11,7 +11,6 @@ using System.Windows;
 using Torlatro.EventService.Event;
 using Torlatro.Utils;
 using System.IO;
-using Zensatec.ClientModel.FrameHelper;
 using Torlatro.Log;
 
 namespace PeldeRen.Client.Pages

@@ -51,7 +51,7 @@ namespace PeldeRen.Client.Pages
 
             try
             {
-                results = await MatchManager.GetMatches(fi, false, true, ServiceForceMatchMode.Auto, false);
+                results = await MatchManager.GetMatches(fi, false, true, ServiceForceMatchMode.All, false);
             }
             catch (Exception ex)
             {

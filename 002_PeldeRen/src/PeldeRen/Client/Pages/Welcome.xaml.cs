@@ -90,7 +90,7 @@ namespace PeldeRen.Client.Pages
                     return;
                 }
 
-                if (UserManager.Status.LoginStatus != LoginStatus.Login)
+                if (UserManager.Status.LoginStatus != LoginStatus.LoggedIn)
                 {
                     await EventBaseExtension.Invoke(new MessageBoxEvent(Properties.Resources.NotLoginCanNotFavorite,
                         Properties.Resources.Notification, MessageBoxButton.OK));
@@ -125,7 +125,7 @@ namespace PeldeRen.Client.Pages
                 IsEnabled = false;
                 var dataIndex = (sender as Button).CommandParameter.ToString();
                 var animeId = int.Parse(dataIndex);
-                if (UserManager.Status.LoginStatus != LoginStatus.Login)
+                if (UserManager.Status.LoginStatus != LoginStatus.LoggedIn)
                 {
                     await EventBaseExtension.Invoke(new MessageBoxEvent(Properties.Resources.NotLoginCanNotFavorite,
                         Properties.Resources.Notification, MessageBoxButton.OK));

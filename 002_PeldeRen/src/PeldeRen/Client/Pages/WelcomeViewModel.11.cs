@@ -73,7 +73,7 @@ namespace PeldeRen.Client.Pages
                         var commentFile = name.Trim('"');
                         if (FrameHelperManager.IsCommentFileSupported(commentFile))
                         {
-                            await LoadManager.LoadCommentFile(commentFile);
+                            await LoadManager.LoadLocalCommentFileAsync(commentFile);
                         }
                     }
                     return;
@@ -98,14 +98,14 @@ namespace PeldeRen.Client.Pages
                 }
                 foreach (var file in candidateFiles)
                 {
-                    await LoadManager.LoadCommentFile(file);
+                    await LoadManager.LoadLocalCommentFileAsync(file);
                 }
             }
             else if (candidateFiles.Any())
             {
                 foreach (var file in candidateFiles)
                 {
-                    await LoadManager.LoadCommentFile(file);
+                    await LoadManager.LoadLocalCommentFileAsync(file);
                 }
             }
         }

@@ -22,7 +22,7 @@ namespace PeldeRen.Client.Pages
         {
             // Only a video loaded while the current page is the big-screen one triggers the
             // warning; other load types and pages go straight to the file dialog.
-            if (CurrentContext.GetLoadType() == Zensatec.ClientModel.LoadType.Video &&
+            if (CurrentContext.GetLoadType() == Zensatec.ClientModel.LoadType.Network &&
                 CurrentContext.CurrentUri.IsBigScreenUri())
             {
                 var messageBoxEvent = new MessageBoxEvent("请退出大屏播放模式后再重新载入视频。", "无法选择本地视频", MessageBoxButton.YesNo);

@@ -16,7 +16,6 @@ namespace PeldeRen.Client.Pages
     using System.Threading.Tasks;
     using System.Windows;
     using Zensatec.ClientModel;
-    using Zensatec.ClientModel.EventHandler;
     using Zensatec.Configuration;
     using Zensatec.Configuration.Model;
     using Zensatec.Download;
@@ -44,7 +43,7 @@ namespace PeldeRen.Client.Pages
         {
             // A notice is shown only when the user opted in and the update has finished
             // downloading.
-            if (GlobalConfig.Connection.Config.NotifyOnUpdateDownloaded && e.NewStatus == ProductUpdateStatus.IsAvailable)
+            if (GlobalConfig.Connection.Config.NotifyOnUpdateDownloaded && e.NewStatus == ProductUpdateStatus.Installed)
             {
                 new ShowBalloonTipEvent("Zensatec Update", $"{e.NewVersion} 已下载更新可用，重启 Zensatec 应用更新。", 1).Invoke<ShowBalloonTipEvent>(null);
             }

@@ -55,7 +55,7 @@ namespace PeldeRen.Client.Pages
             // DayOfWeek maps Sunday to 0, so today's tab is preselected by index.
             SelectedBangumiDay = (int)DateTime.Now.DayOfWeek;
             IsBangumiVisible = BangumiOfDays.Any();
-            IsSearchBoxVisible = UserManager.Status.LoginStatus == LoginStatus.RequireLogin;
+            IsSearchBoxVisible = UserManager.Status.LoginStatus == LoginStatus.LoggedOut;
         }
 
         /// <summary>

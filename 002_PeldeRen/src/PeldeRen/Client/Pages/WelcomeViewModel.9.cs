@@ -18,7 +18,6 @@ using PeldeRen;
 using Torlatro.Injection.ModernUI;
 using PeldeRen.ClientModel;
 using System.Runtime.CompilerServices;
-using Zensatec.ClientModel.Models.View;
 using Torlatro.EventService.Event;
 using Zensatec.Utils.ApplicationConfiguration;
 using Torlatro.ModernUI;

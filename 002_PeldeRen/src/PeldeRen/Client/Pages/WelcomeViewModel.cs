@@ -124,7 +124,7 @@ namespace PeldeRen.Client.Pages
         /// </summary>
         public WelcomeViewModel()
         {
-            ((LoginResult)UserManager.LoginResult).LoginStatusChanged += this.OnLoginStatusChanged;
+            ((LoginResult)UserManager.Status).LoginStatusChanged += this.OnLoginStatusChanged;
             UpdateManager.StatusChanged += OnProductUpdateStatusChanged;
             // Each handler is registered under a fixed string key, so publishers must raise the
             // event with exactly the same key for it to arrive here.

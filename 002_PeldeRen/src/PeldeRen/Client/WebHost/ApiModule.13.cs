@@ -27,7 +27,6 @@ using PeldeRen.Client.Windows;
 using PeldeRen.Client.Resource;
 using System.IO.Compression;
 using Zensatec.ClientModel.Cache;
-using Zensatec.ClientModel.Cache.Ex;
 using PeldeRen.Client.View;
 using App.UiDispatch;
 

@@ -40,7 +40,7 @@ namespace PeldeRen.Client.WebHost
                 VideoFile pFile = await libraryManager.FindVideoFileByHash(fileHash);
                 if (pFile != null)
                 {
-                    List<DmItem> comments = await InjectionContext.Default.GetObject<ILoadManager>().PreloadComments(pFile.Path, new MatchContext(), true);
+                    List<DmItem> comments = await InjectionContext.Default.GetObject<ILoadManager>().LoadCommentsAsync(pFile.Path, new MatchContext(), true);
 
                     return Response.AsXml(DanmakuXmlWriter.ToDocument(comments, 10000));
                 }

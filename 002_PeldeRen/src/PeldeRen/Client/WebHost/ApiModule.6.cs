@@ -40,7 +40,7 @@ namespace PeldeRen.Client.WebHost
                 }
                 // Comments are loaded by the file's path, not by its id, so the id only serves to
                 // find the file in the library.
-                var comments = await InjectionContext.Default.GetObject<ILoadManager>().PreloadComments(file.Path, new MatchContext(), true);
+                var comments = await InjectionContext.Default.GetObject<ILoadManager>().LoadCommentsAsync(file.Path, new MatchContext(), true);
                 // The 10000 passed here is handed to the XML writer along with the comments.
                 var comment = DanmakuXmlWriter.ToDocument(comments, 10000);
                 return Response.AsXml(comment);

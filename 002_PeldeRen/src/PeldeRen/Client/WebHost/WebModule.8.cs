@@ -24,7 +24,7 @@ namespace PeldeRen.Client.WebHost
                     return 404;
                 }
                 
-                var dmItems = await InjectionContext.Default.GetObject<Zensatec.ClientModel.ILoadManager>().PreloadComments(videoFile.Path, new Zensatec.ClientModel.MatchContext(), true);
+                var dmItems = await InjectionContext.Default.GetObject<Zensatec.ClientModel.ILoadManager>().LoadCommentsAsync(videoFile.Path, new Zensatec.ClientModel.MatchContext(), true);
                 var response = new
                 {
                     code = 0,

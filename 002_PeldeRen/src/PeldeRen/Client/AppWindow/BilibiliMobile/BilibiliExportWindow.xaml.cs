@@ -191,7 +191,7 @@ namespace PeldeRen.Client.AppWindow.BilibiliMobile
         private async Task ExportAndroidDanmakuAsync(string folder, int vid, FileInfo file)
         {
             var comments =
-                 await LoadManager.PreloadComments(file.FullName, new MatchContext(), true);
+                 await LoadManager.LoadCommentsAsync(file.FullName, new MatchContext(), true);
 
             string outXml = Path.Combine(folder, vid.ToString(), "1", "danmaku.xml");
             // The Android comment file is written with 0 as the last argument; the UWP variant
@@ -202,7 +202,7 @@ namespace PeldeRen.Client.AppWindow.BilibiliMobile
         private async Task ExportUwpDanmakuAsync(string folder, int vid, FileInfo file)
         {
             var comments =
-                   await LoadManager.PreloadComments(file.FullName, new MatchContext(), true);
+                   await LoadManager.LoadCommentsAsync(file.FullName, new MatchContext(), true);
 
             string outXml = Path.Combine(folder, vid.ToString(), "1", vid + ".xml");
             await ouINORTjxtepdotAFhv.DanmakuXmlWriter.SaveAsync(comments, outXml, vid);

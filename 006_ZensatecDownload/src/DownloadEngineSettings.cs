@@ -55,4 +55,14 @@ public class DownloadEngineSettings
     /// 上传速度
     /// </summary>
     public int MaximumUploadSpeed { get; set; }
+
+    /// <summary>
+    /// 开启快速恢复
+    /// </summary>
+    public bool EnableFastResume { get; set; }
+
+    /// <summary>
+    /// 本地客户端发现时允许公开的对等客户端
+    /// </summary>
+    public bool IsAllowPublicPeersInLocalPeerDiscovery { get; set; }
 }

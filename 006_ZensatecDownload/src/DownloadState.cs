@@ -53,5 +53,15 @@ public enum DownloadState
     /// <summary>
     /// 错误
     /// </summary>
-    Error
+    Error,
+
+    /// <summary>
+    /// 已完成
+    /// </summary>
+    Completed,
+
+    /// <summary>
+    /// 已删除
+    /// </summary>
+    Deleted
 }

@@ -17,4 +17,8 @@ public enum DownloadingConnectionType
     /// UDP
     /// </summary>
     UDP,
+    /// <summary>
+    /// 未知
+    /// </summary>
+    Unknown,
 }

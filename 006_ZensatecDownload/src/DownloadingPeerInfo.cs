@@ -70,4 +70,9 @@ public class DownloadingPeerInfo: DownloadingPeerBasicInfo
     /// 下载百分比
     /// </summary>
     public double CompletePercent { get; set; }
+
+    /// <summary>
+    /// 连接类型
+    /// </summary>
+    public DownloadingConnectionType ConnectionType { get; set; }
 }

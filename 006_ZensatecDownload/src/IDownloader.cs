@@ -161,6 +161,13 @@ public interface IDownloader : IDisposable
     Task<IHttpStreamer> CreateStreamer(int fileIndex);
 
     /// <summary>
+    /// 获取播放器用的流传输
+    /// </summary>
+    /// <param name="fileIndex">需要流传输的文件索引</param>
+    /// <returns></returns>
+    IStreamer GetStreamer(int fileIndex);
+
+    /// <summary>
     /// 初始化流传输任务（初始化之后才能获取文件总大小、Hash值）
     /// </summary>
     /// <returns></returns>

@@ -38,10 +38,10 @@ namespace Torlatro.DownloadCenter {
       taskItem.UploadSpeed = taskItem.Downloader.UploadSpeed;
       var oldState = taskItem.DownloadState;
       // An error or pause from the downloader does not override a task the manager holds as
-      // Stopped or DownloadingMetadata, so a queued task keeps its waiting state.
+      // Stopped or Metadata, so a queued task keeps its waiting state.
       if ((taskItem.Downloader.State == DownloadState.Error || taskItem.Downloader.State == DownloadState.Paused) &&
           (taskItem.DownloadState == DownloadState.Stopped ||
-           taskItem.DownloadState == DownloadState.DownloadingMetadata)) {
+           taskItem.DownloadState == DownloadState.Metadata)) {
         taskItem.DownloadState = taskItem.DownloadState;
       }
       else {
@@ -301,7 +301,7 @@ namespace Torlatro.DownloadCenter {
         // Only a task that is not already running and not yet complete counts against the parallel
         // limit. When the limit is full, the task is marked Stopped so it waits.
         if (taskItem.DownloadState != DownloadState.Downloading &&
-            taskItem.DownloadState != DownloadState.DownloadingMetadata &&
+            taskItem.DownloadState != DownloadState.Metadata &&
             taskItem.Progress < 1d) {
           Logger.Info($"启动任务：{taskItem.Id}（{taskItem.DownloadState}）");
           if (DownloadingTaskCount >= GlobalConfig.Connection.Config.MaxDownloadTaskCount) {

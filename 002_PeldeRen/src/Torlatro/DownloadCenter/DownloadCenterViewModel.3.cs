@@ -160,9 +160,9 @@ namespace Torlatro.DownloadCenter
                         // Only the four listed states become Stopped, so none of them survive a
                         // restart, and every other saved state is kept as it was.
                         if (task.DownloadState == DownloadState.Downloading
-                            || task.DownloadState == DownloadState.Preparing
+                            || task.DownloadState == DownloadState.Starting
                             || task.DownloadState == DownloadState.Seeding
-                            || task.DownloadState == DownloadState.Waiting)
+                            || task.DownloadState == DownloadState.WaitingForStart)
                         {
                             task.DownloadState = DownloadState.Stopped;
                         }

@@ -44,16 +44,16 @@ namespace Zensatec.Download.MonoTorrent
 
         public async Task Init()
         {
-            var torrent = await Torrent.LoadAsync(Url);
+            var torrent = await Torrent.LoadAsync(Url).ConfigureAwait(false);
 
             PriorityPicker picker = null;
 
             // "Ignore" holds zero-based file indexes separated by '|', for example "0|3" skips the
             // first and fourth files. A non-numeric entry makes int.Parse throw, and an index past
             // the file count throws too.
-            if (Settings != null && Settings.ContainsKey("Ignore") && !string.IsNullOrWhiteSpace(Settings["Ignore"]))
+            if (Settings != null && Settings.ContainsKey(SettingKeys.IGNORE) && !string.IsNullOrWhiteSpace(Settings[SettingKeys.IGNORE]))
             {
-                var indexes = Settings["Ignore"].Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries)
+                var indexes = Settings[SettingKeys.IGNORE].Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries)
                     .Select(int.Parse).ToList();
 
                 indexes.ForEach(index => torrent.Files[index].Priority = Priority.DoNotDownload);
@@ -92,7 +92,7 @@ namespace Zensatec.Download.MonoTorrent
             // The picker is changed only after the manager exists and fast resume has been loaded.
             if (picker != null)
             {
-                await TorrentManager.ChangePickerAsync(picker);
+                await TorrentManager.ChangePickerAsync(picker).ConfigureAwait(false);
             }
         }
 
@@ -141,8 +141,13 @@ namespace Zensatec.Download.MonoTorrent
         public string StartTime { get; private set; }
 
         /// <summary>
-        /// Stopped maps to Unknown. Stopping is reported as Starting. Any new TorrentState value
-        /// throws.
+        /// Set by Pause, cleared by Start and Stop.
+        /// </summary>
+        private bool m_paused;
+
+        /// <summary>
+        /// A paused manager is stopped, but reads as Paused, so the queue does not take it for a
+        /// waiting (Stopped) task. Any new TorrentState value throws.
         /// </summary>
         public DownloadState State
         {
@@ -150,44 +155,66 @@ namespace Zensatec.Download.MonoTorrent
             {
                 switch (TorrentManager.State)
                 {
-                    case TorrentState.Stopped: return DownloadState.Unknown;
-                    case TorrentState.Paused: return DownloadState.Pause;
+                    case TorrentState.Stopped: return m_paused ? DownloadState.Paused : DownloadState.Stopped;
+                    case TorrentState.Paused: return DownloadState.Paused;
                     case TorrentState.Downloading: return DownloadState.Downloading;
                     case TorrentState.Seeding: return DownloadState.Seeding;
-                    case TorrentState.Hashing: return DownloadState.Checking;
-                    case TorrentState.Stopping:
+                    case TorrentState.Hashing: return DownloadState.Hashing;
+                    case TorrentState.Stopping: return DownloadState.Stopping;
                     case TorrentState.Starting: return DownloadState.Starting;
-                    case TorrentState.Metadata: return DownloadState.FetchingMetadata;
+                    case TorrentState.Metadata: return DownloadState.Metadata;
                     case TorrentState.Error: return DownloadState.Error;
-                    case TorrentState.Finished: return DownloadState.Finish;
+                    case TorrentState.Finished: return DownloadState.Seeding;
                     default: throw new ArgumentOutOfRangeException();
                 }
             }
         }
+
+        public bool InStreaming => false;
+
+        public event EventHandler<DownloadStateChangedEventArgs> StateChanged;
+
+        private void OnStateChanged(DownloadState oldState)
+        {
+            if (State != oldState)
+            {
+                StateChanged?.Invoke(this,
+                    new DownloadStateChangedEventArgs { OldState = oldState, NewState = State, Downloader = this });
+            }
+        }
+
         /// <summary>
         /// getHttpUrlsTask is accepted for the interface but never used. The announce runs right
         /// after start so peers are requested at once.
         /// </summary>
         public async Task Start(Func<Task<string[]>> getHttpUrlsTask = null)
         {
-            await TorrentManager.StartAsync();
-            await TorrentManager.TrackerManager.Announce();
+            var oldState = State;
+            m_paused = false;
+            await TorrentManager.StartAsync().ConfigureAwait(false);
+            await TorrentManager.TrackerManager.Announce().ConfigureAwait(false);
+            OnStateChanged(oldState);
         }
 
         /// <summary>
-        /// Pausing stops the manager rather than calling a pause, so the state becomes Stopped,
-        /// which reports as Unknown.
+        /// Pausing stops the manager rather than calling a pause; the state reads as Paused.
         /// </summary>
         public async Task Pause()
         {
-            await TorrentManager.StopAsync();
-            await TorrentManager.TrackerManager.Announce();
+            var oldState = State;
+            await TorrentManager.StopAsync().ConfigureAwait(false);
+            await TorrentManager.TrackerManager.Announce().ConfigureAwait(false);
+            m_paused = true;
+            OnStateChanged(oldState);
         }
 
         public async Task Stop(bool removeFiles)
         {
-            await TorrentManager.StopAsync();
-            await TorrentManager.TrackerManager.Announce();
+            var oldState = State;
+            m_paused = false;
+            await TorrentManager.StopAsync().ConfigureAwait(false);
+            await TorrentManager.TrackerManager.Announce().ConfigureAwait(false);
+            OnStateChanged(oldState);
 
             // Deletion runs after StopAsync so the files are no longer held open. Each failure is
             // swallowed so the remaining files are still tried. Directories are left in place.
@@ -219,14 +246,14 @@ namespace Zensatec.Download.MonoTorrent
         {
             int index = 0;
             // The index follows the torrent's file order, the same order the "Ignore" setting
-            // uses. A zero-length file gives NaN progress, because 0/0 in double is NaN.
+            // uses. A zero-length file counts as complete.
             return TorrentManager.Torrent.Files.Select(file => new DownloadingFileInfo
             {
                 FileIndex = index++,
                 FileName = file.Path,
                 FilePath = file.FullPath,
                 FileSize = file.Length,
-                Progress = (double)file.BytesDownloaded / file.Length
+                Progress = file.Length == 0 ? 1 : (double)file.BytesDownloaded / file.Length
             }).ToList();
         }
 
@@ -257,13 +284,68 @@ namespace Zensatec.Download.MonoTorrent
             throw new NotSupportedException();
         }
 
-        public void SetIgnoredFiles(int[] ignoredFileIndexes)
+        public Task<IHttpStreamer> CreateStreamer(int fileIndex)
         {
+            throw new NotSupportedException();
+        }
+
+        public Task InitStreaming()
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// The listed files are skipped, the others downloaded; null downloads every file. The
+        /// priorities are set before this returns.
+        /// </summary>
+        public Task SetIgnoredFiles(int[] ignoredFileIndexes)
+        {
+            var files = TorrentManager.Torrent.Files;
+            for (int i = 0; i < files.Length; i++)
+            {
+                files[i].Priority = ignoredFileIndexes != null && ignoredFileIndexes.Contains(i)
+                    ? Priority.DoNotDownload
+                    : Priority.Normal;
+            }
+
+            return ignoredFileIndexes != null && ignoredFileIndexes.Length > 0
+                ? TorrentManager.ChangePickerAsync(new PriorityPicker(new StandardPicker()))
+                : Task.CompletedTask;
+        }
+
+        public Task<List<DownloadingTrackerInfo>> GetTrackerInfo()
+        {
+            return Task.FromResult(TorrentManager.Torrent.AnnounceUrls
+                .SelectMany((tier, index) => tier.Select(url => new DownloadingTrackerInfo
+                {
+                    Index = index,
+                    Uri = new Uri(url)
+                })).ToList());
+        }
+
+        public Task SetSpeedLimit(int download, int upload)
+        {
+            return Task.CompletedTask;
+        }
+
+        public Task<Tuple<int, int>> GetSpeedLimit()
+        {
+            return Task.FromResult(Tuple.Create(-1, -1));
+        }
+
+        public Task<DownloadingPeerBasicInfo[]> ExecuteAutoBanPeers()
+        {
+            return Task.FromResult(new DownloadingPeerBasicInfo[0]);
+        }
+
+        public Task DisconnectPeer(string peerIdOrIp)
+        {
+            return Task.CompletedTask;
         }
 
         public async Task<List<DownloadingPeerInfo>> GetPeerInfo()
         {
-            var peers =await TorrentManager.GetPeersAsync();
+            var peers =await TorrentManager.GetPeersAsync().ConfigureAwait(false);
             return peers.Select(p => new DownloadingPeerInfo
             {
                 Ip = p.Uri.ToString(),

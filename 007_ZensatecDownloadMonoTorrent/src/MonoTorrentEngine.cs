@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using MonoTorrent;
 using MonoTorrent.BEncoding;
@@ -17,6 +18,17 @@ namespace Zensatec.Download.MonoTorrent
         private string m_trackerFile;
 
         private readonly List<MonoTorrentDownloader> _downloaderList = new List<MonoTorrentDownloader>();
+
+        public EventHandler<PeerBannedEventArgs> PeerBanned { get; set; }
+        public IReadOnlyList<string> PeerIdFilter { get; set; }
+        public CidrMultiFilter CustomFilter { get; set; }
+        public CidrMultiFilter AutoBanFilter { get; set; }
+        public CidrMultiFilter SharedFilter { get; set; }
+
+        public void InitializeDownloadEngine(string workingFolder, DownloadEngineSettings settings)
+        {
+            Initialize(workingFolder, settings);
+        }
 
         /// <summary>
         /// Must be called before any other member. An existing FastResume file replaces the empty
@@ -48,7 +60,7 @@ namespace Zensatec.Download.MonoTorrent
         }
 
         public async Task<IDownloader> CreateDownloader(string url, string downloadPath,
-            Dictionary<string, string> settings)
+            Dictionary<string, string> settings, bool createStreamer = false)
         {
             // The tracker file is re-read for every new download. Only lines starting with http,
             // tcp or udp are kept, so blank lines and comments drop out. The check is
@@ -61,9 +73,9 @@ namespace Zensatec.Download.MonoTorrent
                 trackers);
 
             // Init must finish before Register, because TorrentManager is created inside Init.
-            await downloader.Init();
+            await downloader.Init().ConfigureAwait(false);
 
-            await m_engine.Register(downloader.TorrentManager);
+            await m_engine.Register(downloader.TorrentManager).ConfigureAwait(false);
 
             // The list is guarded by locking on this instance, and every access to it uses the
             // same lock.
@@ -89,7 +101,7 @@ namespace Zensatec.Download.MonoTorrent
             return torrent.InfoHash.ToHex().ToUpperInvariant();
         }
 
-        public void UnRegister(IDownloader downloader)
+        public async Task UnRegister(IDownloader downloader)
         {
             // Downloaders from other engines are ignored.
             if (!(downloader is MonoTorrentDownloader torrentDownloader))
@@ -106,7 +118,7 @@ namespace Zensatec.Download.MonoTorrent
             }
 
             // Unregister comes before Dispose so the engine never holds a disposed manager.
-            m_engine.Unregister(torrentDownloader.TorrentManager);
+            await m_engine.Unregister(torrentDownloader.TorrentManager).ConfigureAwait(false);
             torrentDownloader.Dispose();
         }
 
@@ -139,8 +151,23 @@ namespace Zensatec.Download.MonoTorrent
             throw new NotSupportedException();
         }
 
-        public void SetSpeedLimit(int download, int upload)
+        public Task ParseMagnetFromDht(string magnetUri, string torrentFilePath, CancellationToken cancellationToken)
         {
+            throw new NotSupportedException();
+        }
+
+        public Task SetSpeedLimit(int download, int upload)
+        {
+            return Task.CompletedTask;
+        }
+
+        public string GetStatus()
+        {
+            lock (this)
+            {
+                return string.Join(Environment.NewLine,
+                    _downloaderList.Select(d => $"{d.GetIdentify()} {d.Title}: {d.State}"));
+            }
         }
 
         /// <summary>
@@ -150,7 +177,7 @@ namespace Zensatec.Download.MonoTorrent
         /// </summary>
         public async Task StopEngine()
         {
-            await m_engine.StopAll();
+            await m_engine.StopAll().ConfigureAwait(false);
             var dictionary = new BEncodedDictionary();
             lock (this)
             {

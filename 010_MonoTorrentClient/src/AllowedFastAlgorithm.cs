@@ -30,8 +30,9 @@ namespace MonoTorrent.Client
             infoHash.Span.CopyTo (span.Slice (4));
             int resultCount = 0;
             while (true) {
-                if (!hasher.TryComputeHash (span, span, out var written))
-                    throw new InvalidOperationException ();
+                var digest = hasher.ComputeHash (span.ToArray ());
+                digest.CopyTo (span);
+                var written = digest.Length;
                 // The digest overwrites the buffer, so later rounds hash only the previous 20-byte
                 // digest.
                 span = span.Slice (0, written);

@@ -69,7 +69,10 @@ namespace MonoTorrent.Client
                 // replace.
                 lock (Gate)
                     Retry (() => {
-                        File.Move (temporary, fullPath, true);
+                        if (File.Exists (fullPath))
+                            File.Replace (temporary, fullPath, null);
+                        else
+                            File.Move (temporary, fullPath);
                         return true;
                     });
             } catch {

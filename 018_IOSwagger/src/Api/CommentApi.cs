@@ -1,0 +1,32 @@
+using System.Threading.Tasks;
+using IO.Swagger.Client;
+using Zensatec.Entity.Model;
+
+namespace IO.Swagger.Api
+{
+    public interface ICommentApi
+    {
+        Task<CommentResponseV2> CommentGetAsyncAsync(long episodeId, long? from);
+        Task<CommentResponseV2> CommentGetExtCommentAsyncAsync(string url);
+        Task<SendCommentResponseV2> CommentSendCommentAsyncAsync(long episodeId, SendCommentRequest body);
+    }
+
+    public class CommentApi : ICommentApi
+    {
+        private readonly ApiClient apiClient;
+
+        public CommentApi(Configuration configuration = null)
+        {
+            apiClient = new ApiClient("Comment", configuration);
+        }
+
+        public Task<CommentResponseV2> CommentGetAsyncAsync(long episodeId, long? from) =>
+            apiClient.CallAsync<CommentResponseV2>(new { episodeId, from });
+
+        public Task<CommentResponseV2> CommentGetExtCommentAsyncAsync(string url) =>
+            apiClient.CallAsync<CommentResponseV2>(new { url });
+
+        public Task<SendCommentResponseV2> CommentSendCommentAsyncAsync(long episodeId, SendCommentRequest body) =>
+            apiClient.CallAsync<SendCommentResponseV2>(new { episodeId }, body);
+    }
+}

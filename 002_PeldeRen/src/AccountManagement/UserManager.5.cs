@@ -68,10 +68,10 @@ namespace AccountManagement
             await WaitForStableLoginStatus();
             try
             {
-                UserPlayHistoryResponse resp = await this.authApi.UserGetPlayHistoryAsync(fromDate, toDate).ConfigureAwait(continueOnCapturedContext: true);
+                UserPlayHistoryResponse resp = await this.playHistoryApi.PlayHistoryGetUserPlayHistoryAsync(fromDate, toDate).ConfigureAwait(continueOnCapturedContext: true);
                 if (resp.success)
                 {
-                    return resp.animes;
+                    return new List<UserPlayHistoryAnime>(resp.playHistoryAnimes);
                 }
                 throw new Exception(resp.errorMessage);
             }

@@ -33,7 +33,7 @@ namespace AccountManagement
             await WaitForStableLoginStatus();
             if (Status.LoginStatus == LoginStatus.Logged)
             {
-                var result = await apiInstance.BangumiGetQueueDetailsAsync();
+                var result = await bangumiApi.BangumiGetQueueDetailsAsync();
                 if (!result.success)
                 {
                     return null;
@@ -50,7 +50,7 @@ namespace AccountManagement
             await WaitForStableLoginStatus();
             // Unlike the detail call, this runs whatever the sign-in status and passes the
             // response back unchecked, including one with success false.
-            var result = await apiInstance.BangumiGetQueueIntroAsync();
+            var result = await bangumiApi.BangumiGetQueueIntroAsync();
             return result;
 
         }

@@ -18,12 +18,12 @@ namespace AccountManagement
     internal partial class UserManager : GeneralInjected, IUserManager
     {
         public LoginResult Status { get; private set; }
-        private readonly object authenticationClient;
-        private readonly object authApi;
-        private readonly object homepageApi;
-        private readonly object bangumiApi;
-        private readonly object playHistoryApi;
-        private readonly object favoriteApi;
+        private readonly PeldeRen.ClientLibrary.Service.IUserService authenticationClient;
+        private readonly AuthApi authApi;
+        private readonly HomepageApi homepageApi;
+        private readonly BangumiApi bangumiApi;
+        private readonly PlayHistoryApi playHistoryApi;
+        private readonly IFavoriteApi favoriteApi;
         private object cachedUserToken;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -35,15 +35,15 @@ namespace AccountManagement
 
             authenticationClient = GetUserService();
 
-            authApi = new AuthApi(Configuration.Default);
+            authApi = new AuthApi(IO.Swagger.Client.Configuration.Default);
 
-            homepageApi = new HomepageApi(Configuration.Default);
+            homepageApi = new HomepageApi(IO.Swagger.Client.Configuration.Default);
 
-            bangumiApi = new BangumiApi(Configuration.Default);
+            bangumiApi = new BangumiApi(IO.Swagger.Client.Configuration.Default);
 
-            playHistoryApi = new PlayHistoryApi(Configuration.Default);
+            playHistoryApi = new PlayHistoryApi(IO.Swagger.Client.Configuration.Default);
 
-            favoriteApi = new FavoriteApi(Configuration.Default);
+            favoriteApi = new FavoriteApi(IO.Swagger.Client.Configuration.Default);
 
             // The cached token starts empty and is never null.
             cachedUserToken = "";
@@ -115,7 +115,7 @@ namespace AccountManagement
             // The token is also written to the shared default configuration, which every API
             // client built in the constructor was given. Later calls from all of them carry this
             // token.
-            SetConfigurationJwtToken(Configuration.Default, GetResponseToken(response));
+            SetConfigurationJwtToken(IO.Swagger.Client.Configuration.Default, GetResponseToken(response));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -17,7 +17,7 @@ namespace AutoDownload
 
         }
 
-        public async Task DeleteRule(string ruleId) => await syncApi.SyncDeleteRuleAsync(ruleId);
+        public async Task DeleteRule(string ruleId) => await syncApi.SyncDeleteAutoDownloadRuleAsync(ruleId);
 
         private async Task<Dictionary<AutoDownloadRule, List<ResourceInfo>>> ParseAllRules()
         {

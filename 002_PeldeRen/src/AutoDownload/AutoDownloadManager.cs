@@ -14,7 +14,7 @@ namespace AutoDownload
 {
     internal partial class AutoDownloadManager : Torlatro.Injection.GeneralInjected, IAutoDownloadManager
     {
-        private readonly object syncApi;
+        private readonly IO.Swagger.Api.SyncApi syncApi = new IO.Swagger.Api.SyncApi(IO.Swagger.Client.Configuration.Default);
 
         [Torlatro.Injection.Inject]
         public IUserManager UserManager { get; set; }

@@ -40,7 +40,7 @@ namespace DanmakuComments
         public CommentManager()
         {
             commentService = ServiceFactory.CommentService;
-            commentApi = new CommentApi(Configuration.Default);
+            commentApi = new CommentApi(IO.Swagger.Client.Configuration.Default);
         }
 
         public async Task SendComment(DmItem dmItem)

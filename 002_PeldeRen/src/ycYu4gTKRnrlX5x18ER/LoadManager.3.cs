@@ -25,7 +25,6 @@ using Zensatec.Entity.ServiceEntity;
 using Zensatec.ActivateApi;
 using Zensatec.Player;
 using Zensatec.Provider;
-using AcplayClientLibrary;
 using Zensatec.Download.Utilities;
 using System.Text;
 using Torlatro.DmEngine;

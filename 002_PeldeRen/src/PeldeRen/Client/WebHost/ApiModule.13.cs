@@ -6,7 +6,6 @@ using System.IO;
 using PeldeRen.Client.Model;
 using PeldeRen.Client.Configuration;
 using Microsoft.Win32;
-using AcplayClientLibrary;
 using FirstFloor.ModernUI.Presentation;
 using Nancy;
 using Nancy.Extensions;

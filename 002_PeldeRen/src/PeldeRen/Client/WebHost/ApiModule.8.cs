@@ -19,8 +19,6 @@ using Torlatro.Remote;
 using Torlatro.Remote.Message;
 using System.Windows;
 using SuperSocket.SocketBase;
-using AcplayClientLibrary;
-using AcplayClientLibrary.Messages.TorlatroReceivable;
 using Zensatec.Utils.Net;
 using Torlatro.EventService.Utils;
 using System.Net.Http.Headers;

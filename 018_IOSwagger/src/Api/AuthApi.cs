@@ -4,34 +4,31 @@ using Zensatec.Entity.Model;
 
 namespace IO.Swagger.Api
 {
-    public class AuthApi
+    public class AuthApi : ApiClient
     {
-        private readonly ApiClient apiClient;
-
-        public AuthApi(Configuration configuration = null)
+        public AuthApi(Configuration configuration = null) : base(configuration)
         {
-            apiClient = new ApiClient("Auth", configuration);
         }
 
         public Task<LoginResponse> AuthLoginAsync(LoginRequest body) =>
-            apiClient.CallAsync<LoginResponse>(body: body);
+            CallAsync<LoginResponse>(body: body);
 
         public Task<LoginResponse> AuthRenewTokenAsync() =>
-            apiClient.CallAsync<LoginResponse>();
+            CallAsync<LoginResponse>();
 
         public Task<LoginResponse> AuthRegisterMainUserAsync(RegisterRequestV2 body) =>
-            apiClient.CallAsync<LoginResponse>(body: body);
+            CallAsync<LoginResponse>(body: body);
 
         public Task<ResetPasswordResponseV2> AuthResetPasswordAsync(ResetPasswordRequestV2 body) =>
-            apiClient.CallAsync<ResetPasswordResponseV2>(body: body);
+            CallAsync<ResetPasswordResponseV2>(body: body);
 
         public Task<FindMyIdResponse> AuthFindMyIdAsync(FindMyIdRequestV2 body) =>
-            apiClient.CallAsync<FindMyIdResponse>(body: body);
+            CallAsync<FindMyIdResponse>(body: body);
 
         public Task<UserUpdateProfileResponseV2> AuthUpdateProfileAsync(UserUpdateProfileRequest body) =>
-            apiClient.CallAsync<UserUpdateProfileResponseV2>(body: body);
+            CallAsync<UserUpdateProfileResponseV2>(body: body);
 
         public Task<UserUpdateProfileResponseV2> AuthUpdatePasswordAsync(UserUpdatePasswordRequest body) =>
-            apiClient.CallAsync<UserUpdateProfileResponseV2>(body: body);
+            CallAsync<UserUpdateProfileResponseV2>(body: body);
     }
 }

@@ -4,28 +4,25 @@ using Zensatec.Entity.Model;
 
 namespace IO.Swagger.Api
 {
-    public class BangumiApi
+    public class BangumiApi : ApiClient
     {
-        private readonly ApiClient apiClient;
-
-        public BangumiApi(Configuration configuration = null)
+        public BangumiApi(Configuration configuration = null) : base(configuration)
         {
-            apiClient = new ApiClient("Bangumi", configuration);
         }
 
         public Task<BangumiDetailsResponse> BangumiGetBangumiDetailsAsync(int animeId) =>
-            apiClient.CallAsync<BangumiDetailsResponse>(new { animeId });
+            CallAsync<BangumiDetailsResponse>(new { animeId });
 
         public Task<BangumiListResponse> BangumiGetSeasonBangumiOfAnimeAsync(int year, int month, bool? isUwp) =>
-            apiClient.CallAsync<BangumiListResponse>(new { year, month, isUwp });
+            CallAsync<BangumiListResponse>(new { year, month, isUwp });
 
         public Task<BangumiListResponse> BangumiGetShinBangumiAsync(bool? isUwp) =>
-            apiClient.CallAsync<BangumiListResponse>(new { isUwp });
+            CallAsync<BangumiListResponse>(new { isUwp });
 
         public Task<BangumiQueueIntroResponseV2> BangumiGetQueueIntroAsync() =>
-            apiClient.CallAsync<BangumiQueueIntroResponseV2>();
+            CallAsync<BangumiQueueIntroResponseV2>();
 
         public Task<BangumiQueueDetailsResponseV2> BangumiGetQueueDetailsAsync() =>
-            apiClient.CallAsync<BangumiQueueDetailsResponseV2>();
+            CallAsync<BangumiQueueDetailsResponseV2>();
     }
 }

@@ -11,22 +11,19 @@ namespace IO.Swagger.Api
         Task<SendCommentResponseV2> CommentSendCommentAsyncAsync(long episodeId, SendCommentRequest body);
     }
 
-    public class CommentApi : ICommentApi
+    public class CommentApi : ApiClient, ICommentApi
     {
-        private readonly ApiClient apiClient;
-
-        public CommentApi(Configuration configuration = null)
+        public CommentApi(Configuration configuration = null) : base(configuration)
         {
-            apiClient = new ApiClient("Comment", configuration);
         }
 
         public Task<CommentResponseV2> CommentGetAsyncAsync(long episodeId, long? from) =>
-            apiClient.CallAsync<CommentResponseV2>(new { episodeId, from });
+            CallAsync<CommentResponseV2>(new { episodeId, from });
 
         public Task<CommentResponseV2> CommentGetExtCommentAsyncAsync(string url) =>
-            apiClient.CallAsync<CommentResponseV2>(new { url });
+            CallAsync<CommentResponseV2>(new { url });
 
         public Task<SendCommentResponseV2> CommentSendCommentAsyncAsync(long episodeId, SendCommentRequest body) =>
-            apiClient.CallAsync<SendCommentResponseV2>(new { episodeId }, body);
+            CallAsync<SendCommentResponseV2>(new { episodeId }, body);
     }
 }

@@ -12,25 +12,22 @@ namespace IO.Swagger.Api
         Task<UserDeleteFavoriteResponse> FavoriteFavoriteUnAddAsync(int animeId);
     }
 
-    public class FavoriteApi : IFavoriteApi
+    public class FavoriteApi : ApiClient, IFavoriteApi
     {
-        private readonly ApiClient apiClient;
-
-        public FavoriteApi(Configuration configuration = null)
+        public FavoriteApi(Configuration configuration = null) : base(configuration)
         {
-            apiClient = new ApiClient("Favorite", configuration);
         }
 
         public Task<UserFavoriteResponse> FavoriteGetUserFavoriteAsync(bool? onlyOnAir) =>
-            apiClient.CallAsync<UserFavoriteResponse>(new { onlyOnAir });
+            CallAsync<UserFavoriteResponse>(new { onlyOnAir });
 
         public Task<UserAddFavoriteResponse> FavoriteAddFavoriteAsync(UserAddFavoriteRequest body) =>
-            apiClient.CallAsync<UserAddFavoriteResponse>(body: body);
+            CallAsync<UserAddFavoriteResponse>(body: body);
 
         public Task<UserDeleteFavoriteResponse> FavoriteDeleteFavoriteAsync(int animeId) =>
-            apiClient.CallAsync<UserDeleteFavoriteResponse>(new { animeId });
+            CallAsync<UserDeleteFavoriteResponse>(new { animeId });
 
         public Task<UserDeleteFavoriteResponse> FavoriteFavoriteUnAddAsync(int animeId) =>
-            apiClient.CallAsync<UserDeleteFavoriteResponse>(new { animeId });
+            CallAsync<UserDeleteFavoriteResponse>(new { animeId });
     }
 }

@@ -4,16 +4,13 @@ using Zensatec.Entity.Model;
 
 namespace IO.Swagger.Api
 {
-    public class HomepageApi
+    public class HomepageApi : ApiClient
     {
-        private readonly ApiClient apiClient;
-
-        public HomepageApi(Configuration configuration = null)
+        public HomepageApi(Configuration configuration = null) : base(configuration)
         {
-            apiClient = new ApiClient("Homepage", configuration);
         }
 
         public Task<HomepageResponseV2> HomepageGetHomepageAsync(bool? isUwp) =>
-            apiClient.CallAsync<HomepageResponseV2>(new { isUwp });
+            CallAsync<HomepageResponseV2>(new { isUwp });
     }
 }

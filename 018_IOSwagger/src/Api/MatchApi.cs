@@ -10,19 +10,16 @@ namespace IO.Swagger.Api
         Task<UserAddMatchResponse> MatchAddMatchAsync(long episodeId, UserAddMatchRequest body);
     }
 
-    public class MatchApi : IMatchApi
+    public class MatchApi : ApiClient, IMatchApi
     {
-        private readonly ApiClient apiClient;
-
-        public MatchApi(Configuration configuration = null)
+        public MatchApi(Configuration configuration = null) : base(configuration)
         {
-            apiClient = new ApiClient("Match", configuration);
         }
 
         public Task<MatchResponseV2> MatchMatchAsyncAsync(MatchRequest body) =>
-            apiClient.CallAsync<MatchResponseV2>(body: body);
+            CallAsync<MatchResponseV2>(body: body);
 
         public Task<UserAddMatchResponse> MatchAddMatchAsync(long episodeId, UserAddMatchRequest body) =>
-            apiClient.CallAsync<UserAddMatchResponse>(new { episodeId }, body);
+            CallAsync<UserAddMatchResponse>(new { episodeId }, body);
     }
 }

@@ -5,19 +5,16 @@ using Zensatec.Entity.Model;
 
 namespace IO.Swagger.Api
 {
-    public class PlayHistoryApi
+    public class PlayHistoryApi : ApiClient
     {
-        private readonly ApiClient apiClient;
-
-        public PlayHistoryApi(Configuration configuration = null)
+        public PlayHistoryApi(Configuration configuration = null) : base(configuration)
         {
-            apiClient = new ApiClient("PlayHistory", configuration);
         }
 
         public Task<UserPlayHistoryResponse> PlayHistoryGetUserPlayHistoryAsync(DateTime? from, DateTime? to) =>
-            apiClient.CallAsync<UserPlayHistoryResponse>(new { from, to });
+            CallAsync<UserPlayHistoryResponse>(new { from, to });
 
         public Task<UserAddPlayHistoryResponse> PlayHistoryAddPlayHistoryAsync(UserAddPlayHistoryRequest body) =>
-            apiClient.CallAsync<UserAddPlayHistoryResponse>(body: body);
+            CallAsync<UserAddPlayHistoryResponse>(body: body);
     }
 }

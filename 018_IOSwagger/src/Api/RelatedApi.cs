@@ -11,22 +11,19 @@ namespace IO.Swagger.Api
         Task<UserDeleteRelatedResponse> RelatedDeleteRelatedAsync(long episodeId, string url);
     }
 
-    public class RelatedApi : IRelatedApi
+    public class RelatedApi : ApiClient, IRelatedApi
     {
-        private readonly ApiClient apiClient;
-
-        public RelatedApi(Configuration configuration = null)
+        public RelatedApi(Configuration configuration = null) : base(configuration)
         {
-            apiClient = new ApiClient("Related", configuration);
         }
 
         public Task<RelatedResponseV2> RelatedGetRealtedAsyncAsync(long episodeId) =>
-            apiClient.CallAsync<RelatedResponseV2>(new { episodeId });
+            CallAsync<RelatedResponseV2>(new { episodeId });
 
         public Task<UserAddRelatedResponse> RelatedAddRelatedAsync(long episodeId, UserAddRelatedRequest body) =>
-            apiClient.CallAsync<UserAddRelatedResponse>(new { episodeId }, body);
+            CallAsync<UserAddRelatedResponse>(new { episodeId }, body);
 
         public Task<UserDeleteRelatedResponse> RelatedDeleteRelatedAsync(long episodeId, string url) =>
-            apiClient.CallAsync<UserDeleteRelatedResponse>(new { episodeId, url });
+            CallAsync<UserDeleteRelatedResponse>(new { episodeId, url });
     }
 }

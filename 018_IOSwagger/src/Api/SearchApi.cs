@@ -12,25 +12,22 @@ namespace IO.Swagger.Api
         Task<SearchBangumiResponse> SearchSearchAdvancedAsync(string keyword, int? type, string tags, int? year, int? month, int? minRate, int? maxRate, bool? restricted, int? sort);
     }
 
-    public class SearchApi : ISearchApi
+    public class SearchApi : ApiClient, ISearchApi
     {
-        private readonly ApiClient apiClient;
-
-        public SearchApi(Configuration configuration = null)
+        public SearchApi(Configuration configuration = null) : base(configuration)
         {
-            apiClient = new ApiClient("Search", configuration);
         }
 
         public Task<SearchEpisodesResponse> SearchSearchEpisodesAsyncAsync(string anime, string episode) =>
-            apiClient.CallAsync<SearchEpisodesResponse>(new { anime, episode });
+            CallAsync<SearchEpisodesResponse>(new { anime, episode });
 
         public Task<SearchAnimeResponse> SearchSearchAnimeAsyncAsync(string keyword, int? type) =>
-            apiClient.CallAsync<SearchAnimeResponse>(new { keyword, type });
+            CallAsync<SearchAnimeResponse>(new { keyword, type });
 
         public Task<SearchAdvancedConfigResponse> SearchGetSearchAdvConfigAsync() =>
-            apiClient.CallAsync<SearchAdvancedConfigResponse>();
+            CallAsync<SearchAdvancedConfigResponse>();
 
         public Task<SearchBangumiResponse> SearchSearchAdvancedAsync(string keyword, int? type, string tags, int? year, int? month, int? minRate, int? maxRate, bool? restricted, int? sort) =>
-            apiClient.CallAsync<SearchBangumiResponse>(new { keyword, type, tags, year, month, minRate, maxRate, restricted, sort });
+            CallAsync<SearchBangumiResponse>(new { keyword, type, tags, year, month, minRate, maxRate, restricted, sort });
     }
 }

@@ -5,25 +5,22 @@ using Zensatec.Entity.Model;
 
 namespace IO.Swagger.Api
 {
-    public class SyncApi
+    public class SyncApi : ApiClient
     {
-        private readonly ApiClient apiClient;
-
-        public SyncApi(Configuration configuration = null)
+        public SyncApi(Configuration configuration = null) : base(configuration)
         {
-            apiClient = new ApiClient("Sync", configuration);
         }
 
         public Task<AutoDownloadRuleListResponse> SyncSyncAutoDownloadRulesAsync(AutoDownloadRuleSyncRequest body) =>
-            apiClient.CallAsync<AutoDownloadRuleListResponse>(body: body);
+            CallAsync<AutoDownloadRuleListResponse>(body: body);
 
         public Task<AutoDownloadRuleResponse> SyncUpdateAutoDownloadRuleAsync(string id, AutoDownloadRule body) =>
-            apiClient.CallAsync<AutoDownloadRuleResponse>(new { id }, body);
+            CallAsync<AutoDownloadRuleResponse>(new { id }, body);
 
         public Task<ResponseBase> SyncDeleteAutoDownloadRuleAsync(string id) =>
-            apiClient.CallAsync<ResponseBase>(new { id });
+            CallAsync<ResponseBase>(new { id });
 
         public Task<List<Zensatec.Entity.ServiceEntity.ResourceInfo>> SyncGetLatestRecordsAsync(string keyword, int page, int? subgroupId, int? typeId) =>
-            apiClient.CallAsync<List<Zensatec.Entity.ServiceEntity.ResourceInfo>>(new { keyword, page, subgroupId, typeId });
+            CallAsync<List<Zensatec.Entity.ServiceEntity.ResourceInfo>>(new { keyword, page, subgroupId, typeId });
     }
 }

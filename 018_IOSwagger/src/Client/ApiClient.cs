@@ -12,13 +12,14 @@ using Newtonsoft.Json;
 namespace IO.Swagger.Client
 {
     /// <summary>
-    /// Sends the calls of one API. Every call follows one rule: the address is
-    /// {BasePath}/{api}/{operation}, the operation being the calling method's name without the API
-    /// prefix and the "Async" suffix; the scalar arguments go in the query by name (nulls left
-    /// out); a body model is posted as JSON, a call without one is a GET. A successful reply is
-    /// read into the return model; a failed status throws <see cref="ApiException"/>.
+    /// Base of the API classes: sends their calls by one rule. The address is
+    /// {BasePath}/{api}/{operation}: the api is the class name without "Api", the operation the
+    /// calling method's name without the api prefix and the "Async" suffix. The scalar arguments
+    /// go in the query by name (nulls left out); a body model is posted as JSON, a call without
+    /// one is a GET. A successful reply is read into the return model; a failed status throws
+    /// <see cref="ApiException"/>.
     /// </summary>
-    public class ApiClient
+    public abstract class ApiClient
     {
         private static readonly object ClientLock = new object();
         private static HttpClient httpClient;
@@ -28,13 +29,13 @@ namespace IO.Swagger.Client
 
         public Configuration Configuration { get; }
 
-        public ApiClient(string api, Configuration configuration = null)
+        protected ApiClient(Configuration configuration)
         {
-            this.api = api;
+            api = GetType().Name.Substring(0, GetType().Name.Length - "Api".Length);
             Configuration = configuration ?? Configuration.Default;
         }
 
-        public async Task<T> CallAsync<T>(object query = null, object body = null, [CallerMemberName] string method = null)
+        protected async Task<T> CallAsync<T>(object query = null, object body = null, [CallerMemberName] string method = null)
         {
             var operation = method.Substring(api.Length, method.Length - api.Length - "Async".Length);
             var url = Configuration.BasePath?.TrimEnd('/') + "/" + api + "/" + operation + BuildQuery(query);

@@ -22,11 +22,12 @@ namespace FirstFloor.ModernUI.Windows.Controls
             CommandBindings.Add(new CommandBinding(NavigationCommands.GoToPage, (s, e) =>
             {
                 var link = (Link)e.Parameter;
-                if (link.Command != null)
-                    link.Command.Execute(null);
+                var frame = link.Command == null ? FindFrame() : null;
+                if (frame != null)
+                    frame.Source = link.Source;
                 else
-                    FindFrame().Source = link.Source;
-            }, (s, e) => e.CanExecute = e.Parameter is Link link && (link.Command?.CanExecute(null) ?? (link.Source != null && FindFrame() != null))));
+                    link.Command?.Execute(null);
+            }, (s, e) => e.CanExecute = e.Parameter is Link link && (link.Command?.CanExecute(null) ?? link.Source != null)));
         }
 
         public LinkCollection TitleLinks

@@ -176,7 +176,7 @@ namespace BahamutDanmaku
                                 Message = d.text,
                                 Color = r * 256 * 256 + g * 256 + b,
                                 UserID = "Gamer:" + d.userid,
-                                Mode = TextMode.Right,
+                                Mode = TextMode.Normal,
                                 Size = d.size
                             });
                         } while (false);

@@ -26,7 +26,7 @@ namespace CommentClient
             // match.Token into the URL.
             if (int.TryParse(match.EpisodeId, out int id))
             {
-                var sendCorrplayUrl = UrlExtensions2.BuildUrl(Settings.GetSetting("SendCommentUrl")).Replace("{id}", id.ToString());
+                var sendCorrplayUrl = UrlExtensions2.ToServiceUrl(Settings.GetSetting("SendCommentUrl")).Replace("{id}", id.ToString());
                 var dmBody = new SendCommentItem()
                 {
                     Color = dmItem.Color,
@@ -47,7 +47,7 @@ namespace CommentClient
             }
             else
             {
-                var sendGenericUrl = UrlExtensions2.BuildUrl(Settings.GetSetting("SendCommentUrl2")).Replace("{id}", match.EpisodeId).Replace("{token}", match.Token);
+                var sendGenericUrl = UrlExtensions2.ToServiceUrl(Settings.GetSetting("SendCommentUrl2")).Replace("{id}", match.EpisodeId).Replace("{token}", match.Token);
                 
                 var dmBody = new SendCommentItem()
                 {
@@ -77,9 +77,9 @@ namespace CommentClient
         {
             switch (mode)
             {
-                case TextMode.ModeBottom:
+                case TextMode.Bottom:
                     return 4;
-                case TextMode.ModeTop:
+                case TextMode.Top:
                     return 5;
                 default:
                     return 1;
@@ -103,16 +103,16 @@ namespace CommentClient
             // Corrplay yet posts generically.
             if (long.TryParse(episodeId, out long id))
             {
-                url = UrlExtensions2.BuildUrl(Settings.GetSetting("GetCorrplayDanmakuUrl")).Replace("{id}", episodeId).Replace("{timestamp}", from.ToString());
+                url = UrlExtensions2.ToServiceUrl(Settings.GetSetting("GetCorrplayDanmakuUrl")).Replace("{id}", episodeId).Replace("{timestamp}", from.ToString());
             }
             else
             {
-                url = UrlExtensions2.BuildUrl(Settings.GetSetting("GetGenericDanmakuUrl")).Replace("{id}", episodeId).Replace("{timestamp}", from.ToString());
+                url = UrlExtensions2.ToServiceUrl(Settings.GetSetting("GetGenericDanmakuUrl")).Replace("{id}", episodeId).Replace("{timestamp}", from.ToString());
             }
 
             var client = HttpClientFactory.Default.GetHttpClient();
 
-            var json = await client.GetStringAsync(url, customHeaders: new Dictionary<string, string>()
+            var json = await client.GetStringAsync(url, headers: new Dictionary<string, string>()
             {
                 {"Accept", "application/json, text/javascript, */*; q=0.01"},
                 {"Content-Type", "application/json"}
@@ -138,11 +138,11 @@ namespace CommentClient
                 switch (mode)
                 {
                     case 4:
-                        return TextMode.ModeBottom;
+                        return TextMode.Bottom;
                     case 5:
-                        return TextMode.ModeTop;
+                        return TextMode.Top;
                     default:
-                        return TextMode.ModeUp;
+                        return TextMode.Normal;
                 }
 
             }

@@ -20,7 +20,7 @@ namespace DanmakuProvider
         private readonly Regex urlRegex;
         public FiveDmCommentProvider()
         {
-            urlRegex = new Regex(@"5dm\.tv/video/(\d+)", RegexOptions.IgnoreCase);
+            urlRegex = new Regex(@"5dm\.tv/video/(?<id>\d+)", RegexOptions.IgnoreCase);
         }
         
 
@@ -114,7 +114,7 @@ namespace DanmakuProvider
             var match = Regex.Match(html, @"cid=(\d+)", RegexOptions.IgnoreCase);
 
             // 根据弹幕精灵cid下载弹幕
-            var dmXmlUrl = $"http://api.5dm.tv//api/dm.asp?aid=1&cid={match.Value}-0-0&time=72000";
+            var dmXmlUrl = $"http://api.5dm.tv//api/dm.asp?aid=1&cid={match.Groups[1].Value}-0-0&time=72000";
             var xmlstring = await c.GetStringAsync(dmXmlUrl);
             return await ParseInputString(xmlstring);
         }

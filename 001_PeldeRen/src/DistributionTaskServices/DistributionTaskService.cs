@@ -15,7 +15,7 @@ namespace DistributionTaskServices
 		public async Task<DistributionTaskRequest> GetTaskRequest()
 		{
 			EpTaskRequest request;
-			string apiUrl = UrlExtensions2.cukt5K8P3(PeldeRen.ClientLibrary.Properties.Settings.GetSetting("DistributionTaskApi"));
+			string apiUrl = UrlExtensions2.ToServiceUrl(PeldeRen.ClientLibrary.Properties.Settings.GetSetting("DistributionTaskApi"));
 			HttpResponseMessage response = await PeldeRen.ClientLibrary.Tool.HttpClientExtensions.GetAsync(HttpClientFactory.Default.GetHttpClient(), apiUrl, new Dictionary<string, string>
 			{
 				{
@@ -50,7 +50,7 @@ namespace DistributionTaskServices
 				}
 				else
 				{
-					string apiUrl = UrlExtensions2.cukt5K8P3(PeldeRen.ClientLibrary.Properties.Settings.GetSetting("DistributionReportApi")).Replace("{aid}", epRequest.AID.ToString(CultureInfo.InvariantCulture));
+					string apiUrl = UrlExtensions2.ToServiceUrl(PeldeRen.ClientLibrary.Properties.Settings.GetSetting("DistributionReportApi")).Replace("{aid}", epRequest.AID.ToString(CultureInfo.InvariantCulture));
 					result = (await httpClient.PutAsync(apiUrl, new StringContent(body, System.Text.Encoding.UTF8))).IsSuccessStatusCode;
 				}
 			}

@@ -16,7 +16,7 @@ namespace FilterServices
 		public async Task<List<FilterItem>> GetFilterItems()
 		{
 			List<FilterItem> items;
-			string apiUrl = UrlExtensions2.cukt5K8P3(PeldeRen.ClientLibrary.Properties.Settings.GetSetting("FilterDefinationApi"));
+			string apiUrl = UrlExtensions2.ToServiceUrl(PeldeRen.ClientLibrary.Properties.Settings.GetSetting("FilterDefinationApi"));
 			Stream stream = await HttpClientFactory.Default.GetHttpClient().GetStreamAsync(apiUrl);
 			XmlSerializer xmlSerializer = new XmlSerializer(typeof(FilterDefination));
 			items = new List<FilterItem>();

@@ -102,7 +102,7 @@ namespace IqiyiProvider
             // is an empty string.
             i.videoUrl = Regex.Match(p, "(?<=tvId=)\\d+", RegexOptions.IgnoreCase).Value;
             i.tvInfo = JsonConvert.DeserializeObject<IqiyiTvInfo>((await i.httpClient.GetStringAsync("https://pcw-api.iqiyi.com/video/video/baseinfo/" + i.videoUrl)) ?? "");
-            int plg = i.tvInfo.TvData.plg;
+            int plg = i.tvInfo.TvData.PlayLength;
             // One page per 300 units of plg, plus one: plg 0 gives 1 page, plg 299 gives 1, plg
             // 300 gives 2, plg 1250 gives 5.
             int num = plg / 300 + 1;

@@ -125,18 +125,18 @@ namespace OmoFunDanmaku
                 {
                     var it = new Torlatro.DmEngine.DmItem() { Time = float.Parse(i[0], CultureInfo.InvariantCulture), Message = i[4].Trim(), UserID = "[O]" + (string.IsNullOrWhiteSpace(i[5]) ? "未知用户" : i[5]), ID = curId++ };
                     it.Color = 0xffffff;
-                    // Field 1 picks the display mode: "1" maps to Ctl, "U" to Btm, and any other
-                    // value scrolls as Rtl.
+                    // Field 1 picks the display mode: "1" maps to Top, "U" to Bottom, and any other
+                    // value scrolls as Normal.
                     switch (i[1])
                     {
                         case "1":
-                            it.Mode = TextMode.Ctl;
+                            it.Mode = TextMode.Top;
                             break;
                         case "U":
-                            it.Mode = TextMode.Btm;
+                            it.Mode = TextMode.Bottom;
                             break;
                         default:
-                            it.Mode = TextMode.Rtl;
+                            it.Mode = TextMode.Normal;
                             break;
                     }
                     entity.Add(it);

@@ -1,4 +1,3 @@
-using Zensatec.Entity.IEntity;
 using Zensatec.Entity.ServiceEntity;
 using PeldeRen.ClientLibrary.Service;
 using System;
@@ -35,7 +34,7 @@ namespace PlayHistoryServices
 			// ToServiceUrl step here, so the setting must already hold a usable address.
 			return await (await HttpClientFactory.Default.GetHttpClient()
 					.PostJsonAsync(Settings.GetSetting("PlayHistory.GetPlayHistory"), request))
-				.Content.GetObject<PlayHistoryResponse>();
+				.Content.ReadAsAsync<PlayHistoryResponse>();
 		}
 
 		public async Task<PlayHistoryAnimeItem> GetPlayHistoryOfAnime(int animeId, int userId, int token)
@@ -45,14 +44,14 @@ namespace PlayHistoryServices
 			return await (await HttpClientFactory.Default.GetHttpClient()
 				.GetAsync(Settings.GetSetting("PlayHistory.GetPlayHistoryOfAnime").Replace("{userId}", userId.ToString())
 					.Replace("{token}", token.ToString())
-					.Replace("{animeId}", animeId.ToString()))).Content.GetObject<PlayHistoryAnimeItem>();
+					.Replace("{animeId}", animeId.ToString()))).Content.ReadAsAsync<PlayHistoryAnimeItem>();
 		}
 
 		public async Task<BangumiQueueIntroResponse> GetBangumiQueueIntro(int userId, int token)
 		{
 			return await (await HttpClientFactory.Default.GetHttpClient().GetAsync(Settings
 				.GetSetting("PlayHistory.Acplay.BangumiQueue.Intro").Replace("{userId}", userId.ToString())
-				.Replace("{token}", token.ToString()))).Content.GetObject<BangumiQueueIntroResponse>();
+				.Replace("{token}", token.ToString()))).Content.ReadAsAsync<BangumiQueueIntroResponse>();
 		}
 
 		public async Task<BangumiQueueDetailsResponse> GetBangumiQueueDetails(int userId, int token)
@@ -60,7 +59,7 @@ namespace PlayHistoryServices
 			return await (await HttpClientFactory.Default.GetHttpClient().GetAsync(Settings
 					.GetSetting("PlayHistory.Acplay.BangumiQueue.Details").Replace("{userId}", userId.ToString())
 					.Replace("{token}", token.ToString())))
-				.Content.GetObject<BangumiQueueDetailsResponse>();
+				.Content.ReadAsAsync<BangumiQueueDetailsResponse>();
 		}
 		/// <summary>
 		/// Sends zero for both the user and the token.
@@ -79,7 +78,7 @@ namespace PlayHistoryServices
 						Token = token,
 						OnlyOnAir = onlyOnAir
 					}))
-				.Content.GetObject<UserFavoriteListResponse>();
+				.Content.ReadAsAsync<UserFavoriteListResponse>();
 		}
 
 		public async Task<bool> AddFavorite(AddFavoriteRequest request)

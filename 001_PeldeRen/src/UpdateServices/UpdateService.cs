@@ -19,7 +19,7 @@ namespace UpdateServices
         internal static UpdateService Instance;
 
 
-        public async Task<ProductUpdateResult> CheckProductUpdate(UpdateChannel channel = UpdateChannel.Release)
+        public async Task<ProductUpdateResult> CheckProductUpdate(UpdateChannel channel = UpdateChannel.Stable)
         {
             ProductUpdateResult result = null;
             try
@@ -34,14 +34,14 @@ namespace UpdateServices
         private async Task<ProductUpdateResult> GetProductUpdateResult(UpdateChannel channel)
         {
             string url;
-            if (channel == UpdateChannel.Release)
+            if (channel == UpdateChannel.Stable)
             {
-                url = UrlExtensions2.ToServerUrl(Settings.GetSetting(ServerAddress.P_CHECK_PRODUCT_UPDATE));
+                url = UrlExtensions2.ToServiceUrl(Settings.GetSetting(ServerAddress.P_CHECK_PRODUCT_UPDATE));
             }
             else
             {
 
-                url = UrlExtensions2.ToServerUrl(Settings.GetSetting(ServerAddress.P_CHECK_PRODUCT_UPDATE_BETA));
+                url = UrlExtensions2.ToServiceUrl(Settings.GetSetting(ServerAddress.P_CHECK_PRODUCT_UPDATE_BETA));
             }
             string getJson = await HttpClientFactory.Default.GetHttpClient()
                 .GetStringAsync(url);
@@ -59,7 +59,7 @@ namespace UpdateServices
             };
             try
             {
-                string json = await httpClient.GetStringAsync(UrlExtensions2.ToServerUrl(Settings.GetSetting(ServerAddress.P_CHECK_PROVIDER_UPDATE)));
+                string json = await httpClient.GetStringAsync(UrlExtensions2.ToServiceUrl(Settings.GetSetting(ServerAddress.P_CHECK_PROVIDER_UPDATE)));
                 result = new XmlConverter<CheckProviderUpdateResult>().DeserializeFromString(json);
             }
             catch
@@ -120,7 +120,7 @@ namespace UpdateServices
             HttpClient httpClient = HttpClientFactory.Default.GetHttpClient();
             try
             {
-                string json = await httpClient.GetStringAsync(UrlExtensions2.ToServerUrl(Settings.GetSetting(ServerAddress.P_GET_ANNOUNCEMENT)));
+                string json = await httpClient.GetStringAsync(UrlExtensions2.ToServiceUrl(Settings.GetSetting(ServerAddress.P_GET_ANNOUNCEMENT)));
                 response = new XmlConverter<AnnouncementResponse>().DeserializeFromString(json);
                 response.UrlAnnouncements = response.UrlAnnouncements ?? new UrlAnnouncement[0];
             }

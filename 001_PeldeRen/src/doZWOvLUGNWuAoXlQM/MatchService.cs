@@ -21,9 +21,8 @@ namespace doZWOvLUGNWuAoXlQM
       // Fails fast with a WebException when no network interface is up, before any URL is built.
       if (!NetworkInterface.GetIsNetworkAvailable())
         throw new WebException("㞞Ⴀ嬪뛑⣙됍㝬녰剧ﬕﹷﳙ⳻⫱垠ㅡ称");
-      // The URL template comes from settings and is decoded first; placeholders are replaced with
-      // plain text.
-      string url = UrlExtensions2.cukt5K8P3(Settings.GetSetting("RelatedUrl")).Replace("[EPISODE_ID]", episodeId.ToString());
+      // The URL template comes from settings; placeholders are replaced with plain text.
+      string url = UrlExtensions2.ToServiceUrl(Settings.GetSetting("RelatedUrl")).Replace("[EPISODE_ID]", episodeId.ToString());
       HttpResponseMessage response = await Tool.HttpClientExtensions.GetAsync(Tool.HttpClientFactory.Default.GetHttpClient(), url, new Dictionary<string, string>()
       {
         {
@@ -45,7 +44,7 @@ namespace doZWOvLUGNWuAoXlQM
         return false;
       // The vote placeholder gets 1 for a downvote and 0 otherwise; the episode id is escaped
       // because it is a string, while user id and token are numbers and go in unescaped.
-      string requestUrl = UrlExtensions2.cukt5K8P3(Settings.GetSetting("PostRelated")).Replace("[VOTE]", (!downvote ? 0 : 1).ToString()).Replace("[EPISODE_ID]", Uri.EscapeDataString(episodeId)).Replace("[USER_ID]", userId.ToString()).Replace("[TOKEN]", token.ToString());
+      string requestUrl = UrlExtensions2.ToServiceUrl(Settings.GetSetting("PostRelated")).Replace("[VOTE]", (!downvote ? 0 : 1).ToString()).Replace("[EPISODE_ID]", Uri.EscapeDataString(episodeId)).Replace("[USER_ID]", userId.ToString()).Replace("[TOKEN]", token.ToString());
       HttpResponseMessage response = await HttpClientJsonExtensions.PostJsonAsync<RelatedItem>(Tool.HttpClientFactory.Default.GetHttpClient(), requestUrl, new RelatedItem()
       {
         Provider = provider,
@@ -62,7 +61,7 @@ namespace doZWOvLUGNWuAoXlQM
       // returns false without a request.
       if (chosenMatch == null || videoInfo == null || !MatchResultExtensions.IsNormalMatch(chosenMatch))
         return false;
-      HttpResponseMessage response = await HttpClientJsonExtensions.PostJsonAsync<PostMatchItem>(Tool.HttpClientFactory.Default.GetHttpClient(), UrlExtensions2.cukt5K8P3(Settings.GetSetting("UploadSubmitItem")), new PostMatchItem()
+      HttpResponseMessage response = await HttpClientJsonExtensions.PostJsonAsync<PostMatchItem>(Tool.HttpClientFactory.Default.GetHttpClient(), UrlExtensions2.ToServiceUrl(Settings.GetSetting("UploadSubmitItem")), new PostMatchItem()
       {
         EpisodeId = int.Parse(chosenMatch.EpisodeId),
         FileName = videoInfo.FileName,
@@ -75,7 +74,7 @@ namespace doZWOvLUGNWuAoXlQM
 
     public async Task<List<MatchResult>> SearchMatch(SearchType type, string animeName, string episodeName)
     {
-      string url = UrlExtensions2.cukt5K8P3(Settings.GetSetting("SearchMatchUrl")).Replace("[SEARCH_TYPE]", type.ToString()).Replace("[ANIME]", Uri.EscapeDataString(animeName)).Replace("[EPISODE]", Uri.EscapeDataString(episodeName));
+      string url = UrlExtensions2.ToServiceUrl(Settings.GetSetting("SearchMatchUrl")).Replace("[SEARCH_TYPE]", type.ToString()).Replace("[ANIME]", Uri.EscapeDataString(animeName)).Replace("[EPISODE]", Uri.EscapeDataString(episodeName));
       HttpResponseMessage response = await Tool.HttpClientExtensions.GetAsync(Tool.HttpClientFactory.Default.GetHttpClient(), url, new Dictionary<string, string>()
       {
         {
@@ -85,7 +84,7 @@ namespace doZWOvLUGNWuAoXlQM
       });
       MatchResponse matchResponse = await response.Content.ReadAsAsync<MatchResponse>();
       // A null response body would throw here before the null check on Matches is reached.
-      List<MatchResult> matches = matchResponse.Matches;
+      MatchResult[] matches = matchResponse.Matches;
       if (matches == null)
         return new List<MatchResult>();
       return matches.ToList<MatchResult>();
@@ -97,7 +96,7 @@ namespace doZWOvLUGNWuAoXlQM
       // ArgumentNullException on null; anime is not guarded the same way.
       if (episode == null)
         episode = "";
-      string url = UrlExtensions2.cukt5K8P3(Settings.GetSetting("SearchAnime")).Replace("[ANIME]", Uri.EscapeDataString(anime)).Replace("[EPISODE]", Uri.EscapeDataString(episode));
+      string url = UrlExtensions2.ToServiceUrl(Settings.GetSetting("SearchAnime")).Replace("[ANIME]", Uri.EscapeDataString(anime)).Replace("[EPISODE]", Uri.EscapeDataString(episode));
       HttpResponseMessage response = await Tool.HttpClientExtensions.GetAsync(Tool.HttpClientFactory.Default.GetHttpClient(), url, new Dictionary<string, string>()
       {
         {
@@ -111,7 +110,7 @@ namespace doZWOvLUGNWuAoXlQM
     public async Task<AnimeListResponse> SearchAnime(string anime, int userId = 0, int token = 0)
     {
       // A null anime name is sent as an empty search term rather than throwing.
-      string url = UrlExtensions2.cukt5K8P3(Settings.GetSetting("SearchAnimeOnly")).Replace("[ANIME]", Uri.EscapeDataString(anime ?? string.Empty)).Replace("[USER_ID]", userId.ToString()).Replace("[TOKEN]", token.ToString());
+      string url = UrlExtensions2.ToServiceUrl(Settings.GetSetting("SearchAnimeOnly")).Replace("[ANIME]", Uri.EscapeDataString(anime ?? string.Empty)).Replace("[USER_ID]", userId.ToString()).Replace("[TOKEN]", token.ToString());
       HttpResponseMessage response = await Tool.HttpClientExtensions.GetAsync(Tool.HttpClientFactory.Default.GetHttpClient(), url, new Dictionary<string, string>()
       {
         {

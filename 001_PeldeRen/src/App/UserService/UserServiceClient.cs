@@ -33,7 +33,7 @@ namespace App.UserService
             // Invariant culture keeps the digits plain ASCII with no group separators, whatever
             // the thread culture, because the numbers are substituted straight into the URL
             // template.
-            string targetUrl = UrlExtensions2.ExpandUrl(Settings.GetSetting("GetLoginResult"))
+            string targetUrl = UrlExtensions2.ToServiceUrl(Settings.GetSetting("GetLoginResult"))
                 .Replace("{_UserId_}", userId.ToString(System.Globalization.CultureInfo.InvariantCulture))
                 .Replace("{_Token_}", token.ToString(System.Globalization.CultureInfo.InvariantCulture));
             // The server expects this header on GET requests. GetHomepage sends the same one, so
@@ -56,7 +56,7 @@ namespace App.UserService
             {
                 return new LoginResponse { NeedLogin = true };
             }
-            string targetUrl = UrlExtensions2.ExpandUrl(Settings.GetSetting("LoginMainUser"));
+            string targetUrl = UrlExtensions2.ToServiceUrl(Settings.GetSetting("LoginMainUser"));
             // The password is sent in the AccessToken field of the request, and the user name in
             // UserId.
             var request = new AppLoginRequest { Source = "Zensatec-App", UserId = userName, AccessToken = password, Timestamp = GetTimestamp() };
@@ -79,7 +79,7 @@ namespace App.UserService
 
         public async Task<RegisterResponse> RegisterMainUser(string userName, string password, string email, string screenName)
         {
-            string targetUrl = UrlExtensions2.ExpandUrl(Settings.GetSetting("RegisterMainUser"));
+            string targetUrl = UrlExtensions2.ToServiceUrl(Settings.GetSetting("RegisterMainUser"));
             var request = new RegisterRequest
             {
                 UserName = userName,
@@ -99,7 +99,7 @@ namespace App.UserService
         /// </summary>
         public async Task<RegisterResponse> RegisterMainUserAndRelate(string userName, string password, string email, string screenName, int userId, int token)
         {
-            string targetUrl = UrlExtensions2.ExpandUrl(Settings.GetSetting("RegisterMainUserAndRelate"));
+            string targetUrl = UrlExtensions2.ToServiceUrl(Settings.GetSetting("RegisterMainUserAndRelate"));
             var request = new RegisterAndRelateRequest
             {
                 UserName = userName,
@@ -121,7 +121,7 @@ namespace App.UserService
         /// </summary>
         public async Task<RegisterResponse> RelateUserToMainUser(int userId, int token, string userName, string password)
         {
-            string targetUrl = UrlExtensions2.ExpandUrl(Settings.GetSetting("RelateUserToMainUser"));
+            string targetUrl = UrlExtensions2.ToServiceUrl(Settings.GetSetting("RelateUserToMainUser"));
             var request = new RelateMainUserRequest
             {
                 UserName = userName,
@@ -141,7 +141,7 @@ namespace App.UserService
         /// </summary>
         public async Task<UpdateUserProfileResponse> UpdateUserScreenName(int userId, int token, string screenName)
         {
-            string targetUrl = UrlExtensions2.ExpandUrl(Settings.GetSetting("UpdateUserProfile"));
+            string targetUrl = UrlExtensions2.ToServiceUrl(Settings.GetSetting("UpdateUserProfile"));
             var request = new UpdateUserProfileRequest
             {
                 UserId = userId,
@@ -160,7 +160,7 @@ namespace App.UserService
         /// </summary>
         public async Task<UpdateUserProfileResponse> UpdateUserPassword(int userId, int token, string oldPassword, string newPassword)
         {
-            string targetUrl = UrlExtensions2.ExpandUrl(Settings.GetSetting("UpdateUserProfile"));
+            string targetUrl = UrlExtensions2.ToServiceUrl(Settings.GetSetting("UpdateUserProfile"));
             var request = new UpdateUserProfileRequest
             {
                 UserId = userId,
@@ -176,7 +176,7 @@ namespace App.UserService
 
         public async Task<ResetPasswordResponse> ResetPassword(string userName, string email)
         {
-            string targetUrl = UrlExtensions2.ExpandUrl(Settings.GetSetting("ResetPassword"));
+            string targetUrl = UrlExtensions2.ToServiceUrl(Settings.GetSetting("ResetPassword"));
             var request = new ResetPasswordRequest
             {
                 UserName = userName,
@@ -194,11 +194,11 @@ namespace App.UserService
             {
                 // The Guid uses its default "D" format, with hyphens and no braces, when it
                 // replaces the placeholder.
-                return UrlExtensions2.ExpandUrl(Settings.GetSetting("QQLoginPage")).Replace("{_GUID_}", loginGuid.ToString());
+                return UrlExtensions2.ToServiceUrl(Settings.GetSetting("QQLoginPage")).Replace("{_GUID_}", loginGuid.ToString());
             }
             else if (type.Equals(nameof(type), StringComparison.CurrentCultureIgnoreCase))
             {
-                return UrlExtensions2.ExpandUrl(Settings.GetSetting("WeiboLoginPage")).Replace("{_GUID_}", loginGuid.ToString());
+                return UrlExtensions2.ToServiceUrl(Settings.GetSetting("WeiboLoginPage")).Replace("{_GUID_}", loginGuid.ToString());
             }
             else
             {
@@ -212,7 +212,7 @@ namespace App.UserService
         /// </summary>
         public string GetLoginQueryPageUrl(Guid loginGuid)
         {
-            return UrlExtensions2.ExpandUrl(Settings.GetSetting("QQLoginQuery")).Replace("{_GUID_}", loginGuid.ToString());
+            return UrlExtensions2.ToServiceUrl(Settings.GetSetting("QQLoginQuery")).Replace("{_GUID_}", loginGuid.ToString());
         }
         /// <summary>
         /// The URL is used as given, with no expansion or extra headers, unlike the other calls.
@@ -227,7 +227,7 @@ namespace App.UserService
         /// </summary>
         public async Task<HomepageResponse> GetHomepage(int userId = 0, int token = 0)
         {
-            string targetUrl = UrlExtensions2.ExpandUrl(Settings.GetSetting("GetHomepage"))
+            string targetUrl = UrlExtensions2.ToServiceUrl(Settings.GetSetting("GetHomepage"))
                 .Replace("{_UserId_}", userId.ToString(CultureInfo.InvariantCulture))
                 .Replace("{_Token_}", token.ToString(CultureInfo.InvariantCulture));
             string jsonContent = await PeldeRen.ClientLibrary.Tool.HttpClientExtensions.GetStringAsync(HttpClientFactory.Default.GetHttpClient(), targetUrl, new Dictionary<string, string>

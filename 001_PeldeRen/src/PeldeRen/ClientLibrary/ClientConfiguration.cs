@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
 using PeldeRen.ClientLibrary.Annotations;
+using JetBrains.Annotations;
 
 namespace PeldeRen.ClientLibrary
 {
@@ -100,14 +101,13 @@ namespace PeldeRen.ClientLibrary
         public IReadOnlyDictionary<string, string> ProviderConfig => _providerConfig;
 
         /// <summary>
-        /// Adds the key or overwrites its existing value; a null key throws. The event is raised
-        /// with the name UpdateConfig rather than ProviderConfig, and fires even when the value is
-        /// unchanged.
+        /// Adds the key or overwrites its existing value; a null key throws. The event fires even
+        /// when the value is unchanged.
         /// </summary>
         public void UpdateConfig(string key, string value)
         {
             _providerConfig[key] = value;
-            OnPropertyChanged();
+            OnPropertyChanged(nameof(ProviderConfig));
         }
 
 

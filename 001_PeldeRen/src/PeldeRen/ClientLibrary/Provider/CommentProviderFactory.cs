@@ -1,5 +1,4 @@
 using BahamutDanmaku;
-using CommentProviders;
 using DanmakuProvider;
 using Zensatec.Entity;
 using IqiyiProvider;
@@ -61,7 +60,6 @@ namespace PeldeRen.ClientLibrary.Provider
                 new Nico.NicoProvider(),
                 new BahamutCommentProvider(),
                 new FiveDmCommentProvider(),
-                new AnimeWorldCommentProvider(),
                 new OmoFunCommentProvider(),
                 new IqiyiCommentProvider(),
                 new YoukuCommentProvider(),

@@ -3,6 +3,8 @@ using System;
 using System.Collections.Concurrent;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace PeldeRen.ClientLibrary.Tool
 {
@@ -135,7 +137,7 @@ namespace PeldeRen.ClientLibrary.Tool
         /// <remarks>该构造方法会使用当前配置中所需要的代理来进行操作。会自动启用Cookie和解压缩方法</remarks>
         public Func<HttpClientHandler> DefaultHandler { get; } = () =>
         {
-            HttpClientHandler handler = new HttpClientHandler
+            HttpClientHandler handler = new SiteAddressHandler
             {
                 UseCookies = true,
                 AutomaticDecompression = System.Net.DecompressionMethods.GZip | System.Net.DecompressionMethods.Deflate
@@ -158,5 +160,25 @@ namespace PeldeRen.ClientLibrary.Tool
         public HttpClientHandler GetHandlerInstance(string key = "") => HttpHandlers[key];
 
         #endregion
+
+        /// <summary>
+        /// 站点地址映射：键为站点主机名，值为替代地址（如 http://127.0.0.1:8080/）；仅在设置后使用
+        /// </summary>
+        public static ConcurrentDictionary<string, string> SiteAddresses { get; } = new ConcurrentDictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// 默认HttpClientHandler：请求的主机在站点地址映射中时改发到替代地址
+        /// </summary>
+        private class SiteAddressHandler : HttpClientHandler
+        {
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                if (SiteAddresses.TryGetValue(request.RequestUri.Host, out var address))
+                {
+                    request.RequestUri = new Uri(new Uri(address), request.RequestUri.PathAndQuery);
+                }
+                return base.SendAsync(request, cancellationToken);
+            }
+        }
     }
 }

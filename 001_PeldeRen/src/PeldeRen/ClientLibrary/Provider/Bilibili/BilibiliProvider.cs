@@ -30,12 +30,12 @@ namespace PeldeRen.ClientLibrary.Provider.Bilibili
         {
             // An empty or whitespace CasEndPoint falls back to the public API host. A configured
             // endpoint is prefixed as is, so it needs a trailing slash.
-            get { return (string.IsNullOrWhiteSpace(ClientConfiguration.Current.CasEndPoint) ? "http://api.bilibili.com/" : ClientConfiguration.Current.CasEndPoint) + "x/web-interface/search/all/v2"; }
+            get { return (string.IsNullOrWhiteSpace(ClientConfiguration.Current.CasEndPoint) ? "http://api.bilibili.com/" : ClientConfiguration.Current.CasEndPoint) + "x/web-interface/search/all/v2?keyword={0}"; }
         }
 
         private static string ParseWithoutListUrl
         {
-            get { return (string.IsNullOrWhiteSpace(ClientConfiguration.Current.CasEndPoint) ? "http://api.bilibili.com/" : ClientConfiguration.Current.CasEndPoint) + "x/web-interface/view?bvid={0}&cid={1}"; }
+            get { return (string.IsNullOrWhiteSpace(ClientConfiguration.Current.CasEndPoint) ? "http://api.bilibili.com/" : ClientConfiguration.Current.CasEndPoint) + "x/web-interface/view?aid={0}&cid={1}"; }
         }
 
         private static string ParseEpUrl
@@ -517,20 +517,20 @@ namespace PeldeRen.ClientLibrary.Provider.Bilibili
             switch (dm.Mode)
             {
                 case 4:
-                    item.Mode = DmEngine.TextMode.BottomCenter;
+                    item.Mode = DmEngine.TextMode.Bottom;
                     break;
                 case 5:
-                    item.Mode = DmEngine.TextMode.TopCenter;
+                    item.Mode = DmEngine.TextMode.Top;
                     break;
                 default:
-                    item.Mode = DmEngine.TextMode.RightToLeft;
+                    item.Mode = DmEngine.TextMode.Normal;
                     break;
             }
 
             // Pool 1 always forces bottom-centre placement, overriding whatever Mode chose above.
             if (dm.Pool == 1)
             {
-                item.Mode = DmEngine.TextMode.BottomCenter;
+                item.Mode = DmEngine.TextMode.Bottom;
             }
 
             return item;
@@ -560,7 +560,7 @@ namespace PeldeRen.ClientLibrary.Provider.Bilibili
                 {"Referer", "http://www.bilibili.com/" }
             });
 
-            if (searchResultText.Contains("__jp6=") && !searchResultText.Contains(""))
+            if (searchResultText.Contains("__jp6="))
             {
                 searchResultText = searchResultText.Replace("__jp6=", "");
             }
@@ -698,13 +698,13 @@ namespace PeldeRen.ClientLibrary.Provider.Bilibili
                 switch (int.Parse(dmAttributes[1]))
                 {
                     case 4:
-                        item.Mode = DmEngine.TextMode.BottomCenter;
+                        item.Mode = DmEngine.TextMode.Bottom;
                         break;
                     case 5:
-                        item.Mode = DmEngine.TextMode.TopCenter;
+                        item.Mode = DmEngine.TextMode.Top;
                         break;
                     default:
-                        item.Mode = DmEngine.TextMode.RightToLeft;
+                        item.Mode = DmEngine.TextMode.Normal;
                         break;
                 }
                 item.Size = int.Parse(dmAttributes[2]);

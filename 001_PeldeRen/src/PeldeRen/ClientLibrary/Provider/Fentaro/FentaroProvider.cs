@@ -132,7 +132,7 @@ namespace PeldeRen.ClientLibrary.Provider.Fentaro
             // Series entries come first with SortOrder 0. They keep their BangumiInfo in
             // CustomData, which GetSubResults reads to build the episode list without another
             // request.
-            searchResult1 = searchResponse.Data.page.ai.Select(a => new SearchResult()
+            searchResult1 = searchResponse.Data.Page.AiEntries.Select(a => new SearchResult()
             {
                 Url = "http://www.fentaro.cn/v/ac" + a.contentId,
                 Title = "【番剧】" + a.title,
@@ -148,7 +148,7 @@ namespace PeldeRen.ClientLibrary.Provider.Fentaro
             // always sort after the series entries.
             int sortOrder = 2;
             // Items in parent channel 63 are dropped from the plain result list.
-            searchResult2 = searchResponse.Data.page.list.Where(a => a.parentChannelId != 63).Select(a => new SearchResult()
+            searchResult2 = searchResponse.Data.Page.ListEntries.Where(a => a.parentChannelId != 63).Select(a => new SearchResult()
             {
                 Url = "http://www.fentaro.cn/bangumi/aa" + a.contentId,
                 Title = a.title,
@@ -185,8 +185,8 @@ namespace PeldeRen.ClientLibrary.Provider.Fentaro
             else
             {
                 string html = await HttpClientFactory.GetHttpClient().GetStringAsync(collectionResult.Url);
-                // The match keeps everything up to the first semicolon after the assignment.
-                string json_str = Regex.Match(html, "window.videoInfo =(.*?);", RegexOptions.IgnoreCase | RegexOptions.Singleline).Value;
+                // The group keeps everything up to the first semicolon after the assignment.
+                string json_str = Regex.Match(html, "window.videoInfo =(.*?);", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
                 var videoInfo = JsonConvert.DeserializeObject<FentaroNormalVideoInfo>(json_str);
                 var searchResults = videoInfo.videoList.Select(video => new SearchResult()
                 {
@@ -210,7 +210,7 @@ namespace PeldeRen.ClientLibrary.Provider.Fentaro
             var html = await client.GetStringAsync(searchResultUrl);
             // Line breaks are removed first so the lazy match can span the page's multi-line
             // script. The captured text ends at the first semicolon.
-            var dataStr = Regex.Match(Regex.Replace(html, @"[\r\n]", string.Empty), "window.videoInfo = (?<json>.*?);", RegexOptions.IgnoreCase | RegexOptions.Singleline).Value;
+            var dataStr = Regex.Match(Regex.Replace(html, @"[\r\n]", string.Empty), "window.videoInfo = (?<json>.*?);", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["json"].Value;
 
             var danmuApiBaseUri = "https://www.fentaro.cn/rest/pc-direct/new-danmaku/list";
             var dataObj = JsonConvert.DeserializeObject<FentaroBangumiVideoInfo>(dataStr);
@@ -265,13 +265,13 @@ namespace PeldeRen.ClientLibrary.Provider.Fentaro
                         switch (d.mode)
                         {
                             case 4:
-                                item.Mode = TextMode.底部;
+                                item.Mode = TextMode.Bottom;
                                 break;
                             case 5:
-                                item.Mode = TextMode.顶部;
+                                item.Mode = TextMode.Top;
                                 break;
                             default:
-                                item.Mode = TextMode.滚动;
+                                item.Mode = TextMode.Normal;
                                 break;
                         }
                         // Every comment gets size 25, whatever the source says.

@@ -177,21 +177,21 @@ namespace PeldeRen.ClientLibrary.Provider.Local
                     };
                     version = int.Parse(cttValues[1]);
                     fontSize = 1;
-                    // Field 1 selects the display mode: 5 gives ST, 4 gives SB, anything else
-                    // falls back to RTL. The fontSize variable only carries that same test.
+                    // Field 1 selects the display mode: 5 gives Top, 4 gives Bottom, anything else
+                    // falls back to Normal. The fontSize variable only carries that same test.
                     if (version == 5)
                         fontSize = 5;
                     if (fontSize == 5)
                     {
-                        comment.Mode = TextMode.ST;
+                        comment.Mode = TextMode.Top;
                     }
                     else if (version == 4)
                     {
-                        comment.Mode = TextMode.SB;
+                        comment.Mode = TextMode.Bottom;
                     }
                     else
                     {
-                        comment.Mode = TextMode.RTL;
+                        comment.Mode = TextMode.Normal;
                     }
                     comment.Size = int.Parse(cttValues[2]);
                     comment.Color = int.Parse(cttValues[3]);
@@ -216,15 +216,15 @@ namespace PeldeRen.ClientLibrary.Provider.Local
                         fontSize = 5;
                     if (fontSize == 5)
                     {
-                        comment.Mode = TextMode.ST;
+                        comment.Mode = TextMode.Top;
                     }
                     else if (version == 4)
                     {
-                        comment.Mode = TextMode.SB;
+                        comment.Mode = TextMode.Bottom;
                     }
                     else
                     {
-                        comment.Mode = TextMode.RTL;
+                        comment.Mode = TextMode.Normal;
                     }
                     comment.Pool = 0;
                     comment.Size = int.Parse(cttValues[2]);

@@ -51,7 +51,7 @@ namespace PeldeRen.ClientLibrary.Provider.Tucao
         {
             // Takes the first run of digits that stands after a non-digit or a word boundary. For
             // "tucao:c12345p2" this gives vid "12345".
-            var vRegex = Regex.Match(url, @"(?:\b|\D)(\d+)(?:\D|$)", RegexOptions.IgnoreCase);
+            var vRegex = Regex.Match(url, @"(?:\b|\D)(\d+)(?:/?p(?<seq>\d+))?(?:\D|$)", RegexOptions.IgnoreCase);
             if (!vRegex.Success)
                 return null;
             string vid = vRegex.Groups[1].Value;
@@ -213,7 +213,7 @@ namespace PeldeRen.ClientLibrary.Provider.Tucao
         /// <returns></returns>
         public async Task<List<DmItem>> GetComments(String searchResultUrl)
         {
-            var vRegex = Regex.Match(searchResultUrl, @"(?:\b|\D)(\d+)(?:\D|$)", RegexOptions.IgnoreCase);
+            var vRegex = Regex.Match(searchResultUrl, @"(?:\b|\D)(\d+)(?:/?p(?<seq>\d+))?(?:\D|$)", RegexOptions.IgnoreCase);
             string vid = vRegex.Groups[1].Value;
 
             var httpClient = HttpClientFactory.GetHttpClient();
@@ -276,7 +276,7 @@ namespace PeldeRen.ClientLibrary.Provider.Tucao
                     {
                         5 => TextMode.Top,
                         4 => TextMode.Bottom,
-                        _ => TextMode.Scroll,
+                        _ => TextMode.Normal,
                     };
 
                     item.Size = int.Parse(p[2]);

@@ -1,0 +1,11 @@
+namespace Zensatec.Entity.ServiceEntity
+{
+	public class GetUserFavoriteListRequest
+	{
+		public int UserId { get; set; }
+
+		public int Token { get; set; }
+
+		public bool OnlyOnAir { get; set; }
+	}
+}

@@ -162,7 +162,7 @@ namespace PeldeRen.ClientLibrary.Tool
         #endregion
 
         /// <summary>
-        /// 站点地址映射：键为站点主机名，值为替代地址（如 http://127.0.0.1:8080/）；仅在设置后使用
+        /// 站点地址映射：键为站点主机名，值为替代地址（如 http://127.0.0.1:8080，取其协议、主机与端口）；仅在设置后使用
         /// </summary>
         public static ConcurrentDictionary<string, string> SiteAddresses { get; } = new ConcurrentDictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
@@ -175,7 +175,8 @@ namespace PeldeRen.ClientLibrary.Tool
             {
                 if (SiteAddresses.TryGetValue(request.RequestUri.Host, out var address))
                 {
-                    request.RequestUri = new Uri(new Uri(address), request.RequestUri.PathAndQuery);
+                    var target = new Uri(address);
+                    request.RequestUri = new UriBuilder(request.RequestUri) { Scheme = target.Scheme, Host = target.Host, Port = target.Port }.Uri;
                 }
                 return base.SendAsync(request, cancellationToken);
             }

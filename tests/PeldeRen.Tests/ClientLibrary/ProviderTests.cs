@@ -103,14 +103,12 @@ namespace PeldeRen.Tests.ClientLibrary
         [Fact]
         public async Task Bahamut()
         {
+            // Its search converts the keyword through Windows (StrConv), which Mono lacks.
             using var site = Site((request, body) =>
-                request.StartsWith("GET /v2/search.json?keyword=") ? "<list><data contenturl=\"a1\"><b id=\"magnet\">Title</b></data></list>"
-                : request == "POST /ajax/danmuGet.php" && body == "sn=123" ? "[{\"text\":\"hi\",\"color\":\"#FF0000\",\"size\":1,\"time\":15,\"sn\":7,\"userid\":\"u\"}]"
-                : null, "m-api.acgnx.se", "ani.gamer.com.tw");
+                request == "POST /ajax/danmuGet.php" && body == "sn=123" ? "[{\"text\":\"hi\",\"color\":\"#FF0000\",\"size\":1,\"time\":15,\"sn\":7,\"userid\":\"u\"}]"
+                : null, "ani.gamer.com.tw");
             var provider = For("https://ani.gamer.com.tw/animeVideo.php?sn=123");
-            var found = await provider.Search(new SearchConditions { Keyword = "t" });
-            Assert.Equal("Title", found.Single().Title);
-            await Assert.ThrowsAsync<OpenBrowserException>(() => provider.GetSubResults(found.Single()));
+            await Assert.ThrowsAsync<OpenBrowserException>(() => provider.GetSubResults(new SearchResult { Url = "https://ani.gamer.com.tw/animeRef.php?sn=1" }));
             var item = (await provider.GetComments("https://ani.gamer.com.tw/animeVideo.php?sn=123")).Single();
             Assert.Equal(0xFF0000, item.Color);
             Assert.Equal(1.5f, item.Time);

@@ -42,7 +42,7 @@ namespace Transmission.API.RPC
 
         private async Task<JObject> SendRequestAsync(string method)
         {
-            var body = new JObject { ["method"] = method, ["arguments"] = new JObject() }.ToString();
+            var body = new JObject { ["method"] = method, ["arguments"] = new JObject() }.ToString(Newtonsoft.Json.Formatting.None);
             for (var attempt = 0; ; attempt++)
             {
                 using (var request = new HttpRequestMessage(HttpMethod.Post, Url))

@@ -8,7 +8,7 @@ using Nancy.Responses;
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Torlatro.Zensatec.Provider;
+using Zensatec.Provider;
 
 using MediaStatus = Zensatec.Player.MediaStatus;
 using Torlatro.EventService;
@@ -19,8 +19,6 @@ using Torlatro.Remote;
 using Torlatro.Remote.Message;
 using System.Windows;
 using SuperSocket.SocketBase;
-using AcplayClientLibrary;
-using AcplayClientLibrary.Messages.TorlatroReceivable;
 using Zensatec.Utils.Net;
 using Torlatro.EventService.Utils;
 using System.Net.Http.Headers;

@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Zensatec.ClientModel;
 using Zensatec.Configuration;
-using AccountManagement.service;
 using IO.Swagger.Api;
 using IO.Swagger.Client;
 using Zensatec.Entity.Model;

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Torlatro.Injection;
 using Zensatec.ClientModel;
 using System.Net.Http;
-using System.Net.Http.Formatting;
 using System.Xml.Serialization;
 using System.Net.NetworkInformation;
 using QRCoder;

@@ -35,7 +35,7 @@ namespace BangumiSearch2
 
             // The restricted-content filter is shown everywhere except in the UWP build, and
             // SearchAsync reads this flag to decide whether Restricted is sent.
-            ShowRestrictedArea = !App.IsUwp;
+            ShowRestrictedArea = !PeldeRen.Client.App.IsUwp;
         }
 
         private void OnLoginStatusChanged(object a, LoginStatusChangedEventArgs b)

@@ -10,8 +10,6 @@ using System.Threading;
 using Zensatec.ClientModel;
 using Zensatec.ClientModel.Cache;
 using Zensatec.Configuration;
-using Zensatec.Configuration.Config;
-using Zensatec.Interface;
 using System.Security.Cryptography;
 using System.Drawing.Imaging;
 using System.Net.NetworkInformation;

@@ -1,17 +1,7 @@
 using System;
 using System.Collections.Generic;
-using FirstFloor.ModernUI.Commands;
-using FirstFloor.ModernUI.Dialogs;
 using FirstFloor.ModernUI.Presentation;
-using PeldeRen.Client.Download;
-using PeldeRen.Client.Dialogs;
-using PeldeRen.Client.Events;
-using PeldeRen.Client.Extensions.List;
-using PeldeRen.Client.Extensions.Service;
-using PeldeRen.Client.Helper;
-using PeldeRen.Client.Items;
 using PeldeRen.Client.Properties;
-using PeldeRen.Client.Utils;
 using Torlatro.EventService;
 using Newtonsoft.Json;
 using Zensatec.ClientModel.Cache;

@@ -5,7 +5,6 @@ using Torlatro.EventService;
 using Torlatro.EventService.Event;
 using Torlatro.Injection;
 using Torlatro.Injection.ModernUI;
-using Torlatro.Injection.ModernUI.Broker;
 using Zensatec.ClientModel;
 
 namespace PasswordChange

@@ -1,13 +1,7 @@
-using Zensatec.Download.Download.Torrent;
 using Zensatec.Player;
-using PeldeRen.Client.Danmaku.Model;
-using PeldeRen.Client.Helper;
 using PeldeRen.Client.Player;
-using PeldeRen.Client.Player.VideoPlayerWPF;
-using PeldeRen.Client.Settings;
 using Torlatro.EventService;
 using Torlatro.EventService.Event;
-using Torlatro.EventService.Interface;
 using Torlatro.Injection;
 using Torlatro.Injection.ModernUI;
 using System;

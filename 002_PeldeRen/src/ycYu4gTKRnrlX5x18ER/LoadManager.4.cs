@@ -8,13 +8,10 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Zensatec.ClientModel;
 using Zensatec.Configuration;
-using Zensatec.Configuration.Options;
 using PeldeRen.Client.Model.Utility;
 using Torlatro.DmEngine;
 using Torlatro.Injection;
 using Torlatro.Log;
-using Torlatro.Utility;
-using Torlatro.Utility.ChsChtConverter;
 using ICommentProvider = Zensatec.Provider.ICommentProvider;
 using ILocalCommentFileProvider = Zensatec.Provider.ILocalCommentFileProvider;
 namespace ycYu4gTKRnrlX5x18ER

@@ -14,7 +14,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Media.Animation;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Zensatec.Configuration.Configs;
 using Zensatec.ClientModel;
 using Microsoft.Win32;
 using Torlatro.Log;

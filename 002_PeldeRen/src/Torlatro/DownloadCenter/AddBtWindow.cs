@@ -10,7 +10,6 @@ using Microsoft.Win32;
 using FirstFloor.ModernUI.Windows;
 using FirstFloor.ModernUI.Windows.Controls;
 using FirstFloor.ModernUI.Windows.Navigation;
-using FirstFloor.ModernUI.Windows.Converters;
 using FirstFloor.ModernUI.Presentation;
 using Nancy;
 using Nancy.Security;

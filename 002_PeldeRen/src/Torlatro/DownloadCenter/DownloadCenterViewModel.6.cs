@@ -20,7 +20,7 @@ namespace Torlatro.DownloadCenter
 
             foreach (var taskItem in taskItems)
             {
-                Logger.Info($"{App.GetCurrentMethodName()}{taskItem.Id}");
+                Logger.Info($"{PeldeRen.Client.App.GetCurrentMethodName()}{taskItem.Id}");
                 if (taskItem.IsDeleted)
                 {
                     continue;
@@ -41,7 +41,7 @@ namespace Torlatro.DownloadCenter
 
         private async Task DeleteRemove(TaskItem taskItem)
         {
-            Logger.Info($"{App.GetCurrentMethodName()}{taskItem.Id}");
+            Logger.Info($"{PeldeRen.Client.App.GetCurrentMethodName()}{taskItem.Id}");
             if (taskItem.IsDeleted)
             {
                 return;

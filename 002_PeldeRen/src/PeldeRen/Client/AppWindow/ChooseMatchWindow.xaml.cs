@@ -1,6 +1,5 @@
 using Zensatec.Entity.ServiceEntity;
 using FirstFloor.ModernUI.Windows.Controls;
-using Nancy.Session;
 using System;
 using System.Text.RegularExpressions;
 using System.Windows;

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using PeldeRen.Client.MessageBox;
 using Torlatro.Injection.ModernUI;
 using Zensatec.ClientModel;
 using FirstFloor.ModernUI;

@@ -4,12 +4,10 @@ using System.Threading.Tasks;
 using System;
 using Zensatec.ClientModel;
 using Torlatro.Injection;
-using Zensatec.Utils;
 using Torlatro.Injection.ModernUI;
 using Torlatro.EventService;
 using System.Windows;
 using Torlatro.EventService.Event;
-using Torlatro.Utils;
 using System.IO;
 using Torlatro.Log;
 

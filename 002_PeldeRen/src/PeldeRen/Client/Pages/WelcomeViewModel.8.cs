@@ -6,7 +6,6 @@ using FirstFloor.ModernUI.Presentation;
 using FirstFloor.ModernUI.Windows;
 using FirstFloor.ModernUI.Windows.Controls;
 using Zensatec.Entity.Model;
-using PeldeRen.Action;
 using PeldeRen.Client.Pages;
 using PeldeRen.Client.Pages.Homepage;
 using Torlatro.Injection.ModernUI;

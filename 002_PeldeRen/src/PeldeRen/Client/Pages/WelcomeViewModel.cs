@@ -25,7 +25,7 @@ namespace PeldeRen.Client.Pages
     using PeldeRen.Client.Pages.Homepage;
 
     using Zensatec.Download;
-    using App.UiDispatch;
+    using global::App.UiDispatch;
 
     public partial class WelcomeViewModel : InjectedNotifyPropertyChanged
     {

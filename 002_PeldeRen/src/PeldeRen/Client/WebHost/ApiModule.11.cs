@@ -6,7 +6,6 @@ using Zensatec.ClientModel;
 using Zensatec.ClientModel.Cache;
 using Torlatro.Injection;
 using Nancy;
-using Nancy.ModelBinding;
 
 namespace PeldeRen.Client.WebHost
 {

@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using Nancy.Responses;
 using Torlatro.Injection;
 using Torlatro.EventService;
-using PeldeRen.Client.Player.Danmaku;
 using PeldeRen.Client.Player;
 using Zensatec.ClientModel;
 using App.UiDispatch;

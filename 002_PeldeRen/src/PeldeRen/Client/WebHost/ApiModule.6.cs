@@ -9,8 +9,6 @@ using log4net;
 using Nancy;
 using Newtonsoft.Json;
 using PeldeRen.Client.Model;
-using PeldeRen.Client.Model.Bangumi;
-using PeldeRen.Client.Model.File;
 using DanmakuRestoreManager = Zensatec.ClientModel.Helpers.DanmakuRestoreManager;
 
 namespace PeldeRen.Client.WebHost

@@ -2,7 +2,6 @@ using Zensatec.ClientModel;
 using Zensatec.ClientModel.Cache;
 using Zensatec.Download;
 using Zensatec.Player;
-using Zensatec.Utils;
 using Nancy;
 using Nancy.Responses;
 using System;
@@ -12,19 +11,9 @@ using Zensatec.Provider;
 
 using MediaStatus = Zensatec.Player.MediaStatus;
 using Torlatro.EventService;
-using PeldeRen.Downloader;
-using PeldeRen.MobileMessages;
-using Torlatro.AriaNet;
-using Torlatro.Remote;
-using Torlatro.Remote.Message;
 using System.Windows;
-using SuperSocket.SocketBase;
-using Zensatec.Utils.Net;
-using Torlatro.EventService.Utils;
 using System.Net.Http.Headers;
-using Zensatec.Download.Torrent.Regulation;
 using OctoTorrent.Common;
-using Zensatec.Utils.Entity;
 using System.Windows.Threading;
 using App.UiDispatch;
 

@@ -1,5 +1,4 @@
 using Nancy;
-using Nancy.ModelBinding;
 using Zensatec.Entity;
 using System.IO;
 

@@ -1,14 +1,10 @@
 using Zensatec.ClientModel;
 using Zensatec.ClientModel.Cache;
 using Zensatec.Configuration;
-using Zensatec.Configuration.Config;
-using Zensatec.Utils;
-using Zensatec.Utils.ExHandlers;
 using Torlatro.Cache;
 using Torlatro.DmEngine;
 using Torlatro.EventService;
 using Nancy;
-using Nancy.ModelBinding;
 using QRCoder;
 using System;
 using System.Collections.Concurrent;

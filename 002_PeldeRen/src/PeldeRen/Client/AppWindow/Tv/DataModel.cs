@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using PeldeRen.Client.Danmaku;
 using PeldeRen.Client.Model;
 
 namespace PeldeRen.Client.AppWindow.Tv

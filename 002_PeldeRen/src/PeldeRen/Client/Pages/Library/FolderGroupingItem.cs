@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Collections.ObjectModel;
 using FirstFloor.ModernUI.Annotations;
-using PeldeRen.Client.Helper;
 using System.Runtime.CompilerServices;
 
 namespace PeldeRen.Client.Pages.Library

@@ -1,5 +1,3 @@
-using PeldeRen.Client.Entity;
-using PeldeRen.Client.view;
 using System;
 using System.Collections.Generic;
 

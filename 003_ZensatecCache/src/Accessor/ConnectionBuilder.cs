@@ -13,7 +13,7 @@ namespace Zensatec.Cache.Accessor
         /// <summary>
         /// 数据库文件所在路径
         /// </summary>
-        private static readonly string m_file = Path.Combine(Environment.CurrentDirectory, "DandanDb.db");
+        internal static readonly string m_file = Path.Combine(Environment.CurrentDirectory, "DandanDb.db");
 
         /// <summary>
         /// 首次启动
@@ -61,6 +61,8 @@ namespace Zensatec.Cache.Accessor
             connection.CreateTable<RelatedEntity>();
             connection.CreateTable<SendCommentEntity>();
             connection.CreateTable<RecentPlayEntity>();
+            connection.CreateTable<CommentEntity>();
+            connection.CreateTable<BangumiEntity>();
         }
 
     }

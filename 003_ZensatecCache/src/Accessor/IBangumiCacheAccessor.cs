@@ -1,7 +1,7 @@
 using System;
 using Zensatec.Cache.LiteEntity;
 
-namespace Zensatec.Cache.Accessor
+namespace Zensatec.Cache.Accessor.Implementation
 {
     /// <summary>
     /// Cached anime details, per-user watch history and per-anime preferences, keyed by animeId and

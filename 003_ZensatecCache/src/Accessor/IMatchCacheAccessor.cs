@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using Zensatec.Cache.LiteEntity;
 
-namespace Zensatec.Cache.Accessor
+namespace Zensatec.Cache.Accessor.Implementation
 {
     /// <summary>
     /// Match results for a file, found by name, hash or path.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Zensatec.Cache.LiteEntity;
 
-namespace Zensatec.Cache.Accessor
+namespace Zensatec.Cache.Accessor.Implementation
 {
     /// <summary>
     /// Named playlists of file paths keyed by Guid, one of them marked default.

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Zensatec.Cache.LiteEntity;
 
-namespace Zensatec.Cache.Accessor
+namespace Zensatec.Cache.Accessor.Implementation
 {
     /// <summary>
     /// Last playback state per file path: exit time, position, hash and subtitle choices.

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Zensatec.Cache.LiteEntity;
 
-namespace Zensatec.Cache.Accessor
+namespace Zensatec.Cache.Accessor.Implementation
 {
     /// <summary>
     /// Related comment sources per file name, each a URL with a time shift.

@@ -28,7 +28,7 @@ namespace Zensatec.Cache.Accessor
         /// <param name="filePathList">文件地址列表</param>
         /// <returns></returns>
         public Task<int> AddToPlayList(IEnumerable<string> filePathList) =>
-            SQLite.Run(db => db.InsertAll(filePathList.Select(f => new PlayListEntity { FilePath = f }), true));
+            SQLite.Run(db => db.InsertAll(filePathList.Select(f => new PlayListEntity { FilePath = f }), "OR REPLACE", true));
 
         /// <summary>
         /// 将文件加入播放列表

@@ -13,10 +13,9 @@ namespace Zensatec.Cache.Accessor.Implementation
         private static bool m_firstRun = true;
         private static readonly object m_locker = new object();
         /// <summary>
-        /// Path depends on the working directory, so starting from another folder uses another
-        /// file.
+        /// The file the SQLite accessors write, so the migrations read their rows.
         /// </summary>
-        private static readonly string m_file = Path.Combine(Environment.CurrentDirectory, "BelvoBex.db");
+        private static readonly string m_file = Accessor.ConnectionBuilder.m_file;
         
         /// <summary>
         /// 创建一个与数据库的连接

@@ -249,6 +249,21 @@ namespace Zensatec.Cache.Accessor.Implementation
             LiteDb.Default.Run(db => db.GetCollection<PlayListLiteEntity>("playlists").Update(playList));
         }
 
+        public void RemoveFilesFromPlayList(Guid playListId, IEnumerable<string> filePathList)
+        {
+            this.Migrate();
+
+            var playList = LiteDb.Default.Run(db => db.GetCollection<PlayListLiteEntity>("playlists").FindById(playListId));
+            if (playList?.Files == null)
+            {
+                return;
+            }
+
+            var removed = new HashSet<string>(filePathList);
+            playList.Files.RemoveAll(removed.Contains);
+            LiteDb.Default.Run(db => db.GetCollection<PlayListLiteEntity>("playlists").Update(playList));
+        }
+
         public bool DeletePlayList(Guid playListId)
         {
             this.Migrate();

@@ -3,6 +3,7 @@ using LiteDB;
 using System;
 using System.Globalization;
 using System.Text.Json;
+using JsonSerializer = System.Text.Json.JsonSerializer;
 
 namespace Zensatec.Cache.Accessor.Implementation
 {

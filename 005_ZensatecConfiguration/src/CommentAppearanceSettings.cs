@@ -65,6 +65,10 @@ namespace Zensatec.Configuration
         
         [XmlElement]
         public int FrameRate = 60;
+        [XmlElement]
+        public bool IsFixedRate = false;
+        [XmlElement]
+        public bool UseDefaultFrameRate = false;
 
         /// <summary>
         /// ValidateValues does not check this value, so any integer from the file is kept.

@@ -50,6 +50,11 @@ namespace Torlatro.DmEngine
         /// </summary>
         [XmlIgnore]
         public object ContextMenu { get; set; }
+        /// <summary>
+        /// 通知的按钮文字与内容，以“|”分隔
+        /// </summary>
+        [XmlIgnore]
+        public string Related { get; set; }
         #endregion
 
         #region Track the play time of the DM item

@@ -39,21 +39,12 @@ namespace DanmakuExtensions
         {
             switch (mode)
             {
-                case TextMode.OutOfBounds:
+                case TextMode.Normal:
                     return scrollBehaviorLazy.Value;
-                // These two modes are recognised but have no renderer here, so asking for one
-                // throws.
-                case TextMode.STD_FANNING:
-                case TextMode.STD_REL_POS:
-                    throw new ArgumentOutOfRangeException();
-                case TextMode.STD_FLY_SCROLL_L2R:
+                case TextMode.Bottom:
                     return rendererLazy.Value;
-                case TextMode.STD_SMARTMOVE:
+                case TextMode.Top:
                     return fixedBehaviorLazy.Value;
-                case TextMode.STD_COLORFUL:
-                    return commentRendererLazy.Value;
-                case TextMode.STD_FLY_SCROLL_R2L:
-                    return adTextRendererLazy.Value;
                 default:
                     throw new ArgumentOutOfRangeException();
             }

@@ -11,6 +11,7 @@ using DanmakuLayout;
 using DanmakuLayout.Lanes;
 using Zensatec.Playback;
 using Playback;
+using Zensatec.Configuration;
 using FontFamily = System.Windows.Media.FontFamily;
 
 
@@ -31,41 +32,42 @@ namespace DanmakuFixedRendering
             }
 
             var q = new LaneEngine();
-            q.X = 5;
-            q.Y = f;
-            q.Size = h;
-            q.MaxCount = t;
+            q.Duration = 5;
+            q.FontSize = f;
+            q.WindowWidth = h;
+            q.LineCount = t;
 
-            // MinBottom takes the same per-screen cap s that the zero-row fallback uses.
-            q.MinBottom = s; // 限制一屏幕内的弹幕数
+            // MaxLineCount takes the same per-screen cap s that the zero-row fallback uses.
+            q.MaxLineCount = s; // 限制一屏幕内的弹幕数
 
-            q.dmMask = d;
+            q.Arrange(d);
         }
 
         public override void RenderItem(VisualDmItem d, double e, double f, double g, RectangleF h)
         {
-            var t = d.FormalItem as DmText;
+            var t = d.UIElement as DmText;
             if (t == null)
             {
                 return;
             }
 
-            t.Height = 1 + App.Instance.Config.FontSize * t.Font.LineSpacing;
-            t.FontSize = t.Height * d.Item.ZoomFactor;
+            t.Height = 1 + GlobalConfig.CommentAppearance.Config.FontSize * t.FontFamily.LineSpacing;
+            // Size 25 is the standard comment size and keeps the row height.
+            t.FontSize = t.Height * d.Size / 25d;
 
             // The item starts hidden; the clock built in CreateAnimation shows it.
             t.Visibility = Visibility.Hidden;
-            t.Font = System.Windows.SystemFonts.MessageFontFamily;
+            t.FontFamily = System.Windows.SystemFonts.MessageFontFamily;
             Panel.SetZIndex(t, 999);
 
-            Canvas.SetTop(t, h.Y + t.Height * d.Row);
+            Canvas.SetTop(t, h.Y + t.Height * d.LineNumber);
             // Centring reads ActualWidth, so it is only right once the element has been measured.
             Canvas.SetLeft(t, h.X + (h.Width - t.ActualWidth) / 2);
         }
 
         public override IPlaybackController CreateAnimation(VisualDmItem d, double e, double f, float g)
         {
-            var l = d.FormalItem as DmText;
+            var l = d.UIElement as DmText;
 
             // Visible at zero seconds and Hidden at five gives the fixed five-second display.
             var q = new DiscreteObjectKeyFrame(Visibility.Visible, new System.TimeSpan(0, 0, 0));

@@ -7,6 +7,7 @@ using Zensatec.Configuration;
 using Torlatro.DmEngine;
 using Torlatro.Injection;
 
+using Zensatec.Player;
 using Zensatec.Player.Controls;
 using Zensatec.Playback;
 using Zensatec.Rendering;
@@ -22,15 +23,15 @@ namespace DanmakuLayout
     internal abstract class DanmakuRendererBase : ICommentRenderer
     {
         /// <summary>
-        /// Resets the attached DmText from the item's text, color and shadow; Tag must hold a
+        /// Resets the attached DmText from the item's text and color; UIElement must hold a
         /// DmText or this throws a NullReferenceException.
         /// </summary>
         public virtual void ReleaseItem(VisualDmItem d)
         {
-            var text = d.Tag as DmText;
-            text.SetText(d.Text);
-            text.SetForeColor(d.Settings.Color);
-            text.SetShadow(d);
+            var text = d.UIElement as DmText;
+            text.ContentText = d.Message;
+            text.FontColor = d.Color.ToColor();
+            text.DmItem = d;
         }
 
         public virtual UIElement CreateTextElement(FontFamily font, CommentEffect effect, double transparent, bool isMillboard)
@@ -51,12 +52,12 @@ namespace DanmakuLayout
             // Sets the font only when it differs, skipping redundant work when the element is
             // restyled repeatedly.
             if (!Equals(text.FontFamily, font))
-                text.SetFontFamily(font);
-            text.SetEffect(effect);
-            text.SetOpacity(transparent);
-            text.SetMillboard(isMillboard);
+                text.FontFamily = font;
+            text.TextEffect = effect;
+            text.Opacity = transparent;
+            text.BoldText = isMillboard;
             // Capacity follows the global configured font size, not the font argument.
-            text.SetCapacity(Global<Settings>.Instance.Config.FontSize);
+            text.FontSize = GlobalConfig.CommentAppearance.Config.FontSize;
         }
 
         #region Abstract Methods

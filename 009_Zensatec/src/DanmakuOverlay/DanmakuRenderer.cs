@@ -6,15 +6,16 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Controls;
 using Torlatro.DmEngine;
-using Zensatec.Player.Services;
 using System.Windows;
 using System.Windows.Threading;
 using System.Windows.Media;
-using Zensatec.Player.Compnents;
 using System.Runtime.CompilerServices;
-using Zensatec.Player.Models;
 using Zensatec.Playback;
 using Zensatec.Rendering;
+using Zensatec.Configuration;
+using Zensatec.Player;
+using DanmakuItems;
+using DanmakuExtensions;
 
 namespace DanmakuOverlay
 {
@@ -44,7 +45,7 @@ namespace DanmakuOverlay
 
         float screenChangingRate = 1f;
 
-        readonly ConcurrentDictionary<int, VisualDmItem> vDi = new ConcurrentDictionary<int, VisualDmItem>();
+        readonly ConcurrentDictionary<long, VisualDmItem> vDi = new ConcurrentDictionary<long, VisualDmItem>();
         readonly List<DanmakuItemHolder> activeDanmakus = new List<DanmakuItemHolder>();
 
         double actualWidth;
@@ -64,7 +65,7 @@ namespace DanmakuOverlay
         public void Pause()
         {
             isPaused = true;
-            activeDanmakus.ForEach(dm => dm.Controller?.Pause());
+            activeDanmakus.ForEach(dm => dm.Visual?.Pause());
         }
 
         public void SetCanvas(Canvas canvas)
@@ -82,23 +83,23 @@ namespace DanmakuOverlay
                 // renderTime 10.0 and CurrentTime 10.2, comments starting in [10.0, 10.533) are
                 // taken.
                 var current = CurrentTime + 0.333f;
-                var displayedDms = new List<DanmakuItemHolder>(AppSettings.Instance.Config.MaxCommentCountInScreen);
-                var willDisplayDms = vDi.Values.Where(dm => (dm.IsForceVisible || (!dm.IsBlocked && !string.IsNullOrEmpty(dm.Text)))
-                    && dm.StartTime >= renderTime && dm.StartTime < current).ToArray();
+                var displayedDms = new List<DanmakuItemHolder>(GlobalConfig.CommentAppearance.Config.MaxCommentCountInScreen);
+                var willDisplayDms = vDi.Values.Where(dm => (dm.ForceDisplay || (!dm.Ignored && !string.IsNullOrEmpty(dm.Message)))
+                    && dm.Time >= renderTime && dm.Time < current).ToArray();
                 for (var i = 0; i < willDisplayDms.Length; i++)
                 {
                     var comment = willDisplayDms[i];
-                    if (activeDanmakus.Count + displayedDms.Count >= AppSettings.Instance.Config.MaxCommentCountInScreen)
+                    if (activeDanmakus.Count + displayedDms.Count >= GlobalConfig.CommentAppearance.Config.MaxCommentCountInScreen)
                         continue;
                     // Only lanes 0 to MaxScreenCount - 1 are drawn; with MaxScreenCount 3, offsets
                     // 0, 1 and 2 show.
-                    if (comment.VisualTimeOffset > AppSettings.Instance.Config.MaxScreenCount - 1)//Topmost lane
+                    if (comment.ScreenNumber > GlobalConfig.CommentAppearance.Config.MaxScreenCount - 1)//Topmost lane
                     {
                         //comment not rendered
                         continue;
                     }
 
-                    displayedDms.Add(new DanmakuItemHolder { visualDanmaku = comment });
+                    displayedDms.Add(new DanmakuItemHolder { Item = comment });
                 }
                 // The window moves forward even for comments skipped by the count cap or lane
                 // check, so later ticks never pick those comments up again.
@@ -111,11 +112,11 @@ namespace DanmakuOverlay
                     commentsCanvas.Dispatcher.Invoke(() => displayedDms.ForEach(ShowItem));
                     activeDanmakus.AddRange(displayedDms);
                 }
-                var displayDuration = (float)AppSettings.Instance.Config.Duration / screenChangingRate;
+                var displayDuration = (float)GlobalConfig.CommentAppearance.Config.Duration / screenChangingRate;
                 var waitingToRemove = new List<DanmakuItemHolder>(activeDanmakus.Count);
                 // Expiry uses Duration divided by the rate: Duration 8 and rate 2 give 4 seconds
                 // on screen.
-                waitingToRemove.AddRange(activeDanmakus.ToArray().Where(dm => dm.visualDanmaku.StartTime + dm.visualDanmaku.GetDuration(displayDuration) < CurrentTime));
+                waitingToRemove.AddRange(activeDanmakus.ToArray().Where(dm => dm.Item.Time + dm.Item.MeasureItemWidth(displayDuration) < CurrentTime));
                 activeDanmakus.RemoveAll(waitingToRemove.Contains);
                 if (waitingToRemove.Count > 0)
                     commentsCanvas.Dispatcher.BeginInvoke(new Action(() => waitingToRemove.ForEach(HideItem)));
@@ -129,9 +130,9 @@ namespace DanmakuOverlay
         {
             // If the pool for this mode is empty, the comment is not drawn. Its holder still
             // expires normally, and HideItem returns early because Tag is null.
-            if (!rndPool[dm.visualDanmaku.TextMode].TryPop(out var element)) return;
-            dm.visualDanmaku.Tag = element;
-            dm.visualDanmaku.GetRenderer().Bind(dm.visualDanmaku);
+            if (!rndPool[dm.Item.Mode].TryPop(out var element)) return;
+            dm.Item.UIElement = element;
+            dm.Item.AsDanmakuRenderer().ReleaseItem(dm.Item);
             // A WPF element can have only one visual parent, so it is detached from any other
             // canvas before being added here.
             if (!commentsCanvas.Children.Contains(element))
@@ -142,16 +143,16 @@ namespace DanmakuOverlay
             }
             PositionItem(dm);
             AnimateItem(dm);
-            dm.Controller?.Resume();
+            dm.Visual?.Resume();
         }
 
         private void HideItem(DanmakuItemHolder dm)
         {
-            var element = dm.visualDanmaku.Tag as UIElement;
-            dm.visualDanmaku.Tag = null;
+            var element = dm.Item.UIElement as UIElement;
+            dm.Item.UIElement = null;
             if (element == null) return;
             commentsCanvas.Children.Remove(element);
-            rndPool[dm.visualDanmaku.TextMode].Push(element);
+            rndPool[dm.Item.Mode].Push(element);
         }
 
         public void Begin()
@@ -160,7 +161,7 @@ namespace DanmakuOverlay
             // The timer is created once and keeps firing; while paused, the handler returns at
             // once.
             timerUpdateActivebeDanmaku ??= new System.Threading.Timer(UpdateThreadHandler, null, 0, 333);
-            activeDanmakus.ForEach(dm => dm.Controller?.Resume());
+            activeDanmakus.ForEach(dm => dm.Visual?.Resume());
         }
 
         public void Seek(TimeSpan time)
@@ -176,9 +177,9 @@ namespace DanmakuOverlay
             // Every bound element goes back to its pool after the canvas is cleared, so reattached
             // comments draw from full pools.
             vDi.Values.ToList().ForEach(ReturnToPool);
-            var displayDuration = (float)AppSettings.Instance.Config.Duration / screenChangingRate;
-            vDi.Values.Where(dm => (dm.IsForceVisible || (!dm.IsBlocked && !string.IsNullOrEmpty(dm.Text)))
-                && dm.StartTime < CurrentTime && CurrentTime < dm.StartTime + dm.GetDuration(displayDuration)).ToList().ForEach(ReattachItem);
+            var displayDuration = (float)GlobalConfig.CommentAppearance.Config.Duration / screenChangingRate;
+            vDi.Values.Where(dm => (dm.ForceDisplay || (!dm.Ignored && !string.IsNullOrEmpty(dm.Message)))
+                && dm.Time < CurrentTime && CurrentTime < dm.Time + dm.MeasureItemWidth(displayDuration)).ToList().ForEach(ReattachItem);
             // Playback restarts only if it was running before the seek, so a seek while paused
             // stays paused.
             if (wasPaused) return;
@@ -187,21 +188,21 @@ namespace DanmakuOverlay
 
         private void ReturnToPool(VisualDmItem item)
         {
-            if (item.Tag == null) return;
-            var element = item.Tag as UIElement;
-            item.Tag = null;
-            rndPool[item.TextMode].Push(element);
+            if (item.UIElement == null) return;
+            var element = item.UIElement as UIElement;
+            item.UIElement = null;
+            rndPool[item.Mode].Push(element);
         }
 
         private void ReattachItem(VisualDmItem item)
         {
             // Force-visible comments ignore the on-screen count cap but not the lane limit.
-            if (!item.IsForceVisible && activeDanmakus.Count >= AppSettings.Instance.Config.MaxCommentCountInScreen) return;
-            if (item.VisualTimeOffset > AppSettings.Instance.Config.MaxScreenCount - 1) return;
-            var dm = new DanmakuItemHolder { visualDanmaku = item };
-            if (!rndPool[item.TextMode].TryPop(out var element)) return;
-            item.Tag = element;
-            item.GetRenderer().Bind(item);
+            if (!item.ForceDisplay && activeDanmakus.Count >= GlobalConfig.CommentAppearance.Config.MaxCommentCountInScreen) return;
+            if (item.ScreenNumber > GlobalConfig.CommentAppearance.Config.MaxScreenCount - 1) return;
+            var dm = new DanmakuItemHolder { Item = item };
+            if (!rndPool[item.Mode].TryPop(out var element)) return;
+            item.UIElement = element;
+            item.AsDanmakuRenderer().ReleaseItem(item);
             if (!commentsCanvas.Children.Contains(element))
             {
                 if (VisualTreeHelper.GetParent(element) is Canvas parent)
@@ -230,15 +231,15 @@ namespace DanmakuOverlay
         {
             // A comment with an existing Id replaces the stored one, whereas AddItems keeps the
             // first. No layout runs here.
-            vDi[item.Id] = item;
+            vDi[item.ID] = item;
         }
 
         public void AddItems(IEnumerable<VisualDmItem> items)
         {
             foreach (var item in items)
             {
-                if (item != null && !vDi.ContainsKey(item.Id))
-                    vDi[item.Id] = item;
+                if (item != null && !vDi.ContainsKey(item.ID))
+                    vDi[item.ID] = item;
             }
             LayoutItems();
         }
@@ -248,21 +249,21 @@ namespace DanmakuOverlay
             var removedItems = new List<VisualDmItem>();
             foreach (var item in items)
             {
-                if (vDi.TryRemove(item.Id, out _))
+                if (vDi.TryRemove(item.ID, out _))
                     removedItems.Add(item);
             }
             // Layout runs before the removed elements leave the canvas on the UI thread.
             LayoutItems();
-            DispatcherHelper.BeginInvoke(() =>
+            DispatchHelper.BeginInvoke(() =>
             {
                 foreach (var item in removedItems)
                 {
-                    var element = item.Tag as UIElement;
+                    var element = item.UIElement as UIElement;
                     if (element == null || !commentsCanvas.Children.Contains(element)) continue;
                     try
                     {
                         commentsCanvas.Children.Remove(element);
-                        rndPool[item.TextMode].Push(element);
+                        rndPool[item.Mode].Push(element);
                     }
                     catch
                     {
@@ -273,14 +274,14 @@ namespace DanmakuOverlay
 
         private UIElement CreateNewRenderer(TextMode mode)
         {
-            return mode.GetRenderer().CreateElement(new FontFamily(AppSettings.Instance.Config.FontFamily), AppSettings.Instance.Config.Effect, AppSettings.Instance.Config.Opacity / 100d, AppSettings.Instance.Config.IsBoldFont);
+            return mode.GetRenderer().CreateTextElement(new FontFamily(GlobalConfig.CommentAppearance.Config.FontFamily), GlobalConfig.CommentAppearance.Config.Effect, GlobalConfig.CommentAppearance.Config.Opacity / 100d, GlobalConfig.CommentAppearance.Config.IsBoldFont);
         }
 
         public void Clean()
         {
             isPaused = true;
             commentsCanvas.Children.Clear();
-            activeDanmakus.ForEach(dm => dm.Controller?.Stop());
+            activeDanmakus.ForEach(dm => dm.Visual?.Stop());
             activeDanmakus.Clear();
             vDi.Clear();
             foreach (var item in rendererElements)
@@ -308,29 +309,29 @@ namespace DanmakuOverlay
             var items = vDi.Values.ToList();
             // In stream mode, only comments that have not started yet are laid out again.
             if (IsStreamMode)
-                items = vDi.Values.Where(dm => dm.StartTime >= CurrentTime).ToList();
+                items = vDi.Values.Where(dm => dm.Time >= CurrentTime).ToList();
             var area = GetRenderArea();
-            var fontFamily = new FontFamily(AppSettings.Instance.Config.FontFamily);
-            var groups = items.Where(dm => dm.IsForceVisible || (!dm.IsBlocked && !string.IsNullOrEmpty(dm.Text)))
-                .GroupBy(dm => dm.TextMode)
+            var fontFamily = new FontFamily(GlobalConfig.CommentAppearance.Config.FontFamily);
+            var groups = items.Where(dm => dm.ForceDisplay || (!dm.Ignored && !string.IsNullOrEmpty(dm.Message)))
+                .GroupBy(dm => dm.Mode)
                 .Select(group => group);
             foreach (var group in groups)
             {
                 var renderer = group.Key.GetRenderer();
-                renderer.Layout(group.ToArray(), (float)AppSettings.Instance.Config.Duration * (AppSettings.Instance.Config.IsFixedRate ? 1f : screenChangingRate), AppSettings.Instance.Config.FontSize, fontFamily, actualWidth, actualHeight, area, AppSettings.Instance.Config.LineMaxCount);
+                renderer.RenderBatch(group.ToArray(), (float)GlobalConfig.CommentAppearance.Config.Duration * (GlobalConfig.CommentAppearance.Config.IsFixedRate ? 1f : screenChangingRate), GlobalConfig.CommentAppearance.Config.FontSize, fontFamily, actualWidth, actualHeight, area, GlobalConfig.CommentAppearance.Config.LineMaxCount);
             }
         }
 
         private void PositionItem(DanmakuItemHolder dm)
         {
             var area = GetRenderArea();
-            dm.visualDanmaku.GetRenderer().Position(dm.visualDanmaku, actualWidth, actualHeight, AppSettings.Instance.Config.FontSize, area);
+            dm.Item.AsDanmakuRenderer().RenderItem(dm.Item, actualWidth, actualHeight, GlobalConfig.CommentAppearance.Config.FontSize, area);
         }
 
         private System.Drawing.RectangleF GetRenderArea()
         {
-            var bottomPercent = AppSettings.Instance.Config.PreserveAreaPercent / 100f;
-            var topPercent = AppSettings.Instance.Config.PreserveTopPercent / 100f;
+            var bottomPercent = GlobalConfig.CommentAppearance.Config.PreserveAreaPercent / 100f;
+            var topPercent = GlobalConfig.CommentAppearance.Config.PreserveTopPercent / 100f;
             // Height 1000, top 10% and bottom 20% give an area from y 100 with height 700. Sizes
             // are clamped to zero when the percentages exceed 100.
             var area = new System.Drawing.RectangleF(0f, (float)actualHeight * topPercent, (float)actualWidth, (float)actualHeight * (1f - topPercent - bottomPercent));
@@ -342,18 +343,18 @@ namespace DanmakuOverlay
         private void AnimateItem(DanmakuItemHolder dm)
         {
             // Elements that are not a UserControl are positioned only and get no new controller.
-            if (!(dm.visualDanmaku.Tag is UserControl)) return;
-            dm.Controller?.Stop();
-            var renderer = dm.visualDanmaku.GetRenderer();
+            if (!(dm.Item.UIElement is UserControl)) return;
+            dm.Visual?.Stop();
+            var renderer = dm.Item.AsDanmakuRenderer();
             // Unless IsFixedRate, the animation length is Duration times the rate: Duration 8 and
             // rate 2 give 16. With IsFixedRate, Duration is used unchanged.
-            dm.Controller = renderer.CreateController(dm.visualDanmaku, actualWidth, actualHeight, (float)AppSettings.Instance.Config.Duration * (AppSettings.Instance.Config.IsFixedRate ? 1f : screenChangingRate));
+            dm.Visual = renderer.CreateAnimation(dm.Item, actualWidth, actualHeight, (float)GlobalConfig.CommentAppearance.Config.Duration * (GlobalConfig.CommentAppearance.Config.IsFixedRate ? 1f : screenChangingRate));
             // Begin, then Seek to the time elapsed since StartTime, then Pause. This leaves the
             // motion frozen at the correct spot until Resume in ShowItem or Begin.
-            dm.Controller.Begin();
-            if (CurrentTime > dm.visualDanmaku.StartTime)
-                dm.Controller.Seek(TimeSpan.FromSeconds(CurrentTime - dm.visualDanmaku.StartTime));
-            dm.Controller.Pause();
+            dm.Visual.Begin();
+            if (CurrentTime > dm.Item.Time)
+                dm.Visual.Seek(TimeSpan.FromSeconds(CurrentTime - dm.Item.Time));
+            dm.Visual.Pause();
         }
 
         private void RefreshItem(DanmakuItemHolder dm)
@@ -371,19 +372,15 @@ namespace DanmakuOverlay
                 rndPool = new Dictionary<TextMode, ConcurrentStack<UIElement>>(5);
                 // There are at least 600 scrolling elements. Top and bottom get MaxScreenCount ×
                 // 20 each, but at least 80; MaxScreenCount 5 gives 100.
-                var maxReusableCommentCount = Torlatro.MathUtils.Clamp(AppSettings.Instance.Config.MaxCommentCountInScreen, 600, int.MaxValue);
-                var maxTextColumns = Torlatro.MathUtils.Clamp(AppSettings.Instance.Config.MaxScreenCount * 20, 80, int.MaxValue);
+                var maxReusableCommentCount = Torlatro.MathUtils.Clamp(GlobalConfig.CommentAppearance.Config.MaxCommentCountInScreen, 600, int.MaxValue);
+                var maxTextColumns = Torlatro.MathUtils.Clamp(GlobalConfig.CommentAppearance.Config.MaxScreenCount * 20, 80, int.MaxValue);
 
-                var combined = Enumerable.Range(0, maxReusableCommentCount).Select(rd1 => CreateNewRenderer(TextMode.Combined)).ToArray();
+                var combined = Enumerable.Range(0, maxReusableCommentCount).Select(rd1 => CreateNewRenderer(TextMode.Normal)).ToArray();
                 var top = Enumerable.Range(0, maxTextColumns).Select(rdc3 => CreateNewRenderer(TextMode.Top)).ToArray();
                 var bottom = Enumerable.Range(0, maxTextColumns).Select(rdc1 => CreateNewRenderer(TextMode.Bottom)).ToArray();
-                rendererElements[TextMode.Combined] = combined;
+                rendererElements[TextMode.Normal] = combined;
                 rendererElements[TextMode.Top] = top;
                 rendererElements[TextMode.Bottom] = bottom;
-                // Qa and Undefined have empty pools, so comments in those modes never get an
-                // element.
-                rendererElements[TextMode.Qa] = Array.Empty<UIElement>();
-                rendererElements[TextMode.Undefined] = Array.Empty<UIElement>();
                 foreach (var item in rendererElements)
                     rndPool[item.Key] = new ConcurrentStack<UIElement>(item.Value);
             }
@@ -394,7 +391,7 @@ namespace DanmakuOverlay
             if (rndPool == null) return;
             var wasPaused = isPaused;
             Pause();
-            var fontFamilyCache = new FontFamily(AppSettings.Instance.Config.FontFamily);
+            var fontFamilyCache = new FontFamily(GlobalConfig.CommentAppearance.Config.FontFamily);
             foreach (var textModeItem in rndPool)
             {
                 var renderer = textModeItem.Key.GetRenderer();
@@ -402,12 +399,12 @@ namespace DanmakuOverlay
                 // every element gets the new effect.
                 foreach (var renderingItem in textModeItem.Value)
                 {
-                    renderer.UpdateTextEffect(renderingItem, fontFamilyCache, AppSettings.Instance.Config.Effect, AppSettings.Instance.Config.Opacity / 100d, AppSettings.Instance.Config.IsBoldFont);
+                    renderer.ApplyTextStyle(renderingItem, fontFamilyCache, GlobalConfig.CommentAppearance.Config.Effect, GlobalConfig.CommentAppearance.Config.Opacity / 100d, GlobalConfig.CommentAppearance.Config.IsBoldFont);
                 }
             }
             activeDanmakus.ForEach(item =>
             {
-                item.visualDanmaku.GetRenderer().UpdateTextEffect((UIElement)item.visualDanmaku.Tag, fontFamilyCache, AppSettings.Instance.Config.Effect, AppSettings.Instance.Config.Opacity / 100d, AppSettings.Instance.Config.IsBoldFont);
+                item.Item.AsDanmakuRenderer().ApplyTextStyle((UIElement)item.Item.UIElement, fontFamilyCache, GlobalConfig.CommentAppearance.Config.Effect, GlobalConfig.CommentAppearance.Config.Opacity / 100d, GlobalConfig.CommentAppearance.Config.IsBoldFont);
             });
             // Resize sees the paused state and does not restart; the restart below follows the
             // state saved before the pause.

@@ -27,30 +27,30 @@ namespace DanmakuOverlay2
                 line = lineCount;
             var row = new StackingEngine
             {
-                DmVOffset = 5,
+                Duration = 5,
                 FontSize = fontSize,
-                TextWidth = textWidth,
-                DmLines = line,
-                LineCount = lineCount,
-                Items = d
+                WindowWidth = textWidth,
+                LineCount = line,
+                MaxLineCount = lineCount
             };
+            row.Arrange(d);
         }
 
         public override void RenderItem(VisualDmItem d, double depTime, double screenTime, double screenWidth, RectangleF safeArea)
         {
-            var visual = d.Tag as DmText;
+            var visual = d.UIElement as DmText;
             if (visual == null)
                 return;
             // Same line height plus one pixel as the row count, so rows laid out here match those
             // counted in RenderBatch.
-            visual.Height = 1 + AppSettings.Instance.Config.FontSize * visual.FontFamily.LineSpacing;
+            visual.Height = 1 + GlobalConfig.CommentAppearance.Config.FontSize * visual.FontFamily.LineSpacing;
             // Width estimated as one line height per character, so a 10-character comment at
             // height 21 is 210 wide.
-            visual.Width = visual.Height * d.Text.Length;
+            visual.Width = visual.Height * d.Message.Length;
             visual.Visibility = Visibility.Hidden;
             visual.RenderTransform = Transform.Identity;
             Panel.SetZIndex(visual, 999);
-            Canvas.SetTop(visual, safeArea.Y + visual.Height * d.Line);
+            Canvas.SetTop(visual, safeArea.Y + visual.Height * d.LineNumber);
             // Centred across the safe area; a comment wider than it gets a negative offset.
             Canvas.SetLeft(visual, safeArea.X + (safeArea.Width - visual.Width) / 2);
         }
@@ -67,7 +67,7 @@ namespace DanmakuOverlay2
             animationT.KeyFrames.Add(hiddenFrame2);
 
             var clock = animationT.CreateClock();
-            (d.Tag as DmText).ApplyAnimationClock(UIElement.VisibilityProperty, clock);
+            (d.UIElement as DmText).ApplyAnimationClock(UIElement.VisibilityProperty, clock);
             return new PlaybackController(clock);
         }
 

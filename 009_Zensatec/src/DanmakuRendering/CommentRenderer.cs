@@ -21,8 +21,8 @@ namespace DanmakuRendering
             List<VisualDmItem> rr = items.ToList();
             // The difference is cast to int, so notices whose RightTime differs by less than 1
             // compare as equal and keep no defined order among themselves.
-            rr.Sort((v1, v2) => (int)(v1.RightTime - v2.RightTime));
-            rr.ForEach(v => v.Lane = -1);
+            rr.Sort((v1, v2) => (int)(v1.Time - v2.Time));
+            rr.ForEach(v => v.LineNumber = -1);
             // Only lanes 9 to 15 of the 16 are used; a notice that fits none keeps Lane -1.
             int firstLane = 9;
             foreach (var item in rr)
@@ -33,10 +33,10 @@ namespace DanmakuRendering
                     // A lane is taken while an earlier notice in it ends less than 8 time units
                     // after this one; an empty-text notice in the lane above also blocks it, since
                     // it is drawn two lanes tall.
-                    if (!rr.Any(v => v.Lane == lane && item.RightTime < v.RightTime + 8f)
-                        && !rr.Any(v => v.Lane == lane - 1 && item.RightTime < v.RightTime + 8f && v.Text == ""))
+                    if (!rr.Any(v => v.LineNumber == lane && item.Time < v.Time + 8f)
+                        && !rr.Any(v => v.LineNumber == lane - 1 && item.Time < v.Time + 8f && v.Message == ""))
                     {
-                        item.Lane = lane;
+                        item.LineNumber = lane;
                         break;
                     }
                     lane++;
@@ -46,9 +46,9 @@ namespace DanmakuRendering
 
         public void RenderItem(VisualDmItem item, double containerWidth, double containerHeight, double createTime, System.Drawing.RectangleF skipout)
         {
-            var tips = item.Tag as SystemTips;
+            var tips = item.UIElement as SystemTips;
             if (tips == null) return;
-            if (item.Text == "")
+            if (item.Message == "")
             {
                 // Empty-text notices span two lanes, matching the check on the lane above in
                 // RenderBatch.
@@ -61,13 +61,13 @@ namespace DanmakuRendering
             tips.MaxWidth = containerWidth * 0.5;
             Panel.SetZIndex(tips, 1000);
             // Lane n sits at n/16 of the height, so lane 9 in a 720-high view starts at 405.
-            Canvas.SetTop(tips, containerHeight * item.Lane / 16);
+            Canvas.SetTop(tips, containerHeight * item.LineNumber / 16);
             Canvas.SetLeft(tips, 0);
         }
 
         public IPlaybackController CreateAnimation(VisualDmItem item, double currentTime, double containerHeight, float duration)
         {
-            var tips = item.Tag as SystemTips;
+            var tips = item.UIElement as SystemTips;
             // Starts one full width off the left edge and slides to 0 over 500 ms.
             var clock = new DoubleAnimation(0 - tips.ActualWidth, 0, new Duration(TimeSpan.FromMilliseconds(500))).CreateClock();
             tips.ApplyAnimationClock(Canvas.LeftProperty, clock);
@@ -81,10 +81,10 @@ namespace DanmakuRendering
 
         public void ReleaseItem(VisualDmItem item)
         {
-            var tips = item.Tag as SystemTips;
+            var tips = item.UIElement as SystemTips;
             if (tips != null)
             {
-                tips.Left(item);
+                tips.SetRelated(item);
             }
         }
 

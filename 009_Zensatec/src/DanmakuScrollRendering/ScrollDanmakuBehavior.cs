@@ -11,6 +11,7 @@ using DanmakuLayout;
 using DanmakuLayout.Collision;
 using Zensatec.Playback;
 using Playback;
+using Zensatec.Configuration;
 using FontFamily = System.Windows.Media.FontFamily;
 
 namespace DanmakuScrollRendering
@@ -34,37 +35,38 @@ namespace DanmakuScrollRendering
             }
 
             var q = new CollisionEngine();
-            q.X = e;
-            q.Y = f;
-            q.Size = h;
-            q.MaxCount = t;
+            q.Duration = e;
+            q.FontSize = f;
+            q.WindowWidth = h;
+            q.LineCount = t;
 
-            q.MinBottom = s; // 限制一屏幕内的弹幕数
-            q.ArrangeMode = (int) App.Instance.Config.ArrangeMode;
+            q.MaxLineCount = s; // 限制一屏幕内的弹幕数
+            q.Mode = (int) GlobalConfig.CommentAppearance.Config.ArrangeMode;
 
-            q.dmMask = d;
+            q.Arrange(d);
         }
 
         public override void RenderItem(VisualDmItem d, double e, double f, double g, RectangleF h)
         {
-            var t = d.FormalItem as DmText;
+            var t = d.UIElement as DmText;
             if (t == null)
             {
                 return;
             }
 
-            t.Height = 1 + App.Instance.Config.FontSize * t.Font.LineSpacing;
-            t.FontSize = t.Height * d.Item.ZoomFactor;
+            t.Height = 1 + GlobalConfig.CommentAppearance.Config.FontSize * t.FontFamily.LineSpacing;
+            // Size 25 is the standard comment size and keeps the row height.
+            t.FontSize = t.Height * d.Size / 25d;
 
             // Starting at the area width puts the item just off the right edge.
             Canvas.SetLeft(t, h.Width);
-            Canvas.SetTop(t, h.Y + t.Height * d.Row);
+            Canvas.SetTop(t, h.Y + t.Height * d.LineNumber);
         }
 
         public override IPlaybackController CreateAnimation(VisualDmItem d, double e, double f, float g)
         {
-            var t = d.FormalItem as DmText;
-            if (t == null) throw new ArgumentNullException("d.FormalItem");
+            var t = d.UIElement as DmText;
+            if (t == null) throw new ArgumentNullException("d.UIElement");
 
             DoubleAnimation t2;
 
@@ -72,7 +74,7 @@ namespace DanmakuScrollRendering
             // ActualWidth must already be measured.
             t2 = new DoubleAnimation(e, 0 - t.ActualWidth, new Duration(TimeSpan.FromSeconds(g)));
 
-            if (!App.Instance.Config.UseDefaultFrameRate)
+            if (!GlobalConfig.CommentAppearance.Config.UseDefaultFrameRate)
             {
                 // 144 fps is requested only when the default frame rate is turned off.
                 Timeline.SetDesiredFrameRate(t2, 144);

@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Media.Animation;
 using Zensatec.Playback;
 
 namespace Playback
@@ -25,6 +26,15 @@ namespace Playback
             this.resume = resume;
             this.pause = pause;
             this.seek = seek;
+        }
+
+        /// <summary>
+        /// Drives an animation clock through its controller; seeks count from the clock's begin.
+        /// </summary>
+        public PlaybackController(Clock clock)
+            : this(clock.Controller.Begin, clock.Controller.Stop, clock.Controller.Resume, clock.Controller.Pause,
+                position => clock.Controller.Seek(position, TimeSeekOrigin.BeginTime))
+        {
         }
 
         public void Begin()

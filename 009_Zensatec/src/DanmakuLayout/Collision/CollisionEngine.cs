@@ -23,9 +23,9 @@ namespace DanmakuLayout.Collision
         public override void Arrange(IEnumerable<VisualDmItem> d)
 		{
 			List<VisualDmItem> items = d.OrderBy(di => di.Time).ToList();
-			(float time, int style)[] firstLayer = ArrayFill.Fill(new (float time, int style)[this.RowCount], (float.MinValue, int.MaxValue));
+			(float time, int style)[] firstLayer = ArrayFill.Fill(new (float time, int style)[this.LineCount], (float.MinValue, int.MaxValue));
 			List<(float time, int style)[]> layers = new[] { firstLayer }.ToList();
-			Int32 rowLimit = this.MaxRows <= 0 ? this.RowCount : Math.Min(this.MaxRows, this.RowCount);
+			Int32 rowLimit = this.MaxLineCount <= 0 ? this.LineCount : Math.Min(this.MaxLineCount, this.LineCount);
 			foreach (VisualDmItem item in items)
 			{
 				Int32 layer = 0;
@@ -38,7 +38,7 @@ namespace DanmakuLayout.Collision
 						// Only the first rowLimit rows are searched; MaxRows of zero or less means
 						// all rows.
 						var order = Enumerable.Range(0, rowLimit).ToArray();
-						if (this.ArrangeMode == 1)
+						if (this.Mode == 1)
 						{
 							Shuffle(order);
 						}
@@ -47,11 +47,11 @@ namespace DanmakuLayout.Collision
 						{
 							var offset = 0f;
 							// A longer comment behind a shorter one must wait longer, here
-							// Duration/25 per unit of Style difference; int.MaxValue in an unused
+							// Duration/25 per character of length difference; int.MaxValue in an unused
 							// row means no wait.
-							if (item.Data.Style > rows[i].style)
+							if (item.Message.Length > rows[i].style)
 							{
-								offset = (item.Data.Style - rows[i].style) * (float)this.Duration / 25f;
+								offset = (item.Message.Length - rows[i].style) * (float)this.Duration / 25f;
 							}
 							if (item.Time >= rows[i].time + offset)
 							{
@@ -65,7 +65,7 @@ namespace DanmakuLayout.Collision
 						layer++;
 						if (layer >= layers.Count)
 						{
-							(float time, int style)[] newLayer = ArrayFill.Fill(new (float time, int style)[this.RowCount], (float.MinValue, int.MaxValue));
+							(float time, int style)[] newLayer = ArrayFill.Fill(new (float time, int style)[this.LineCount], (float.MinValue, int.MaxValue));
 							layers.Add(newLayer);
 							if (layer >= 5)
 								break;
@@ -73,7 +73,7 @@ namespace DanmakuLayout.Collision
 					}
 					// Time until the comment's tail clears the right edge: length/(width+length)
 					// of Duration, e.g. length 200, width 800, Duration 5 gives 1.
-					var alpha = item.Data.Style * this.FontSize / (this.CanvasWidth + item.Data.Style * this.FontSize) * this.Duration;
+					var alpha = item.Message.Length * this.FontSize / (this.WindowWidth + item.Message.Length * this.FontSize) * this.Duration;
 					// NaN comes from 0/0 when the canvas width and the length are both zero.
 					if (double.IsNaN(alpha))
 						alpha = this.Duration * 0.95;
@@ -82,7 +82,7 @@ namespace DanmakuLayout.Collision
 						layer = layers.Count - 1;
 					if (row > layers[layer].Length - 1)
 						row = layers[layer].Length - 1;
-					layers[layer][row] = (item.Time + (float)alpha, item.Data.Style);
+					layers[layer][row] = (item.Time + (float)alpha, item.Message.Length);
 				}
 				catch
 				{
@@ -90,24 +90,24 @@ namespace DanmakuLayout.Collision
 					layer = 5;
 					row = 0;
                 }
-				item.VerticalPos = row;
-				item.HorizontalPos = layer;
+				item.LineNumber = row;
+				item.ScreenNumber = layer;
 			}
-			switch (this.ArrangeMode)
+			switch (this.Mode)
 			{
 				case 2:
 					foreach (var di in items)
 					{
 						// Mode 2 spreads outward from the middle by Color: 0 goes to mid-1, 1 to
 						// mid-1, 2 to mid+2.
-						di.VerticalPos = rowLimit / 2 + (di.Color % 2 == 0 ? 1 : -1) * ((di.Color + 1) / 2);
+						di.LineNumber = rowLimit / 2 + (di.Color % 2 == 0 ? 1 : -1) * ((di.Color + 1) / 2);
 					}
 					break;
 				case 3:
 					foreach (var di in items)
 					{
 						// Mode 3 reverses the order, so Color 0 goes to the last row.
-						di.VerticalPos = rowLimit - di.Color - 1;
+						di.LineNumber = rowLimit - di.Color - 1;
 					}
 					break;
 			}

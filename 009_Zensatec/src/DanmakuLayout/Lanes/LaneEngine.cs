@@ -14,9 +14,9 @@ namespace DanmakuLayout.Lanes
         public override void Arrange(IEnumerable<VisualDmItem> d)
         {
 			List<VisualDmItem> items = d.OrderBy(di => di.Time).ToList();
-			float[] firstLayer = ArrayFill.Fill(new float[this.RowCount], float.MinValue);
+			float[] firstLayer = ArrayFill.Fill(new float[this.LineCount], float.MinValue);
 			List<float[]> layers = new[] { firstLayer }.ToList();
-			Int32 rowLimit = this.MaxRows <= 0 ? this.RowCount : Math.Min(this.MaxRows, this.RowCount);
+			Int32 rowLimit = this.MaxLineCount <= 0 ? this.LineCount : Math.Min(this.MaxLineCount, this.LineCount);
 			foreach (VisualDmItem item in items)
 			{
 				Int32 layer = 0;
@@ -39,7 +39,7 @@ namespace DanmakuLayout.Lanes
 					layer++;
 					if (layer >= layers.Count)
 					{
-						float[] newLayer = ArrayFill.Fill(new float[this.RowCount], float.MinValue);
+						float[] newLayer = ArrayFill.Fill(new float[this.LineCount], float.MinValue);
 						layers.Add(newLayer);
 						// Caps the search at six layers; overflowing comments share the last one.
 						if (layer >= 5)
@@ -51,8 +51,8 @@ namespace DanmakuLayout.Lanes
 				if (row > layers[layer].Length - 1)
 					row = layers[layer].Length - 1;
 				layers[layer][row] = item.Time + (float)this.Duration;
-				item.VerticalPos = row;
-				item.HorizontalPos = layer;
+				item.LineNumber = row;
+				item.ScreenNumber = layer;
 			}
 		}
 	}

@@ -14,9 +14,9 @@ namespace DanmakuLayout.Stacking
         public override void Arrange(IEnumerable<VisualDmItem> d)
         {
 			List<VisualDmItem> items = d.OrderBy(di => di.Time).ToList();
-			float[] firstLayer = ArrayFill.Fill(new float[this.RowCount], float.MinValue);
+			float[] firstLayer = ArrayFill.Fill(new float[this.LineCount], float.MinValue);
 			List<float[]> layers = new[] { firstLayer }.ToList();
-			Int32 rowLimit = this.MaxRows <= 0 ? this.RowCount : Math.Min(this.MaxRows, this.RowCount);
+			Int32 rowLimit = this.MaxLineCount <= 0 ? this.LineCount : Math.Min(this.MaxLineCount, this.LineCount);
 			foreach (VisualDmItem item in items)
 			{
 				Int32 layer = 0;
@@ -41,7 +41,7 @@ namespace DanmakuLayout.Stacking
 					layer++;
 					if (layer >= layers.Count)
 					{
-						float[] newLayer = ArrayFill.Fill(new float[this.RowCount], float.MinValue);
+						float[] newLayer = ArrayFill.Fill(new float[this.LineCount], float.MinValue);
 						layers.Add(newLayer);
 						// At most six layers are made; after that the search stops and the comment
 						// lands in the last layer.
@@ -56,8 +56,8 @@ namespace DanmakuLayout.Stacking
 				layers[layer][row] = item.Time + (float)this.Duration;
 				// Flips the row index so row 0 is the bottom of the screen, e.g. 10 rows, row 0
 				// gives position 9.
-				item.VerticalPos = this.RowCount - 1 - row;
-				item.HorizontalPos = layer;
+				item.LineNumber = this.LineCount - 1 - row;
+				item.ScreenNumber = layer;
             }
         }
     }

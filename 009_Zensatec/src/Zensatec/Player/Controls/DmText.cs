@@ -30,21 +30,21 @@ namespace Zensatec.Player.Controls
             var item1 = new MenuItem { Header = "复制(_C)" };
             item1.Click += async (sender, args) =>
             {
-                Clipboard.SetText(currentDmItem.DanMuText);
+                Clipboard.SetText(currentDmItem.Message);
                 await EventHub.Enqueue("Info", "已复制弹幕到剪贴板");
             };
 
             var itemInput = new MenuItem { Header = "填入输入框(_I)" };
             itemInput.Click += async (sender, args) =>
             {
-                await EventHub.Enqueue("SetInputText", currentDmItem.DanMuText);
+                await EventHub.Enqueue("SetInputText", currentDmItem.Message);
                 await EventHub.Enqueue("Info", "已填入输入框");
             };
 
             var item2 = new MenuItem { Header = "复制弹幕池ID(_D)" };
             item2.Click += async (sender, args) =>
             {
-                await EventHub.Enqueue("CopyText", currentDmItem.PoolID);
+                await EventHub.Enqueue("CopyText", currentDmItem.Pool);
                 await EventHub.Enqueue("Info", "已复制弹幕池ID到剪贴板");
             };
 
@@ -72,13 +72,13 @@ namespace Zensatec.Player.Controls
                 }
 
                 currentDmItem = dmText.DmItem;
-                var text = dmText.Text;
+                var text = dmText.ContentText;
                 // Text over 20 characters is cut to its first 18 plus "...", so a 25-character
                 // comment shows as 21 characters. Text of exactly 20 is shown whole.
                 item.Header = text.Length > 20
                     ? text.Substring(0, 18) + "..."
                     : text;
-                itemUser.Header = "用户ID: " + dmText.DmItem.UserId.ToString();
+                itemUser.Header = "用户ID: " + dmText.DmItem.UserID.ToString();
             };
             _menu.Closed += (sender, args) =>
             {

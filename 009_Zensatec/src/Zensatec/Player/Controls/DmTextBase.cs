@@ -6,7 +6,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
 using Zensatec.Configuration;
-using Zensatec.Player.Services;
 
 // ReSharper disable once CheckNamespace
 
@@ -80,7 +79,7 @@ namespace Zensatec.Player.Controls
                 // Every branch sets stroke and effect together, so switching effects never leaves
                 // the previous effect's stroke or shadow behind.
                 m_textEffect = value;
-                if (m_textEffect == CommentEffect.Shadow)
+                if (m_textEffect == CommentEffect.ShadowEffect)
                 {
                     m_textBlock.StrokeThickness = 0;
                     m_textBlock.Stroke = null;
@@ -91,7 +90,7 @@ namespace Zensatec.Player.Controls
                         SnapsToDevicePixels = false
                     };
                 }
-                else if (m_textEffect == CommentEffect.Glow)
+                else if (m_textEffect == CommentEffect.InkEffect)
                 {
                     m_textBlock.StrokeThickness = 0;
                     m_textBlock.Stroke = null;
@@ -102,7 +101,7 @@ namespace Zensatec.Player.Controls
                         SnapsToDevicePixels = false
                     };
                 }
-                else if (m_textEffect == CommentEffect.Outline)
+                else if (m_textEffect == CommentEffect.OutlineEffect)
                 {
                     m_textBlock.StrokeThickness = 1;
                     m_textBlock.Stroke = GetBrush(Colors.Black);
@@ -114,9 +113,9 @@ namespace Zensatec.Player.Controls
                         SnapsToDevicePixels = false
                     };
                 }
-                else if (m_textEffect == CommentEffect.Border)
+                else if (m_textEffect == CommentEffect.OutlineAndInkEffect)
                 {
-                    // Border is the only mode that combines a stroke with a glow.
+                    // OutlineAndInkEffect is the only mode that combines a stroke with a glow.
                     m_textBlock.StrokeThickness = 1;
                     m_textBlock.Stroke = GetBrush(Colors.Black);
                     m_textBlock.Effect = IsDarkColor(FontColor) ? s_whiteGlow : s_blackGlow;
@@ -127,7 +126,7 @@ namespace Zensatec.Player.Controls
                         SnapsToDevicePixels = false
                     };
                 }
-                else if (m_textEffect == CommentEffect.Transparent)
+                else if (m_textEffect == CommentEffect.InlineEffect)
                 {
                     // Same stroke as Outline but drawn inside the glyphs rather than outside.
                     m_textBlock.StrokeThickness = 1;
@@ -272,7 +271,7 @@ namespace Zensatec.Player.Controls
 
         private void HandleMouseEnter(object sender, MouseEventArgs e)
         {
-            if (MediaPlayer.Current.Config.EnableAnime4K)
+            if (GlobalConfig.Video.Config.EnableAnime4K)
             {
                 return;
             }
@@ -290,7 +289,7 @@ namespace Zensatec.Player.Controls
 
         private void HandleMouseLeave(object sender, MouseEventArgs e)
         {
-            if (MediaPlayer.Current.Config.EnableAnime4K)
+            if (GlobalConfig.Video.Config.EnableAnime4K)
             {
                 return;
             }

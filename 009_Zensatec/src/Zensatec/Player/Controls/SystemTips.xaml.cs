@@ -29,7 +29,7 @@ namespace Zensatec.Player.Controls
                 executeButton.Content = rel[0];
             message.Text = rel[1];
             message.ToolTip = rel[1];
-            delayAction = dmItem.DelayAction;
+            delayAction = dmItem.OnClick;
         }
 
         private void closeButton_Click(object sender, RoutedEventArgs e)

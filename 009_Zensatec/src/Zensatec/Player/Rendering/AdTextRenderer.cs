@@ -27,7 +27,7 @@ namespace Zensatec.Player.Rendering
     public void RenderItem(VisualDmItem ele, double width, double height, double lineHeight, RectangleF displayArea)
     {
       // Only items whose text element is an AdText are laid out; any other item is left untouched.
-      AdText adText = ele.dmText as AdText;
+      AdText adText = ele.UIElement as AdText;
       if (adText == null) return;
 
       adText.Width = width;
@@ -44,7 +44,7 @@ namespace Zensatec.Player.Rendering
     public void AddAdText(VisualDmItem ele, FontFamily fonttype, System.Windows.Media.Color fontclr, CommentEffect effect, double fontsize, bool stroke, bool lineBreak)
     {
       // Replaces any text element the item already had.
-      ele.dmText = new AdText();
+      ele.UIElement = new AdText();
     }
 
     public void ReleaseItem(VisualDmItem ele)
@@ -54,6 +54,26 @@ namespace Zensatec.Player.Rendering
     public UIElement CreateTextElement(FontFamily fonttype, CommentEffect effect, double fontsize, bool stroke)
     {
       return new AdText();
+    }
+
+    public Zensatec.Playback.IPlaybackController CreateAnimation(VisualDmItem ele, double width, double height, float duration)
+    {
+      // Each line of the text is shown in turn for the duration, as AdText's storyboard does.
+      AdText adText = (AdText)ele.UIElement;
+      Storyboard storyboard = adText.BuildAnimation(GetLines(ele), (int)duration);
+      return new global::Playback.PlaybackController(() => storyboard.Begin(adText, true), () => storyboard.Stop(adText),
+        () => storyboard.Resume(adText), () => storyboard.Pause(adText), position => storyboard.Seek(adText, position, TimeSeekOrigin.BeginTime));
+    }
+
+    public float ComputeOffset(VisualDmItem ele, float duration)
+    {
+      // Every line takes its duration plus the 3 hidden seconds between lines.
+      return (duration + 3) * GetLines(ele).Length;
+    }
+
+    private static string[] GetLines(VisualDmItem ele)
+    {
+      return ele.Message.Split(new[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
     }
 
     #endregion

@@ -190,7 +190,7 @@ namespace Zensatec.Player.Subtitle
                     // The start time becomes float seconds, so 00:01:02.500 becomes 62.5. The end
                     // time is not carried over.
                     var dm = new Torlatro.DmEngine.DmItem { Time = (float)item.StartTime.TotalSeconds };
-                    dm.Content = item.Text;
+                    dm.Message = item.Text;
                     return dm;
                 })
                 .ToList();

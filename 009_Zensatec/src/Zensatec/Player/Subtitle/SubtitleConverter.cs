@@ -20,7 +20,7 @@ namespace Zensatec.Player.Subtitle
             var reg = new Regex(@"(\d\d):(\d\d):(\d\d),(\d\d\d)");
             var loadingState = "number";
             SubtitleItem subTitleItem = null;
-            // States run "number" (waiting for a line containing "-->"), "index", "line", then
+            // States run "number" (waiting for a cue number line), "index" (the time line), "line", then
             // "blank", which keeps appending text lines until an empty line returns the parser to
             // "number".
             foreach (var line in lines)
@@ -30,9 +30,9 @@ namespace Zensatec.Player.Subtitle
                     case "index":
                         {
                             var match = Regex.Match(line, @"(?<start>\S+)\s*-->\s*(?<end>\S+)");
-                            subTitleItem.StartTime = TimeSpan.ParseExact(match.Groups["start"].Value, @"hh\:mm\:ss\.fff",
+                            subTitleItem.StartTime = TimeSpan.ParseExact(match.Groups["start"].Value, @"hh\:mm\:ss\,fff",
                                                                          CultureInfo.InvariantCulture);
-                            subTitleItem.EndTime = TimeSpan.ParseExact(match.Groups["end"].Value, @"hh\:mm\:ss\.fff",
+                            subTitleItem.EndTime = TimeSpan.ParseExact(match.Groups["end"].Value, @"hh\:mm\:ss\,fff",
                                                                        CultureInfo.InvariantCulture);
                             loadingState = "line";
                         }
@@ -58,7 +58,7 @@ namespace Zensatec.Player.Subtitle
                         break;
                     default:
                         {
-                            if (!string.IsNullOrEmpty(line) && Regex.IsMatch(line, "-->"))
+                            if (!string.IsNullOrEmpty(line) && Regex.IsMatch(line, @"^\d+$"))
                             {
                                 // An entry is added to the output only when the next cue starts,
                                 // so the entry in progress is never in the list early.

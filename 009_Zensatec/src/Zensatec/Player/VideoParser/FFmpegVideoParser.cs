@@ -47,7 +47,7 @@ namespace Zensatec.Player.VideoParser
               .WithHardwareAcceleration(HardwareAccelerationDevice.Auto))
           .OutputToFile(thumbnailFilePath, true,
             options => options.WithFrameOutputCount(1)
-              .WithCustomArgument("-hide_banner -loglevel error -hwaccel auto -hwaccel_device 0 -hwaccel_output_format cuda"))
+              .WithCustomArgument("-hide_banner -loglevel error"))
           .ProcessSynchronously(true, new FFOptions() { TemporaryFilesFolder = Path.Combine(Path.GetTempPath(), "ffmpeg") });
       }
       catch

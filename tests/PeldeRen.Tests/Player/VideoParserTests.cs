@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using Torlatro.Injection;
 using Xunit;
 using Zensatec.Player;
 using Zensatec.Player.VideoParser;
@@ -38,7 +39,8 @@ namespace PeldeRen.Tests.Player
             var video = MakeMedia("clip.mp4", "testsrc=duration=3:size=160x120:rate=10");
             var thumbnail = Path.Combine(m_folder, "clip.png");
 
-            var result = new FFmpegVideoParser().ParseVideo(video, thumbnail);
+            PlayerRegister.RegisterInjection();
+            var result = InjectionContext.Default.GetObject<IVideoParser>().ParseVideo(video, thumbnail);
 
             Assert.InRange(result.Duration.TotalSeconds, 2.9, 3.1);
             Assert.False(result.ThumbnailFailed);

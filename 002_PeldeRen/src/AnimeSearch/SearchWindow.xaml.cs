@@ -36,7 +36,7 @@ namespace AnimeSearch
         {
             // Injection runs before InitializeComponent, so the injected managers are already set
             // when any XAML event handler can fire.
-            InjectValues();
+            this.Inject();
             InitializeComponent();
         }
 

@@ -23,7 +23,7 @@ internal class EpisodeTaskExecutor  : GeneralInjected, IDistributionTaskManager 
 
         public EpisodeTaskExecutor()
         {
-            OnInit(this);
+            this.Inject();
         }
 
 

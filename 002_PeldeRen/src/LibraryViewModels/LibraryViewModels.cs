@@ -64,7 +64,7 @@ namespace LibraryViewModels {
             groupingByFolderList = new ObservableCollection<FolderGroupingItem>();
             // The collections are created before injection, so bindings never see null lists. The
             // injected managers are available only after this call.
-            InjectMembers(this);
+            this.Inject();
             PlayCommand = new RelayCommand(Play);
             SearchCommand = new RelayCommand(Search);
             SetOpenFolderCommand(new RelayCommand(OpenFolder));

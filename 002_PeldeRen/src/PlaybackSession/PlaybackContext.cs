@@ -68,7 +68,7 @@ internal class PlaybackContext  : GeneralInjected, IContext {
             _VisualItemCollection = new VisualItemCollection();
             _Options = new ContextOptions();
             // Runs after every field is assigned, so initialization sees a fully built context.
-            OnInit(this);
+            this.Inject();
         }
 
 

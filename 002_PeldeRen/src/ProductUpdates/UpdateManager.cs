@@ -37,7 +37,7 @@ namespace ProductUpdates
 		public UpdateManager()
 		{
 			Bootstrapper2.Warmup();
-			InjectDependencies(this);
+			this.Inject();
 			Status = ProductUpdateStatus.Idle;
 			appDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			updateTempDirectory = Path.Combine(Environment.CurrentDirectory, LookupString(6864), LookupString(49970));
@@ -82,7 +82,7 @@ namespace ProductUpdates
 				Status = ProductUpdateStatus.Installed;
 				return;
 			}
-			UpdateChannel updateChannel = (GlobalConfig.Connection.Config.UpdateChannel == 0) ? UpdateChannel.Production : UpdateChannel.Beta;
+			UpdateChannel updateChannel = (GlobalConfig.Connection.Config.UpdateChannel == 0) ? UpdateChannel.Stable : UpdateChannel.Beta;
 			Logger.Info(LookupString(90822) + updateChannel);
 			Status = ProductUpdateStatus.Checking;
 
@@ -152,7 +152,7 @@ namespace ProductUpdates
 			{
 				Logger.Info(LookupString(91324));
 				Status = ProductUpdateStatus.Installing;
-				using (ZipFile zipFile = new ZipFile())
+				using (Ionic.Zip.ZipFile zipFile = new Ionic.Zip.ZipFile())
 				{
 					zipFile.AddDirectory(updateTempDirectory);
 					zipFile.Save(updatePackagePath);

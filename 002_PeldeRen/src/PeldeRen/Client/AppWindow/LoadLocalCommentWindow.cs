@@ -68,7 +68,7 @@ namespace PeldeRen.Client.AppWindow
             if (this._contentLoaded)
                 return;
             this._contentLoaded = true;
-            System.Windows.Application.LoadComponent(this, new System.Uri("/Acplay.Client;component/appwindow/loadlocalcommentwindow.xaml", System.UriKind.Relative));
+            System.Windows.Application.LoadComponent(this, new System.Uri("/PeldeRen.Client;component/appwindow/loadlocalcommentwindow.xaml", System.UriKind.Relative));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -20,7 +20,7 @@ namespace PeldeRen.Client.Pages.Applets {
                 return;
             }
             _contentLoaded = true;
-            global::System.Uri resourceLocater = new global::System.Uri("/PeldeRen;component/client/pages/applets/playbackrateapplet.xaml", global::System.UriKind.Relative);
+            global::System.Uri resourceLocater = new global::System.Uri("/PeldeRen.Client;component/pages/applets/playbackrateapplet.xaml", global::System.UriKind.Relative);
             
             #line 1 "..\..\..\..\Client\Pages\Applets\PlaybackRateApplet.xaml"
             global::System.Windows.Application.LoadComponent(this, resourceLocater);

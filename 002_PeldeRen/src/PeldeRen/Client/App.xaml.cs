@@ -45,7 +45,6 @@ namespace PeldeRen.Client
             };
             appender.ActivateOptions();
             BasicConfigurator.Configure(appender);
-            DispatcherUnhandledException += (sender, args) => Logger.Error("Unhandled exception", args.Exception);
 
             if (!SingleInstance<App>.InitializeAsFirstInstance("PeldeRen.Client"))
             {

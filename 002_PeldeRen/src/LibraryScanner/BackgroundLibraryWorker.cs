@@ -3,6 +3,7 @@ using Zensatec.ClientModel.Cache;
 using Zensatec.Configuration;
 using Zensatec.Entity.ServiceEntity;
 using Zensatec.Player;
+using Zensatec.Player.VideoParser;
 using Torlatro.DownloadCenter;
 using Torlatro.Injection;
 using Torlatro.Log;

@@ -81,7 +81,7 @@ namespace Nancy
                 Trace.WriteLine(exception);
                 context.Response = new Response { StatusCode = HttpStatusCode.InternalServerError };
             }
-            Write(context.Response, listenerContext.Response);
+            Write(context.Response, listenerContext.Response, listenerRequest.HttpMethod != "HEAD");
         }
 
         public Response RenderView(string viewName, object model, NancyContext context)
@@ -120,7 +120,9 @@ namespace Nancy
             // Split before decoding, so an escaped '/' stays inside its segment.
             var segments = context.Request.Url.Uri.AbsolutePath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).Select(Uri.UnescapeDataString).ToArray();
             DynamicDictionary parameters = null;
-            var entry = routes.FirstOrDefault(candidate => candidate.Method == context.Request.Method && TryMatch(candidate.Segments, segments, out parameters));
+            // HEAD is answered by the GET route, without the body.
+            var method = context.Request.Method == "HEAD" ? "GET" : context.Request.Method;
+            var entry = routes.FirstOrDefault(candidate => candidate.Method == method && TryMatch(candidate.Segments, segments, out parameters));
             if (entry == null)
             {
                 return new Response { StatusCode = HttpStatusCode.NotFound };
@@ -181,7 +183,7 @@ namespace Nancy
             return true;
         }
 
-        private static void Write(Response nancyResponse, HttpListenerResponse response)
+        private static void Write(Response nancyResponse, HttpListenerResponse response, bool withBody)
         {
             try
             {
@@ -195,7 +197,10 @@ namespace Nancy
                 {
                     response.AddHeader(header.Key, header.Value);
                 }
-                nancyResponse.Contents(response.OutputStream);
+                if (withBody)
+                {
+                    nancyResponse.Contents(response.OutputStream);
+                }
             }
             catch (Exception exception) when (exception is HttpListenerException || exception is IOException || exception is ObjectDisposedException)
             {

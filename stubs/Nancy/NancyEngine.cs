@@ -195,7 +195,14 @@ namespace Nancy
                 // The body is sent chunked, so a Content-Length set by a response is not passed on.
                 foreach (var header in nancyResponse.Headers.Where(h => !IgnoredHeaders.Contains(h.Key, StringComparer.OrdinalIgnoreCase)))
                 {
-                    response.AddHeader(header.Key, header.Value);
+                    try
+                    {
+                        response.AddHeader(header.Key, header.Value);
+                    }
+                    catch (ArgumentException)
+                    {
+                        // HttpListener keeps a few headers to itself (e.g. WWW-Authenticate on .NET Framework).
+                    }
                 }
                 if (withBody)
                 {

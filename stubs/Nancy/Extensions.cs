@@ -1,4 +1,7 @@
-// Stand-in for Nancy.Extensions: redirects from a context and reading a request body as text.
+// Stand-in for Nancy.Extensions: redirects from a context, reading a request body as text, and
+// DistinctBy.
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Nancy.Responses;
@@ -25,6 +28,22 @@ namespace Nancy.Extensions
             using (var reader = new StreamReader(stream, Encoding.UTF8, true, 4096, true))
             {
                 return reader.ReadToEnd();
+            }
+        }
+    }
+
+    public static class EnumerableExtensions
+    {
+        /// <summary>The first item of each key, in the order of the source.</summary>
+        public static IEnumerable<TSource> DistinctBy<TSource, TKey>(this IEnumerable<TSource> source, Func<TSource, TKey> keySelector)
+        {
+            var keys = new HashSet<TKey>();
+            foreach (var item in source)
+            {
+                if (keys.Add(keySelector(item)))
+                {
+                    yield return item;
+                }
             }
         }
     }

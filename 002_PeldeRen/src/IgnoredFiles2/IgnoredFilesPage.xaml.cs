@@ -24,7 +24,7 @@ namespace IgnoredFiles2
         /// The button's CommandParameter is bound to the whole item, the path string shown beside
         /// it.
         /// </summary>
-        private void RemoveItem(object sender, RoutedEventArgs e) => _setting.RemoveCommand.Execute(((Button)sender).CommandParameter);
+        private void RemoveItem(object sender, RoutedEventArgs e) => _setting.RemoveIgnoredFiles(new[] { (string)((Button)sender).CommandParameter });
 
         /// <summary>
         /// Reloads every time the page is shown, not only once, so the list picks up changes made

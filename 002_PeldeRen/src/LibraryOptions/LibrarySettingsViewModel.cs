@@ -66,8 +66,8 @@ namespace LibraryOptions
         {
             OpenFileDialog openFileDialog2 = new OpenFileDialog
             {
-                Filter = "Font Files|*.fon;*.fnt;*.fot;*.fonc;*.otf;*.ttf;*.ttc;*.eft;*.tfm;*.woff|All Files|*.*",
-                Title = "添加需要忽略的字体"
+                Filter = "All Files|*.*",
+                Title = "添加需要忽略的文件"
             };
             OpenFileDialog dialog = openFileDialog2;
             if (dialog.ShowDialog() == DialogResult.Cancel)
@@ -169,7 +169,7 @@ namespace LibraryOptions
                 return;
             }
 
-            MessageBoxEvent ms = new MessageBoxEvent("确定要将文件夹 \"" + item.FolderName + "\" (" + item.FolderPath, "请确认操作", MessageBoxButton.YesNo);
+            MessageBoxEvent ms = new MessageBoxEvent("确定要将文件夹 \"" + item.FolderName + "\" (" + item.FolderPath + ") 移出媒体库吗？", "请确认操作", MessageBoxButton.YesNo);
             // The removal waits for the user's answer; anything other than Yes leaves the folder
             // in place.
             await ms.Invoke(null);

@@ -3,6 +3,7 @@ using Zensatec.ClientModel.Cache;
 using Zensatec.Configuration;
 using Zensatec.Entity.ServiceEntity;
 using Zensatec.Player;
+using Zensatec.Player.VideoParser;
 using Torlatro.DownloadCenter;
 using Torlatro.Injection;
 using Torlatro.Log;
@@ -428,8 +429,8 @@ namespace LibraryScanner
                     // still applies.
                     videoFile.ImageFilePath = null;
                     videoFile.LastThumbnail = DateTime.Now;
-                    VideoInfo info = videoParser.ParseVideo(videoFile.Path, thumbnailPath, updateThumbnail);
-                    videoFile.Duration = info.Duration;
+                    VideoParseResult info = videoParser.ParseVideo(videoFile.Path, thumbnailPath, updateThumbnail);
+                    videoFile.Duration = (int)info.Duration.TotalSeconds;
                     // The path is set only if the file actually exists, because the parser may not
                     // have written one.
                     videoFile.ImageFilePath = File.Exists(thumbnailPath) ? thumbnailPath : null;

@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using Zensatec.ClientModel.Cache;
 using PeldeRen.Client.Pages.Library;
 
@@ -13,7 +14,18 @@ namespace LibraryViewModels
 
         public string GetSortValue(VideoFile videoFile) => videoFile.Path;
 
-        public string GetSortString(VideoFile videoFile) => videoFile.Path;
+        private static readonly ConditionalWeakTable<VideoFile, string> sortStrings = new ConditionalWeakTable<VideoFile, string>();
+
+        /// <summary>
+        /// The sort string the library view model builds for a file; the path until it has one.
+        /// </summary>
+        public string GetSortString(VideoFile videoFile) => sortStrings.TryGetValue(videoFile, out var text) ? text : videoFile.Path;
+
+        public static void SetSortString(VideoFile videoFile, string text)
+        {
+            sortStrings.Remove(videoFile);
+            sortStrings.Add(videoFile, text);
+        }
 
         public string GetSortKey(VideoFile videoFile) => videoFile.Path;
 

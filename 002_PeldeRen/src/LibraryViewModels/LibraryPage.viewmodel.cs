@@ -16,9 +16,9 @@ namespace LibraryViewModels
     {
         public ObservableCollection<FolderGroupingItem> GroupingByFolderList
         {
-            get => wBOXS60V54; set
+            get => groupingByFolderList; set
             {
-                wBOXS60V54 = value;
+                groupingByFolderList = value;
                 // The property name comes from the string resources rather than nameof, so it has
                 // to stay equal to this property's name for bindings to update.
                 OnPropertyChanged(StringResources.uAdqZpf9GZ4(45084));
@@ -162,7 +162,7 @@ namespace LibraryViewModels
             // list unchanged from the previous search.
             switch (GetGroupingItemType(groupingSelection))
             {
-                case GroupingType.ByTitle:
+                case GroupingType.ByName:
                     currentFilter = MatchesFolderGroup;
                     DisplayedLibraryItemsWithFilter = new ObservableCollection<VideoFile>(allVideoFiles.Where(currentFilter).OrderBy(GroupingSelectors.Instance.GetSortKey));
                     break;
@@ -239,7 +239,7 @@ namespace LibraryViewModels
         {
             // Passing null clears the group selection, which makes Search fall back to filtering
             // by search text alone.
-            AoXa2oouZS(null);
+            SelectedLibraryItem = null;
         }
 
         internal static object GetLibraryFilePath(object file)
@@ -329,5 +329,48 @@ namespace LibraryViewModels
         {
             return ((VideoUpdatedEventArgs)args).VideoFile;
         }
+
+        internal static void RemoveWorkerFinishedHandler(object worker, object handler)
+        {
+            ((ILibraryBackgroundWorker)worker).WorkerFinished -= (EventHandler)handler;
+        }
+
+        internal static void CollectGarbage() => GC.Collect();
+
+        internal static int GetAnimeId(object videoFile) => ((VideoFile)videoFile).AnimeId;
+
+        internal static long GetEpisodeId(object videoFile) => ((VideoFile)videoFile).EpisodeId;
+
+        internal static string GetParentDirectory(object path) => System.IO.Path.GetDirectoryName((string)path);
+
+        internal static void SetSortString(object videoFile, object text) => GroupingSelectors.SetSortString((VideoFile)videoFile, (string)text);
+
+        internal static string FormatString(object format, object[] args) => string.Format((string)format, args);
+
+        internal static string PadRightText(object text, int width, char padding) => ((string)text).PadRight(width, padding);
+
+        internal static string PadLeftText(object text, int width, char padding) => ((string)text).PadLeft(width, padding);
+
+        internal static void SetGroupingItemId(object item, int id) => ((GroupingItem)item).Id = id;
+
+        internal static void SetGroupingItemTitle(object item, object title) => ((GroupingItem)item).Title = (string)title;
+
+        internal static void SetGroupingItemType(object item, GroupingType type) => ((GroupingItem)item).Type = type;
+
+        internal static int GetGroupingItemId(object item) => ((GroupingItem)item).Id;
+
+        internal static GroupingType GetGroupingItemType(object item) => ((GroupingItem)item).Type;
+
+        internal static string GetFolderFullPath(FolderGroupingItem item) => item.FullPath;
+
+        internal static bool StringStartsWith(object text, object value, StringComparison comparison) => ((string)text).StartsWith((string)value, comparison);
+
+        internal static bool AreEqual(VideoFile libraryItem, string text) => MatchesSearchText(libraryItem, text);
+
+        internal static void SaveLibrarySettings(ConfigurationManager<LibrarySettings> config) => config.Save();
+
+        internal static bool GetFileChangedFlag(object libraryManager) => ((ILibraryManager)libraryManager).IsFileChanged;
+
+        internal static void SetFileChangedFlag(object libraryManager, bool value) => ((ILibraryManager)libraryManager).IsFileChanged = value;
     }
 }

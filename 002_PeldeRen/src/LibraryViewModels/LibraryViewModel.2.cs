@@ -44,7 +44,7 @@ namespace LibraryViewModels
             // logged below.
             var files = dialog.FileNames;
             Torlatro.Log.Logger.Info(string.Format(Resources2.StringResources.uAdqZpf9GZ4(82726), files.Length));
-            await u3sajRishQ(files);
+            await RefreshLibraryGrids(files);
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace LibraryViewModels
 
             // A false result is only logged and skips both the confirmation message and the
             // refresh.
-            if (!U5Va3bDalu.AddLibraryFolder(dlg.SelectedPath))
+            if (!LibraryManager.AddLibraryFolder(dlg.SelectedPath))
             {
                 Torlatro.Log.Logger.Info(Resources2.StringResources.uAdqZpf9GZ4(82820) + dlg.SelectedPath + Resources2.StringResources.uAdqZpf9GZ4(82932));
                 return;

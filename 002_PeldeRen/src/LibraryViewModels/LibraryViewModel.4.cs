@@ -15,7 +15,7 @@ namespace LibraryViewModels {
     internal partial class LibraryViewModel : InjectedNotifyPropertyChanged {
         private async void ReloadWithoutFilterTask() {
             // The filter passed here rejects nothing, so every video is reloaded.
-            await WlqaydptTV(vf => false);
+            await RefreshLibrariesAsync(vf => false);
         }
 
         private async void RemoveFileWithoutDelTask(object obj) {
@@ -26,7 +26,7 @@ namespace LibraryViewModels {
                 MessageBoxEvent m = new MessageBoxEvent("确定将选中的" + list.Count + "个文件移除库中吗？", "确定", MessageBoxButton.YesNo);
                 await m.Invoke();
                 if (m.MessageBoxResult == MessageBoxResult.Yes) {
-                    await U5Va3bDalu.RemoveVideoFilesByEntities(list.ToArray());
+                    await LibraryManager.RemoveVideoFilesByEntities(list.ToArray());
                     // The ignore list is rebuilt through a set so paths already ignored are not
                     // added twice; standalone files are removed but never added to it.
                     HashSet<string> hashSet = new HashSet<string>(GlobalConfig.Library.Config.IgnoredFiles);
@@ -55,7 +55,7 @@ namespace LibraryViewModels {
                 if (m.MessageBoxResult == MessageBoxResult.Yes) {
                     // Library entries are removed before any file is deleted, so a failed delete
                     // leaves the file on disk but out of the library.
-                    await U5Va3bDalu.RemoveVideoFilesByEntities(list.ToArray());
+                    await LibraryManager.RemoveVideoFilesByEntities(list.ToArray());
                     foreach (VideoFile item in list) {
                         allVideoFiles.Remove(item);
                         DisplayedLibraryItemsWithFilter.Remove(item);
@@ -76,7 +76,7 @@ namespace LibraryViewModels {
         }
 
         private async void RefreshViewTask() {
-            await WlqaydptTV(mioaG8XkKl);
+            await RefreshLibrariesAsync(currentFilter);
             GetCollectionView().Refresh();
         }
     }

@@ -27,11 +27,6 @@ using System.Windows.Threading;
 #pragma warning disable 1591
 namespace LibraryViewModels {
 	internal partial class LibraryViewModel : InjectedNotifyPropertyChanged {
-		private partial struct PlaceholderStateMachine: IAsyncStateMachine {
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static bool ShouldSkip () { return false; }
-		}
-
 		private struct ApplyFilterStateMachine: IAsyncStateMachine {
 			public int State;
 			public AsyncTaskMethodBuilder Builder;
@@ -81,7 +76,7 @@ namespace LibraryViewModels {
 							.OrderBy((VideoFile vf) => vf.GroupingMetadata.Duration)
 							.Select(new Func<VideoFile, GroupingItem>(_this.CreateDurationGroupItem)));
 
-						_this.GroupingByFolderList = _this.Wuba9p9vR4(fileArray
+						_this.GroupingByFolderList = _this.BuildFolderTree(fileArray
 							.DistinctBy((VideoFile vf) => vf.GroupingMetadata.Folder)
 							.OrderBy(new Func<VideoFile, string>(GroupingSelectors.Instance.GetFileLocation)), null);
 
@@ -112,7 +107,6 @@ namespace LibraryViewModels {
 			public FolderFilter ()
 			{
 				EnsureLibraryLoaded();
-				LnAnDNdbK6NSKJmlnbSO(this);
 			}
 
 			internal Boolean MatchesFolder (FolderGroupingItem g)
@@ -162,7 +156,7 @@ namespace LibraryViewModels {
 						State = -1;
 					} else {
 						String charPath = ((VideoFile)obj).Path;
-						GroupingItem select = _this.flpX5m7lvi();
+						GroupingItem select = _this.SelectedLibraryItem;
 						bool selectIsByName = select != null && select.Type == GroupingType.ByName;
 						Task loadTask;
 						// A playlist is built only when grouped by series or when search text is
@@ -220,17 +214,6 @@ namespace LibraryViewModels {
 			{
 				Builder.SetStateMachine(stateMachine);
 			}
-		}
-
-		private partial struct ImportFilesStateMachine: IAsyncStateMachine {
-			public Int32 State;
-			public AsyncTaskMethodBuilder Builder;
-			public String[] filePaths;
-			public LibraryViewModel Owner;
-			private List<String> importedPaths;
-			private String[] pathArray;
-			private Int32 index;
-			private TaskAwaiter<VideoFile> awaiter;
 		}
 	}
 }

@@ -97,7 +97,7 @@ namespace LibraryViewModels
                 await libraryManager.Initialize();
                 allVideoFiles = libraryManager.VideoFiles.ToList();
                 AddToGroupings(allVideoFiles.ToArray());
-                ApplyFilter(null);
+                await RefreshLibrariesAsync(null);
                 isGroupingEnabled = true;
                 Logger.Info("ScanLocalDirectory successful");
             }

@@ -62,7 +62,7 @@ namespace LibraryViewModels
             // Progress<T> calls SetRefreshStatus on the context that created it, so status updates
             // from the worker are marshalled back to the caller's thread.
             var inp = new Progress<string>(SetRefreshStatus);
-            var bw = Library.GetBackgroundWorker(inp);
+            var bw = LibraryManager.GetBackgroundWorker(inp);
 
             SetProcessFile(bw, processFile);
             SetProcessMatch(bw, processMatch);
@@ -82,7 +82,7 @@ namespace LibraryViewModels
         public async Task ImportFilesAsync(params string[] filePaths)
         {
             Progress<string> progress = new Progress<string>();
-            var bw = Library.GetBackgroundWorker(progress);
+            var bw = LibraryManager.GetBackgroundWorker(progress);
 
             SetProcessFile(bw, false);
             SetProcessMatch(bw, false);
@@ -93,29 +93,13 @@ namespace LibraryViewModels
             bw.VideoDeleted += OnVideoDeleted;
             bw.VideoPropertyChanged += OnVideoPropertyChanged;
             AddWorkerFinishedHandler(bw, new EventHandler(OnRefreshCompleted));
+            bw.StartFiles(filePaths);
         }
 
         private void OnVideoPropertyChanged(object sender, VideoUpdatedEventArgs e)
         {
             if (e?.VideoFile is null) return;
             AddToGroupings((VideoFile)e.VideoFile);
-        }
-
-        private void OnVideoDeleted(object sender, VideoUpdatedEventArgs e)
-        {
-            if (e?.VideoFile is null) return;
-            DispatcherInvoker.InvokeOnUiThread(new Action(() => displayedLibraryItemsWithFilter.Remove((VideoFile)e.VideoFile)), DispatcherPriority.Normal);
-        }
-
-        private void OnVideoAdded(object sender, VideoUpdatedEventArgs e)
-        {
-            if (e?.VideoFile is null) return;
-            // Files already present in allVideoFiles are skipped, so a file reported again by the
-            // worker is not grouped twice.
-            if (allVideoFiles.Contains((VideoFile)e.VideoFile)) return;
-            // The worker raises this event off the UI thread, and the bound grouping collections
-            // must only change on the dispatcher thread.
-            DispatcherInvoker.InvokeOnUiThread(new Action(() => AddToGroupings((VideoFile)e.VideoFile)), DispatcherPriority.Normal);
         }
 
         private void OnRefreshCompleted(object sender, EventArgs e)
@@ -144,7 +128,36 @@ namespace LibraryViewModels
             var hashes = await Zensatec.Cache.Library.Instance.GetRegisteredHashesAsync();
             // Hashes are compared upper-cased on both sides, so the registered-hash check ignores
             // case. The file list and the registered hashes are requested at the same time.
-            await UpdateCacheForFilesAsync((await files.ConfigureAwait(false)).Where(i => !hashes.Contains(i.OpenHash.ToUpper())).ToArray());
+            await UpdateCacheForFilesAsync((await files.ConfigureAwait(false)).Where(i => !hashes.Contains(i.Hash.ToUpper())).ToArray());
+        }
+
+        /// <summary>
+        /// Enters the files into the library file cache, keyed by their library id.
+        /// </summary>
+        private Task UpdateCacheForFilesAsync(VideoFile[] videoFiles)
+        {
+            var accessor = new Zensatec.Cache.Accessor.Implementation.LibraryFileCacheAccessor();
+            return Task.Run(() =>
+            {
+                foreach (var videoFile in videoFiles)
+                {
+                    var entity = accessor.FindByFileId(videoFile.Id) ?? accessor.CreateNewLibraryFile();
+                    entity.FileId = videoFile.Id;
+                    entity.Hash = videoFile.Hash;
+                    entity.Name = videoFile.Name;
+                    entity.Path = videoFile.Path;
+                    entity.Size = videoFile.Size;
+                    entity.Duration = videoFile.Duration;
+                    entity.AnimeId = videoFile.AnimeId;
+                    entity.EpisodeId = videoFile.EpisodeId;
+                    entity.AnimeTitle = videoFile.AnimeTitle;
+                    entity.EpisodeTitle = videoFile.EpisodeTitle;
+                    entity.IsStandalone = videoFile.IsStandalone;
+                    entity.Created = videoFile.Created;
+                    entity.LastPlay = videoFile.LastPlay;
+                    accessor.AddOrUpdate(entity);
+                }
+            });
         }
 
         private void AddToGroupings(params VideoFile[] libraryItems)
@@ -155,11 +168,13 @@ namespace LibraryViewModels
                 // Items whose anime id is zero or negative all share one name group, keyed by
                 // int.MaxValue, so the "ascending by GroupingMetadata.Name" sort places them after
                 // every matched title.
-                videoFile.GroupingMetadata.Name = animeId <= 0 ? int.MaxValue : animeId;
-                videoFile.GroupingMetadata.Duration = GetDurationBucket(((LibraryFile)videoFile).Duration);
+                var metadata = videoFile.GroupingMetadata;
+                metadata.Name = animeId <= 0 ? int.MaxValue : animeId;
+                metadata.Duration = GetDurationBucket(((LibraryFile)videoFile).Duration);
                 // A folder group is keyed only by the parent directory string's hash code, and 0
                 // is used when there is no parent directory.
-                videoFile.GroupingMetadata.Folder = GetParentDirectory(GetLibraryFilePath(videoFile))?.GetHashCode() ?? 0;
+                metadata.Folder = GetParentDirectory(GetLibraryFilePath(videoFile))?.GetHashCode() ?? 0;
+                videoFile.GroupingMetadata = metadata;
 
                 // The sort string is built from fixed-width parts: the title padded to 20
                 // characters and the anime and episode ids zero-padded to 10 digits. Id 42 becomes
@@ -196,7 +211,7 @@ namespace LibraryViewModels
                 }
             }
 
-            GroupingByFolderList = GetGroupingItemList(libraryItems, GroupingByFolderList);
+            GroupingByFolderList = BuildFolderTree(libraryItems, GroupingByFolderList);
         }
 
         /// <summary>
@@ -246,7 +261,7 @@ namespace LibraryViewModels
             var dialog = new FolderBrowserDialog()
             {
                 ShowNewFolderButton = true,
-                Description = GetResource()
+                Description = PeldeRen.Client.Properties.Resources.ShY7esCUtw()
             };
 
             // Only Cancel aborts; any other dialog result adds the selected path.
@@ -265,8 +280,8 @@ namespace LibraryViewModels
             if (IsRefreshingLibrary) return;
             // The changed flag is cleared before the refresh starts, so another load does not
             // trigger a second refresh for the same change.
-            if (!GetFileChangedFlag(Library)) return;
-            SetFileChangedFlag(Library, false);
+            if (!GetFileChangedFlag(LibraryManager)) return;
+            SetFileChangedFlag(LibraryManager, false);
             RefreshLibrary(true, true, true, true, false);
         }
 
@@ -275,8 +290,8 @@ namespace LibraryViewModels
             lock (allVideoFiles)
             {
                 // Upper-casing hashes on both sides makes this removal ignore case.
-                var hashes = new HashSet<string>(videoFiles.Select(i => i.OpenHash.ToUpper()));
-                allVideoFiles.RemoveAll(i => hashes.Contains(i.OpenHash.ToUpper()));
+                var hashes = new HashSet<string>(videoFiles.Select(i => i.Hash.ToUpper()));
+                allVideoFiles.RemoveAll(i => hashes.Contains(i.Hash.ToUpper()));
             }
 
             // Re-imported files were removed from allVideoFiles above, so OnVideoAdded no longer

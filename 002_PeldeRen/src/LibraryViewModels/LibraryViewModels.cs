@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -95,14 +96,7 @@ namespace LibraryViewModels {
             }
         }
         Task LoadLibrariesAsync() {
-            var stateMachine = default(LoadLibraryState);
-            stateMachine.builder = AsyncTaskMethodBuilder.Create();
-            stateMachine.owner = this;
-            // A state of -1 marks the body as not yet started. Start runs it synchronously until
-            // its first await.
-            stateMachine.state = -1;
-            stateMachine.builder.Start(ref stateMachine);
-            return stateMachine.builder.Task;
+            return ScanLocalDirectory();
         }
         /// <summary>
         /// A null predicate is passed through to the refresh as is. The returned Task completes
@@ -119,50 +113,25 @@ namespace LibraryViewModels {
         }
 
         void AddFolder(object obj) {
-            var stateMachine = default(AddFolderState);
-            // An async-void builder is used because command handlers return void. Exceptions are
-            // raised on the captured synchronization context, not returned to the caller.
-            stateMachine.builder = AsyncVoidMethodBuilder.Create();
-            stateMachine.owner = this;
-            stateMachine.state = -1;
-            stateMachine.builder.Start(ref stateMachine);
+            AddFolder();
         }
         /// <summary>
         /// When manually is left at its default (false), the files are added without the manual
         /// path.
         /// </summary>
         Task AddFileCoreAsync(IEnumerable<VideoFile> videoFiles, bool manually = default) {
-            var stateMachine = default(MatchFilesState);
-            stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-            stateMachine.Owner = this;
-            stateMachine.videoFiles = videoFiles;
-            stateMachine.manually = manually;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start(ref stateMachine);
-            return stateMachine.Builder.Task;
+            return ReassignAllFile(videoFiles, manually);
         }
         void RescanFolder(object obj) {
-            var stateMachine = default(DeferredStateMachine);
-            stateMachine.Builder = AsyncVoidMethodBuilder.Create();
-            stateMachine.Owner = this;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start(ref stateMachine);
+            RefreshLibrary();
         }
         void OpenFolder(object obj) {
-            var stateMachine = default(ChooseMatchState);
-            stateMachine.Builder = AsyncVoidMethodBuilder.Create();
-            stateMachine.Owner = this;
-            stateMachine.obj = obj;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start(ref stateMachine);
+            if (obj is List<VideoFile> files && files.Any()) {
+                Process.Start("explorer.exe", "/select,\"" + files[0].Path + "\"");
+            }
         }
         void RemoveFolder(object obj) {
-            var stateMachine = default(DeleteFilesStateMachine);
-            stateMachine.Builder = AsyncVoidMethodBuilder.Create();
-            stateMachine.Owner = this;
-            stateMachine.obj = obj;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start(ref stateMachine);
+            RemoveFileAndDelTask(obj);
         }
         void AddSelectedToPlayList(object obj) {
             // Only a non-empty List<VideoFile> is handled. Any other argument type is ignored
@@ -183,11 +152,24 @@ namespace LibraryViewModels {
             stateMachine.Builder.Start(ref stateMachine);
         }
         void Search(object obj = null) {
-            var stateMachine = default(PlaceholderStateMachine);
-            stateMachine.Builder = AsyncVoidMethodBuilder.Create();
-            stateMachine.Owner = this;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start(ref stateMachine);
+            Search();
+        }
+
+        async void RefreshLibraryAsync(object obj) {
+            await RefreshAsync();
+            RefreshLibrary(false, true, true, false, true);
+        }
+
+        async void ApplyMatchesAsync(object obj) {
+            await AddFileCoreAsync((IEnumerable<VideoFile>)obj, true);
+        }
+
+        async void MatchFilesAsync(object obj) {
+            await AddFileCoreAsync((IEnumerable<VideoFile>)obj);
+        }
+
+        void OnSelectedLibraryItemChanged() {
+            Search();
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace Resources2
             return GetString(number);
         }
 
-        public static object uAdqZpf9GZ4(int number)
+        public static string uAdqZpf9GZ4(int number)
         {
             return GetString(number);
         }

@@ -112,6 +112,8 @@ namespace PeldeRen.Client.Properties
 
         internal static string ShowRssUrlMessage => ResourceManager.GetString("ShowRssUrlMessage", Culture);
 
+        internal static string ShY7esCUtw() => ResourceManager.GetString("ShY7esCUtw", Culture);
+
         internal static string SupportedExtensions => ResourceManager.GetString("SupportedExtensions", Culture);
 
         internal static string SupportedSubtitleExtensions => ResourceManager.GetString("SupportedSubtitleExtensions", Culture);

@@ -45,9 +45,10 @@ namespace DanmakuComments
 
         public async Task SendComment(DmItem dmItem)
         {
-            // Local loads send straight to the service with no caching, so a failed send there is
+            // Loads without a local file send straight to the service with no caching, since
+            // SendCommentsInCache can only resend comments of a file; a failed send there is
             // logged and lost.
-            if (Context.GetLoadType() == LoadType.File)
+            if (Context.GetLoadType() != LoadType.File)
             {
                 await SendCommentLocally(dmItem);
                 return;

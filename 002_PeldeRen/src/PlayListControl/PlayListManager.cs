@@ -25,7 +25,6 @@ namespace PlayListControl
 
         public PlayListManager()
         {
-            PlayListAccessor = new Zensatec.Cache.Accessor.PlayListAccessor();
             PlayList = new ObservableCollection<string>(PlayListAccessor.ReadPlayList().Result);
             LoopMode = (LoopMode)GlobalConfig.Video.Config.LoopMode;
         }

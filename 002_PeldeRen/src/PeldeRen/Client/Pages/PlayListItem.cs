@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Media;
-using PeldeRen.Client.Annotations;
+using JetBrains.Annotations;
 
 namespace PeldeRen.Client.Pages
 {

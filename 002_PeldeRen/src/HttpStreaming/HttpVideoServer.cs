@@ -22,7 +22,7 @@ namespace HttpStreaming
             NeedStop = true;
             CurrentFileStreamer?.RequestCancel();
             CurrentFileStreamer = null;
-            listener = null;
+            listener?.Stop();
             Url = null;
         }
 

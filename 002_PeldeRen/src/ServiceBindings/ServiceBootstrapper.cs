@@ -47,6 +47,8 @@ namespace ServiceBindings
             InjectionContext.Default.Bind<IRecentPlayManager, RecentPlayManager>(true);
             InjectionContext.Default.Bind<ILibraryManager, LibraryManager>(true);
             InjectionContext.Default.Bind<IAutoDownloadManager, AutoDownloadManager>(true);
+            InjectionContext.Default.Bind<Zensatec.Download.IDownloadEngine, Zensatec.Download.MonoTorrent.MonoTorrentEngine>(true);
+            InjectionContext.Default.Bind<Zensatec.Download.IHttpVideoServer, HttpStreaming.HttpVideoServer>(true);
             // The cache accessors are bound after the managers, but each is a separate binding, so
             // their order within this method is not required by the shown code.
             InjectionContext.Default.Bind<IMatchCacheAccessor, MatchCacheAccessor>(true);

@@ -40,7 +40,7 @@ namespace Torlatro.DownloadCenter
             isCheckAll = true;
             this.torrentFilePaths = torrentFilePaths.ToArray();
             SingleTorrentMode = this.torrentFilePaths.Length == 1;
-            EnabledStreamVideo = SingleTorrentMode && GlobalConfig.Connection.Config.EnableStreamMode;
+            EnabledStreamVideo = SingleTorrentMode && engine.SupportStream && GlobalConfig.Connection.Config.EnableStreamMode;
             torrents = this.torrentFilePaths.Select(engine.LoadTorrent).
                 Where(ti => ti != null).ToList();
             if (!torrents.Any())
@@ -107,7 +107,7 @@ namespace Torlatro.DownloadCenter
                     msgBox.Content = ctrl;
                     if ((msgBox.ShowDialogEx() ?? false) != true)
                         return;
-                    btFile = ctrl.SelectedFile;
+                    btFile = (BtFile)ctrl.SelectedFile;
                 }
                 foreach (var fileItem in Files)
                 {

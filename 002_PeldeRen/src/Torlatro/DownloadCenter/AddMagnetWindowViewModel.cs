@@ -130,10 +130,9 @@ namespace Torlatro.DownloadCenter
                         // stands.
                         magnetStr = magnetStr.Replace(@"thunder://", "");
                     }
-                    // A 40-character uppercase hex string or any 32 word characters is turned into
-                    // a btih magnet link; the patterns are unanchored, so a longer line containing
-                    // such a run also gets the prefix.
-                    if (Regex.IsMatch(magnetStr, @"[A-F0-9]{40}") || Regex.IsMatch(magnetStr, @"\w{32}"))
+                    // A line that is not yet a magnet link and holds a 40-character uppercase hex
+                    // string or 32 word characters is turned into a btih magnet link.
+                    if (!magnetStr.StartsWith(@"magnet:") && (Regex.IsMatch(magnetStr, @"[A-F0-9]{40}") || Regex.IsMatch(magnetStr, @"\w{32}")))
                     {
                         magnetStr = "magnet:?xt=urn:btih:" + magnetStr;
                     }

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Input;
 using FirstFloor.ModernUI.Presentation;
 
@@ -55,6 +56,8 @@ namespace Torlatro.DownloadCenter
         /// carry the leading dot and are lowercase, so compare case-insensitively against a path's
         /// extension.
         /// </summary>
+        public bool IsVideo => CanPlayExtensions.Contains(System.IO.Path.GetExtension(FilePath ?? ""), System.StringComparer.OrdinalIgnoreCase);
+
         public static string[] CanPlayExtensions => new string[] { ".avi", ".mkv", ".wmv", ".rmvb", ".mp4" };
     }
 }

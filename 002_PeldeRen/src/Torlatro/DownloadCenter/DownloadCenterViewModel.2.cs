@@ -16,6 +16,7 @@ using Torlatro.Injection.ModernUI;
 using Torlatro.Log;
 using Microsoft.Win32;
 using Newtonsoft.Json;
+using PeldeRen.Client.Properties;
 
 namespace Torlatro.DownloadCenter {
   /// <summary>
@@ -89,7 +90,7 @@ namespace Torlatro.DownloadCenter {
       // The file view is refreshed only on the step from Downloading to Seeding, and this is
       // posted to the UI thread because the view belongs to it.
       if (oldState == DownloadState.Downloading) {
-        DispatcherInvoker.BeginInvokeOnUiThread(new Action(() => { FilesView.Refresh(); }), DispatcherPriority.Normal);
+        DispatcherInvoker.BeginInvokeOnUiThread(new Action(() => { FilesView?.Refresh(); }), DispatcherPriority.Normal);
       }
 
       DateTime currentTime = DateTime.Now;
@@ -99,11 +100,11 @@ namespace Torlatro.DownloadCenter {
         : null;
       TimeSpan dtTime = delta.GetValueOrDefault();
       // Once seeding has run longer than the configured StopSeedingMinutes, the task is handed
-      // back to StartTaskAsync and the seeding clock is reset. When UpdatedTime is null, the
+      // paused and the seeding clock is reset. When UpdatedTime is null, the
       // elapsed time counts as zero.
       if (dtTime.TotalMinutes > GlobalConfig.Connection.Config.StopSeedingMinutes) {
         taskItem.UpdatedTime = DateTime.Now;
-        StartTaskAsync(taskItem);
+        SwitchDownloadState(taskItem);
       }
     }
 
@@ -168,13 +169,13 @@ namespace Torlatro.DownloadCenter {
         return new TaskItem[0];
       }
 
-      int[] selectIds = (from p in vm.Files where p.IsSelected select p.FileIndex).ToArray();
+      int[] selectIds = (from p in vm.Files where !p.IsChecked select p.FileIndex).ToArray();
       string allSet = string.Join("|", selectIds);
       Logger.Info(@"设定文件：" + allSet);
       var retTasks = new List<TaskItem>();
       // Files are processed in reverse order, and the list is reversed again before StartTasks, so
       // tasks start in the order the inputs were given.
-      foreach (string file in a.Reverse()) {
+      foreach (string file in Enumerable.Reverse(a)) {
         Logger.Info(@"添加下载文件：" + file);
         string s = downloadEngine.GetIdentify(file);
         string s1 = Path.Combine(dataDirectory, "metadata");
@@ -186,12 +187,12 @@ namespace Torlatro.DownloadCenter {
         TaskItem taskItem = null;
         // Adding an input that already has a task reuses that task: its file selection and
         // acceleration flag are updated and a deleted mark is cleared.
-        if (!flag_tasks.ContainsKey(s)) {
+        if (!taskDictionary.ContainsKey(s)) {
           Logger.Info($"创建新下载任务：{s}");
           IDownloader m_client = downloadEngine.CreateDownloader(torrentFilePath, vm.SavePath,
                                                                  new Dictionary<string, string> {
-                                                                   ["AriaTorrentIgnoredFiles"] = allSet
-                                                                 });
+                                                                   [SettingKeys.IGNORE] = allSet
+                                                                 }).GetAwaiter().GetResult();
           taskItem = new TaskItem(m_client) {
             Id = s,
             Title = m_client.Title,
@@ -204,12 +205,12 @@ namespace Torlatro.DownloadCenter {
           };
         } else {
           Logger.Info($"存在旧下载任务：{s}，更新信息");
-          taskItem = flag_tasks[s];
+          taskItem = taskDictionary[s];
           taskItem.Downloader = taskItem.Downloader ?? downloadEngine.CreateDownloader(torrentFilePath, vm.SavePath,
                                                                                        new Dictionary<string, string> {
-                                                                                         ["AriaTorrentIgnoredFiles"] =
+                                                                                         [SettingKeys.IGNORE] =
                                                                                            allSet
-                                                                                       });
+                                                                                       }).GetAwaiter().GetResult();
           taskItem.Downloader.SetIgnoredFiles(selectIds);
           taskItem.Files = taskItem.Downloader.GetFiles();
           taskItem.Ignore = allSet;
@@ -217,7 +218,7 @@ namespace Torlatro.DownloadCenter {
           taskItem.IsDeleted = false;
         }
 
-        flag_tasks[s] = taskItem;
+        taskDictionary[s] = taskItem;
         SaveTasks();
         var copyFile = Path.Combine(taskItem.ContainingFolder, s + ".torrent");
         // The copy is skipped when the source is already the target file, because copying a file
@@ -237,16 +238,16 @@ namespace Torlatro.DownloadCenter {
       }
 
       RefreshTaskCollection();
-      StartTasks(retTasks.ToArray().Reverse().ToArray());
+      StartTasks(Enumerable.Reverse(retTasks).ToArray());
       if (vm.DialogResult == AddBtWindowDialogResult.StreamVideo) {
         // Single throws unless exactly one task was added, so stream mode expects a single torrent
         // or magnet link.
         var idr = retTasks.Single();
         StartTasks(idr);
-        var file = vm.Files.FirstOrDefault(p => p.IsVideo);
+        var file = vm.Files.FirstOrDefault(p => p.IsChecked && p.IsVideo);
         if (file != null) {
-          var streamer = idr.Downloader.GetStreamer(file.FileIndex);
-          EventHub.Enqueue(Events.StreamRequested.UniqueId, streamer);
+          IStreamer streamer = idr.Downloader.GetStreamer(file.FileIndex);
+          EventHub.Enqueue("StopDownloadingTask", streamer);
         }
       }
 
@@ -264,7 +265,7 @@ namespace Torlatro.DownloadCenter {
       var addMagnet = new AddMagnetWindow(vm);
       var showDialog = addMagnet.ShowDialogEx();
       if (showDialog.GetValueOrDefault(false)) {
-        AddTorrentFiles(vm.MagnetParseResults.Select(p => p.MagnetLink).ToArray());
+        AddTorrentFiles(vm.MagnetParseResults.Select(p => p.TorrentFilePath).ToArray());
       }
     }
 
@@ -281,7 +282,7 @@ namespace Torlatro.DownloadCenter {
       task = task ?? new TaskItem[0];
       // An empty or all-null argument means "start the selected tasks".
       if (!task.Any()) {
-        task = (from p in flag_tasks.Values
+        task = (from p in taskDictionary.Values
                 where p.IsSelected
                 select p).ToArray();
       }
@@ -293,8 +294,8 @@ namespace Torlatro.DownloadCenter {
                                                                 fileName,
                                                                 taskItem.SavePath,
                                                                 new Dictionary<string, string> {
-                                                                  ["AriaTorrentIgnoredFiles"] = taskItem.Ignore
-                                                                });
+                                                                  [SettingKeys.IGNORE] = taskItem.Ignore
+                                                                }).GetAwaiter().GetResult();
         }
 
         RefreshSingleTaskStatus(taskItem, false);

@@ -18,7 +18,7 @@ namespace Torlatro.DownloadCenter
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return wYP5k9PGMA.Values.Count(item => item.DownloadState == DownloadState.Downloading);
+                return taskDictionary.Values.Count(item => item.DownloadState == DownloadState.Downloading);
             }
         }
 
@@ -30,10 +30,10 @@ namespace Torlatro.DownloadCenter
                 // Takes a snapshot with ToArray before filtering, so the query works on a copy of
                 // the values. Only tasks that are downloading or seeding, and that have a
                 // downloader, add their file paths.
-                return wYP5k9PGMA.Values.ToArray().Where(task => task.Downloader != null)
+                return taskDictionary.Values.ToArray().Where(task => task.Downloader != null)
                     .Where(task => task.DownloadState == DownloadState.Downloading || task.DownloadState == DownloadState.Seeding)
                     .Select(task => task.Downloader.GetFiles())
-                    .SelectMany(files => files.Select(file => file.Path)).ToList();
+                    .SelectMany(files => files.Select(file => file.FilePath)).ToList();
             }
         }
 
@@ -45,7 +45,7 @@ namespace Torlatro.DownloadCenter
             {
                 return;
             }
-            var filePath = Path.Combine(dataDirectory, (string)GetIndexedValue(7734), taskItem.DownloadId + ".torrent");
+            var filePath = Path.Combine(dataDirectory, (string)GetIndexedValue(7734), taskItem.Id + ".torrent");
             // Nothing happens when the task has no stored torrent file, so the dialog never opens
             // in that case.
             if (!File.Exists(filePath))
@@ -58,7 +58,7 @@ namespace Torlatro.DownloadCenter
                 Filter = "服务0文件" + "|*.torrent|所有文件|*.*",
                 Title = (string)GetIndexedValue(5116),
                 AddExtension = true,
-                FileName = taskItem.Name + ".torrent"
+                FileName = taskItem.Title + ".torrent"
             };
             if (versionDialog.ShowDialog() == true)
             {
@@ -75,7 +75,7 @@ namespace Torlatro.DownloadCenter
         public void Shutdown()
         {
             //获取文件信息
-            foreach (var t in wYP5k9PGMA.Values)
+            foreach (var t in taskDictionary.Values)
             {
                 if (t.Downloader != null)
                 {
@@ -87,6 +87,7 @@ namespace Torlatro.DownloadCenter
 
             //保存任务信息
             SaveTasks();
+            downloadEngine.StopEngine().GetAwaiter().GetResult();
         }
 
         /// <summary>
@@ -108,7 +109,7 @@ namespace Torlatro.DownloadCenter
                     // the file is left partly written and the error is only logged.
                     using (var outputStream = new FileStream(path, FileMode.Create))
                     {
-                        serializer.Serialize(outputStream, wYP5k9PGMA.Values.ToList());
+                        serializer.Serialize(outputStream, taskDictionary.Values.ToList());
                     }
                 }
             }
@@ -146,16 +147,16 @@ namespace Torlatro.DownloadCenter
                         // Shutdown all skip tasks whose Downloader is null.
                         if (!task.LazyLoad)
                         {
-                            var torrentPath = Path.Combine(dataDirectory, (string)GetIndexedValue(7734), task.DownloadId + ".torrent");
+                            var torrentPath = Path.Combine(dataDirectory, (string)GetIndexedValue(7734), task.Id + ".torrent");
                             task.Downloader = downloadEngine.CreateDownloader(torrentPath, task.SavePath,
-                                new Dictionary<string, string> { { (string)GetIndexedValue(7814), task.IgnorePattern } });
+                                new Dictionary<string, string> { { (string)GetIndexedValue(7814), task.Ignore } }).GetAwaiter().GetResult();
                             task.Files = task.Downloader.GetFiles();
                             // After this the task counts as loaded. It is saved that way by the
                             // SaveTasks call below, so the next start skips this step for it.
                             task.LazyLoad = true;
                         }
 
-                        task.IgnorePattern = task.IgnorePattern ?? "";
+                        task.Ignore = task.Ignore ?? "";
 
                         // Only the four listed states become Stopped, so none of them survive a
                         // restart, and every other saved state is kept as it was.
@@ -172,7 +173,7 @@ namespace Torlatro.DownloadCenter
                         task.CreatedTime = task.CreatedTime ?? DateTime.Now;
                         // Entries are keyed by DownloadId, so a duplicate id in the file replaces
                         // the earlier entry and the later task wins.
-                        wYP5k9PGMA[task.DownloadId] = task;
+                        taskDictionary[task.Id] = task;
                     }
                 }
             }
@@ -197,19 +198,19 @@ namespace Torlatro.DownloadCenter
             switch (SelectedTaskFilter)
             {
                 case 0:
-                    itemsOnUi = wYP5k9PGMA.Values;
+                    itemsOnUi = taskDictionary.Values;
                     break;
                 case 1:
-                    itemsOnUi = wYP5k9PGMA.Values.Where(item => item.DownloadState == DownloadState.Downloading);
+                    itemsOnUi = taskDictionary.Values.Where(item => item.DownloadState == DownloadState.Downloading);
                     break;
                 case 2:
-                    itemsOnUi = wYP5k9PGMA.Values.Where(item => item.DownloadState != DownloadState.Downloading);
+                    itemsOnUi = taskDictionary.Values.Where(item => item.DownloadState != DownloadState.Downloading);
                     break;
                 case 3:
-                    itemsOnUi = wYP5k9PGMA.Values.Where(item => item.Type == TaskType.Bt);
+                    itemsOnUi = taskDictionary.Values.Where(item => item.Type == TaskType.Bt);
                     break;
                 case 4:
-                    itemsOnUi = wYP5k9PGMA.Values.Where(MatchesSearch);
+                    itemsOnUi = taskDictionary.Values.Where(MatchesSearch);
                     break;
                 default:
                     // Filter values outside 0 to 4 are rejected by throwing instead of falling
@@ -225,7 +226,7 @@ namespace Torlatro.DownloadCenter
                     itemsOnUi = itemsOnUi.OrderBy(item => item.Type.ToString());
                     break;
                 case TaskSortType.Name:
-                    itemsOnUi = itemsOnUi.OrderBy(item => item.Name);
+                    itemsOnUi = itemsOnUi.OrderBy(item => item.Title);
                     break;
                 case TaskSortType.Status:
                     // Sorts by the enum's numeric value with the highest first, so the order
@@ -250,6 +251,11 @@ namespace Torlatro.DownloadCenter
             TaskCollectionOnUi = new System.Collections.ObjectModel.ObservableCollection<TaskItem>(itemsOnUi);
         }
 
+        private static object GetIndexedValue(int index)
+        {
+            return Resources2.StringResources.GetString(index);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void RestartTaskItem(object a)
         {
@@ -259,13 +265,13 @@ namespace Torlatro.DownloadCenter
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void DeleteTaskOnly(object a)
         {
-            DeleteTask(a as TaskItem, false, false);
+            RemoveTasksAsync(a as TaskItem, false, false);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void DeleteTaskAndFiles(object a)
         {
-            DeleteTask(a as TaskItem, true, false);
+            RemoveTasksAsync(a as TaskItem, false, true);
         }
     }
 }

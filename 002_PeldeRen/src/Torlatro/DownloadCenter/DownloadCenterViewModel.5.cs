@@ -33,7 +33,7 @@ namespace Torlatro.DownloadCenter
             await libraryViewModel.RefreshAsync();
             // Each downloaded file becomes a path string, one entry per file the downloader
             // reports.
-            var files = ((IEnumerable<DownloadingFileInfo>)taskItem.Downloader.GetFiles()).Select(GetFilePathString).ToArray();
+            var files = ((IEnumerable<DownloadingFileInfo>)taskItem.Downloader.GetFiles()).Select(f => f.FilePath).ToArray();
             await libraryViewModel.ImportFilesAsync(files);
         }
 
@@ -64,7 +64,7 @@ namespace Torlatro.DownloadCenter
             {
                 var httpClient = HttpClientFactory.Default.GetHttpClient();
                 var response = await httpClient.GetStringAsync("https://api.service.example/magnetpool/multiresource/" + taskItem.Id);
-                if (response != ErrorCode.Success)
+                if (!Enum.TryParse(response, out Zensatec.Entity.Model.ErrorCode errorCode) || errorCode != Zensatec.Entity.Model.ErrorCode.NoError)
                 {
                     taskItem.EnteredAcceleration = false;
                     return null;

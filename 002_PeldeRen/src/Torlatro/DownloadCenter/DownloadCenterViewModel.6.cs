@@ -16,7 +16,7 @@ namespace Torlatro.DownloadCenter
         {
             var taskItems = taskItem2 != null
                 ? new[] { taskItem2 }
-                : this.BtDownloadTasks.Values.Where(item => item.IsSelected).ToArray();
+                : this.taskDictionary.Values.Where(item => item.IsSelected).ToArray();
 
             foreach (var taskItem in taskItems)
             {
@@ -25,11 +25,11 @@ namespace Torlatro.DownloadCenter
                 {
                     continue;
                 }
-                if (taskItem.State == DownloadState.Downloading)
+                if (taskItem.DownloadState == DownloadState.Downloading)
                 {
                     // Only Downloading changes state here, so a task already Paused or Completed
                     // keeps its state.
-                    taskItem.State = DownloadState.Paused;
+                    taskItem.DownloadState = DownloadState.Paused;
                 }
                 if (taskItem.Downloader == null)
                 {
@@ -46,13 +46,13 @@ namespace Torlatro.DownloadCenter
             {
                 return;
             }
-            if (taskItem.State == DownloadState.Completed)
+            if (taskItem.DownloadState == DownloadState.Completed)
             {
                 return;
             }
             // State is set before the awaited stop, so the task already reads as deleted while its
             // downloader is stopping.
-            taskItem.State = DownloadState.Deleted;
+            taskItem.DownloadState = DownloadState.Deleted;
             if (taskItem.Downloader != null)
             {
                 // Stops without deleting downloaded files; the downloader is released and cleared

@@ -12,19 +12,19 @@ namespace Torlatro.DownloadCenter
         /// nothing is selected or the user answers No. supressWindow skips both confirmation
         /// dialogs.
         /// </summary>
-        private async void RemoveTasksAsync(Torlatro.DownloadCenter.TaskItem? task, bool supressWindow = false, bool removeFiles = false)
+        public async void RemoveTasksAsync(Torlatro.DownloadCenter.TaskItem task, bool supressWindow = false, bool removeFiles = false)
         {
             Torlatro.DownloadCenter.TaskItem[] taskItems = ((task != null) ? new DownloadCenter.TaskItem[1]
             {
                 task
-            } : this.AllTasks.Values.Where((DownloadCenter.TaskItem ti) => ti.IsSelected).ToArray());
+            } : this.taskDictionary.Values.Where((DownloadCenter.TaskItem ti) => ti.IsSelected).ToArray());
             if (!taskItems.Any())
             {
                 return;
             }
             if (!supressWindow)
             {
-                Torlatro.EventService.Event.MessageBoxEvent messageBoxEvent = new Torlatro.EventService.Event.MessageBoxEvent(string.Format(removeFiles ? "确定要从列表中清除下列下载任务吗？文件也将被一并删除{0}{1}" : "确定要从列表中清除下列下载任务吗？{0}{1}", Environment.NewLine, string.Join(Environment.NewLine, taskItems.Select((DownloadCenter.TaskItem ti) => DelegateCache.Instance.GetTaskTitleString(ti)))), "清除任务", System.Windows.MessageBoxButton.YesNo);
+                Torlatro.EventService.Event.MessageBoxEvent messageBoxEvent = new Torlatro.EventService.Event.MessageBoxEvent(string.Format(removeFiles ? "确定要从列表中清除下列下载任务吗？文件也将被一并删除{0}{1}" : "确定要从列表中清除下列下载任务吗？{0}{1}", Environment.NewLine, string.Join(Environment.NewLine, taskItems.Select((DownloadCenter.TaskItem ti) => ti.Title))), "清除任务", System.Windows.MessageBoxButton.YesNo);
                 await messageBoxEvent.Invoke(null);
                 if (messageBoxEvent.MessageBoxResult == System.Windows.MessageBoxResult.No)
                 {
@@ -37,7 +37,7 @@ namespace Torlatro.DownloadCenter
             if (this.CurrentContext.CurrentUri != null)
             {
                 HashFilter filter = new HashFilter();
-                filter.hash = this.CurrentContext.CurrentUri.ParseQueryString()["torrent"];
+                filter.hash = System.Web.HttpUtility.ParseQueryString(this.CurrentContext.CurrentUri.Query)["torrent"];
                 if (taskItems.Any(filter.MatchesHash))
                 {
                     if (!supressWindow)
@@ -76,7 +76,7 @@ namespace Torlatro.DownloadCenter
                         // Without a downloader, each file that passes the existence check is
                         // deleted on its own; a failure is logged and the remaining files are
                         // still tried.
-                        foreach (Zensatec.Download.DownloadingFileInfo file in item.Files.Where((Zensatec.Download.DownloadingFileInfo f) => DelegateCache.FileExists(DelegateCache.GetDownloadFilePath(f))))
+                        foreach (Zensatec.Download.DownloadingFileInfo file in item.Files.Where((Zensatec.Download.DownloadingFileInfo f) => System.IO.File.Exists(f.FilePath)))
                         {
                             try
                             {
@@ -102,11 +102,11 @@ namespace Torlatro.DownloadCenter
                             Torlatro.Log.Logger.Debug(ex4, "文件删除失败");
                         }
                     }
-                    this.AllTasks.TryRemove(item.Id, out task2);
+                    this.taskDictionary.TryRemove(item.Id, out task2);
                 }
                 else
                 {
-                    await this.ProcessTaskAsync(item);
+                    await this.DeleteRemove(item);
                     item.IsDeleted = true;
                 }
             }
@@ -117,12 +117,12 @@ namespace Torlatro.DownloadCenter
 
         private async void ProcessTaskItem(object item2)
         {
-            await this.ProcessTaskAsync((Torlatro.DownloadCenter.TaskItem)item2);
+            await this.DeleteRemove((Torlatro.DownloadCenter.TaskItem)item2);
         }
 
         private async System.Threading.Tasks.Task ChangeSettingsAsync(ChangeDownloadSettingsEvent e)
         {
-            this.downloadEngine.SetSpeedLimit(e.DownloadSpeedLimit, e.UploadSpeedLimit);
+            await this.downloadEngine.SetSpeedLimit(ToKiloBytesLimit(e.DownloadSpeedLimit), ToKiloBytesLimit(e.UploadSpeedLimit));
         }
 
         private async System.Threading.Tasks.Task AddDownloadTaskAsync(AddDownloadTaskEvent e)

@@ -50,16 +50,16 @@ namespace Torlatro.DownloadCenter
             {
                 GlobalConfig.Connection.Config.DownloadSaveDirectory =
                     Environment.GetFolderPath(Environment.SpecialFolder.MyVideos);
-                GlobalConfig.Connection.SaveLocalSettings();
+                GlobalConfig.Connection.Save();
             }
             // Task data lives under the process working directory, not the executable folder, so
             // launching from another directory sees a different task set.
             dataDirectory = Path.Combine(Directory.GetCurrentDirectory(), "Torrent");
             downloadEngine = this.GetObject<IDownloadEngine>();
-            downloadEngine.LoadExistingTask(dataDirectory, new DownloadEngineSettings()
+            downloadEngine.InitializeDownloadEngine(dataDirectory, new DownloadEngineSettings()
             {
                 EnableFastResume = GlobalConfig.Connection.Config.EnableStreamMode,
-                ReportPort = (ushort) GlobalConfig.Connection.Config.BtEnginePort,
+                Port = (ushort) GlobalConfig.Connection.Config.BtEnginePort,
                 IsAllowPublicPeersInLocalPeerDiscovery = false,
                 EnableDht = GlobalConfig.Connection.Config.EnableDht,
                 EnableCustomTracker = GlobalConfig.Connection.Config.EnableCustomTracker,
@@ -70,10 +70,10 @@ namespace Torlatro.DownloadCenter
             // Existing tasks must be loaded before the speed limits are applied, and before the
             // timer first fires one second later, so the first refresh already sees them.
             LoadTasks();
-            downloadEngine.ChangeDownloadSpeedLimit(GlobalConfig.Connection.Config.DownloadSpeedLimit,
-                GlobalConfig.Connection.Config.UploadSpeedLimit);
+            downloadEngine.SetSpeedLimit(ToKiloBytesLimit(GlobalConfig.Connection.Config.DownloadSpeedLimit),
+                ToKiloBytesLimit(GlobalConfig.Connection.Config.UploadSpeedLimit));
             StartCommand = new RelayCommand(RestartTaskItem);
-            PauseCommand = new RelayCommand(NotifyTaskAsync);
+            PauseCommand = new RelayCommand(a => SwitchDownloadState(a as TaskItem));
             // The timer is created before the event handlers are registered, so a tick can run
             // while construction is still going on.
             refreshTimer = new Timer(RefreshAllTasksStatus, null, 1000, 1000);
@@ -82,11 +82,12 @@ namespace Torlatro.DownloadCenter
             AddMagnetTaskCommand = new RelayCommand(AddMagnetLink);
             AddBtTaskCommand = new RelayCommand(BrowseTorrentFile);
             SaveTorrentCommand = new RelayCommand(ExportTaskFile);
-            Torlatro.EventService.EventHub.RegisterEventHandler<string>("RequestCancelTask", DispatchUrlAsync);
+            Torlatro.EventService.EventHub.RegisterEventHandler<string>(TagEvents.EvtLoadFentaRo, DispatchUrlAsync);
             Torlatro.EventService.EventHub.RegisterEventHandler<string>("RequestPauseTask", DispatchUrlInBackgroundAsync);
-            Torlatro.EventService.EventHub.RegisterEventHandler<AddDownloadTaskEvent>("OnAddDownloadTask", OnAddDownloadTaskAsync);
-            Torlatro.EventService.EventHub.RegisterEventHandler<ChangeDownloadSettingsEvent>("ChangeDownloadSettings", OnChangeDownloadSettingsAsync);
-            Torlatro.EventService.EventHub.RegisterEventHandler<TaskItem>("ProcessTask", ProcessTaskAsync2);
+            Torlatro.EventService.EventHub.RegisterEventHandler<AddDownloadTaskEvent>(new AddDownloadTaskEvent().Identify, AddDownloadTaskAsync);
+            Torlatro.EventService.EventHub.RegisterEventHandler<ChangeDownloadSettingsEvent>(new ChangeDownloadSettingsEvent().Identify, ChangeSettingsAsync);
+            Torlatro.EventService.EventHub.RegisterEventHandler<TaskItem>("ProcessTask", DeleteRemove);
+            Torlatro.EventService.EventHub.RegisterEventHandler<string>("TorrentFileToLoad", async file => BrowseTorrentFile(file));
         }
 
         private readonly IDownloadEngine downloadEngine;
@@ -135,52 +136,39 @@ namespace Torlatro.DownloadCenter
         {
             try
             {
-                // Placeholder that is replaced when the payload matches one of the two branches.
-                // For any other payload it stays in place, and a task with a null engine task is
-                // still announced and added to the UI list.
-                TaskItem newTask = new TaskItem(null);
-                // Raw torrent data is used only when no file name is given. A string payload, such
-                // as a link, takes the second branch.
-                if (string.IsNullOrWhiteSpace(e.FileName) && e.PayLoad is RawPayloadData r)
+                // The link is resolved to a .torrent the way the magnet dialog does it, then added
+                // without a dialog into the requested folder.
+                var magnetWindowViewModel = new AddMagnetWindowViewModel(e.MagnetUrl);
+                await magnetWindowViewModel.ParseUrl(true);
+                var parseResult = magnetWindowViewModel.MagnetParseResults.FirstOrDefault(p => p.ParseSuccessed);
+                if (parseResult == null || e.SkipIfTaskExists && taskDictionary.ContainsKey(parseResult.Hash))
                 {
-                    try
-                    {
-                        newTask = new TaskItem(downloadEngine.CreateTask(r, dataDirectory))
-                        {
-                            DoneDate = GlobalConfig.Connection.Config.DownloadSaveDirectory
-                        };
-                        taskDictionary[newTask.Id] = newTask;
-                    }
-                    catch (Exception ex)
-                    {
-                        // On failure the placeholder is marked but never added to the dictionary
-                        // or the UI, and no ready event is sent.
-                        newTask.Status = EngineTaskStatus.TaskCreateCommit;
-                        newTask.Name = "添加任务失败";
-                        newTask.Size = 0;
-                        Debug.Assert(false);
-                        return;
-                    }
+                    return;
                 }
-                else if (e.PayLoad is string s)
+                TaskItem newTask = AddTorrentFiles(new[] { parseResult.TorrentFilePath }, vm => vm.SavePath = e.SavePath).FirstOrDefault();
+                if (newTask == null)
                 {
-                    newTask = new TaskItem(downloadEngine.CreateTask(s, dataDirectory))
-                    {
-                        DoneDate = GlobalConfig.Connection.Config.DownloadSaveDirectory
-                    };
-                    taskDictionary[newTask.Id] = newTask;
+                    return;
                 }
+                e.CreatedTaskItem = newTask;
+                e.IsSuccess = true;
 
-                // Listeners get the task id before it appears in the visible list. The Add below
-                // changes an ObservableCollection, which must happen on the UI thread.
-                Torlatro.EventService.EventHub.NotifyEvent("OnTaskReady",
-                    new TaskCreatedEvent {Payload = e.PayLoad, TaskId = newTask.Id});
-                TaskCollectionOnUi.Add(newTask);
+                // Listeners get the id of the task that was created.
+                await Torlatro.EventService.EventHub.Enqueue("OnTaskReady",
+                    new TaskCreatedEvent {Payload = e.MagnetUrl, TaskId = newTask.Id});
             }
             catch (Exception ex)
             {
                 Torlatro.Log.Logger.Warning(ex);
             }
+        }
+
+        /// <summary>
+        /// The settings keep bytes per second with 0 for no limit; the engine takes KB/s with -1.
+        /// </summary>
+        private static int ToKiloBytesLimit(int bytesPerSecond)
+        {
+            return bytesPerSecond > 0 ? Math.Max(1, bytesPerSecond / 1024) : -1;
         }
 
         public ICommand AddBtTaskCommand
@@ -278,8 +266,8 @@ namespace Torlatro.DownloadCenter
             foreach (TaskItem item in taskDictionary.Values)
             {
                 RefreshSingleTaskStatus(item, true);
-                totalDownload += item.DlSpeed;
-                totalUpload += item.UpSpeed;
+                totalDownload += item.DownloadSpeed;
+                totalUpload += item.UploadSpeed;
             }
             TotalDownloadSpeed = totalDownload;
             TotalUploadSpeed = totalUpload;
@@ -295,7 +283,7 @@ namespace Torlatro.DownloadCenter
             // Dictionary order is not insertion order, so which waiting tasks start first is not
             // fixed.
             var waitingTasks = taskDictionary.Values
-                .Where(v => TaskStatusHelper.IsWaitingTask(v.Status))
+                .Where(TaskStatusHelper.IsWaitingTask)
                 .Take(GlobalConfig.Connection.Config.MaxDownloadTaskCount -
                       DownloadingTaskCount)
                 .ToArray();

@@ -1,5 +1,5 @@
 using Zensatec.ClientModel;
-using Zensatec.Configuration.GlobalConfig;
+using Zensatec.Configuration;
 using Zensatec.Entity;
 using Zensatec.Entity.ServiceEntity;
 using PeldeRen.Client.AppWindow;
@@ -8,11 +8,12 @@ using Torlatro.Injection;
 using Torlatro.Log;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace ycYu4gTKRnrlX5x18ER
 {
-    partial class CommentLoadManager : GeneralInjected, ILoadManager
+    partial class LoadManager : GeneralInjected, ILoadManager
     {
         public async Task<MatchResult> MatchUrl(Uri uri)
         {
@@ -22,7 +23,7 @@ namespace ycYu4gTKRnrlX5x18ER
             MatchResult result = (MatchResult)vm.Result;
             // An empty match means the user chose nothing, so the status is no match rather than a
             // selection.
-            Status.MatchType = (result.IsEmptyMatch()) ? MatchType.MatchNone : MatchType.MatchDirectly;
+            Context.MatchType = (result.IsEmptyMatch()) ? MatchType.MatchNone : MatchType.MatchDirectly;
             return result;
         }
 
@@ -36,7 +37,7 @@ namespace ycYu4gTKRnrlX5x18ER
                 if (matches.Count == 1)
                 {
                     result = matches[0];
-                    Status.MatchType = (result.IsEmptyMatch()) ? MatchType.MatchNone : MatchType.Normal;
+                    Context.MatchType = (result.IsEmptyMatch()) ? MatchType.MatchNone : MatchType.Normal;
                     await MatchProvider.AddOrUpdateMatch(result, fileInfo, false);
                 }
                 else if (matches.Count > 1)
@@ -46,7 +47,7 @@ namespace ycYu4gTKRnrlX5x18ER
                     result = FindContextMatch(context, fileInfo.ToVideoInformation().FileName, matches);
                     if (result != null)
                     {
-                        Status.MatchType = MatchType.Normal;
+                        Context.MatchType = MatchType.Normal;
                         await MatchProvider.AddOrUpdateMatch(result, fileInfo, true);
                     }
                     else
@@ -59,32 +60,32 @@ namespace ycYu4gTKRnrlX5x18ER
                             new ChooseMatchWindow(vm).ShowDialogEx();
                         }
                         result = (MatchResult)vm.Result;
-                        Status.MatchType = (result.IsEmptyMatch()) ? MatchType.MatchNone : MatchType.MatchDirectly;
+                        Context.MatchType = (result.IsEmptyMatch()) ? MatchType.MatchNone : MatchType.MatchDirectly;
                     }
                 }
                 else
                 {
-                    Status.MatchType = MatchType.MatchNone;
+                    Context.MatchType = MatchType.MatchNone;
                 }
             }
             catch (Exception ex)
             {
                 // Any failure counts as no match, and the result stays null unless it was assigned
                 // before the exception.
-                Status.MatchType = MatchType.MatchNone;
+                Context.MatchType = MatchType.MatchNone;
                 if (ex is AggregateException exs)
                 {
                     // Every inner exception is marked handled, so Handle never rethrows; each logs
                     // the outer exception.
                     exs.Handle(e =>
                     {
-                        Logger.Warning(ex, WarningLevel.RUNTIME_WARNING, WarningPath.LOAD_MGR, 693);
+                        Logger.Warning(ex, "RUNTIME_WARNING", "LOAD_MGR", 693);
                         return true;
                     });
                 }
                 else
                 {
-                    Logger.Warning(ex, WarningLevel.RUNTIME_WARNING, WarningPath.LOAD_MGR, 699);
+                    Logger.Warning(ex, "RUNTIME_WARNING", "LOAD_MGR", 699);
                 }
             }
             // A null result is logged as failure, but an empty match is non-null and is logged as
@@ -101,6 +102,15 @@ namespace ycYu4gTKRnrlX5x18ER
                 context.Clear();
             }
             return result;
+        }
+
+        /// <summary>
+        /// Of several candidates, the one of the anime chosen last; null when none is.
+        /// </summary>
+        private static MatchResult FindContextMatch(MatchContext context, string fileName, List<MatchResult> matches)
+        {
+            var lastAnimeId = context.LastMatch?.GetAnimeId() ?? 0;
+            return lastAnimeId == 0 ? null : matches.FirstOrDefault(m => m.GetAnimeId() == lastAnimeId);
         }
     }
 }

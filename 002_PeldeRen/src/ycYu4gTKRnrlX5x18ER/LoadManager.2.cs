@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using Zensatec.ClientModel;
 using Zensatec.Entity.ServiceEntity;
 using Torlatro.DmEngine;
+using Torlatro.Injection;
 
 namespace ycYu4gTKRnrlX5x18ER {
 	
@@ -282,7 +283,7 @@ namespace ycYu4gTKRnrlX5x18ER {
 										// The context is kept in a field because the match result
 										// is stored after a possible suspension.
 										context3 = owner.Context;
-										matchResultAwaiter = owner.MatchFileAsync((FileInformation)GetCurrentFile(owner.Context), (MatchContext)owner.matchContext, false).GetAwaiter();
+										matchResultAwaiter = owner.Match((FileInformation)GetCurrentFile(owner.Context), (MatchContext)owner.matchContext, false).GetAwaiter();
 										if (!matchResultAwaiter.IsCompleted) {
 											state = State = 9;
 											matchAwaiter = matchResultAwaiter;
@@ -293,7 +294,7 @@ namespace ycYu4gTKRnrlX5x18ER {
 										break;
 									case LoadType.Network:
 										context3 = owner.Context;
-										matchResultAwaiter = owner.MatchUriAsync((Uri)GetCurrentUri(owner.Context), (MatchContext)owner.matchContext).GetAwaiter();
+										matchResultAwaiter = owner.MatchUrl((Uri)GetCurrentUri(owner.Context)).GetAwaiter();
 										if (!matchResultAwaiter.IsCompleted) {
 											state = State = 10;
 											matchAwaiter = matchResultAwaiter;
@@ -329,7 +330,7 @@ namespace ycYu4gTKRnrlX5x18ER {
 											step = processDanmakuStep;
 											break;
 										}
-										danmakuAwaiter = owner.FetchDanmakuAsync((MatchResult)GetCurrentMatch(owner.Context), (FileInformation)GetCurrentFile(owner.Context)).GetAwaiter();
+										danmakuAwaiter = owner.GetAllCommentItems((MatchResult)GetCurrentMatch(owner.Context), (FileInformation)GetCurrentFile(owner.Context)).GetAwaiter();
 										if (!danmakuAwaiter.IsCompleted) {
 											state = State = 11;
 											itemsAwaiter = danmakuAwaiter;
@@ -339,7 +340,7 @@ namespace ycYu4gTKRnrlX5x18ER {
 										step = 11;
 										break;
 									case LoadType.Network:
-										danmakuAwaiter = owner.FetchDanmakuAsync((MatchResult)GetCurrentMatch(owner.Context), (FileInformation)GetCurrentFile(owner.Context)).GetAwaiter();
+										danmakuAwaiter = owner.GetAllCommentItems((MatchResult)GetCurrentMatch(owner.Context), (FileInformation)GetCurrentFile(owner.Context)).GetAwaiter();
 										if (!danmakuAwaiter.IsCompleted) {
 											state = State = 12;
 											itemsAwaiter = danmakuAwaiter;
@@ -386,7 +387,7 @@ namespace ycYu4gTKRnrlX5x18ER {
 									LogInfo(GetResourceString(88486));
 									// The filter runs over the shown comment collection, after the
 									// new items have been added to it.
-									awaiter = GetTaskAwaiter(owner.filterManager.ApplyFilterAndSave(((VisualItemCollection)GetVisualItemCollection(owner.Context)).VisualDmItems));
+									awaiter = GetTaskAwaiter(owner.FilterManager.ApplyFilterAndSave(((VisualItemCollection)GetVisualItemCollection(owner.Context)).VisualDmItems));
 									if (!awaiter.IsCompleted) {
 										state = State = 14;
 										taskAwaiter = awaiter;
@@ -400,7 +401,7 @@ namespace ycYu4gTKRnrlX5x18ER {
 									// Only local files are recorded in the recently played list.
 									// Streams are not.
 									if (loadType == LoadType.File) {
-										awaiter = GetTaskAwaiter(AddLastPlayedItem(owner.lastPlayedItems, GetFilePath(GetCurrentFile(owner.Context))));
+										awaiter = GetTaskAwaiter(AddLastPlayedItem(owner.GetObject<ILibraryManager>(), GetFilePath(GetCurrentFile(owner.Context))));
 										if (!awaiter.IsCompleted) {
 											state = State = 15;
 											taskAwaiter = awaiter;

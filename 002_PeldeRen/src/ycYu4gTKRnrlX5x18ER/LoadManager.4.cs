@@ -71,22 +71,21 @@ namespace ycYu4gTKRnrlX5x18ER
         {
             var cssFile = new FileInformation();
             cssFile.FilePath = filePath;
-            var match = await MatchFileAsync(cssFile, context, supressWindow);
-            var dms = await GetCommentsAsync(match, cssFile);
+            var match = await Match(cssFile, context, supressWindow);
+            var dms = await GetAllCommentItems(match, cssFile);
             if (!supressWindow)
             {
-                // Related comments are fetched only when windows are allowed; the current count is
-                // passed along with the match.
-                dms.AddRange(GetRelatedComments(dms.Count, match, cssFile));
+                // Related comments are fetched only when windows are allowed.
+                dms.AddRange(await GetComments(cssFile, match));
             }
             dms = await FilterManager.ApplyFilterToDmItemList(dms);
             dms.ForEach(dm => dm.Group = null);
-            // Duplicates are dropped by StrId after filtering, and the first occurrence is kept,
-            // so comments from the main match win over related ones appended after them.
-            dms = dms.DistinctBy(dm => dm.StrId).ToList();
+            // Duplicates are dropped after filtering, and the first occurrence is kept, so comments
+            // from the main match win over related ones appended after them.
+            dms = dms.Distinct().ToList();
 
-            //缓存
-            MemoryCache.Default.Add("" + filePath.ToUpper(),
+            //缓存：与载入时查找的键相同
+            MemoryCache.Default.Add(Resources2.StringResources.GetString(88334) + filePath.ToUpper(),
                 dms, DateTimeOffset.Now.AddMinutes(10));
             return dms;
         }

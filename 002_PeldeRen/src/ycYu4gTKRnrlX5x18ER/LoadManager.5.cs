@@ -14,7 +14,7 @@ namespace ycYu4gTKRnrlX5x18ER
 {
     internal partial class LoadManager : GeneralInjected, ILoadManager
     {
-        async Task ILoadManager.LoadResourcesAsync(string filePath)
+        public async Task LoadSubtitleFile(string filePath)
         {
             // Does nothing when no kernel has been created yet.
             Context.PlayerKernel?.LoadSubtitle(filePath);
@@ -39,7 +39,7 @@ namespace ycYu4gTKRnrlX5x18ER
             }
             catch (Exception ex)
             {
-                Logger.Warning(ex, Res("GetCommentSource"), Res("FailedWithExceptionWarning"), 397);
+                Logger.Warning(ex, "GetCommentSource", "FailedWithExceptionWarning", 397);
 
             }
 
@@ -49,7 +49,7 @@ namespace ycYu4gTKRnrlX5x18ER
             // fetched.
             if (result.Count < GlobalConfig.Connection.Config.AcplayCommentThresholdCount)
             {
-                result.AddRange(await GetRelatedComments(currentFile, currentMatch));
+                result.AddRange(await GetComments(currentFile, currentMatch));
             }
             return result;
         }
@@ -64,8 +64,8 @@ namespace ycYu4gTKRnrlX5x18ER
             Context.PlayerKernel =
                 PlayerGenerator.GetPlayerKernel(
                     GlobalConfig.Video.Config.EnableVlcKernel2 && preferV2
-                        ? PlayerKernel.VlcPlayerNew
-                        : PlayerKernel.VlcPlayer);
+                        ? PlayerKernel.Vlc2
+                        : PlayerKernel.Vlc);
             // Initialization parameters are copied from the video settings before initialization
             // runs, so they must be set on the new kernel first.
             Context.PlayerKernel.InitializeParameter.EnableSafeMode =
@@ -78,15 +78,6 @@ namespace ycYu4gTKRnrlX5x18ER
                 GlobalConfig.Video.Config.EnableVlcGlobalConfig;
             //以下区块是耗时的操作，尽量放入Task.Run
             return await Task.Run(() => TryInitializeNetworkKernel());
-        }
-
-        private async Task<bool> SetImportedLocalKernelParameter()
-        {
-            // Platform code 1 selects the FF kernel; any other value selects mpv.
-            Context.PlayerKernel =
-                PlayerGenerator.GetPlayerKernel(
-                    AppHost.GetPlatformCode() == 1 ? PlayerKernel.FFPlayer : PlayerKernel.LibMpv);
-            return await Task.Run(() => TryInitializeKernelPrimary());
         }
         #endregion
     }

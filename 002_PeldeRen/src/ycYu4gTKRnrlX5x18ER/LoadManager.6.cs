@@ -44,11 +44,11 @@ namespace ycYu4gTKRnrlX5x18ER{    internal partial class LoadManager:GeneralInje
                 // sources are queried and the result stays empty.
                 if (fileInfo != null)
                 {
-                    relateds = await relatedService.GetRelateds(fileInfo, true);
+                    relateds = await MatchProvider.GetRelateds(fileInfo, true);
                 }
                 else if (currentMatch != null)
                 {
-                    relateds = await relatedService.GetRelatedsFromMatch(currentMatch);
+                    relateds = await MatchProvider.GetRelatedsFromMatch(currentMatch);
                 }
                 else
                 {
@@ -79,10 +79,10 @@ namespace ycYu4gTKRnrlX5x18ER{    internal partial class LoadManager:GeneralInje
             await Task.WhenAll(relateds.Select(ri => new
             {
                 Relate = ri,
-                RelatedProvider = providerManager.GetProvider(ri.Url, true)
+                RelatedProvider = ThirdPartyManager.GetProvider(ri.Url, true)
             }).Select(item => Task.Run(async () =>
             {
-                var comments = await GetProviderComments(item.RelatedProvider, item.Relate.Url);
+                var comments = await GetDmFromAllProviders(item.Relate.Url, item.RelatedProvider);
                 var group = new DmGroup(item.Relate.Url, item.Relate.Shift, item.RelatedProvider.DisplayName);
                 // Every comment carries a group naming its source URL, time shift and provider
                 // display name.

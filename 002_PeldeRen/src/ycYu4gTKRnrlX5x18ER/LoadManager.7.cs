@@ -39,7 +39,7 @@ namespace ycYu4gTKRnrlX5x18ER
             try
             {
                 comments = ThirdPartyManager.IsProviderUseProxy(provider)
-                   ? await ExtCommentService.GetExtComments(url)
+                   ? await CommentManager.GetExtComments(url)
                    : await provider.GetComments(url);
 
                 // Empty results are not cached, so they cannot overwrite an earlier non-empty
@@ -80,17 +80,15 @@ namespace ycYu4gTKRnrlX5x18ER
                     list.Select(a => new
                     {
                         itm = a,
-                        provider = DmProviderManager.CommentProvider.GetCommentProvider(a.DownloadTask.Url)
+                        provider = PeldeRen.ClientLibrary.Provider.CommentProviderFactory.GetProviderFromUrl(a.Url)
                     })
                     .Where(a => a.provider != null)
                     .Select(a => new
                     {
                         dmProvider = a.provider,
-                        url = a.itm.DownloadTask.Url,
-                        hash = a.provider.GetHash(a.itm.DownloadTask.Url),
-                        offset = (float)(a.itm.TimeOffset.HasValue
-                            ? a.itm.TimeOffset.Value.TotalSeconds
-                            : 0)
+                        url = a.itm.Url,
+                        hash = a.provider.GetHash(a.itm.Url),
+                        offset = a.itm.Shift
                     })
                     .GroupBy(a => a.hash)
                     .Select(a => a.First())

@@ -1,18 +1,207 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Runtime.Caching;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 
 using Zensatec.ClientModel;
+using Zensatec.ClientModel.Cache;
+using Zensatec.Configuration;
+using Zensatec.Entity.ServiceEntity;
 using Zensatec.Player;
 using Zensatec.Download;
 
+using Torlatro.DmEngine;
 using Torlatro.Injection;
 
 namespace ycYu4gTKRnrlX5x18ER
 {
     internal partial class LoadManager : GeneralInjected, ILoadManager
     {
+        private readonly MatchContext matchContext = new MatchContext();
+
+        private Action<double> progressCallback;
+
+        private double progress;
+
+        [Inject]
+        public IContext Context { get; set; }
+
+        [Inject]
+        public IMatchManager MatchProvider { get; set; }
+
+        [Inject]
+        public ICommentManager CommentManager { get; set; }
+
+        [Inject]
+        public IThirdPartyManager ThirdPartyManager { get; set; }
+
+        [Inject]
+        public ICacheEntityManager CacheService { get; set; }
+
+        [Inject]
+        public IFilterManager FilterManager { get; set; }
+
+        /// <summary>
+        /// Every step of a load reports here; the loading window animates its bar to the value.
+        /// </summary>
+        private double Progress
+        {
+            get { return progress; }
+            set
+            {
+                progress = value;
+                progressCallback?.Invoke(value);
+            }
+        }
+
+        /// <summary>
+        /// Opens a file, a stream address or the big screen in a new player and loads its comments;
+        /// false when the player could not be set up.
+        /// </summary>
+        public Task<bool> LoadMediaFile(string path, Action<string> status, Action<double> progress)
+        {
+            DynamicCallSites stateMachine = default(DynamicCallSites);
+            stateMachine.Builder = AsyncTaskMethodBuilder<bool>.Create();
+            stateMachine.Owner = this;
+            stateMachine.filePath = path;
+            stateMachine.changeTextAction = status;
+            stateMachine.changeProgressAction = progress;
+            stateMachine.State = -1;
+            stateMachine.Builder.Start(ref stateMachine);
+            return stateMachine.Builder.Task;
+        }
+
+        /// <summary>
+        /// The hidden event lets the player save its state before the old kernel is stopped.
+        /// </summary>
+        private Task SaveAsync()
+        {
+            EventEnqueueStateMachine stateMachine = default(EventEnqueueStateMachine);
+            stateMachine.Builder = AsyncTaskMethodBuilder.Create();
+            stateMachine.Owner = this;
+            stateMachine.State = -1;
+            stateMachine.Builder.Start(ref stateMachine);
+            return stateMachine.Builder.Task;
+        }
+
+        /// <summary>
+        /// A local file plays in the kernel the video settings name.
+        /// </summary>
+        private Task<bool> InitializeLocalPlayerAsync()
+        {
+            KernelSetupStateMachine stateMachine = default(KernelSetupStateMachine);
+            stateMachine.Builder = AsyncTaskMethodBuilder<bool>.Create();
+            stateMachine.Owner = this;
+            stateMachine.State = -1;
+            stateMachine.Builder.Start(ref stateMachine);
+            return stateMachine.Builder.Task;
+        }
+
+        private Task<bool> InitializePlayerAsync(bool preferV2)
+        {
+            return InitiateParameters(preferV2);
+        }
+
+        /// <summary>
+        /// The big screen has no video: a clock kernel drives the comments.
+        /// </summary>
+        private async Task<bool> PrepareBigScreenAsync()
+        {
+            Context.PlayerKernel = PlayerGenerator.GetPlayerKernel(PlayerKernel.Transparent);
+            return await Task.Run(() => TryInitializeNetworkKernel());
+        }
+
+        /// <summary>
+        /// Drops repeats of the same comment; the first one stays.
+        /// </summary>
+        private async Task ProcessDanmakuAsync(List<DmItem> danmakuItems)
+        {
+            var distinct = danmakuItems.Distinct().ToList();
+            danmakuItems.Clear();
+            danmakuItems.AddRange(distinct);
+        }
+
+        /// <summary>
+        /// A video streamed by the local video server is the file that server reads; the hash is
+        /// the last segment of its address.
+        /// </summary>
+        private FileInformation GetFileInformation(Uri uri)
+        {
+            var file = new FileInformation();
+            SetFilePath(file, GetServerFilePath(this.GetObject<IHttpVideoServer>()));
+            SetFileHash(file, uri.Segments.Last().Trim('/'));
+            return file;
+        }
+
+        /// <summary>
+        /// Comment files beside the video whose names begin with the video's name.
+        /// </summary>
+        private async Task<List<DmItem>> LoadLocalComments(string videoFilePath)
+        {
+            if (IsBlankString(videoFilePath) || !File.Exists(videoFilePath))
+            {
+                return new List<DmItem>(0);
+            }
+            var directoryContext = new DirectoryLoadContext { Owner = this, videoFilePath = videoFilePath, commentsFromXml = new List<DmItem>() };
+            await Task.WhenAll(Directory.GetFiles(Path.GetDirectoryName(videoFilePath))
+                .Where(directoryContext.MatchesVideoFile)
+                .Select(directoryContext.LoadCommentsAsync));
+            return directoryContext.commentsFromXml;
+        }
+
+        private bool IsRelatedFile(string fileInDir, string videoFilePath)
+        {
+            return !StringEquals(fileInDir, videoFilePath)
+                && StringStartsWith(GetFileNameWithoutExt(fileInDir), GetFileNameWithoutExt(videoFilePath));
+        }
+
+        /// <summary>
+        /// The episode's comments, from the comment cache while it is preferred, full and fresh.
+        /// </summary>
+        private async Task<List<DmItem>> GetMatchComments(MatchResult match)
+        {
+            if (match == null || match.IsEmptyMatch())
+            {
+                return new List<DmItem>(0);
+            }
+            var cache = CacheService.CommentCacheManager.QueryCache(match.EpisodeId).FirstOrDefault();
+            List<DmItem> comments;
+            if (GlobalConfig.Connection.Config.PreferCache && cache?.Comments != null
+                && cache.Comments.Count >= GlobalConfig.Connection.Config.AcplayCommentThresholdCount
+                && !IsCacheExpired(cache.LastEditTime))
+            {
+                comments = cache.Comments.ToList();
+            }
+            else
+            {
+                try
+                {
+                    comments = await CommentManager.GetComments(match.EpisodeId);
+                    CacheService.CommentCacheManager.AddCache(new CommentCacheEntity { Key = match.EpisodeId, Comments = comments });
+                }
+                catch (Exception e)
+                {
+                    // A failed download falls back to whatever the cache holds.
+                    Torlatro.Log.Logger.Warning(e);
+                    comments = cache?.Comments?.ToList() ?? new List<DmItem>(0);
+                }
+            }
+            comments.ForEach(c => c.Group = DmGroup.Default);
+            return comments;
+        }
+
+        private static bool IsCacheExpired(string lastEditTime)
+        {
+            // The cache stamps its entries in this form.
+            return IsBlankString(lastEditTime)
+                || GetTimeDifference(GetCurrentTime(), ParseDateExact(lastEditTime, "yyyy-MM-dd HH:mm:ss", GetCurrentCulture())).TotalDays
+                    > GlobalConfig.Connection.Config.CacheExpireDays;
+        }
+
         /// <summary>
         /// The three OpenNetworkStream variants have identical bodies; each reads the kernel and
         /// URI from context at call time, so a retry picks up whatever URI the context holds then.
@@ -20,19 +209,19 @@ namespace ycYu4gTKRnrlX5x18ER
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OpenNetworkStream()
         {
-            PlayNetworkStream(GetPlayerKernel(context), GetCurrentUri(context));
+            PlayNetworkStream(GetPlayerKernel(Context), GetCurrentUri(Context));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OpenNetworkStreamRetry()
         {
-            PlayNetworkStream(GetPlayerKernel(context), GetCurrentUri(context));
+            PlayNetworkStream(GetPlayerKernel(Context), GetCurrentUri(Context));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OpenNetworkStreamFallback()
         {
-            PlayNetworkStream(GetPlayerKernel(context), GetCurrentUri(context));
+            PlayNetworkStream(GetPlayerKernel(Context), GetCurrentUri(Context));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -40,7 +229,7 @@ namespace ycYu4gTKRnrlX5x18ER
         {
             // The file path is read from the context's current file at call time; a null current
             // file makes the FileInformation cast pass and the FilePath read throw.
-            PlayMediaFile(GetPlayerKernel(context), GetFilePath(GetCurrentFile(context)));
+            PlayMediaFile(GetPlayerKernel(Context), GetFilePath(GetCurrentFile(Context)));
         }
 
         /// <summary>
@@ -50,19 +239,19 @@ namespace ycYu4gTKRnrlX5x18ER
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool TryInitializeNetworkKernel()
         {
-            return InitializeKernel(GetPlayerKernel(context));
+            return InitializeKernel(GetPlayerKernel(Context));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool TryInitializeKernelPrimary()
         {
-            return InitializeKernel(GetPlayerKernel(context));
+            return InitializeKernel(GetPlayerKernel(Context));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool TryInitializeKernelSecondary()
         {
-            return InitializeKernel(GetPlayerKernel(context));
+            return InitializeKernel(GetPlayerKernel(Context));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -266,6 +455,83 @@ namespace ycYu4gTKRnrlX5x18ER
         internal static bool InitializeKernel(object kernel)
         {
             return ((IPlayerKernel)kernel).Initialize();
+        }
+
+        private partial struct DynamicCallSites
+        {
+            public int State;
+
+            public AsyncTaskMethodBuilder<bool> Builder;
+
+            public LoadManager Owner;
+
+            public string filePath;
+
+            public Action<string> changeTextAction;
+
+            public Action<double> changeProgressAction;
+
+            private TaskAwaiter taskAwaiter;
+
+            private TaskAwaiter<bool> boolAwaiter;
+
+            private TaskAwaiter<MatchResult> matchAwaiter;
+
+            private TaskAwaiter<List<DmItem>> itemsAwaiter;
+
+            private LoadType loadType;
+
+            private IContext context3;
+
+            private List<DmItem> danmakuItems;
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static void ShowMessageBox(object a)
+            {
+                Torlatro.EventService.EventBaseExtension.Invoke(new Torlatro.EventService.Event.MessageBoxEvent((string)a));
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static object GetDefaultCache()
+            {
+                return MemoryCache.Default;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static bool ContainsCacheKey(object a, object b, object c)
+            {
+                return ((MemoryCache)a).Contains((string)b, (string)c);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static object GetCacheValue(object a, object b, object c)
+            {
+                return ((MemoryCache)a).Get((string)b, (string)c);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static object ToUpperText(object a)
+            {
+                return ((string)a).ToUpper();
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static int GetCommentCount(object a)
+            {
+                return ((ICollection<VisualDmItem>)a).Count;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static object GetCurrentMatch(object a)
+            {
+                return ((IContext)a).CurrentMatch;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static object AddLastPlayedItem(object a, object b)
+            {
+                return ((ILibraryManager)a).AddLastPlay((string)b);
+            }
         }
     }
 }

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace ycYu4gTKRnrlX5x18ER
 {
-    partial class PlayerKernelSetup:Torlatro.Injection.GeneralInjected, Zensatec.ClientModel.ILoadManager
+    partial class LoadManager:Torlatro.Injection.GeneralInjected, Zensatec.ClientModel.ILoadManager
     {
         /// <summary>
         /// Hand-written async state machine for kernel setup; State -1 means not started or
@@ -22,14 +22,14 @@ namespace ycYu4gTKRnrlX5x18ER
 
             public AsyncTaskMethodBuilder<bool> Builder;
 
-            public PlayerKernelSetup Owner;
+            public LoadManager Owner;
 
             private TaskAwaiter<bool> pendingAwaiter;
 
             void IAsyncStateMachine.MoveNext()
             {
                 int state = State;
-                PlayerKernelSetup owner = Owner;
+                LoadManager owner = Owner;
                 bool result;
                 try
                 {
@@ -146,14 +146,14 @@ namespace ycYu4gTKRnrlX5x18ER
 
             public AsyncTaskMethodBuilder Builder;
 
-            public PlayerKernelSetup Owner;
+            public LoadManager Owner;
 
             private TaskAwaiter pendingAwaiter;
 
             void IAsyncStateMachine.MoveNext()
             {
                 int state = State;
-                PlayerKernelSetup owner = Owner;
+                LoadManager owner = Owner;
                 try
                 {
                     TaskAwaiter awaiter;
@@ -218,7 +218,7 @@ namespace ycYu4gTKRnrlX5x18ER
         /// </summary>
         private sealed class DirectoryLoadContext
         {
-            public PlayerKernelSetup Owner;
+            public LoadManager Owner;
 
             public string videoFilePath;
 
@@ -246,7 +246,7 @@ namespace ycYu4gTKRnrlX5x18ER
         {
             public string filePath;
 
-            public PlayerKernelSetup.DirectoryLoadContext Owner;
+            public LoadManager.DirectoryLoadContext Owner;
 
             internal Task ExecuteLoadAsync()
             {
@@ -271,6 +271,69 @@ namespace ycYu4gTKRnrlX5x18ER
                 private object GroupHolder;
 
                 private TaskAwaiter<List<DmItem>> Awaiter;
+
+                /// <summary>
+                /// Parses one comment file with the provider that takes it and adds its comments,
+                /// grouped under the file, to the directory's list; files no provider takes are skipped.
+                /// </summary>
+                void IAsyncStateMachine.MoveNext()
+                {
+                    int state = State;
+                    CommentFileLoader owner = (CommentFileLoader)Owner;
+                    try
+                    {
+                        TaskAwaiter<List<DmItem>> awaiter;
+                        if (state == 0)
+                        {
+                            awaiter = Awaiter;
+                            Awaiter = default(TaskAwaiter<List<DmItem>>);
+                            State = -1;
+                        }
+                        else
+                        {
+                            Zensatec.Provider.ICommentProvider provider = owner.Owner.Owner.ThirdPartyManager.GetProvider(owner.filePath, true);
+                            if (provider == null)
+                            {
+                                State = -2;
+                                Builder.SetResult();
+                                return;
+                            }
+                            GroupHolder = new DmGroup(owner.filePath, 0f, System.IO.Path.GetFileName(owner.filePath));
+                            // Providers that read local files get the path; others get the whole text.
+                            awaiter = (provider is Zensatec.Provider.ILocalCommentFileProvider localParser
+                                ? localParser.ParseLocalFile(owner.filePath)
+                                : provider.ParseInputString(System.IO.File.ReadAllText(owner.filePath))).GetAwaiter();
+                            if (!awaiter.IsCompleted)
+                            {
+                                State = 0;
+                                Awaiter = awaiter;
+                                Builder.AwaitUnsafeOnCompleted(ref awaiter, ref this);
+                                return;
+                            }
+                        }
+                        List<DmItem> comments = awaiter.GetResult();
+                        DmGroup group = (DmGroup)GroupHolder;
+                        comments.ForEach(c => c.Group = group);
+                        // Files load in parallel, so the shared list is locked while adding.
+                        lock (owner.Owner.commentsFromXml)
+                        {
+                            owner.Owner.commentsFromXml.AddRange(comments);
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        State = -2;
+                        Builder.SetException(e);
+                        return;
+                    }
+                    State = -2;
+                    Builder.SetResult();
+                }
+
+                void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
+                {
+                    Builder.SetStateMachine(stateMachine);
+                }
             }
         }
     }

@@ -128,7 +128,7 @@ namespace PeldeRen.Client.Pages
             UpdateManager.StatusChanged += OnProductUpdateStatusChanged;
             // Each handler is registered under a fixed string key, so publishers must raise the
             // event with exactly the same key for it to arrive here.
-            EventHub.RegisterEventHandler<LoadEvent>("WelcomeViewModel.Load", HandleLoadEventAsync);
+            EventHub.RegisterEventHandler<LoadEvent>(LoadEvent.IDENTIFY, OnStartAsync);
             EventHub.RegisterEventHandler<IStreamer>("StopDownloadingTask", StartStreamAsync);
             EventHub.RegisterEventHandler<ShowBrowserEvent>(ShowBrowserEvent.Identity, HandleShowBrowserAsync);
             EventHub.RegisterEventHandler<RegisterRequiredEvent>("WelcomeViewModel.RegisterRequired", HandleRegisterRequiredAsync);

@@ -19,7 +19,7 @@ namespace ycYu4gTKRnrlX5x18ER
         {
             Logger.Info("手动匹配网络视频：" + uri?.ToString());
             ChooseMatchWindowViewModel vm = new ChooseMatchWindowViewModel(new List<MatchResult>(0), null, true);
-            new ChooseMatchWindow(vm).ShowDialogEx();
+            ShowChooseMatchWindow(vm);
             MatchResult result = (MatchResult)vm.Result;
             // An empty match means the user chose nothing, so the status is no match rather than a
             // selection.
@@ -57,7 +57,7 @@ namespace ycYu4gTKRnrlX5x18ER
                         // holds without user input.
                         if (!supressWindow)
                         {
-                            new ChooseMatchWindow(vm).ShowDialogEx();
+                            ShowChooseMatchWindow(vm);
                         }
                         result = (MatchResult)vm.Result;
                         Context.MatchType = (result.IsEmptyMatch()) ? MatchType.MatchNone : MatchType.MatchDirectly;

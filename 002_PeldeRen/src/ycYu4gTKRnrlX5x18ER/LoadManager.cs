@@ -16,6 +16,7 @@ using Zensatec.Download;
 
 using Torlatro.DmEngine;
 using Torlatro.Injection;
+using FirstFloor.ModernUI;
 
 namespace ycYu4gTKRnrlX5x18ER
 {
@@ -252,6 +253,12 @@ namespace ycYu4gTKRnrlX5x18ER
         private bool TryInitializeKernelSecondary()
         {
             return InitializeKernel(GetPlayerKernel(Context));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void ShowChooseMatchWindow(object viewModel)
+        {
+            new PeldeRen.Client.AppWindow.ChooseMatchWindow((PeldeRen.Client.AppWindow.ChooseMatchWindowViewModel)viewModel).ShowDialogEx();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -2,6 +2,7 @@ using Zensatec.ClientModel;
 using Zensatec.Configuration;
 using PeldeRen.ClientLibrary.Service;
 using Torlatro.Injection;
+using Torlatro.Log;
 using Zensatec.Entity.Model;
 using Newtonsoft.Json;
 using System;
@@ -28,13 +29,11 @@ namespace AccountManagement
             // never see the exception and cannot tell why it failed.
             try
             {
-                await ServiceFactory.UserService.UpdateScreenName(
-                    new UpdateScreenNameRequest(screenName));
-                return true;
+                return await UpdateMyInfoAsync(screenName);
             }
             catch (Exception ex)
             {
-                LogHelper.Service.ErrorFormat(ex, "---- Update screen name failed ----");
+                Logger.Error(ex, "---- Update screen name failed ----");
                 return false;
             }
         }
@@ -51,13 +50,11 @@ namespace AccountManagement
             // a wrong old password and a lost connection look the same to the caller.
             try
             {
-                await ServiceFactory.UserService.UpdatePassword(
-                    new UpdatePasswordRequest(oldPassword, newPassword));
-                return true;
+                return await ChangePasswordAsync(oldPassword, newPassword);
             }
             catch (Exception ex)
             {
-                LogHelper.Service.ErrorFormat(ex, "---- Update password error ----");
+                Logger.Error(ex, "---- Update password error ----");
                 return false;
             }
         }
@@ -70,9 +67,9 @@ namespace AccountManagement
                     // Only QQ and Weibo get a sign-in link; any other OAuthType falls to the
                     // default and returns null, so callers must check for null before opening the
                     // link.
-                    return (string)GetLoginPageUrl2(authenticationClient, Resources2.StringResources.GetString(50002), authenticationCode);
+                    return authenticationClient.GetLoginPageUrl(Resources2.StringResources.GetString(50002), authenticationCode);
                 case OAuthType.Weibo:
-                    return (string)GetLoginPageUrl2(authenticationClient, Resources2.StringResources.GetString(50016), authenticationCode);
+                    return authenticationClient.GetLoginPageUrl(Resources2.StringResources.GetString(50016), authenticationCode);
                 default:
                     return null;
             }
@@ -82,22 +79,22 @@ namespace AccountManagement
         {
             // Pass the same authenticationCode that built the sign-in link, so this query page
             // reports on that sign-in attempt.
-            return (string)GetLoginQueryPageUrl2(authenticationClient, authenticationCode);
+            return authenticationClient.GetLoginQueryPageUrl(authenticationCode);
         }
 
         public void LogOff()
         {
-            LogInfo(Resources2.StringResources.GetString(50154));
+            Logger.Info(Resources2.StringResources.GetString(50154));
             // Nulling the token before saving means the next start of the program does not come
             // back signed in.
             GlobalConfig.User.Config.JwtToken = null;
-            SaveUserSettings(GlobalConfig.User);
+            GlobalConfig.User.Save();
             cachedUserToken = "";
             // Cleared after the saved config and the cached token, so all three places drop the
             // token; clearing only one would leave requests still signed with the old token.
             IO.Swagger.Client.Configuration.Default.JwtToken = null;
 
-            // LogOff always reports LoginFailed, so anything watching the status treats a sign-out
+            // LogOff always reports LoggedOut, so anything watching the status treats a sign-out
             // the same as a failed sign-in.
             Status.LoginStatus = LoginStatus.LoggedOut;
         }
@@ -106,59 +103,44 @@ namespace AccountManagement
         {
             // Unlike the nickname and password updates, errors here and in the fetch and favorite
             // calls below are not caught and reach the caller.
-            var result = await ServiceFactory.UserService.GetPlayHistory(fromDate, toDate);
+            var result = await GetUserWatchHistory(fromDate, toDate);
 
             return result;
         }
 
         public async Task<BangumiDetails> GetBangumiDetails(int animeId)
         {
-            var details = await ServiceFactory.AnimeService.GetBangumiInfo(animeId);
+            var details = await GetAnimeDetail(animeId);
             return details;
         }
 
         public async Task<bool> AddPlayHistory(long episodeId)
         {
-            var request = new AddPlayHistoryRequest(episodeId);
-            bool result = await ServiceFactory.UserService.AddPlayHistory(request);
-            return result;
-        }
-
-        /// <summary>
-        /// Has no body and returns a task that is already finished, so awaiting it does not wait
-        /// for any change in login status.
-        /// </summary>
-        public async Task WaitForStableLoginStatus()
-        {
-        }
-
-        public async Task<HomepageResponseV2> GetHomepage()
-        {
-            var result = await ServiceFactory.AnimeService.GetHomepage();
+            bool result = await AddUserWatchHistory(episodeId);
             return result;
         }
 
         public async Task<BangumiIntro[]> GetShinBangumiList()
         {
-            var result = await ServiceFactory.AnimeService.GetShinBangumiList();
+            var result = await GetAnimeShinBan();
             return result;
         }
 
         public async Task<BangumiIntro[]> GetSeasonBangumiList(int year, int month)
         {
-            var result = await ServiceFactory.AnimeService.GetSpecificShinBangumiList(year, month);
+            var result = await GetAnimeOnAir(year, month);
             return result;
         }
 
         public async Task<BangumiQueueIntroResponseV2> GetBangumiQueueIntro()
         {
-            var result = await ServiceFactory.AnimeService.GetBangumiQueueIntro();
+            var result = await GetBangumiQueueIntroAsync();
             return result;
         }
 
         public async Task<BangumiQueueDetailsResponseV2> GetBangumiQueueDetails()
         {
-            var details = await ServiceFactory.AnimeService.GetBangumiQueueDetails();
+            var details = await GetBangumiQueueDetailAsync();
             return details;
         }
 
@@ -168,7 +150,7 @@ namespace AccountManagement
         /// </summary>
         public async Task<List<UserFavoriteItem>> GetFavorites(bool onlyOnAir = true)
         {
-            var result = await ServiceFactory.UserService.GetFavorites(onlyOnAir);
+            var result = await GetUserFavoriteAsync(onlyOnAir);
             return result;
         }
 
@@ -184,8 +166,7 @@ namespace AccountManagement
         {
             // When no values are given, favoriteStatus goes to the request as null, rating as 0
             // and comment as null.
-            var request = new AddFavoriteRequest(animeId, favoriteStatus, rating, comment);
-            bool result = await ServiceFactory.UserService.AddFavorite(request);
+            bool result = await AddFavoriteAsync(animeId, favoriteStatus, rating, comment);
             return result;
         }
 
@@ -196,8 +177,7 @@ namespace AccountManagement
         /// <returns></returns>
         public async Task<bool> DeleteFavorite(int animeId)
         {
-            var request = new DeleteFavoriteRequest(animeId);
-            bool result = await ServiceFactory.UserService.DeleteFavorite(request);
+            bool result = await DeleteFavoriteAsync(animeId);
             return result;
         }
     }

@@ -15,13 +15,13 @@ namespace AccountManagement
         /// second after the status settles; if the status never leaves NotStable, callers wait
         /// forever.
         /// </summary>
-        async Task WaitForStableLoginStatus()
+        public async Task WaitForStableLoginStatus()
         {
             while (Status.LoginStatus == LoginStatus.LoggingIn)
                 await Task.Delay(500);
         }
 
-        async Task<HomepageResponseV2> GetHomepage()
+        public async Task<HomepageResponseV2> GetHomepage()
         {
             // Waiting first means the request goes out only after the login state has settled.
             await WaitForStableLoginStatus();

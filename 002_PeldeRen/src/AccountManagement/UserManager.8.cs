@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Torlatro.Injection;
+using Torlatro.EventService;
 using Zensatec.ClientModel;
 using System.Net.Http;
 using System.Xml.Serialization;
@@ -93,7 +94,7 @@ namespace AccountManagement
                 {
                     // The change notice is raised only on success, so listeners reload only after
                     // a real change.
-                    eventService.TriggerEvent(this, "UserFavoriteChanged");
+                    await EventHub.Enqueue("UserFavoriteChanged", this);
                 }
                 return result.success;
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
@@ -7,6 +8,9 @@ using IO.Swagger.Api;
 using IO.Swagger.Client;
 using Zensatec.Entity.Model;
 using Torlatro.Injection;
+using Newtonsoft.Json;
+using Zensatec.Configuration;
+using AutoDownloadRule = Zensatec.Configuration.AutoDownloadRule;
 using IUserManager = Zensatec.ClientModel.IUserManager;
 using LoginResult = Zensatec.ClientModel.LoginResult;
 using LoginStatus = Zensatec.ClientModel.LoginStatus;
@@ -24,16 +28,15 @@ namespace AccountManagement
         private readonly BangumiApi bangumiApi;
         private readonly PlayHistoryApi playHistoryApi;
         private readonly IFavoriteApi favoriteApi;
-        private object cachedUserToken;
+        private readonly SyncApi syncApi;
+        private string cachedUserToken;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public UserManager()
         {
-            // This must run before GetUserService and the API clients are created, because those
-            // calls come after it.
-            InitializeLoginSubsystem();
+            Account.Startup.Bootstrapper2.Warmup();
 
-            authenticationClient = GetUserService();
+            authenticationClient = PeldeRen.ClientLibrary.Service.ServiceFactory.UserService;
 
             authApi = new AuthApi(IO.Swagger.Client.Configuration.Default);
 
@@ -45,11 +48,11 @@ namespace AccountManagement
 
             favoriteApi = new FavoriteApi(IO.Swagger.Client.Configuration.Default);
 
+            syncApi = new SyncApi(IO.Swagger.Client.Configuration.Default);
+
             // The cached token starts empty and is never null.
             cachedUserToken = "";
-            // The instance is registered before Status is assigned, so anything resolving it
-            // during registration can still see a null Status.
-            RegisterInstance(this);
+            this.Inject();
             // Status begins as NotLogin until a sign-in reply is applied.
             Status = new LoginResult() {LoginStatus = LoginStatus.LoggedOut};
         }
@@ -57,26 +60,13 @@ namespace AccountManagement
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Task TryLogin()
         {
-            // This starts the session-restore steps. The state starts at -1, meaning not yet
-            // started, and Start runs synchronously up to the first await.
-            var stateMachine = new RestoreSessionStateMachine();
-            stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-            stateMachine.Manager = this;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start(ref stateMachine);
-            return stateMachine.Builder.Task;
+            return RestoreSessionAsync();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private Task<bool> CheckSession()
         {
-            // Same pattern as TryLogin, but the task reports true or false for the session check.
-            var stateMachine = new CheckSessionStateMachine();
-            stateMachine.Builder = AsyncTaskMethodBuilder<bool>.Create();
-            stateMachine.Manager = this;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start(ref stateMachine);
-            return stateMachine.Builder.Task;
+            return CheckSessionAsync();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -84,59 +74,50 @@ namespace AccountManagement
         {
             // This overwrites the shared Status object field by field, with no new instance.
             // Anything already holding Status sees partial updates while this method runs.
-            SetResultUserId(Status, GetResponseUserId(response));
-            SetResultUserName(Status, GetResponseUserName(response));
-            SetResultToken(Status, GetResponseLegacyTokenNumber(response));
+            Status.UserId = response.userId;
+            Status.UserName = response.userName;
+            Status.Token = response.legacyTokenNumber;
 
-            object userType = GetResponseUserType(response);
+            string userType = response.userType;
             // Only the two recognised user-type strings map to an OAuth provider. Any other value,
             // including null, becomes OAuthType.None.
-            if (AreStringsEqual(userType, GetEndpointPath(50002)))
+            if (string.Equals(userType, GetEndpointPath(50002)))
             {
-                SetResultUserType(Status, OAuthType.QQ);
+                Status.UserType = OAuthType.QQ;
             }
-            else if (AreStringsEqual(userType, GetEndpointPath(50016)))
+            else if (string.Equals(userType, GetEndpointPath(50016)))
             {
-                SetResultUserType(Status, OAuthType.WeChat);
+                Status.UserType = OAuthType.WeChat;
             }
             else
             {
-                SetResultUserType(Status, OAuthType.None);
+                Status.UserType = OAuthType.None;
             }
 
             // Third-party fields are cleared on every sign-in, so values from an earlier session
             // cannot carry over.
-            SetResultExternalId(Status, string.Empty);
-            SetResultAccessToken(Status, string.Empty);
-            SetResultScreenName(Status, GetResponseScreenName(response));
-            SetResultProfileImageUrl(Status, GetResponseProfileImage(response));
-            SetResultQrCode(Status, string.Empty);
-            SetResultJwtToken(Status, GetResponseToken(response));
+            Status.ExternalId = string.Empty;
+            Status.AccessToken = string.Empty;
+            Status.ScreenName = response.screenName;
+            Status.ProfileImageUrl = response.profileImage;
+            Status.QrCode = string.Empty;
+            Status.JwtToken = response.token;
             // The token is also written to the shared default configuration, which every API
             // client built in the constructor was given. Later calls from all of them carry this
             // token.
-            SetConfigurationJwtToken(IO.Swagger.Client.Configuration.Default, GetResponseToken(response));
+            IO.Swagger.Client.Configuration.Default.JwtToken = response.token;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Task<string> TryLoginMainUser(string userName, string password)
         {
-            // User name and password are copied into the state machine before Start, because the
-            // first steps run during Start.
-            var stateMachine = new LoginStateMachine();
-            stateMachine.Builder = AsyncTaskMethodBuilder<string>.Create();
-            stateMachine.Manager = this;
-            stateMachine.userName = userName;
-            stateMachine.password = password;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start(ref stateMachine);
-            return stateMachine.Builder.Task;
+            return LoginAsync(userName, password);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private LoginRequest BuildLoginRequest(string userName, string password)
         {
-            object appId = GetEndpointPath(50024);
+            string appId = GetEndpointPath(50024);
             // Seconds since the Unix epoch, in UTC. Convert.ToInt64 rounds to the nearest second,
             // so 12.6 s past a boundary becomes 13. The same value goes into the hash and into the
             // request, so both must come from this single reading.
@@ -155,14 +136,14 @@ namespace AccountManagement
                 for (int i = 0; i < buffer.Length; i++)
                 {
                     byte b = buffer[i];
-                    AppendFormattedText(temp, GetEndpointPath(50138), b);
+                    temp.AppendFormat(GetEndpointPath(50138), b);
                 }
                 LoginRequest request = new LoginRequest();
-                SetLoginRequestAppId(request, appId);
-                SetLoginRequestHash(request, temp.ToString());
-                SetLoginRequestPassword(request, password);
-                SetLoginRequestUnixTimestamp(request, timestamp);
-                SetLoginRequestUserName(request, userName);
+                request.appId = appId;
+                request.hash = temp.ToString();
+                request.password = password;
+                request.unixTimestamp = timestamp;
+                request.userName = userName;
                 return request;
             }
             finally
@@ -176,7 +157,7 @@ namespace AccountManagement
         [MethodImpl(MethodImplOptions.NoInlining)]
         private RegisterRequestV2 BuildRegisterRequest(string userName, string password, string email, string screenName)
         {
-            object appId = GetEndpointPath(50024);
+            string appId = GetEndpointPath(50024);
             long timestamp = Convert.ToInt64((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds);
             MD5 md5 = MD5.Create();
             try
@@ -190,16 +171,16 @@ namespace AccountManagement
                 for (int i = 0; i < buffer.Length; i++)
                 {
                     byte b = buffer[i];
-                    AppendFormattedText(temp, GetEndpointPath(50138), b);
+                    temp.AppendFormat(GetEndpointPath(50138), b);
                 }
                 RegisterRequestV2 request = new RegisterRequestV2();
-                SetRegisterRequestAppId(request, appId);
-                SetRegisterRequestHash(request, temp.ToString());
-                SetRegisterRequestPassword(request, password);
-                SetRegisterRequestUnixTimestamp(request, timestamp);
-                SetRegisterRequestUserName(request, userName);
-                SetRegisterRequestEmail(request, email);
-                SetRegisterRequestScreenName(request, screenName);
+                request.appId = appId;
+                request.hash = temp.ToString();
+                request.password = password;
+                request.unixTimestamp = timestamp;
+                request.userName = userName;
+                request.email = email;
+                request.screenName = screenName;
                 return request;
             }
             finally
@@ -211,7 +192,7 @@ namespace AccountManagement
         [MethodImpl(MethodImplOptions.NoInlining)]
         private ResetPasswordRequestV2 BuildResetPasswordRequest(string userName, string email)
         {
-            object appId = GetEndpointPath(50024);
+            string appId = GetEndpointPath(50024);
             long timestamp = Convert.ToInt64((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds);
             MD5 md5 = MD5.Create();
             try
@@ -224,14 +205,14 @@ namespace AccountManagement
                 for (int i = 0; i < buffer.Length; i++)
                 {
                     byte b = buffer[i];
-                    AppendFormattedText(temp, GetEndpointPath(50138), b);
+                    temp.AppendFormat(GetEndpointPath(50138), b);
                 }
                 ResetPasswordRequestV2 request = new ResetPasswordRequestV2();
-                SetResetPasswordRequestAppId(request, appId);
-                SetResetPasswordRequestHash(request, temp.ToString());
-                SetResetPasswordRequestUnixTimestamp(request, timestamp);
-                SetResetPasswordRequestUserName(request, userName);
-                SetResetPasswordRequestEmail(request, email);
+                request.appId = appId;
+                request.hash = temp.ToString();
+                request.unixTimestamp = timestamp;
+                request.userName = userName;
+                request.email = email;
                 return request;
             }
             finally
@@ -243,7 +224,7 @@ namespace AccountManagement
         [MethodImpl(MethodImplOptions.NoInlining)]
         private FindMyIdRequestV2 BuildFindMyIdRequest(string email)
         {
-            object appId = GetEndpointPath(50024);
+            string appId = GetEndpointPath(50024);
             long timestamp = Convert.ToInt64((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds);
             MD5 md5 = MD5.Create();
             try
@@ -255,13 +236,13 @@ namespace AccountManagement
                 for (int i = 0; i < buffer.Length; i++)
                 {
                     byte b = buffer[i];
-                    AppendFormattedText(temp, GetEndpointPath(50138), b);
+                    temp.AppendFormat(GetEndpointPath(50138), b);
                 }
                 FindMyIdRequestV2 request = new FindMyIdRequestV2();
-                SetFindMyIdRequestAppId(request, appId);
-                SetFindMyIdRequestHash(request, temp.ToString());
-                SetFindMyIdRequestUnixTimestamp(request, timestamp);
-                SetFindMyIdRequestEmail(request, email);
+                request.appId = appId;
+                request.hash = temp.ToString();
+                request.unixTimestamp = timestamp;
+                request.email = email;
                 return request;
             }
             finally
@@ -271,76 +252,46 @@ namespace AccountManagement
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Task<LoginResponse> RegisterMainUser(string userName, string password, string email, string screenName)
-        {
-            // Field order here does not matter as long as every field is set before Start.
-            var stateMachine = new RegisterMainUserStateMachine();
-            stateMachine.Builder = AsyncTaskMethodBuilder<LoginResponse>.Create();
-            stateMachine.Owner = this;
-            stateMachine.userName = userName;
-            stateMachine.password = password;
-            stateMachine.email = email;
-            stateMachine.screenName = screenName;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start(ref stateMachine);
-            return stateMachine.Builder.Task;
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public Task<ResetPasswordResponseV2> ResetPassword(string userName, string email)
-        {
-            var stateMachine = new ResetPasswordStateMachine();
-            stateMachine.Builder = AsyncTaskMethodBuilder<ResetPasswordResponseV2>.Create();
-            stateMachine.Owner = this;
-            stateMachine.userName = userName;
-            stateMachine.email = email;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start(ref stateMachine);
-            return stateMachine.Builder.Task;
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public Task<FindMyIdResponse> FindMyId(string email)
-        {
-            var stateMachine = new FindMyIdStateMachine();
-            stateMachine.Builder = AsyncTaskMethodBuilder<FindMyIdResponse>.Create();
-            stateMachine.Owner = this;
-            stateMachine.email = email;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start(ref stateMachine);
-            return stateMachine.Builder.Task;
-        }
-        
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public Task<RegisterResponse> RegisterMainUserAndRelate(string userName, string password, string email, string screenName, int userId,int token)
         {
-            var stateMachine = new RegisterAndRelateStateMachine();
-            stateMachine.Builder = AsyncTaskMethodBuilder<RegisterResponse>.Create();
-            stateMachine.Owner = this;
-            stateMachine.userName = userName;
-            stateMachine.password = password;
-            stateMachine.email = email;
-            stateMachine.screenName = screenName;
-            stateMachine.userId = userId;
-            stateMachine.token = token;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start(ref stateMachine);
-            return stateMachine.Builder.Task;
+            return RegisterAndRelate(userName, password, email, screenName, userId, token);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Task<RegisterResponse> RelateUserToMainUser(int userId, int token, string userName, string password)
         {
-            var stateMachine = new RelateUserStateMachine();
-            stateMachine.Builder = AsyncTaskMethodBuilder<RegisterResponse>.Create();
-            stateMachine.Owner = this;
-            stateMachine.userId = userId;
-            stateMachine.token = token;
-            stateMachine.userName = userName;
-            stateMachine.password = password;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start(ref stateMachine);
-            return stateMachine.Builder.Task;
+            return RelateUser(userId, token, userName, password);
+        }
+
+        private static string GetEndpointPath(int number) => Resources2.StringResources.GetString(number);
+
+        /// <summary>
+        /// A signed-in user's rules are also kept by the service.
+        /// </summary>
+        public bool CanSyncSoap => Status.LoginStatus == LoginStatus.LoggedIn;
+
+        public IEnumerable<AutoDownloadRule> GetAllRules() => GlobalConfig.Connection.Config.AutoDownloadRules ?? new List<AutoDownloadRule>(0);
+
+        public async Task<AutoDownloadRule> SubscribeRule(AutoDownloadRule rule)
+        {
+            // Both rule types carry the same members; the service's are camel-cased.
+            var response = await syncApi.SyncUpdateAutoDownloadRuleAsync(rule.Id, JsonConvert.DeserializeObject<Zensatec.Entity.Model.AutoDownloadRule>(JsonConvert.SerializeObject(rule)));
+            return response.success && response.rule != null ? JsonConvert.DeserializeObject<AutoDownloadRule>(JsonConvert.SerializeObject(response.rule)) : null;
+        }
+
+        public void AddLocalRule(AutoDownloadRule rule)
+        {
+            (GlobalConfig.Connection.Config.AutoDownloadRules ??= new List<AutoDownloadRule>()).Add(rule);
+            GlobalConfig.Connection.Save();
+        }
+
+        public void UpdateLocalRule(AutoDownloadRule rule)
+        {
+            var rules = GlobalConfig.Connection.Config.AutoDownloadRules;
+            var index = rules?.FindIndex(r => r.Id == rule.Id) ?? -1;
+            if (index < 0) return;
+            rules[index] = rule;
+            GlobalConfig.Connection.Save();
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Account.Views
 
         public AccountWindow(RegisterRequiredEvent requiredEvent)
         {
-            iiXb4VykJcgETYjox7lC(this);
+            this.Inject();
             this.requiredEvent = requiredEvent;
             // Success starts false so that closing the window without a successful register or
             // login hands a failed result back to the caller.

@@ -33,7 +33,7 @@ namespace App.Registration
 
         public RegisterWindow()
         {
-            InitializeComponent(); Injectable.Satisfy(this);
+            InitializeComponent();
             this.UserNameTextBox.Focus();
         }
 

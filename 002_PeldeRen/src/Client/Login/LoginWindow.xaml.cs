@@ -99,7 +99,7 @@ namespace Client.Login
             // success, and the user still signs in here.
             if (response != null && response.success)
             {
-                await EventBaseExtension.Invoke(new MessageBoxEvent("RegisterSuccessMessage", "RegisterSuccessTitle", MessageBoxButton.OK), null);
+                await EventBaseExtension.Invoke(new MessageBoxEvent(PeldeRen.Client.Properties.Resources.RegisterSuccessMessage, PeldeRen.Client.Properties.Resources.RegisterSuccessTitle, MessageBoxButton.OK), null);
             }
         }
 

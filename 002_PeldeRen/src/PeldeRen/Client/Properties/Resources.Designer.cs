@@ -100,6 +100,10 @@ namespace PeldeRen.Client.Properties
 
         internal static string ProgressDialog_DoWork_MB => ResourceManager.GetString("ProgressDialog_DoWork_MB", Culture);
 
+        internal static string RegisterSuccessMessage => ResourceManager.GetString("RegisterSuccessMessage", Culture);
+
+        internal static string RegisterSuccessTitle => ResourceManager.GetString("RegisterSuccessTitle", Culture);
+
         internal static string RssUrlTitle => ResourceManager.GetString("RssUrlTitle", Culture);
 
         internal static string ScreenshotDetail => ResourceManager.GetString("ScreenshotDetail", Culture);

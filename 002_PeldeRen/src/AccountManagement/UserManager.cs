@@ -288,9 +288,7 @@ namespace AccountManagement
         public void UpdateLocalRule(AutoDownloadRule rule)
         {
             var rules = GlobalConfig.Connection.Config.AutoDownloadRules;
-            var index = rules?.FindIndex(r => r.Id == rule.Id) ?? -1;
-            if (index < 0) return;
-            rules[index] = rule;
+            rules[rules.FindIndex(r => r.Id == rule.Id)] = rule;
             GlobalConfig.Connection.Save();
         }
     }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using AccountManagement;
+using PeldeRen.Tests.Cache;
 using PeldeRen.Tests.ClientLibrary;
 using Xunit;
 using Zensatec.ClientModel;
@@ -11,6 +12,8 @@ using SwaggerConfiguration = IO.Swagger.Client.Configuration;
 namespace PeldeRen.Tests.Account
 {
     /// <summary>The account jobs through UserManager against a back end on 127.0.0.1.</summary>
+    // The collection runs one at a time the tests that point Configuration.Default elsewhere.
+    [Collection(TemporaryCacheDirectory.Name)]
     public class UserManagerTests
     {
         private const string LoggedIn = "{\"success\":true,\"userId\":7,\"userName\":\"user\",\"screenName\":\"Name\",\"token\":\"jwt-new\"}";

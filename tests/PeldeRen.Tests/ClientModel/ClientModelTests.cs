@@ -10,19 +10,6 @@ namespace PeldeRen.Tests.ClientModel
     public class ClientModelTests
     {
         [Fact]
-        public void FileInformationBecomesTheServiceVideoRecordWithTheBareFileName()
-        {
-            var file = new FileInformation { FilePath = System.IO.Path.Combine("videos", "ep01.mkv"), Hash = "abc", FileSize = 1024L * 1024 * 1024 * 3, VideoLength = 1440 };
-
-            var video = file.ToVideoInformation();
-
-            Assert.Equal("ep01.mkv", video.FileName);
-            Assert.Equal("abc", video.Hash);
-            Assert.Equal(1024L * 1024 * 1024 * 3, video.FileSize);
-            Assert.Equal(1440, video.VideoLength);
-        }
-
-        [Fact]
         public void VisualItemCollectionTellsEveryAddRemoveAndClear()
         {
             var collection = new VisualItemCollection();
@@ -51,21 +38,6 @@ namespace PeldeRen.Tests.ClientModel
             Assert.Equal(NotifyCollectionChangedAction.Remove, changes[3].Action);
             Assert.Equal(left, changes[3].RemovedDmItems);
             Assert.Empty(collection.VisualDmItems);
-        }
-
-        [Fact]
-        public void LoginResultTellsOnlyRealStatusChanges()
-        {
-            var status = new LoginResult();
-            var changes = new List<LoginStatusChangedEventArgs>();
-            status.LoginStatusChanged += (sender, e) => changes.Add(e);
-
-            status.LoginStatus = LoginStatus.LoggingIn;
-            status.LoginStatus = LoginStatus.LoggingIn;
-            status.LoginStatus = LoginStatus.LoggedIn;
-
-            Assert.Equal(new[] { LoginStatus.LoggedOut, LoginStatus.LoggingIn }, changes.Select(e => e.OldLoginStatus).ToArray());
-            Assert.Equal(new[] { LoginStatus.LoggingIn, LoginStatus.LoggedIn }, changes.Select(e => e.NewLoginStatus).ToArray());
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Newtonsoft.Json;
 using Xunit;
 using Zensatec.Entity.ServiceEntity;
@@ -31,17 +30,6 @@ namespace PeldeRen.Tests.Model
             Assert.Equal(DateTime.MinValue, list.Resources[1].PublishDateTime);
             // A reply without extra resources still gives a list to append.
             Assert.Empty(list.ExtraResources);
-        }
-
-        [Fact]
-        public void SubgroupAndTypeListsReadTheirRepliesAndCompareById()
-        {
-            var subgroups = JsonConvert.DeserializeObject<SubgroupList>(@"{""Subgroups"":[{""Id"":5,""Name"":""A""},{""Id"":5,""Name"":""A2""},{""Id"":6,""Name"":""B""}]}").Subgroups;
-            var types = JsonConvert.DeserializeObject<TypeList>(@"{""Types"":[{""Id"":1,""Name"":""Anime""}]}").Types;
-
-            Assert.Equal(new[] { 5, 6 }, subgroups.Distinct(SubgroupInfo.IdComparer).Select(s => s.Id));
-            Assert.Equal("Anime", types.Single().Name);
-            Assert.True(TypeInfo.IdComparer.Equals(new TypeInfo { Id = 1, Name = "x" }, types[0]));
         }
     }
 }

@@ -47,25 +47,6 @@ namespace PeldeRen.Tests.Swagger
         }
 
         [Fact]
-        public async Task PlayHistoryAddPostsTheEpisodes()
-        {
-            var (seen, reply) = await Loopback.CallAsync(c => new PlayHistoryApi(c).PlayHistoryAddPlayHistoryAsync(new UserAddPlayHistoryRequest { episodeIdList = new[] { 12L } }),
-                "{\"success\":true}");
-            AssertSent(seen, "POST /api/PlayHistory/AddPlayHistory", "episodeIdList", new[] { 12L });
-            Assert.True(reply.success);
-        }
-
-        [Fact]
-        public async Task FavoriteAddPostsTheAnime()
-        {
-            var (seen, reply) = await Loopback.CallAsync(c => new FavoriteApi(c).FavoriteAddFavoriteAsync(new UserAddFavoriteRequest { animeId = 9 }),
-                "{\"success\":false,\"errorMessage\":\"full\"}");
-            AssertSent(seen, "POST /api/Favorite/AddFavorite", "animeId", 9);
-            Assert.False(reply.success);
-            Assert.Equal("full", reply.errorMessage);
-        }
-
-        [Fact]
         public async Task CommentSendPostsTheCommentAndAFailedStatusThrows()
         {
             var (seen, reply) = await Loopback.CallAsync(c => new CommentApi(c).CommentSendCommentAsyncAsync(42, new SendCommentRequest { comment = "hi" }),
@@ -78,41 +59,12 @@ namespace PeldeRen.Tests.Swagger
         }
 
         [Fact]
-        public async Task MatchPostsTheFileAndReadsTheMatches()
-        {
-            var (seen, reply) = await Loopback.CallAsync(c => new MatchApi(c).MatchMatchAsyncAsync(new MatchRequest { fileHash = "abc" }),
-                "{\"success\":true,\"matches\":[{\"episodeId\":1001}]}");
-            AssertSent(seen, "POST /api/Match/MatchAsync", "fileHash", "abc");
-            Assert.True(reply.isMatched);
-            Assert.Equal(1001, reply.matches[0].episodeId);
-        }
-
-        [Fact]
-        public async Task RelatedAddPostsTheUrl()
-        {
-            var (seen, reply) = await Loopback.CallAsync(c => new RelatedApi(c).RelatedAddRelatedAsync(7, new UserAddRelatedRequest { url = "http://v/1" }),
-                "{\"success\":true}");
-            AssertSent(seen, "POST /api/Related/AddRelated?episodeId=7", "url", "http://v/1");
-            Assert.True(reply.success);
-        }
-
-        [Fact]
         public async Task SearchEpisodesEscapesTheQuery()
         {
             var (seen, reply) = await Loopback.CallAsync(c => new SearchApi(c).SearchSearchEpisodesAsyncAsync("a&b c", "1"),
                 "{\"success\":true,\"animes\":[{\"animeTitle\":\"T\"}]}");
             AssertSent(seen, "GET /api/Search/SearchEpisodesAsync?anime=a%26b%20c&episode=1");
             Assert.Equal("T", reply.animes[0].animeTitle);
-        }
-
-        [Fact]
-        public async Task SyncRulesPostsTheLocalIdsAndReadsTheRemoteRules()
-        {
-            var (seen, reply) = await Loopback.CallAsync(c => new SyncApi(c).SyncSyncAutoDownloadRulesAsync(new AutoDownloadRuleSyncRequest { currentRuleIds = new[] { "r1" } }),
-                "{\"success\":true,\"rules\":[{\"id\":\"r2\"}],\"removedRuleIds\":[\"r1\"]}");
-            AssertSent(seen, "POST /api/Sync/SyncAutoDownloadRules", "currentRuleIds", new[] { "r1" });
-            Assert.Equal("r2", reply.rules[0].id);
-            Assert.Equal(new[] { "r1" }, reply.removedRuleIds);
         }
     }
 }

@@ -89,14 +89,6 @@ namespace Torlatro.DmEngine
         #endregion
 
         /// <summary>
-        /// 弹幕在屏幕上停留的时间（秒）
-        /// </summary>
-        public float GetDuration(float displayDuration)
-        {
-            return displayDuration;
-        }
-
-        /// <summary>
         /// 重写DmItem的ToString，用来表示出这条弹幕（不一定来自XML源）
         /// </summary>
         /// <returns></returns>

@@ -39,12 +39,10 @@ namespace Declarations
         {
             Width = width;
             Height = height;
-            Chroma = chroma;
         }
 
         public int Width { get; }
         public int Height { get; }
-        public ChromaType Chroma { get; }
     }
 
     public class TrackDescription

@@ -17,28 +17,7 @@ namespace AutoDownload
 
         }
 
-        public async Task DeleteRule(string ruleId) => await syncApi.SyncDeleteAutoDownloadRuleAsync(ruleId);
-
-        private async Task<Dictionary<AutoDownloadRule, List<ResourceInfo>>> ParseAllRules()
-        {
-            Logger.Info("Auto Download Try Start");
-            // A null rule list counts as empty, giving an empty dictionary without calling the
-            // service.
-            var rules = GlobalConfig.Connection.Config.AutoDownloadRules ?? new List<AutoDownloadRule>(0);
-            if (!rules.Any())
-                return new Dictionary<AutoDownloadRule, List<ResourceInfo>>(0);
-
-            // Only enabled rules are fetched, all requests at once; if any request fails, WhenAll
-            // faults and no results are returned.
-            var tasks = rules.Where(a => a.IsEnabled).Select(FetchResourcesForRuleAsync).ToArray();
-            var res = await Task.WhenAll(tasks);
-
-            // ToDictionary throws if two enabled rules are the same key, so duplicate rule objects
-            // would fail the whole run.
-            var dict = res.ToDictionary(a => a.Key, a => a.Value);
-
-            return dict;
-        }
+        public async Task DeleteRule(string ruleId) => await RemoveDownloadRule(ruleId);
 
         private async Task<KeyValuePair<AutoDownloadRule, List<ResourceInfo>>> FetchResourcesForRuleAsync(AutoDownloadRule rule)
         {

@@ -76,7 +76,7 @@ namespace AutoDownload
                             }
                             catch (Exception e)
                             {
-                                (e).Warning("Auto Download Failed");
+                                Logger.Warning(e, "Auto Download Failed");
                                 b = false;
                             }
                         }

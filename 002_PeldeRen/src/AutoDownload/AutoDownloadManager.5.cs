@@ -17,6 +17,29 @@ namespace AutoDownload
     internal partial class AutoDownloadManager : GeneralInjected, IAutoDownloadManager
     {
 
+        /// <summary>
+        /// Hands a .torrent to a remote engine. aria2 is the only one with an add call: it is index 1
+        /// in the auto-download choice (0 there is the local centre) and the first remote engine.
+        /// </summary>
+        public async Task AddRemoteTask(string torrentPath, int engineIndex)
+        {
+            if (engineIndex > 1 || GlobalConfig.Connection.Config.Aria2 == null)
+            {
+                throw new RemoteTaskFailedException(AutoDownloadFailedReason.NotConfigured);
+            }
+            string hash;
+            try
+            {
+                hash = InjectionContext.GetObject<Zensatec.Download.IDownloadEngine>().GetIdentify(torrentPath);
+            }
+            catch (Exception ex)
+            {
+                Logger.Warning(ex);
+                throw new RemoteTaskFailedException(AutoDownloadFailedReason.InvalidTorrentFile);
+            }
+            await DownloadTorrent(hash, torrentPath);
+        }
+
         private async Task DownloadTorrent(string hash, string filePath)
         {
             var filter = new AriaStatusHashFilter();
@@ -38,13 +61,12 @@ namespace AutoDownload
                 await manager.SaveSession();
                 Logger.Info((string)StringResources.uAdqZpf9GZ4(85328) + gidTask);
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is RemoteTaskFailedException))
             {
                 Logger.Info((string)StringResources.uAdqZpf9GZ4(85394));
                 Logger.Error(ex);
-                // Every failure, including the duplicate-task check above, leaves this method as a
-                // RemoteTaskFailedException with reason Unknown, so callers never see
-                // TaskAlreadyExists.
+                // Every other failure leaves this method as a RemoteTaskFailedException with
+                // reason Unknown; the duplicate-task check above keeps its own reason.
                 throw new RemoteTaskFailedException(AutoDownloadFailedReason.Unknown);
             }
         }

@@ -106,14 +106,14 @@ namespace AutoDownload
             // is still dropped.
             localRules.RemoveAll(q => removedRuleIds.Contains(q.Id));
             GlobalConfig.Connection.Config.AutoDownloadRules = localRules;
-            GlobalConfig.SavaCurrentConfigFile();
+            GlobalConfig.Connection.Save();
             foreach (var rule in localRules)
             {
                 var remoteRule = remoteRules.Find(q => q.id == rule.Id);
                 // A rule is sent only when it is missing from the server response or its local
                 // version is strictly newer.
                 if (remoteRule != null && rule.Version <= remoteRule.version) continue;
-                await ReloadRuleAsync(rule);
+                await SyncAutoDownloadRule(rule);
             }
 
             RaiseSyncStateChanged(false, true);

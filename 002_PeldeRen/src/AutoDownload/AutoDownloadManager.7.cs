@@ -16,8 +16,8 @@ namespace AutoDownload
             // The rule is persisted before reloading and notifying, so listeners never see a rule
             // that is missing from the saved settings.
             GlobalConfig.Connection.Save();
-            await this.ReloadRuleAsync(localRule);
-            ruleAddedHandler?.Invoke(this, new AutoDownloadRuleAddedEventArgs(localRule));
+            await this.SyncAutoDownloadRule(localRule);
+            RuleAdded?.Invoke(this, new AutoDownloadRuleAddedEventArgs(localRule));
         }
 
         public async Task EditAutoDownloadRule(AutoDownloadRule localRule)
@@ -32,15 +32,15 @@ namespace AutoDownload
             GlobalConfig.Connection.Config.AutoDownloadRules.Insert(index, localRule);
             GlobalConfig.Connection.Save();
 
-            await this.ReloadRuleAsync(localRule);
+            await this.SyncAutoDownloadRule(localRule);
         }
 
         public async Task SyncAutoDownloadRule(AutoDownloadRule localRule)
         {
             // Returns without uploading or raising sync events when nobody is signed in.
-            if (UserManager.UserStatus.LoginStatus == LoginStatus.LoggedOut) return;
+            if (UserManager.Status.LoginStatus == LoginStatus.LoggedOut) return;
             // Waits for the login state to settle so the upload runs under a stable session.
-            await UserManager.GetStableLoginStatusAsync();
+            await UserManager.WaitForStableLoginStatus();
             var remoteRule = new RemoteAutoDownloadRule
             {
                 id = localRule.Id,

@@ -47,7 +47,7 @@ namespace AutoDownload
                 }
                 catch (Exception e)
                 {
-                    this.OnError(e);
+                    Logger.Warning(e);
                 }
             }
             this.RaiseSyncStateChanged(false);
@@ -59,35 +59,35 @@ namespace AutoDownload
             bool logDetails = false)
         {
             Logger.Info(Resources2.StringResources.uAdqZpf9GZ4(47506) + rule.Keyword);
-            ResourceList resourceList = await this.PreviewResults(rule.Keyword);
+            ResourceList resourceList = await this.PreviewResults(rule.Keyword, null, null);
             // Extra resources go after the main ones, newest first among themselves; the filter
             // re-sorts everything by date at the end anyway.
-            resourceList.Resources.AddRange(resourceList.ExtraResources.OrderByDescending<ResourceInfo, DateTime>(n => n.PublishDateTime));
+            resourceList.Resources = resourceList.Resources.Concat(resourceList.ExtraResources.OrderByDescending<ResourceInfo, DateTime>(n => n.PublishDateTime)).ToArray();
             Logger.Info(Resources2.StringResources.uAdqZpf9GZ4(47804));
-            ResourceInfo[] resources = this.FilterResources(resourceList.Resources, rule.RemoveDuplicated, rule.LimitFileSize, logDetails);
+            ResourceInfo[] resources = this.FilterResources(resourceList.Resources, rule.ChooseNewerIfDuplicate, rule.LimitFileSize, logDetails);
             return new KeyValuePair<AutoDownloadRule, List<ResourceInfo>>(rule, resources.ToList());
         }
 
         public async Task<int> DownloadRule(AutoDownloadRule rule, List<ResourceInfo> resourceInfos)
         {
             List<string> magnets = new List<string>();
-            DirectoryInfo directory = new DirectoryInfo(rule.TargetFolderName);
+            DirectoryInfo directory = new DirectoryInfo(rule.Folder);
             Logger.Info(Resources2.StringResources.uAdqZpf9GZ4(48828) + rule.Keyword + Resources2.StringResources.uAdqZpf9GZ4(48852) + directory.FullName);
             foreach (ResourceInfo resourceInfo in resourceInfos)
             {
-                if (resourceInfo.Subgroup != null)
+                if (resourceInfo.SubgroupName != null)
                 {
                     // The folder changes only when the current folder's name does not already
                     // contain the group name, so consecutive items from one group share a folder
                     // and later items keep the last group's folder when they have no group.
-                    if (!directory.Name.Contains(resourceInfo.Subgroup.Name))
+                    if (!directory.Name.Contains(resourceInfo.SubgroupName))
                     {
                         // The group folder is always built from the rule's base folder, never
                         // nested inside a previous group folder.
                         directory = new DirectoryInfo(Path.Combine(new string[]
                         {
-                            rule.TargetFolderName,
-                            resourceInfo.Subgroup.Name
+                            rule.Folder,
+                            resourceInfo.SubgroupName
                         }));
                         Logger.Info(Resources2.StringResources.uAdqZpf9GZ4(48854) + directory.FullName);
                     }
@@ -108,7 +108,7 @@ namespace AutoDownload
                 }
                 catch (Exception ex)
                 {
-                    this.OnError(ex);
+                    Logger.Warning(ex);
                 }
             }
             // Counts only magnets the client accepted; refused or failed items are logged or
@@ -118,7 +118,7 @@ namespace AutoDownload
 
         public async Task SyncAllRules()
         {
-            await this.ParseAllRules();
+            await this.SyncAutoDownloadRules();
         }
 
         public async Task AddRule(AutoDownloadRule localRule)
@@ -252,7 +252,7 @@ namespace AutoDownload
         public async Task UpdateRule(AutoDownloadRule localRule)
         {
             if (this.UserManager.CanSyncSoap)
-                await this.ReloadRuleAsync(localRule);
+                await this.SyncAutoDownloadRule(localRule);
             this.UserManager.UpdateLocalRule(localRule);
         }
     }

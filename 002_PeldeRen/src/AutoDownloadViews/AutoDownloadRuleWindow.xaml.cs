@@ -283,6 +283,32 @@ namespace AutoDownloadViews
             EventBaseExtension.Invoke(new MessageBoxEvent(PeldeRen.Client.Properties.Resources.dDo7iwcC2a(), "帮助", MessageBoxButton.OK));
         }
 
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            // The stored keyword holds the chips joined with ':', as JoinKeywords writes it.
+            foreach (var keyword in (rule.Keyword ?? string.Empty).Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                keywords.Add(keyword);
+            }
+            KeywordList.ItemsSource = keywords;
+            UpdatePreview();
+        }
+
+        /// <summary>
+        /// The typed text becomes a keyword chip unless it is blank or already there.
+        /// </summary>
+        private void HandleKeyword()
+        {
+            var keyword = KeywordTextBox.Text.Trim();
+            KeywordTextBox.Text = string.Empty;
+            if (keyword.Length == 0 || !IsNewKeyword(keyword))
+            {
+                return;
+            }
+            keywords.Add(keyword);
+            UpdatePreview();
+        }
+
         private void OnKeywordLostFocus(object sender, RoutedEventArgs e)
         {
             this.HandleKeyword();

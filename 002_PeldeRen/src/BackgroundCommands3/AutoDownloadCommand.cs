@@ -78,7 +78,7 @@ namespace BackgroundCommands3
                     {
                         await
                             Torlatro.EventService.EventBaseExtension.Invoke<ShowBalloonTipEvent>(new ShowBalloonTipEvent("自动下载提醒",
-                                string.Format("{0} 发现{1}个可下载资源。", _rule.Key.Description, _rule.Value.Count)));
+                                string.Format("{0} 发现{1}个可下载资源。", _rule.Key.Description, _rule.Value.Count), 1));
                         // The pause keeps consecutive balloon tips from replacing each other.
                         await Task.Delay(TimeSpan.FromSeconds(5));
                         continue;
@@ -92,7 +92,7 @@ namespace BackgroundCommands3
                     {
                         await
                             Torlatro.EventService.EventBaseExtension.Invoke<ShowBalloonTipEvent>(new ShowBalloonTipEvent("自动下载提醒",
-                                string.Format("{0} 有 {1} 个新资源", _rule.Key.Description, _rule.Value.Count, count)));
+                                string.Format("{0} 有 {1} 个新资源", _rule.Key.Description, count), 1));
                         await Task.Delay(TimeSpan.FromSeconds(5));
                     }
                 }
@@ -119,7 +119,7 @@ namespace BackgroundCommands3
 
         public AutoDownloadCommand()
         {
-            InjectHelper.Inject(this);
+            this.Inject();
         }
 
         /// <summary>

@@ -114,6 +114,8 @@ namespace PeldeRen.Client.Properties
 
         internal static string ShY7esCUtw() => ResourceManager.GetString("ShY7esCUtw", Culture);
 
+        internal static string dDo7iwcC2a() => ResourceManager.GetString("dDo7iwcC2a", Culture);
+
         internal static string SupportedExtensions => ResourceManager.GetString("SupportedExtensions", Culture);
 
         internal static string SupportedSubtitleExtensions => ResourceManager.GetString("SupportedSubtitleExtensions", Culture);

@@ -119,7 +119,7 @@ namespace PeldeRen.Tests.Download
         }
 
         /// <summary>
-        /// An interface stand-in whose members all give their default value.
+        /// An interface stand-in whose members all give their default value, or a given shared instance.
         /// </summary>
         internal class Defaults<T> : RealProxy
         {
@@ -128,16 +128,25 @@ namespace PeldeRen.Tests.Download
             /// <summary>
             /// Puts the stand-in among the container's shared instances, unless one is there.
             /// </summary>
-            public static void Provide()
+            public static void Provide(object instance = null)
             {
-                var instances = (Dictionary<Type, object>)typeof(InjectionContext)
-                    .GetField("m_instances", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                    .GetValue(InjectionContext.Default);
-                lock (instances)
+                lock (Instances)
                 {
-                    if (!instances.ContainsKey(typeof(T))) instances[typeof(T)] = new Defaults<T>().GetTransparentProxy();
+                    if (!Instances.ContainsKey(typeof(T))) Instances[typeof(T)] = instance ?? new Defaults<T>().GetTransparentProxy();
                 }
             }
+
+            public static void Withdraw(object instance)
+            {
+                lock (Instances)
+                {
+                    if (Instances.TryGetValue(typeof(T), out var shared) && shared == instance) Instances.Remove(typeof(T));
+                }
+            }
+
+            private static Dictionary<Type, object> Instances => (Dictionary<Type, object>)typeof(InjectionContext)
+                .GetField("m_instances", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .GetValue(InjectionContext.Default);
 
             public override IMessage Invoke(IMessage msg)
             {

@@ -96,6 +96,8 @@ namespace LibraryViewModels
             bw.StartFiles(filePaths);
         }
 
+        public Task AddToLibraryFromLocal(string[] filePaths) => RefreshLibraryGrids(filePaths);
+
         private void OnVideoPropertyChanged(object sender, VideoUpdatedEventArgs e)
         {
             if (e?.VideoFile is null) return;
@@ -124,6 +126,9 @@ namespace LibraryViewModels
 
         public async Task RefreshAsync()
         {
+            // Every caller refreshes before it imports; the first refresh loads the library, whose
+            // lists the worker's handlers keep.
+            await LoadLibrariesAsync();
             var files = Zensatec.Cache.Library.Instance.GetFilesAsync();
             var hashes = await Zensatec.Cache.Library.Instance.GetRegisteredHashesAsync();
             // Hashes are compared upper-cased on both sides, so the registered-hash check ignores

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Specialized;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -10,13 +11,15 @@ namespace PeldeRen.Tests.ClientLibrary
 {
     /// <summary>
     /// A listener on 127.0.0.1 that answers each request with what the test's function gives for
-    /// "METHOD /path?query" and the request body (a string, bytes, or null for 404).
+    /// "METHOD /path?query" and the request body (a string, bytes, or null for 404), with Status.
     /// </summary>
     public sealed class Loopback : IDisposable
     {
         private readonly HttpListener listener = new HttpListener();
         public readonly string Address;
         public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
+        public readonly ConcurrentQueue<NameValueCollection> Headers = new ConcurrentQueue<NameValueCollection>();
+        public int Status = 200;
 
         public Loopback(Func<string, string, object> answer)
         {
@@ -35,11 +38,12 @@ namespace PeldeRen.Tests.ClientLibrary
                     catch { return; }
                     string body = new StreamReader(context.Request.InputStream).ReadToEnd();
                     string request = context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery;
+                    Headers.Enqueue(context.Request.Headers);
                     Requests.Enqueue(request + " " + body);
                     object reply;
                     try { reply = answer(request, body); }
                     catch { reply = null; }
-                    if (reply == null) context.Response.StatusCode = 404;
+                    context.Response.StatusCode = reply == null ? 404 : Status;
                     var bytes = reply as byte[] ?? Encoding.UTF8.GetBytes(reply as string ?? "");
                     context.Response.OutputStream.Write(bytes, 0, bytes.Length);
                     context.Response.Close();

@@ -45,8 +45,6 @@ namespace MonoTorrent.Client
 
         public TorrentState State { get; private set; } = TorrentState.Stopped;
 
-        public PiecePicker Picker { get; private set; } = new StandardPicker();
-
         public FastResume FastResume { get; private set; }
 
         public ConnectionMonitor Monitor { get; }
@@ -87,11 +85,8 @@ namespace MonoTorrent.Client
             return Task.CompletedTask;
         }
 
-        public Task ChangePickerAsync(PiecePicker picker)
-        {
-            Picker = picker;
-            return Task.CompletedTask;
-        }
+        // With no peers there is no piece to pick, so the picker changes nothing.
+        public Task ChangePickerAsync(PiecePicker picker) => Task.CompletedTask;
 
         public void LoadFastResume(FastResume fastResume)
         {

@@ -13,9 +13,6 @@ namespace MonoTorrent.Client.PiecePicking
     {
         public PriorityPicker(PiecePicker basePicker)
         {
-            BasePicker = basePicker;
         }
-
-        public PiecePicker BasePicker { get; }
     }
 }

@@ -18,7 +18,6 @@ namespace Meta.Vlc
 
     public class AudioOutput
     {
-        public string Name { get; set; }
     }
 
     public class AudioDevice

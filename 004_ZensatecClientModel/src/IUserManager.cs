@@ -36,6 +36,8 @@ namespace Zensatec.ClientModel
 
         Task<bool> AddPlayHistory(long episodeId);
 
+        Task<BangumiDetails> GetBangumiDetails(int animeId);
+
         Task<HomepageResponseV2> GetHomepage();
 
         Task<BangumiIntro[]> GetShinBangumiList();

@@ -15,7 +15,7 @@ using FirstFloor.ModernUI.Windows.Controls;
 using Zensatec.ClientModel;
 using Torlatro.Log;
 using Episodes;
-using bmGAJI6UbgFaM6C8B08;
+using BangumiModels;
 
 namespace AnimeViewModels2
 {

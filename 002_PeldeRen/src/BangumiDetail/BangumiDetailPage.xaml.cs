@@ -63,14 +63,14 @@ namespace BangumiDetail
             await messageBox.Invoke();
             if (messageBox.MessageBoxResult != MessageBoxResult.Yes) return;
             // Each status change is followed by a refresh so the page reflects the server's state.
-            await model.PostWatchedAsync(Zensatec.Entity.Model.FavoriteStatus.Abandoned);
+            await model.PostWatchedAsync(Zensatec.Entity.Model.FavoriteStatus.abandoned);
             await model.RefreshAsync(true);
         }
 
         private async void CancelAbandonButton_Click(object sender, RoutedEventArgs e)
         {
             if (!model.IsAbandoned) return;
-            await model.PostWatchedAsync(Zensatec.Entity.Model.FavoriteStatus.Favorited);
+            await model.PostWatchedAsync(Zensatec.Entity.Model.FavoriteStatus.favorited);
             await model.RefreshAsync(true);
         }
 
@@ -80,7 +80,7 @@ namespace BangumiDetail
             MessageBoxEvent messageBox = new MessageBoxEvent($"确认将动画 {model.AnimeTitle} 标记为已完成？", string.Empty, MessageBoxButton.YesNo);
             await messageBox.Invoke();
             if (messageBox.MessageBoxResult != MessageBoxResult.Yes) return;
-            await model.PostWatchedAsync(Zensatec.Entity.Model.FavoriteStatus.Finished);
+            await model.PostWatchedAsync(Zensatec.Entity.Model.FavoriteStatus.finished);
             await model.RefreshAsync(true);
         }
 
@@ -92,7 +92,7 @@ namespace BangumiDetail
                 await new MessageBoxEvent("请先登录后再收藏动画", "提示", MessageBoxButton.OK).Invoke();
                 return;
             }
-            await model.PostWatchedAsync(Zensatec.Entity.Model.FavoriteStatus.Favorited);
+            await model.PostWatchedAsync(Zensatec.Entity.Model.FavoriteStatus.favorited);
             await model.RefreshAsync(false);
         }
 
@@ -137,7 +137,7 @@ namespace BangumiDetail
                 // Only an explicit No stops here. Otherwise the anime is favorited first, because
                 // commenting requires a favorite.
                 if (messageBox.MessageBoxResult == MessageBoxResult.No) return;
-                await model.PostWatchedAsync(Zensatec.Entity.Model.FavoriteStatus.Favorited);
+                await model.PostWatchedAsync(Zensatec.Entity.Model.FavoriteStatus.favorited);
             }
             // This reverses the "无" placeholder, so a comment saved literally as "无" opens as an
             // empty editor.

@@ -24,6 +24,7 @@ using Torlatro.Log;
 using Newtonsoft.Json;
 using RuleConversion;
 using Search.Events;
+using AutoDownloadRule = Zensatec.Configuration.AutoDownloadRule;
 
 namespace BangumiSearch
 {
@@ -489,7 +490,7 @@ namespace BangumiSearch
                     var result = await HttpClientFactory.Default.GetHttpClient()
                         .GetStringAsync(_baseUrl + "/searchtypes");
                     var resultObj = JsonConvert.DeserializeObject<TypeList>(result);
-                    typeInfos.AddRange(resultObj.Types?.OrderBy(t => t.Name) ?? new TypeInfo[0]);
+                    typeInfos.AddRange((IEnumerable<TypeInfo>)resultObj.Types?.OrderBy(t => t.Name) ?? new TypeInfo[0]);
                 }
                 catch (Exception e)
                 {
@@ -516,7 +517,7 @@ namespace BangumiSearch
                     var result = await HttpClientFactory.Default.GetHttpClient()
                         .GetStringAsync(_baseUrl + "/searchsubgroup");
                     var resultObj = JsonConvert.DeserializeObject<SubgroupList>(result);
-                    subgroupInfos.AddRange(resultObj.Subgroups?.OrderBy(s => s.Name) ?? new SubgroupInfo[0]);
+                    subgroupInfos.AddRange((IEnumerable<SubgroupInfo>)resultObj.Subgroups?.OrderBy(s => s.Name) ?? new SubgroupInfo[0]);
                 }
                 catch (Exception e)
                 {

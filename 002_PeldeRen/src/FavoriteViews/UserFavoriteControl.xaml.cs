@@ -102,19 +102,19 @@ namespace FavoriteViews
         private void FilterComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // Air state picks the base flag and watch status is OR-ed onto it; an index outside
-            // the cases leaves AllAir and adds nothing.
-            var displayType = ModeFlag.AllAir;
+            // the cases leaves None and adds nothing.
+            var displayType = ModeFlag.None;
             switch (FilterAirComboBox.SelectedIndex)
             {
-                case 0: displayType = ModeFlag.AllAir; break;
+                case 0: displayType = ModeFlag.None; break;
                 case 1: displayType = ModeFlag.OnAir; break;
-                case 2: displayType = ModeFlag.Finished; break;
+                case 2: displayType = ModeFlag.NotOnAir; break;
             }
             switch (FilterFavoriteComboBox.SelectedIndex)
             {
-                case 0: displayType |= ModeFlag.AllFavorites; break;
-                case 1: displayType |= ModeFlag.Favorited; break;
-                case 2: displayType |= ModeFlag.Completed; break;
+                case 0: displayType |= ModeFlag.None; break;
+                case 1: displayType |= ModeFlag.Watching; break;
+                case 2: displayType |= ModeFlag.Finished; break;
                 case 3: displayType |= ModeFlag.Abandoned; break;
             }
             ViewModel.DisplayType = displayType;

@@ -13,7 +13,6 @@ namespace PeldeRen.Client.Pages.Homepage
     {
         public FavoriteToColorConverter()
         {
-            InitializeBase(this);
         }
 
         #region IValueConverter 成员

@@ -1,7 +1,7 @@
 namespace PeldeRen.Client.Pages.Search
 {
     using FirstFloor.ModernUI.Windows.Controls;
-    using Injection.ModernUI;
+    using Torlatro.Injection.ModernUI;
     using Zensatec.Entity.Model;
     using Torlatro.EventService;
     using Torlatro.EventService.Event;

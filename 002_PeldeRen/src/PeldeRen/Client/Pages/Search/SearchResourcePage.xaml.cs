@@ -52,7 +52,7 @@ namespace PeldeRen.Client.Pages.Search
             // The search is awaited before the view model is bound, so the control only sees it
             // once results are in.
             if (param.AutoStartSearch)
-                await viewModel.Rejr2MiWn2(viewModel.SearchText, param.SearchBangumi);
+                await viewModel.Refresh(viewModel.SearchText, param.SearchBangumi);
             searchControl.DataContext = viewModel;
         }
 

@@ -50,7 +50,7 @@ namespace PeldeRen.Client.Pages.User
         {
 
             InitializeModule();
-            displayType = ModeFlags.ModeFlag.Default;
+            displayType = ModeFlags.ModeFlag.None;
             sortState = new Tuple<string, bool>((string)GetString(38462), false);
             RefreshCommand = new RelayCommand(Refresh);
             AddNewFavoriteCommand = new RelayCommand(AddNewFavorite);
@@ -171,7 +171,7 @@ namespace PeldeRen.Client.Pages.User
             if (DisplayType.HasFlag(ModeFlags.ModeFlag.Watching))
                 favorites = favorites.Where(f => !f.IsAllWatched && f.FavoriteStatus == 0);
             if (DisplayType.HasFlag(ModeFlags.ModeFlag.Abandoned))
-                favorites = favorites.Where(f => f.FavoriteStatus == Zensatec.Entity.Model.FavoriteStatus.Abandoned);
+                favorites = favorites.Where(f => f.FavoriteStatus == Zensatec.Entity.Model.FavoriteStatus.abandoned);
             // The filtered sequence is copied into a list before sorting so the deferred Where
             // chain runs once against the current search text and flags.
             SortFavorites(new List<AnimeList.WatchlistItem>(favorites));

@@ -12,6 +12,7 @@ using PeldeRen.Tests.ClientLibrary;
 using PeldeRen.Tests.Services;
 using ViewModels3;
 using Xunit;
+using ModeFlags;
 using Zensatec.Bangumi.Queue;
 using Zensatec.ClientModel;
 using Zensatec.Entity.Model;
@@ -147,6 +148,31 @@ namespace PeldeRen.Tests.Anime
             Assert.Equal("Unwatched:31", Listed(queue.UnwatchedBangumiList));
             Assert.True(queue.IsLast3MonthBangumiListVisible && queue.IsOlderBangumiListVisible && queue.IsUnwatchedBangumiListVisible);
             Assert.False(queue.IsLoading);
+        }
+
+        [Theory]
+        [InlineData(ModeFlag.None, "A,B,C,D")]
+        [InlineData(ModeFlag.OnAir | ModeFlag.Watching, "A")]
+        [InlineData(ModeFlag.NotOnAir | ModeFlag.Finished, "B")]
+        [InlineData(ModeFlag.Finished, "B,D")]
+        [InlineData(ModeFlag.Abandoned, "C")]
+        internal async Task TheFavouritesListShowsWhatTheFilterAsksFor(ModeFlag filter, string expected)
+        {
+            var model = new UserFavoriteControlViewModel();
+            await RunAsync((request, body) => request == "GET /Favorite/GetUserFavorite?onlyOnAir=false"
+                ? "{\"success\":true,\"favorites\":[" +
+                  "{\"animeTitle\":\"A\",\"isOnAir\":true,\"episodeTotal\":12,\"episodeWatched\":3,\"lastFavoriteTime\":\"2020-04-01T00:00:00\"}," +
+                  "{\"animeTitle\":\"B\",\"episodeTotal\":12,\"episodeWatched\":12,\"lastFavoriteTime\":\"2020-03-01T00:00:00\"}," +
+                  "{\"animeTitle\":\"C\",\"episodeTotal\":12,\"episodeWatched\":2,\"favoriteStatus\":2,\"lastFavoriteTime\":\"2020-02-01T00:00:00\"}," +
+                  "{\"animeTitle\":\"D\",\"isOnAir\":true,\"episodeTotal\":12,\"episodeWatched\":5,\"favoriteStatus\":1,\"lastFavoriteTime\":\"2020-01-01T00:00:00\"}]}" : null,
+                async m =>
+                {
+                    model.UserManager = m;
+                    await model.RefreshFavoritesAsync();
+                });
+
+            model.DisplayType = filter;
+            Assert.Equal(expected, string.Join(",", model.FavoriteCollection.Select(f => f.AnimeTitle)));
         }
 
         private static JObject Show(int animeId, string title, DateTime? lastWatched, params long[] episodeIds) => new JObject

@@ -69,7 +69,8 @@ namespace Nancy
             var context = new NancyContext
             {
                 Engine = this,
-                Request = new Request(listenerRequest.HttpMethod, listenerRequest.Url, body, headers, listenerRequest.RemoteEndPoint?.Address.ToString())
+                // The raw URL keeps escapes such as %23 that Mono's Url would turn into a fragment.
+                Request = new Request(listenerRequest.HttpMethod, new Uri(listenerRequest.Url, listenerRequest.RawUrl), body, headers, listenerRequest.RemoteEndPoint?.Address.ToString())
             };
             try
             {
@@ -249,10 +250,23 @@ namespace Nancy
                 {
                     types = exception.Types;
                 }
-                foreach (var type in types.Where(type => type != null && !type.IsAbstract && baseType.IsAssignableFrom(type)))
+                foreach (var type in types.Where(type => type != null && !type.IsAbstract && IsLoadableSubtype(baseType, type)))
                 {
                     yield return type;
                 }
+            }
+        }
+
+        /// <summary>Mono lists types whose fields name a missing assembly and fails when they are checked.</summary>
+        private static bool IsLoadableSubtype(Type baseType, Type type)
+        {
+            try
+            {
+                return baseType.IsAssignableFrom(type);
+            }
+            catch (TypeLoadException)
+            {
+                return false;
             }
         }
     }

@@ -23,9 +23,7 @@ namespace UserAccounts
         [MethodImpl(MethodImplOptions.NoInlining)]
         public UserAccount()
         {
-            // Runs before the instance helper call, so warm-up state exists first.
             Account.Startup.Bootstrapper2.Warmup();
-            BHesbavoWuXkmwIk1nx(this);
         }
 
         public Guid Id

@@ -372,7 +372,7 @@ namespace WebHostControl
                 ips = addresses.Select(ip => ip.ToString()).ToArray(),
                 port = Port,
                 name = Environment.MachineName,
-                version = UserManager.Status.ScreenName,
+                version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString(),
                 hashtoken = !string.IsNullOrWhiteSpace(GlobalConfig.WebHost.Config.ApiToken)
             });
             QRCodeGenerator generator = new QRCodeGenerator();

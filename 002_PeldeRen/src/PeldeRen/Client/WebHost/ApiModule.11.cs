@@ -21,7 +21,7 @@ namespace PeldeRen.Client.WebHost
             var library = context.GetObject<ILibraryManager>();
             // Initialize is awaited before the lookup so the library is ready to resolve the path.
             await library.Initialize();
-            VideoFile file = await library.GetVideoFileAsync(o.path);
+            VideoFile file = await library.FindVideoFileByPath(o.path);
             if (string.IsNullOrWhiteSpace(file.ImageFilePath) || !File.Exists(file.ImageFilePath))
             {
                 return Response.FromStream(Application.GetResourceStream(new Uri("icons/video.png", UriKind.Relative)).Stream, "image/png");

@@ -22,7 +22,7 @@ namespace PeldeRen.Client.WebHost
             var libraryManager = InjectionContext.Default.GetObject<ILibraryManager>();
             // Initialize runs before each lookup.
             await libraryManager.Initialize();
-            VideoFile file = await libraryManager.GetFileByHashAsync(o.id);
+            VideoFile file = await libraryManager.FindVideoFileByHash(o.id);
             // Both checks are needed: an empty path is not a file.
             if (!string.IsNullOrWhiteSpace(file.ImageFilePath) && File.Exists(file.ImageFilePath))
             {

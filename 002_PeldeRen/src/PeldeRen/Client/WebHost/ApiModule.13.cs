@@ -31,14 +31,14 @@ namespace PeldeRen.Client.WebHost
             // Initialize is awaited before the lookup so the library is ready for
             // CombineVideoFile.
             await libraryManager.Initialize();
-            VideoFile file = await libraryManager.CombineVideoFile(parameters.id);
+            VideoFile file = await libraryManager.FindVideoFileById(parameters.id);
             if (file != null)
             {
                 // Loading touches player state, so it is posted to the UI thread instead of
                 // running on the request thread.
                 DispatcherInvoker.BeginInvokeOnUiThread(new Action(async () =>
                 {
-                    await EventHub.Enqueue<LoadEvent>("WebHost", new LoadEvent(new string[] { file.Path }), null);
+                    await EventHub.Enqueue<LoadEvent>(LoadEvent.IDENTIFY, new LoadEvent(new string[] { file.Path }), null);
                 }), DispatcherPriority.Normal);
                 // The 200 is returned once the load is queued, not after the video opens; failures
                 // in the UI-thread load never reach the HTTP caller.

@@ -15,9 +15,11 @@ namespace PeldeRen.Client.WebHost
     {
         private sealed partial class AsyncHelper
         {
+            internal VideoFile file;
+
             internal async void LoadAsync()
             {
-                await EventHub.Enqueue<LoadEvent>("LoadFromPath", new LoadEvent(new[] { file.Path }), null);
+                await EventHub.Enqueue<LoadEvent>(LoadEvent.IDENTIFY, new LoadEvent(new[] { file.Path }), null);
             }
         }
 
@@ -32,13 +34,13 @@ namespace PeldeRen.Client.WebHost
             var library = InjectionContext.Default.GetObject<ILibraryManager>();
             // Initialize is awaited before GetFile so the lookup runs against a ready library.
             await library.Initialize();
-            helper.file = await library.GetFile(parameters.path);
+            helper.file = await library.FindVideoFileByPath(parameters.path);
             // A path absent from the library answers 404 and queues nothing.
             if (helper.file == null)
                 return 404;
             // The load is posted, not invoked, so the handler returns 200 before the player opens
             // the file; a failure while opening never reaches the HTTP response.
-            DispatcherHelpers.DispatcherInvoker.BeginInvokeOnUiThread(new Action(helper.LoadAsync), DispatcherPriority.Normal);
+            DispatcherInvoker.BeginInvokeOnUiThread(new Action(helper.LoadAsync), DispatcherPriority.Normal);
             return 200;
         }
     }

@@ -15,7 +15,7 @@ namespace PeldeRen.Client.WebHost
 {
     public partial class ApiModule : NancyModule
     {
-        public ApiModule()
+        private void AddPlayerRoutes()
         {
             Get["/video/list", true] = async (parameters, ct) =>
             {
@@ -33,14 +33,14 @@ namespace PeldeRen.Client.WebHost
                 string method = parameters.method;
                 // Queued without waiting, so the request returns before the player acts, and
                 // errors inside the lambda never reach the HTTP response.
-                DispatcherHelpers.DispatcherInvoker.BeginInvokeOnUiThread(new Action(async () =>
+                DispatcherInvoker.BeginInvokeOnUiThread(new Action(async () =>
                 {
                     // Matching is exact and case-sensitive; any other name enqueues nothing.
-                    if (method == "previous") await EventHub.Enqueue("player-control", PlayerControlEvent.GoPrevious, null);
-                    if (method == "next") await EventHub.Enqueue("player-control", PlayerControlEvent.GoNext, null);
-                    if (method == "play") await EventHub.Enqueue("player-control", PlayerControlEvent.Play, null);
-                    if (method == "pause") await EventHub.Enqueue("player-control", PlayerControlEvent.Pause, null);
-                    if (method == "stop") await EventHub.Enqueue("player-control", PlayerControlEvent.Stop, null);
+                    if (method == "previous") await EventHub.Enqueue("PlayerControl", PlayerControlEvent.GoPrevious, null);
+                    if (method == "next") await EventHub.Enqueue("PlayerControl", PlayerControlEvent.GoNext, null);
+                    if (method == "play") await EventHub.Enqueue("PlayerControl", PlayerControlEvent.Play, null);
+                    if (method == "pause") await EventHub.Enqueue("PlayerControl", PlayerControlEvent.Pause, null);
+                    if (method == "stop") await EventHub.Enqueue("PlayerControl", PlayerControlEvent.Stop, null);
                 }), DispatcherPriority.Normal);
                 return 200;
             };

@@ -9,12 +9,13 @@ using Zensatec.ClientModel.Cache;
 using Zensatec.Configuration;
 using Torlatro.DmEngine;
 using System.IO;
+using ouINORTjxtepdotAFhv;
 
 namespace PeldeRen.Client.WebHost
 {
     public partial class ApiModule : NancyModule
     {
-        public ApiModule()
+        private void AddDownloadRoutes()
         {
             Get["/api/download/download/byMagnet", true] = async (x, ct) =>
             {

@@ -34,7 +34,7 @@ namespace PeldeRen.Client.WebHost
         /// </summary>
         public async Task<dynamic> GetStatus()
         {
-            var context = Torlatro.Injection.InjectionContext.Default.GetInstance<IContext>();
+            var context = Torlatro.Injection.InjectionContext.Default.GetObject<IContext>();
             var info = new CurrentVideoInfo();
             info.EpisodeId = context.CurrentMatch?.EpisodeId;
             info.AnimeTitle = context.CurrentMatch?.AnimeTitle;
@@ -59,7 +59,7 @@ namespace PeldeRen.Client.WebHost
             // Casting the dynamic value to int throws at run time if the body has no usable volume
             // field, so the request fails before anything is queued.
             int volume = o.volume;
-            DispatcherHelpers.DispatcherInvoker.BeginInvokeOnUiThread(new Action(async () =>
+            DispatcherInvoker.BeginInvokeOnUiThread(new Action(async () =>
             {
                 await EventHub.Enqueue(ZensatecPlayerEvent.SetVolume, volume);
             }), DispatcherPriority.Normal);

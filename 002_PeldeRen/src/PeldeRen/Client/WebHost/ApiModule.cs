@@ -14,29 +14,12 @@ namespace PeldeRen.Client.WebHost
             // passes or is skipped.
             Before.AddItemToEndOfPipeline(AuthorizeRequest);
 
-            Get[(string)GetResourceString(16258), true] = SaveParametersAsync;
-            Get[(string)GetResourceString(16278), true] = HandleRouteOne;
-            Get[(string)GetResourceString(16308), true] = HandleRouteTwo;
-            Get[(string)GetResourceString(16354), true] = HandleRouteFourteen;
-            Get[(string)GetResourceString(16432), true] = HandleRouteThree;
-            Get[(string)GetResourceString(16490), true] = RefreshParametersAsync;
-            Get[(string)GetResourceString(16528), true] = RunParametersAsync;
-            Get[(string)GetResourceString(16556), true] = ValidateParametersAsync;
-            Get[(string)GetResourceString(16586), true] = HandleRouteSixteen;
-            Get[(string)GetResourceString(16618), true] = HandleRouteSeventeen;
-            Get[(string)GetResourceString(16652), true] = ProcessRequestAsync;
-            Get[(string)GetResourceString(16682), true] = ExecuteCommandAsync;
-            Get[(string)GetResourceString(16714), true] = HandleRouteFifteen;
-            Get[(string)GetResourceString(16746), true] = HandleRouteFour;
-            Get[(string)GetResourceString(16782), true] = HandleRouteTen;
-            Get[(string)GetResourceString(16816), true] = HandleRouteEleven;
-            Get[(string)GetResourceString(16852), true] = HandleRouteTwelve;
-            Get[(string)GetResourceString(16894), true] = HandleRouteThirteen;
-            Get[(string)GetResourceString(16936), true] = HandleRouteFive;
-            Get[(string)GetResourceString(16958), true] = HandleRouteSix;
-            Get[(string)GetResourceString(16992), true] = HandleRouteSeven;
-            Get[(string)GetResourceString(17044), true] = HandleRouteEight;
-            Get[(string)GetResourceString(17114), true] = HandleRouteNine;
+            Get[(string)GetResourceString(16278), true] = RouteOneAsync;
+            Get[(string)GetResourceString(16308), true] = RouteTwoAsync;
+            Get[(string)GetResourceString(16490), true] = (parameters, token) => RefreshTask(parameters);
+            Get[(string)GetResourceString(16682), true] = (parameters, token) => StopTask(parameters);
+            AddDownloadRoutes();
+            AddPlayerRoutes();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

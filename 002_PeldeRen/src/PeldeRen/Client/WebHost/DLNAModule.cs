@@ -10,10 +10,10 @@ namespace PeldeRen.Client.WebHost
         {
             this.Get["/uri", true] = async (parameters, a) =>
             {
-                // The route reads the file number from the "path" value and the token from
-                // "token", both supplied by the client.
-                int id = parameters.path;
-                string token = parameters.token;
+                // The file number comes from the "path" query value and the token from "token",
+                // both supplied by the client.
+                int id = Request.Query.path;
+                string token = Request.Query.token;
                 string path = FileStorage.HostController.GetRegistry()[id];
                 // Blank paths and blank tokens are refused with 401 before the disk is touched;
                 // existence is checked before the token, so an unknown file answers 404 even with

@@ -9,8 +9,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
 using System.IO;
-using AppearanceConfig = Zensatec.Configuration.GlobalConfig.Appearance.Config;
-using WebHostConfig = Zensatec.Configuration.GlobalConfig.WebHost.Config;
+using Zensatec.Configuration;
 
 namespace PeldeRen.Client.WebHost
 {
@@ -27,7 +26,7 @@ namespace PeldeRen.Client.WebHost
                     return this.Context.GetRedirect("/ui/index");
                 }
 
-                if (!WebHostConfig.EnableWebAuthentication)
+                if (!GlobalConfig.WebHost.Config.EnableWebAuthentication)
                 {
                     // With sign-in turned off, every visitor is logged in as the shared anonymous
                     // user and sent straight on.
@@ -35,7 +34,7 @@ namespace PeldeRen.Client.WebHost
                 }
 
                 string bgImage = "/ui/img/defaultBg.jpg";
-                string imageFile = @"Skin\" + AppearanceConfig.BackgroundImageFile;
+                string imageFile = @"Skin\" + GlobalConfig.Appearance.Config.BackgroundImageFile;
                 // The "Skin\" prefix makes this string never empty, so only the File.Exists check
                 // decides whether the custom background is used.
                 if (!String.IsNullOrWhiteSpace(imageFile) && File.Exists(imageFile))
@@ -89,7 +88,7 @@ namespace PeldeRen.Client.WebHost
         /// </summary>
         private async Task<dynamic> RespondWithBackgroundImageAsync(dynamic o, CancellationToken a)
         {
-            String image = @"Skin\" + AppearanceConfig.BackgroundImageFile;
+            String image = @"Skin\" + GlobalConfig.Appearance.Config.BackgroundImageFile;
             return Response.AsFile(image);
         }
 
@@ -100,7 +99,7 @@ namespace PeldeRen.Client.WebHost
                 Message = "Welcome",
                 Version = Assembly.GetExecutingAssembly().GetName().Version.ToString(),
                 Time = DateTime.Now.ToString(CultureInfo.InvariantCulture),
-                TokenRequired = !String.IsNullOrWhiteSpace(WebHostConfig.ApiToken)
+                TokenRequired = !String.IsNullOrWhiteSpace(GlobalConfig.WebHost.Config.ApiToken)
             }, HttpStatusCode.OK);
         }
     }

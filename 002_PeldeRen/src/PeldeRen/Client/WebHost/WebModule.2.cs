@@ -240,7 +240,7 @@ namespace PeldeRen.Client.WebHost
                     vf.Duration.GetValueOrDefault(),
                     durationToTextConverter.Convert(vf.Duration, typeof(int?), null, CultureInfo.CurrentCulture),
                     vf.Size,
-                    sizeToTextConverter.Convert(vf.Size, Type.GetTypeFromHandle(App.Metadata.MetadataResolver.GetTypeHandle(16777392)), null, CultureInfo.CurrentCulture),
+                    sizeToTextConverter.Convert(vf.Size, typeof(long), null, CultureInfo.CurrentCulture),
                     vf.LastPlay.HasValue
                         ? dateTimeTextToStringConverter.Convert(vf.LastPlay, typeof(DateTime?), null, CultureInfo.CurrentCulture)
                         : Resources2.StringResources.uAdqZpf9GZ4(28956));

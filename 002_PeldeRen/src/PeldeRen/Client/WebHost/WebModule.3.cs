@@ -13,18 +13,18 @@ namespace PeldeRen.Client.WebHost
 {
     public partial class WebModule : NancyModule
     {
-        public WebModule()
+        private void AddLibraryRoutes()
         {
             Get["/", true] = async (o, ct) =>
             {
-                var libraryManager= ((InjectionContext) LibraryManager.InjectionContext).GetObject<ILibraryManager>();
+                var libraryManager= InjectionContext.Default.GetObject<ILibraryManager>();
                 // Initialization is awaited on every request before VideoFiles is read, so the
                 // list is never read before the library is ready.
-                await libraryManager.InitializeAsync();
+                await libraryManager.Initialize();
                 // Sorting by title, then episode, then path gives a fixed order; the later filters
                 // keep it because Where preserves sequence order.
                 var videoFiles = libraryManager.VideoFiles.OrderBy(vf => vf.AnimeTitle)
-                    .ThenBy(vf => vf.EpisodeId).ThenBy(vf => vf.Filepath).ToArray();
+                    .ThenBy(vf => vf.EpisodeId).ThenBy(vf => vf.Path).ToArray();
 
                 var animeIdParameter = Request.Query[Resources2.StringResources.GetString(70100)];
                 var keywordParameter = Request.Form[Resources2.StringResources.GetString(70118)];
@@ -81,7 +81,7 @@ namespace PeldeRen.Client.WebHost
                         EpisodeId = f.EpisodeId,
                         EpisodeTitle = f.EpisodeTitle,
                         Duration = durationToTextConverter.Convert(f.Duration, typeof(string), null, CultureInfo.CurrentCulture),
-                        LastModifyTime = dateTimeTextToStringConverter.Convert(f.LastModifyTime, typeof(string), null, CultureInfo.CurrentCulture),
+                        LastModifyTime = dateTimeTextToStringConverter.Convert(File.GetLastWriteTime(f.Path), typeof(string), null, CultureInfo.CurrentCulture),
                         Size = sizeToTextConverter.Convert(f.Size, typeof(string), null, CultureInfo.CurrentCulture),
                     }).OrderBy(f => f.AnimeId),
                     VideoGroups = videoFiles.GroupBy(vf => vf.AnimeId).Select(g => new

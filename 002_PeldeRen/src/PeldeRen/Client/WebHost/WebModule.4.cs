@@ -42,9 +42,9 @@ namespace PeldeRen.Client.WebHost
             {
                 themeColorHtml = "#fcce42";
             }
-            // The returned token goes into the stream URL's Path query, so the stream link carries
+            // The returned token goes into the stream URL's token query, so the stream link carries
             // the token rather than the file path.
-            string token = (string)ForwardToModule(video);
+            string token = CreateStreamToken(video);
             if (video.AnimeId > 0)
             {
                 // Episodes of the same anime are ordered by episode id, then by path, so duplicate
@@ -69,14 +69,14 @@ namespace PeldeRen.Client.WebHost
                 SiteName = GlobalConfig.WebHost.Config.WebSiteName,
                 AboutLink = GlobalConfig.WebHost.Config.AboutLink,
                 VideoId = video.Id.ToString(),
-                Hash = video.HashXx,
-                VideoPath = string.Concat("/QuickInfo/", videoId, fileExtension, "?Path=", token),
+                Hash = video.Hash,
+                VideoPath = string.Concat("/QuickInfo/", videoId, fileExtension, "?token=", token),
                 VideoSubTitle = "/api/subtitle/?path=" + videoId,
                 CommentData = "/api/comment/" + videoId + "/source.xml",
                 AnimeId = video.AnimeId,
                 AnimeTitle = video.AnimeTitle + " - ",
                 EpisodeId = video.EpisodeId,
-                videoTitle = video.EpisodeTitle + video.FileName,
+                videoTitle = video.EpisodeTitle + video.Name,
                 themeColor = themeColorHtml,
                 Duration = string.Format("{0}", (int)GlobalConfig.CommentAppearance.Config.Duration),
                 FontSize = GlobalConfig.CommentAppearance.Config.FontSize.ToString() + "px",

@@ -18,7 +18,7 @@ namespace PeldeRen.Client.WebHost
             await libraryManager.Initialize();
             dynamic key = o.id;
             VideoFile videoFile = await
-                libraryManager.IOjBq93Tu(key);
+                libraryManager.FindVideoFileById(key);
             // Both checks must pass before sending the stored file: a missing, empty or whitespace
             // path, or a file no longer on disk, falls through to the placeholder. The file is
             // always sent as image/png.

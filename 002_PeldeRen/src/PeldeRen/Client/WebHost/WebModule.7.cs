@@ -14,7 +14,7 @@ namespace PeldeRen.Client.WebHost
             var libraryManager = InjectionContext.Default.GetObject<ILibraryManager>();
             // The library is initialized before the file lookup.
             await libraryManager.Initialize();
-            VideoFile file = await libraryManager.GetFile(Context.hash);
+            VideoFile file = await libraryManager.FindVideoFileByHash(Context.hash);
             // First candidate replaces the extension, so "a.mp4" becomes "a.xml".
             var path = System.IO.Path.ChangeExtension(file.Path, "xml");
 

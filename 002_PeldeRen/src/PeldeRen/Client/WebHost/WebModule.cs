@@ -5,8 +5,7 @@ using Zensatec.ClientModel.Cache;
 using Torlatro.DmEngine;
 using Nancy;
 using Nancy.Authentication.Forms;
-using CommentAppearanceConfig = Zensatec.Configuration.GlobalConfig.CommentAppearance;
-using WebHostConfig = Zensatec.Configuration.GlobalConfig.WebHost;
+using Zensatec.Configuration;
 
 namespace PeldeRen.Client.WebHost
 {
@@ -48,16 +47,9 @@ namespace PeldeRen.Client.WebHost
             // Runs after forms authentication has set Context.CurrentUser, which this check reads.
             Before.AddItemToEndOfPipeline(CheckAuthentication);
 
-            Get[LookupString(15562), true] = HandleGetAsync;
-            Post[LookupString(15562), true] = HandleGetAsync;
-            Get[LookupString(18906), true] = HandleGetAsync;
-            Post[LookupString(18906), true] = HandleGetAsync;
-            Get[LookupString(18932), true] = HandleIndexAsync;
-            Get[LookupString(18954), true] = HandleDanmakuKeyAsync;
-            Get[LookupString(18980), true] = HandlePostAsync;
-            Get[LookupString(19006), true] = HandleOptionsAsync;
-            Get[LookupString(19046), true] = HandleRootAsync;
-            Post[LookupString(19046), true] = HandleFallbackAsync;
+            Get[LookupString(18954), true] = (parameters, token) => GetComments(parameters);
+            Post[LookupString(19046), true] = HandleAsync;
+            AddLibraryRoutes();
         }
 
         private static string PreferNonBlank(object a, object b)
@@ -175,7 +167,7 @@ namespace PeldeRen.Client.WebHost
 
         private Response CheckAuthentication(NancyContext ctx)
         {
-            if (!WebHostConfig.Config.EnableWebAuthentication)
+            if (!GlobalConfig.WebHost.Config.EnableWebAuthentication)
                 return null;
             var userGuid = Context.CurrentUser?.UserName;
             // When web authentication is on, a user whose name equals this resource string is
@@ -192,8 +184,8 @@ namespace PeldeRen.Client.WebHost
                 item.Time,
                 TextModeToCode(item.Mode),
                 item.Color,
-                item.User,
-                ConvertChineseString((string)item.Msg)
+                item.UserID,
+                ConvertChineseString(item.Message)
             };
         }
 
@@ -201,12 +193,12 @@ namespace PeldeRen.Client.WebHost
         {
             // Mode 1 converts to Simplified, mode 2 to Traditional; any other value leaves the
             // text as it is.
-            switch (CommentAppearanceConfig.Config.ChsConvertMode)
+            switch (GlobalConfig.CommentAppearance.Config.ChsConvertMode)
             {
                 case 1:
-                    return ChineseConverter.Traditional2Simple(a);
+                    return (string)ToSimplifiedChinese(a);
                 case 2:
-                    return ChineseConverter.Simple2Traditional(a);
+                    return (string)ToTraditionalChinese(a);
             }
 
             return (string)a;
@@ -238,7 +230,7 @@ namespace PeldeRen.Client.WebHost
                 case 2:
                     return TextMode.Bottom;
                 default:
-                    return TextMode.Scrolling;
+                    return TextMode.Normal;
             }
         }
 

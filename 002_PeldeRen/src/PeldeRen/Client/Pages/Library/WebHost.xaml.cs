@@ -29,6 +29,7 @@ namespace PeldeRen.Client.Pages.Library
 
 		private void CopyToLinkButton_Click(object sender, RoutedEventArgs e)
 		{
+			Clipboard.SetText(PreviewUrlTextBox.Text ?? string.Empty);
 			new MessageBoxEvent(Client.Properties.Resources.WebHost_LinkCopied, Client.Properties.Resources.Page_Information, MessageBoxButton.OK).Invoke(null);
 		}
 	}

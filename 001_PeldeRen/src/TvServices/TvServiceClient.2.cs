@@ -15,11 +15,11 @@ namespace TvServices
         /// <param name="channelId">Channel identity.</param>
         /// <param name="token">Channel token.</param>
         /// <returns>Channel info.</returns>
-        public async Task<Info> GetChannelInfo(string channelId, string token)
+        public async Task<PrivateChannelInfo> GetChannelInfo(string channelId, string token)
         {
             string url = Settings.GetSetting("TvChannelInfoApi").ToServiceUrl().Replace("{channelId}", channelId).Replace("{token}", token);
             var response = await HttpClientFactory.Default.GetHttpClient().GetAsync(url);
-            return await response.Content.ReadAsAsync<Info>();
+            return await response.Content.ReadAsAsync<PrivateChannelInfo>();
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace Networking
         /// </summary>
         public string ExecuteRequest(string a)
         {
-            return new RequestSigner().BuildSignedRequest(new RequestBuilder(RequestMethod.Get).SetUrlParts(ConfigStrings.FullAddress, StringResources.GetString(42142) + a)).BuildUrl();
+            return new RequestSigner().BuildSignedRequest(new RequestBuilder(RequestMethod.Get).SetUrlParts((string)ConfigStrings.FullAddress, StringResources.GetString(42142) + a)).BuildUrl();
         }
     }
 }

@@ -2,9 +2,8 @@ namespace ProcessingOptions
 {
     internal enum ProcessOptions
     {
-        /// <summary>
-        /// None is the only member and is 0.
-        /// </summary>
-        None
+        None,
+        HTTP,
+        FLV
     }
 }

@@ -14,10 +14,10 @@ namespace RequestBuilding
         private IDictionary<string, string> headers;
         private IDictionary<string, string> formParams;
         private string prefix;
-        private ybOZ2ur0vJNDG9ldJbG.EnbtdxrGCMYVACLddLV mode;
+        private Http.RequestMethod mode;
         private string path;
 
-        public RequestBuilder(ybOZ2ur0vJNDG9ldJbG.EnbtdxrGCMYVACLddLV mode)
+        public RequestBuilder(Http.RequestMethod mode)
         {
             // Sorting by key is what makes the signed text repeatable for the same set of values.
             queryParams = new SortedDictionary<string, string>();
@@ -153,7 +153,7 @@ namespace RequestBuilding
         /// </summary>
         public void Execute()
         {
-            if (mode == ybOZ2ur0vJNDG9ldJbG.EnbtdxrGCMYVACLddLV.Post)
+            if (mode == Http.RequestMethod.Post)
             {
                 string.Concat(new string[] { LookUpString(42272), BuildUrl(), LookUpString(42286), SerializeHeaders(), LookUpString(42310), SerializeForm() });
             }
@@ -166,14 +166,14 @@ namespace RequestBuilding
             return this;
         }
 
-        public ybOZ2ur0vJNDG9ldJbG.EnbtdxrGCMYVACLddLV GetMode()
+        public Http.RequestMethod GetMode()
         {
             return mode;
         }
 
         internal static string LookUpString(int id)
         {
-            return Resources2.StringResources.uAdqZpf9GZ4(id);
+            return (string)Resources2.StringResources.uAdqZpf9GZ4(id);
         }
     }
 }

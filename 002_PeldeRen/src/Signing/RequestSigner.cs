@@ -55,7 +55,7 @@ namespace Signing
 
         internal static string LookUpString(int id)
         {
-            return Resources2.StringResources.uAdqZpf9GZ4(id);
+            return (string)Resources2.StringResources.uAdqZpf9GZ4(id);
         }
     }
 }

@@ -135,14 +135,14 @@ namespace TvChannels
                 {
                     url = result.GetUrl();
                     Logger.Info(GetResourceString(72530) + url);
-                    AppHost.OuSOytvXir(new List<SourceBinding>
+                    AppHost.Requiredlist = new List<SourceBinding>
                     {
                         new SourceBinding { Source = result.Source, Label = result.GetLabel() }
-                    });
+                    };
                 }
                 else
                 {
-                    AppHost.OuSOytvXir(null);
+                    AppHost.Requiredlist = null;
                 }
                 Logger.Info(GetResourceString(72568) + url);
                 // Constructing the Uri here, inside the try, lets a malformed address land in the
@@ -179,7 +179,7 @@ namespace TvChannels
                     // A typed address has no channel, so any previous match is cleared.
                     // PlayChannel sets one instead.
                     Context.CurrentMatch = null;
-                    AppHost.PWUOtTpgGj(0);
+                    AppHost.SetSelectedIndex(0);
                     await FrameHelperManager.LoadFile(url);
                     IsIdle = true;
                     break;
@@ -228,14 +228,14 @@ namespace TvChannels
                 if (result != null)
                 {
                     url = result.GetUrl();
-                    AppHost.OuSOytvXir(new List<SourceBinding>
+                    AppHost.Requiredlist = new List<SourceBinding>
                     {
                         new SourceBinding { Source = result.Source, Label = result.GetLabel() }
-                    });
+                    };
                 }
                 else
                 {
-                    AppHost.OuSOytvXir(null);
+                    AppHost.Requiredlist = null;
                 }
             }
             catch (ResolveFailedException)
@@ -256,7 +256,7 @@ namespace TvChannels
             Context.CurrentFile = null;
             Context.CurrentUri = new Uri(url);
             Context.CurrentMatch = ac.ToMatchResult();
-            AppHost.PWUOtTpgGj(0);
+            AppHost.SetSelectedIndex(0);
             await FrameHelperManager.LoadFile(url);
             IsIdle = true;
         }
@@ -381,7 +381,7 @@ namespace TvChannels
 
         private static string GetResourceString(int id)
         {
-            return StringResources.uAdqZpf9GZ4(id);
+            return (string)StringResources.uAdqZpf9GZ4(id);
         }
     }
 }

@@ -107,7 +107,7 @@ namespace PeldeRen.ClientLibrary.Service
         /// The token is a string here, while the other members of this interface take an int token
         /// alongside a userId.
         /// </summary>
-        Task<Info> GetChannelInfo(string channelId, string token);
+        Task<PrivateChannelInfo> GetChannelInfo(string channelId, string token);
 
         Task<TvChannelList> GetChannelList();
 

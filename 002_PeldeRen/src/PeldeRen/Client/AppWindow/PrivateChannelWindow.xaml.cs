@@ -17,6 +17,7 @@ using StreamModels;
 using ProcessingOptions;
 using LiveResolver;
 using System.Threading.Tasks;
+using VV1MEpCds6drUuOCml;
 
 namespace PeldeRen.Client.AppWindow
 {
@@ -32,7 +33,7 @@ namespace PeldeRen.Client.AppWindow
 
         public PrivateChannelWindow()
         {
-            PrepareWindow(this);
+            this.Inject();
             InitializeComponent();
             txtChannelId.Text = GlobalConfig.Connection.Config.LastPrivateChannelId;
             txtToken.Text = GlobalConfig.Connection.Config.LastPrivateToken;
@@ -79,7 +80,7 @@ namespace PeldeRen.Client.AppWindow
                         var sources = txtLiveSource.Text.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
                         // Replaces the source list with an empty one before resolving, so sources
                         // from an earlier channel never carry over.
-                        AppHost.OuSOytvXir(new List<SourceBinding>());
+                        AppHost.Requiredlist = new List<SourceBinding>();
                         foreach (var liveSource in sources)
                         {
                             // Each line is resolved on its own: a failing line is logged and
@@ -92,7 +93,7 @@ namespace PeldeRen.Client.AppWindow
                                 // bound with empty options.
                                 if (source != null && source.Source != default(ProcessOptions))
                                 {
-                                    AppHost.XaMO2Mua2j().Add(new SourceBinding()
+                                    AppHost.Requiredlist.Add(new SourceBinding()
                                     {
                                         Source = source.Source,
                                         Label = source.GetLabel(),
@@ -118,7 +119,7 @@ namespace PeldeRen.Client.AppWindow
                         };
                         // Before the start time the value passed is forced to 1 whatever rank the
                         // channel reports; after it the reported rank is used.
-                        AppHost.PWUOtTpgGj(DateTime.Now < beginTime ? 1 : result.Rank);
+                        AppHost.SetSelectedIndex(DateTime.Now < beginTime ? 1 : result.Rank);
                         // The extra notice appears only once the window has begun and only for
                         // ranks 2 and 3; the 15 is filled into its text.
                         if (DateTime.Now >= beginTime && (result.Rank == 2 || result.Rank == 3))

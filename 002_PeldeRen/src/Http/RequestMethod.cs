@@ -1,0 +1,8 @@
+namespace Http
+{
+    internal enum RequestMethod
+    {
+        Get,
+        Post
+    }
+}

@@ -3,6 +3,7 @@ using Zensatec.ClientModel.Cache;
 using Zensatec.Configuration;
 using Zensatec.Entity.ServiceEntity;
 using Zensatec.Player;
+using Zensatec.Player.VideoParser;
 using Torlatro.DownloadCenter;
 using Torlatro.Injection;
 using Torlatro.Log;
@@ -111,6 +112,12 @@ namespace LibraryScanner
         private async Task ScanFoldersAsync()
         {
             Logger.Info(Resources2.StringResources.uAdqZpf9GZ4(85900));
+            // The flags are reset before the pass, so it starts with every entry unscanned, also
+            // those that StartFiles scanned. Without this reset, stale entries would survive it.
+            foreach (VideoFile videoFile in this.LibraryManager.VideoFiles)
+            {
+                videoFile.IsScanned = false;
+            }
             // Standalone entries are files outside every library folder. Their paths are queued
             // together with the folder contents so they get rescanned and are not treated as
             // missing.
@@ -162,12 +169,6 @@ namespace LibraryScanner
                     this.VideoDeleted?.Invoke(this, new VideoUpdatedEventArgs(videoFile));
                     Logger.Info(string.Format(Resources2.StringResources.uAdqZpf9GZ4(86290), videoFile));
                 }
-            }
-            // The flags are reset after removal so the next pass starts with every entry
-            // unscanned. Without this reset, stale entries would survive later scans.
-            foreach (VideoFile videoFile in this.LibraryManager.VideoFiles)
-            {
-                videoFile.IsScanned = false;
             }
         }
 
@@ -428,8 +429,8 @@ namespace LibraryScanner
                     // still applies.
                     videoFile.ImageFilePath = null;
                     videoFile.LastThumbnail = DateTime.Now;
-                    VideoInfo info = videoParser.ParseVideo(videoFile.Path, thumbnailPath, updateThumbnail);
-                    videoFile.Duration = info.Duration;
+                    VideoParseResult info = videoParser.ParseVideo(videoFile.Path, thumbnailPath, updateThumbnail);
+                    videoFile.Duration = (int)Math.Round(info.Duration.TotalSeconds);
                     // The path is set only if the file actually exists, because the parser may not
                     // have written one.
                     videoFile.ImageFilePath = File.Exists(thumbnailPath) ? thumbnailPath : null;

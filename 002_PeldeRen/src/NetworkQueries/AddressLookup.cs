@@ -1,24 +1,25 @@
 using System.Linq;
 using System.Net;
-using System.Net.NetworkInformation;
 using System.Net.Sockets;
 
 namespace NetworkQueries
 {
-    internal static partial class AddressLookup
+    internal static class AddressLookup
     {
         /// <summary>
-        /// The IPv4 addresses of the network interfaces that are up, loopback excluded: the
-        /// addresses other devices on the network reach this machine at.
+        /// The IPv4 addresses of this machine, as phones and devices on the same network reach it.
         /// </summary>
         public static IPAddress[] GetLocalAddresses()
         {
-            return NetworkInterface.GetAllNetworkInterfaces()
-                .Where(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback)
-                .SelectMany(n => n.GetIPProperties().UnicastAddresses)
-                .Select(a => a.Address)
-                .Where(a => a.AddressFamily == AddressFamily.InterNetwork)
-                .ToArray();
+            return Dns.GetHostAddresses(Dns.GetHostName()).Where(ip => ip.AddressFamily == AddressFamily.InterNetwork).ToArray();
+        }
+
+        /// <summary>
+        /// The anime id is the episode id without its last four digits (MatchResult.GetAnimeId).
+        /// </summary>
+        public static int QTpAk8w6gs(long episodeId)
+        {
+            return (int)(episodeId / 10000);
         }
     }
 }

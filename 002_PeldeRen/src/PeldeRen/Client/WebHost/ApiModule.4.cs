@@ -55,7 +55,7 @@ namespace PeldeRen.Client.WebHost
                     // The deleteFile flag is read from the query string, not from the route
                     // parameters. Any value other than "true" keeps the file.
                     var deleteFile = Request.Query.deleteFile == "true";
-                    dlcvm.DeleteTask(task, deleteFile, true);
+                    dlcvm.RemoveTasksAsync(task, true, deleteFile);
                 }
             }
 

@@ -42,7 +42,9 @@ namespace PeldeRen.Client
 
             internal void ResetState()
             {
-                Refresh();
+                LoadedHandler = null;
+                PendingAction = null;
+                NameMatcher = null;
             }
 
             internal bool MatchesFilter(string arg)

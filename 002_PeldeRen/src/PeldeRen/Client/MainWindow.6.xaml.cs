@@ -17,23 +17,23 @@ namespace PeldeRen.Client {
 
         private async void Window_Loaded(object sender, RoutedEventArgs e) {
             var args = Environment.GetCommandLineArgs()
-                .Where(arg => ClickHelper.StartsWithText(arg, ClickHelper.LookupLocalizedText(21186)))
+                .Where(ClickHelper.Instance.MatchesFilter)
                 .ToArray();
 
             // Each matching switch ends handling here, so the first match wins and the later
             // switches, the minimize setting and the saved bounds are not applied.
             if (args.Contains((string)Resources2.StringResources.uAdqZpf9GZ4(68790))) {
-                await zLsAEcdr0a(null);
+                await HideMainWindow();
                 return;
             }
 
             if (args.Contains((string)Resources2.StringResources.uAdqZpf9GZ4(10338))) {
-                await HandleThemeChanged(null);
+                await MaximizeMainWindow();
                 return;
             }
 
             if (args.Contains((string)Resources2.StringResources.uAdqZpf9GZ4(10226))) {
-                await HandleFontChanged(null);
+                await MinimizeMainWindow();
                 return;
             }
 
@@ -52,7 +52,7 @@ namespace PeldeRen.Client {
             // A maximized window takes its size from the screen, so the saved left, top, width and
             // height are not applied.
             if (GlobalConfig.Appearance.Config.IsWindowMaximized) {
-                await HandleThemeChanged(null);
+                await MaximizeMainWindow();
                 return;
             }
 

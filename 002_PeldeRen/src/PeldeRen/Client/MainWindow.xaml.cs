@@ -41,6 +41,7 @@ namespace PeldeRen.Client
         public MainWindow()
         {
             InitializeComponent();
+            InitializeEventHandlers();
             viewModel = new MainWindowViewModel();
             this.DataContext = viewModel;
         }
@@ -51,22 +52,23 @@ namespace PeldeRen.Client
         private volatile bool isPendingRefresh = true;
         private bool? dialogResult = false;
         private bool isContentLoaded;
+        private bool isSessionEnding;
 
         private void OnWindowLoaded(object sender, RoutedEventArgs e)
         {
-            SetWindowTop(this);
             ApplyThemeMode();
             ApplyFontFamily();
-            EventHub.RegisterEventHandler<object>("Shooting", ProcessPendingAsync);
-            EventHub.RegisterEventHandler<System.Drawing.Size>("ScreenshotToastSize", ChangeScreenshotSize);
+            EventHub.RegisterEventHandler<System.Drawing.Size>((string)Resources2.StringResources.uAdqZpf9GZ4(12550), UpdateWindowSizeAsync);
             EventHub.RegisterEventHandler<MessageBoxEvent>("MessageBox", HandleMessageBox);
-            EventHub.RegisterEventHandler<string>("Download", OpenPathAsync);
-            ApplyBackgroundImage(Path.Combine("Resources", "background", Zensatec.Configuration.GlobalConfig.Appearance.Config.BackgroundImageFile), Zensatec.Configuration.GlobalConfig.Appearance.Config.BackgroundImageBlur);
-            EventHub.RegisterEventHandler<string>("openBT", HandleCommentRefresh);
-            EventHub.RegisterEventHandler<string>("OpenUrl", HandleRestoreWindow);
-            EventHub.RegisterEventHandler<string>("OpenEpisode", HandleFontChanged);
-            EventHub.RegisterEventHandler<string>("Shutdown", HandleThemeChanged);
-            EventHub.RegisterEventHandler<string>("RestartApp", HandleSkinChanged);
+            EventHub.RegisterEventHandler<string[]>("OpenPath", paths => viewModel.FileDropped(paths));
+            ApplyBackgroundImage(Path.Combine("Background", "CustomBG", Zensatec.Configuration.GlobalConfig.Appearance.Config.BackgroundImageFile), Zensatec.Configuration.GlobalConfig.Appearance.Config.BackgroundImageBlur);
+            EventHub.RegisterEventHandler<object>("APP_THEME_CHANGED", _ => { ApplyThemeMode(); return Task.FromResult(0); });
+            EventHub.RegisterEventHandler<string>("APP_HOME_BACKGROUND_CHANGED", background => { ApplyBackgroundImage(background, GlobalConfig.Appearance.Config.BackgroundImageBlur); return Task.FromResult(0); });
+            EventHub.RegisterEventHandler<string>("openBT", SetMainWindowTitle);
+            EventHub.RegisterEventHandler<string>("OpenUrl", _ => ShowMainWindow());
+            EventHub.RegisterEventHandler<string>("OpenEpisode", _ => MinimizeMainWindow());
+            EventHub.RegisterEventHandler<string>("Shutdown", _ => MaximizeMainWindow());
+            EventHub.RegisterEventHandler<string>("RestartApp", _ => HideMainWindow());
 
             ThreadPool.GetMinThreads(out int workerThreads, out int completionPortThreads);
             // Raises the pool minimums to at least 12 so bursts of background work start without
@@ -86,7 +88,7 @@ namespace PeldeRen.Client
             SetConstantDisplay(true);
 
             taskbarIcon = (TaskbarIcon)FindResource("TaskbarIcon");
-            taskbarIcon.DoubleClickCommand = new RelayCommand(OnActivatedAsync);
+            taskbarIcon.DoubleClickCommand = new RelayCommand(async _ => await ShowMainWindow());
             // Relies on the TaskbarIcon resource having a context menu whose first two entries are
             // MenuItems: the first opens the window, the second force-closes. A missing menu
             // leaves this null and the next line throws.
@@ -94,8 +96,10 @@ namespace PeldeRen.Client
             menuItems[0].Click += OnTaskbarIconClick;
             menuItems[1].Click += HandleForceClose;
 
-            EventHub.RegisterEventHandler<ShowBalloonTipEvent>("BallonMessage", HandleShowBalloonTip);
-            RunBackgroundWorkAsync();
+            EventHub.RegisterEventHandler<ShowBalloonTipEvent>("ShowBalloonTip", ShowBalloonTip);
+            // Set by Window_Loaded from the start switch or the StartAsMinized setting.
+            if (dialogResult == true)
+                _ = MinimizeMainWindow();
 
             EventManager.RegisterClassHandler(GetType(), ButtonBase.ClickEvent, new RoutedEventHandler(
                 (sender1, e1) => {
@@ -169,11 +173,11 @@ namespace PeldeRen.Client
 
         private Task HandleMessageBox(MessageBoxEvent a)
         {
-            Action showpage = () => MessageBox.Show(a.Message, a.Caption, a.Button, a.Image, a.Result);
+            Action showpage = () => HandleDialogResult(a);
             // Handlers may be raised off the UI thread, so the box is shown through the
-            // dispatcher; the logged Result is the event's preset default, not the user's choice.
+            // dispatcher, which waits for the answer; the caller reads it from MessageBoxResult.
             DispatcherInvoker.InvokeOnUiThread(showpage, DispatcherPriority.Normal);
-            Trace.WriteLine(string.Format("MessageBox: {0}", a.Result));
+            Trace.WriteLine(string.Format("MessageBox: {0}", a.MessageBoxResult));
             // Completed task so the event hub can await this handler like the asynchronous ones.
             return Task.FromResult(0);
         }

@@ -264,7 +264,7 @@ namespace PeldeRen.Client
             }
             else
             {
-                new ShowBalloonTipEvent(Resources.ScreenshotTitle, Resources.ScreenshotDetail + shotPath, BalloonIcon.Info).Invoke();
+                new ShowBalloonTipEvent(Resources.ScreenshotTitle, Resources.ScreenshotDetail + shotPath, (int)BalloonIcon.Info).Invoke();
             }
 
             return Task.FromResult(0);
@@ -367,7 +367,7 @@ namespace PeldeRen.Client
 
         void buttonClicked(object obj)
         {
-            NavigationCommands.GoToPage.Execute(@"/Settings/userSettings.xaml", FrameHelperManager.HomeFrame);
+            NavigationCommands.GoToPage.Execute(@"/Settings/UserSettings.xaml", FrameHelperManager.HomeFrame);
         }
 
         public async Task FileDropped(IEnumerable<string> fileList)

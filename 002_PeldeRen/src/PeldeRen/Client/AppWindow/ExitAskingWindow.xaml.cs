@@ -26,7 +26,7 @@ namespace PeldeRen.Client.AppWindow
             // applies to this close alone.
             if (RememberCheckBox.IsChecked == true)
             {
-                GlobalConfig.Appearance.Config.ExitMode = ApplicationExitMode.MinimizeToSystemTray;
+                GlobalConfig.Appearance.Config.ExitMode = ApplicationExitMode.Minimize;
                 GlobalConfig.Appearance.Save();
             }
 
@@ -38,7 +38,7 @@ namespace PeldeRen.Client.AppWindow
         {
             if (RememberCheckBox.IsChecked == true)
             {
-                GlobalConfig.Appearance.Config.ExitMode = ApplicationExitMode.ExitApplication;
+                GlobalConfig.Appearance.Config.ExitMode = ApplicationExitMode.Exit;
                 GlobalConfig.Appearance.Save();
             }
 

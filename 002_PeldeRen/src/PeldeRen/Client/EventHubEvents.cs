@@ -1,0 +1,15 @@
+using Torlatro.EventService.Event;
+
+namespace PeldeRen.Client
+{
+    /// <summary>
+    /// Keys of the main window's events that have no event class of their own.
+    /// </summary>
+    public static class EventHubEvents
+    {
+        public const string LoadFile = ScreenshotEvent.IDENTITY;
+        public const string CommentFileToLoad = "CommentFileToLoad";
+        public const string PopupMessage = "PopupMessage";
+        public const string UserNameChanged = "UserNameChanged";
+    }
+}

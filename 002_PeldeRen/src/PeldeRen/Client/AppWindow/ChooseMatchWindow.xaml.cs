@@ -29,7 +29,7 @@ namespace PeldeRen.Client.AppWindow
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            (this.DataContext as ChooseMatchWindowViewModel).SubmitMatch(((ModernButton)sender).DataContext as MatchResult);
+            (this.DataContext as ChooseMatchWindowViewModel).ConfirmCommand.Execute(((ModernButton)sender).DataContext as MatchResult);
         }
 
         private void txtEp_KeyUp(object sender, KeyEventArgs e)

@@ -6,7 +6,7 @@ namespace PeldeRen.Client.AppWindow
     using System.Windows.Media.Animation;
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;
-    using Zensatec.Configuration.GlobalConfig.Connection;
+    using Zensatec.Configuration;
     using Zensatec.ClientModel;
     using FirstFloor.ModernUI.Windows.Controls;
     using PeldeRen.Client.Properties;
@@ -42,11 +42,11 @@ namespace PeldeRen.Client.AppWindow
             Buttons = null;
             if (CurrentContext.GetLoadType() != LoadType.Network)
             {
-                Title = $"{Resources.LoadingWindow} - {Path.GetFileName(filePath)}";
+                Title = $"{Properties.Resources.LoadingWindow} - {Path.GetFileName(filePath)}";
             }
             else
             {
-                Title = Resources.LoadingWindow;
+                Title = Properties.Resources.LoadingWindow;
             }
             // Not awaited, so the constructor returns while loading continues. The dialog closes
             // itself when loading finishes.
@@ -91,7 +91,7 @@ namespace PeldeRen.Client.AppWindow
                     || CurrentContext.PlayerKernel.Status == Zensatec.Player.MediaStatus.Ended
                     || CurrentContext.PlayerKernel.Status == Zensatec.Player.MediaStatus.Stopped)
                 {
-                    await new MessageBoxEvent(Resources.LoadingFailedMessage, "等待缓冲失败", MessageBoxButton.OK).Invoke(null);
+                    await new MessageBoxEvent(Properties.Resources.LoadingFailedMessage, "等待缓冲失败", MessageBoxButton.OK).Invoke(null);
                     return false;
                 }
 
@@ -115,11 +115,11 @@ namespace PeldeRen.Client.AppWindow
 
                 // Seconds left before giving up, counted from the six-second grace period. With
                 // BufferWaitingTime of 10, at tick 8 this shows 10 + 6 - 8 = 8.
-                var waitLeftTime = Config.BufferWaitingTime + 6 - wait_loading_times;
+                var waitLeftTime = GlobalConfig.Connection.Config.BufferWaitingTime + 6 - wait_loading_times;
                 this.textProgress.Text =$"缓冲缓存需要更多时间，这可能是由于开启了弹幕防剧透导致无法从源站跳略对应集数的弹幕，请设置跳略周话弹幕偏移量以获得更加精准的防剧透支持，或稍候： (约剩余{waitLeftTime}秒)";
                 // Once the grace period plus BufferWaitingTime has passed, the player is stopped
                 // and the dialog reports failure.
-                if (wait_loading_times >= Config.BufferWaitingTime + 6)
+                if (wait_loading_times >= GlobalConfig.Connection.Config.BufferWaitingTime + 6)
                 {
                     CurrentContext.PlayerKernel.Stop();
                     return false;

@@ -58,7 +58,7 @@ namespace PeldeRen.Client.Player
 			this.ColorListBox.ItemsSource = new System.Collections.ObjectModel.ObservableCollection<Color>(this._defaultColor);
 			switch (this._currentComment.Mode)
 			{
-				case TextMode.Rolling:
+				case TextMode.Normal:
 					this.NormalRadioButton.IsChecked = true; break;
 				case TextMode.Top:
 					this.TopRadioButton.IsChecked = true; break;
@@ -88,7 +88,7 @@ namespace PeldeRen.Client.Player
 			// checked the mode falls back to rolling.
 			if (this.NormalRadioButton.IsChecked == true)
 			{
-				this._currentComment.Mode = TextMode.Rolling;
+				this._currentComment.Mode = TextMode.Normal;
 			}
 			else if (this.TopRadioButton.IsChecked == true)
 			{
@@ -100,7 +100,7 @@ namespace PeldeRen.Client.Player
 			}
 			else
 			{
-				this._currentComment.Mode = TextMode.Rolling;
+				this._currentComment.Mode = TextMode.Normal;
 			}
 			// With no colour selected the comment keeps its previous colour.
 			if (this.ColorListBox.SelectedItem is Color)

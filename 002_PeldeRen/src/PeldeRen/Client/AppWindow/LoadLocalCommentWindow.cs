@@ -15,15 +15,8 @@ namespace PeldeRen.Client.AppWindow
     using System.Windows.Controls;
     using System.Windows.Markup;
 
-    public class LoadLocalCommentWindow : Torlatro.Injection.ModernUI.InjectedModernWindow, IComponentConnector
+    public partial class LoadLocalCommentWindow : Torlatro.Injection.ModernUI.InjectedModernWindow
     {
-        internal TextBlock CountTextBlock;
-        internal ListView DmItemListView;
-        internal TextBox ShiftTextBox;
-        internal CheckBox NextCheckBox;
-        internal Button ConfirmButton;
-        internal Button CloseButton;
-        private bool _contentLoaded;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public LoadLocalCommentWindow(LoadLocalCommentParams p) 
@@ -58,51 +51,6 @@ namespace PeldeRen.Client.AppWindow
                 this._params.Shift = value;
             }
             this.Close();
-        }
-
-        [DebuggerNonUserCode]
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (this._contentLoaded)
-                return;
-            this._contentLoaded = true;
-            System.Windows.Application.LoadComponent(this, new System.Uri("/Acplay.Client;component/appwindow/loadlocalcommentwindow.xaml", System.UriKind.Relative));
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        [DebuggerNonUserCode]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    this.CountTextBlock = (TextBlock) target;
-                    break;
-                case 2:
-                    this.DmItemListView = (ListView) target;
-                    break;
-                case 3:
-                    this.ShiftTextBox = (TextBox) target;
-                    break;
-                case 4:
-                    this.NextCheckBox = (CheckBox) target;
-                    break;
-                case 5:
-                    this.ConfirmButton = (Button) target;
-                    this.ConfirmButton.Click += new RoutedEventHandler(this.ConfirmButton_Click);
-                    break;
-                case 6:
-                    this.CloseButton = (Button) target;
-                    this.CloseButton.Click += new RoutedEventHandler(this.CloseButton_Click);
-                    break;
-                default:
-                    this._contentLoaded = true;
-                    break;
-            }
         }
 
         private readonly LoadLocalCommentParams _params;

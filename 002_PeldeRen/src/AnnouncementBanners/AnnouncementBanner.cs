@@ -1,3 +1,4 @@
+using Torlatro.Injection;
 using Torlatro.Injection.ModernUI;
 using System;
 using System.Linq;
@@ -21,7 +22,7 @@ namespace AnnouncementBanners
         {
             // Injection is settled before InitializeComponent, so UserManager is set before any
             // model reaches Initialize.
-            SettleInjection(this);
+            this.Inject();
             InitializeComponent();
         }
 

@@ -9,7 +9,6 @@ namespace DailyTipsViews
     {
         public DailyTipsControl()
         {
-            InitializeBase(this);
             InitializeComponent();
         }
 

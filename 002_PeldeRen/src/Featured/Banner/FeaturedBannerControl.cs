@@ -41,16 +41,15 @@ namespace Featured.Banner
 			// Warmup runs before InitializeComponent, so it precedes creation of any named
 			// element.
 			Account.Startup.Bootstrapper2.Warmup();
-			InitializeInstance(this);
 			InitializeComponent();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private async void OnSearchClick(object sender, RoutedEventArgs e)
 		{
-			// async void, so a fault in Enqueue is not observed by the click handler and surfaces
+			// async void, so a fault in Invoke is not observed by the click handler and surfaces
 			// on the dispatcher.
-			await EventHub.Enqueue("Statistics_Homepage_GoTo", new KeywordSearchEvent((string)title), null);
+			await new KeywordSearchEvent((string)title).Invoke(null);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

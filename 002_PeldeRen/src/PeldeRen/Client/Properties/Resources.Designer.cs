@@ -100,6 +100,10 @@ namespace PeldeRen.Client.Properties
 
         internal static string ProgressDialog_DoWork_MB => ResourceManager.GetString("ProgressDialog_DoWork_MB", Culture);
 
+        internal static string RegisterSuccessMessage => ResourceManager.GetString("RegisterSuccessMessage", Culture);
+
+        internal static string RegisterSuccessTitle => ResourceManager.GetString("RegisterSuccessTitle", Culture);
+
         internal static string RssUrlTitle => ResourceManager.GetString("RssUrlTitle", Culture);
 
         internal static string ScreenshotDetail => ResourceManager.GetString("ScreenshotDetail", Culture);
@@ -111,6 +115,8 @@ namespace PeldeRen.Client.Properties
         internal static string SettingsScreenSaveScreenSaveDirBrowseDescription => ResourceManager.GetString("SettingsScreenSaveScreenSaveDirBrowseDescription", Culture);
 
         internal static string ShowRssUrlMessage => ResourceManager.GetString("ShowRssUrlMessage", Culture);
+
+        internal static string ShY7esCUtw() => ResourceManager.GetString("ShY7esCUtw", Culture);
 
         internal static string SupportedExtensions => ResourceManager.GetString("SupportedExtensions", Culture);
 

@@ -22,10 +22,7 @@ namespace DelayedCommands
 
         public DelayedCommand()
         {
-            // The warmup runs before the registration call below, so it is in place whenever an
-            // instance is built.
             RunBootstrap();
-            OOQYkqysjuCQRFNOK8oB(this);
         }
 		
 		static void RunBootstrap() {

@@ -83,7 +83,6 @@ namespace FontCommands
         public FontInstallCommand()
         {
             RunBootstrap();
-            dW1LbfysgOUx4ug6oeUi(this);
         }
 		
 		static void RunBootstrap() {

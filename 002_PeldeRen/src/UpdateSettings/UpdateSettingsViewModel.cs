@@ -78,7 +78,7 @@ namespace UpdateSettings
             set
             {
                 enableMatchService = value;
-                OnPropertyChanged(nameof(enableMatchService));
+                OnPropertyChanged(nameof(EnableMatchService));
                 SaveConfig();
             }
         }
@@ -89,7 +89,7 @@ namespace UpdateSettings
             get => commentThreshold; set
             {
                 commentThreshold = value;
-                OnPropertyChanged(nameof(commentThreshold));
+                OnPropertyChanged(nameof(CommentThreshold));
                 SaveConfig();
             }
         }
@@ -101,7 +101,7 @@ namespace UpdateSettings
             set
             {
                 preferCache = value;
-                OnPropertyChanged(nameof(preferCache));
+                OnPropertyChanged(nameof(PreferCache));
                 SaveConfig();
             }
         }
@@ -113,7 +113,7 @@ namespace UpdateSettings
             set
             {
                 addToFavorite = value;
-                OnPropertyChanged(nameof(addToFavorite));
+                OnPropertyChanged(nameof(AddToFavorite));
                 SaveConfig();
             }
         }
@@ -127,7 +127,7 @@ namespace UpdateSettings
             set
             {
                 cacheExpireDays = value;
-                OnPropertyChanged(nameof(cacheExpireDays));
+                OnPropertyChanged(nameof(CacheExpireDays));
                 SaveConfig();
             }
         }
@@ -137,7 +137,7 @@ namespace UpdateSettings
             get => useProxy; set
             {
                 useProxy = value;
-                OnPropertyChanged(nameof(useProxy));
+                OnPropertyChanged(nameof(UseProxy));
                 SaveConfig();
             }
         }
@@ -147,7 +147,7 @@ namespace UpdateSettings
             get => proxyServer; set
             {
                 proxyServer = value;
-                OnPropertyChanged(nameof(proxyServer));
+                OnPropertyChanged(nameof(ProxyServer));
                 SaveConfig();
             }
         }
@@ -161,7 +161,7 @@ namespace UpdateSettings
                 // "8080", and " 80" becomes "80" because int.TryParse accepts surrounding
                 // whitespace. A value that does not parse becomes the "Port" resource.
                 proxyPort = AdjustPortString(value);
-                OnPropertyChanged(nameof(proxyPort));
+                OnPropertyChanged(nameof(ProxyPort));
                 SaveConfig();
             }
         }

@@ -14,21 +14,21 @@ namespace PeldeRen.Client.Pages.Converter
             var status = (value as ProductUpdateStatus?).GetValueOrDefault();
             switch (status)
             {
-                case ProductUpdateStatus.Unknown:
+                case ProductUpdateStatus.Idle:
                     return "未知状态";
-                case ProductUpdateStatus.Requested:
+                case ProductUpdateStatus.Checking:
                     return "已申请";
-                case ProductUpdateStatus.Accepted:
+                case ProductUpdateStatus.Downloading:
                     return "已接受";
-                case ProductUpdateStatus.Pending:
+                case ProductUpdateStatus.Installing:
                     return "已挂起";
-                case ProductUpdateStatus.Published:
+                case ProductUpdateStatus.WaitForDownloading:
                     return "发布";
-                case ProductUpdateStatus.Deprecated:
+                case ProductUpdateStatus.Installed:
                     return "过期";
-                case ProductUpdateStatus.Cancelled:
+                case ProductUpdateStatus.NoUpdate:
                     return "已取消";
-                case ProductUpdateStatus.Reverted:
+                case ProductUpdateStatus.UpdateFailed:
                     return "已撤回";
                 // Any value outside the listed members throws, so a new status member needs its
                 // own label here before it is bound.

@@ -50,7 +50,7 @@ namespace PeldeRen.Client.Pages.Settings
             previousExitMode = GlobalConfig.Appearance.Config.ExitMode;
             // Written to the field directly so that previousExitMode is not overwritten while the
             // page loads.
-            showClosingConfirm = GlobalConfig.Appearance.Config.ExitMode == ApplicationExitMode.AskUser;
+            showClosingConfirm = GlobalConfig.Appearance.Config.ExitMode == ApplicationExitMode.Ask;
             StartAsMinimized = GlobalConfig.Appearance.Config.StartAsMinized;
             LoadFonts();
             // Assigned to the field directly, so nothing is saved. It stays null when no font's
@@ -152,7 +152,7 @@ namespace PeldeRen.Client.Pages.Settings
                 {
                     // The current mode has to be remembered before it is replaced with AskUser.
                     previousExitMode = GlobalConfig.Appearance.Config.ExitMode;
-                    GlobalConfig.Appearance.Config.ExitMode = ApplicationExitMode.AskUser;
+                    GlobalConfig.Appearance.Config.ExitMode = ApplicationExitMode.Ask;
                 }
                 else
                     GlobalConfig.Appearance.Config.ExitMode = previousExitMode;

@@ -49,12 +49,21 @@ internal class ShortcutKeyViewModel : NotifyPropertyChanged
     /// </summary>
     private void SaveConfig()
     {
-        GlobalConfig.ShortcutKey.Config.ForwardMilliseconds = int.Parse((string)forward);
-        GlobalConfig.ShortcutKey.Config.LargeForwardMilliseconds = int.Parse((string)largeForward);
-        GlobalConfig.ShortcutKey.Config.RewindMilliseconds = int.Parse((string)rewind);
-        GlobalConfig.ShortcutKey.Config.LargeRewindMilliseconds = int.Parse((string)largeRewind);
+        GlobalConfig.ShortcutKey.Config.ForwardMilliseconds = ParseOrKeep(forward, GlobalConfig.ShortcutKey.Config.ForwardMilliseconds);
+        GlobalConfig.ShortcutKey.Config.LargeForwardMilliseconds = ParseOrKeep(largeForward, GlobalConfig.ShortcutKey.Config.LargeForwardMilliseconds);
+        GlobalConfig.ShortcutKey.Config.RewindMilliseconds = ParseOrKeep(rewind, GlobalConfig.ShortcutKey.Config.RewindMilliseconds);
+        GlobalConfig.ShortcutKey.Config.LargeRewindMilliseconds = ParseOrKeep(largeRewind, GlobalConfig.ShortcutKey.Config.LargeRewindMilliseconds);
         GlobalConfig.ShortcutKey.Config.EnableBossKey = enableBossKey;
         GlobalConfig.ShortcutKey.Save();
+    }
+
+    /// <summary>
+    /// Text that is no number (the invalid marker) keeps the saved value.
+    /// </summary>
+    private static int ParseOrKeep(object text, int saved)
+    {
+        int value;
+        return int.TryParse((string)text, out value) ? value : saved;
     }
 
     #region Properties

@@ -52,7 +52,7 @@ namespace BackgroundCommands2
         {
             availableCommands = new List<IBackgroundCommand>()
             {
-                new xX8bos7xAAUFGY7Zt1p.pN0uQb72bjG8robdynT(),
+                new DelayedCommands.DelayedCommand(),
                 new UpdateCommands.AutoUpdateCommand(),
                 new WebHostMigration.WebHostMigrationCommand(),
                 new TrackerUpdate.TrackerUpdateCommand(),

@@ -6,7 +6,6 @@ using Torlatro.EventService;
 using Torlatro.EventService.Event;
 using ModernContainers;
 using PlayerOverlay;
-using pokXul71hVJY0LoZEn1;
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -200,7 +199,7 @@ namespace CanvasOverlay
         {
             // A draw may start only when this returns 1 or 3; any other value shows the warning
             // instead.
-            if (AppHost.rGsOHRg5SO() == 1 || AppHost.rGsOHRg5SO() == 3)
+            if (AppHost.GetSelectedIndex() == 1 || AppHost.GetSelectedIndex() == 3)
             {
                 var win = new LotteryWindow();
                 // Settings are read only when the dialog is confirmed; cancelling does nothing.

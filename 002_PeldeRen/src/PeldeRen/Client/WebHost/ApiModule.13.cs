@@ -29,7 +29,7 @@ namespace PeldeRen.Client.WebHost
         {
             var libraryManager = InjectionContext.Default.GetObject<ILibraryManager>();
             // Initialize is awaited before the lookup so the library is ready for
-            // CombineVideoFile.
+            // FindVideoFileById.
             await libraryManager.Initialize();
             VideoFile file = await libraryManager.FindVideoFileById(parameters.id);
             if (file != null)

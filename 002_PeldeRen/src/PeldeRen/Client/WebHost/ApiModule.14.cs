@@ -32,7 +32,8 @@ namespace PeldeRen.Client.WebHost
         {
             var helper = new AsyncHelper();
             var library = InjectionContext.Default.GetObject<ILibraryManager>();
-            // Initialize is awaited before GetFile so the lookup runs against a ready library.
+            // Initialize is awaited before FindVideoFileByPath so the lookup runs against a ready
+            // library.
             await library.Initialize();
             helper.file = await library.FindVideoFileByPath(parameters.path);
             // A path absent from the library answers 404 and queues nothing.

@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading.Tasks;
+using PeldeRen.Tests.Cache;
 using Torlatro.Injection;
 using Xunit;
 using Zensatec.ClientModel;
@@ -50,6 +51,8 @@ namespace PeldeRen.Tests.WebHost
         }
     }
 
+    // Shares the collection of the other tests that bind the library manager.
+    [Collection(TemporaryCacheDirectory.Name)]
     public class WebHostTests : IClassFixture<WebHostFixture>
     {
         // The API module path and the token's query key are hidden strings: their placeholder tokens.

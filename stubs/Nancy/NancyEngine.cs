@@ -69,7 +69,8 @@ namespace Nancy
             var context = new NancyContext
             {
                 Engine = this,
-                Request = new Request(listenerRequest.HttpMethod, listenerRequest.Url, body, headers, listenerRequest.RemoteEndPoint?.Address.ToString())
+                // The raw URL keeps escapes such as %23 that Mono's Url would turn into a fragment.
+                Request = new Request(listenerRequest.HttpMethod, new Uri(listenerRequest.Url, listenerRequest.RawUrl), body, headers, listenerRequest.RemoteEndPoint?.Address.ToString())
             };
             try
             {
@@ -81,7 +82,7 @@ namespace Nancy
                 Trace.WriteLine(exception);
                 context.Response = new Response { StatusCode = HttpStatusCode.InternalServerError };
             }
-            Write(context.Response, listenerContext.Response);
+            Write(context.Response, listenerContext.Response, listenerRequest.HttpMethod != "HEAD");
         }
 
         public Response RenderView(string viewName, object model, NancyContext context)
@@ -120,7 +121,9 @@ namespace Nancy
             // Split before decoding, so an escaped '/' stays inside its segment.
             var segments = context.Request.Url.Uri.AbsolutePath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).Select(Uri.UnescapeDataString).ToArray();
             DynamicDictionary parameters = null;
-            var entry = routes.FirstOrDefault(candidate => candidate.Method == context.Request.Method && TryMatch(candidate.Segments, segments, out parameters));
+            // HEAD is answered by the GET route, without the body.
+            var method = context.Request.Method == "HEAD" ? "GET" : context.Request.Method;
+            var entry = routes.FirstOrDefault(candidate => candidate.Method == method && TryMatch(candidate.Segments, segments, out parameters));
             if (entry == null)
             {
                 return new Response { StatusCode = HttpStatusCode.NotFound };
@@ -181,7 +184,7 @@ namespace Nancy
             return true;
         }
 
-        private static void Write(Response nancyResponse, HttpListenerResponse response)
+        private static void Write(Response nancyResponse, HttpListenerResponse response, bool withBody)
         {
             try
             {
@@ -193,9 +196,19 @@ namespace Nancy
                 // The body is sent chunked, so a Content-Length set by a response is not passed on.
                 foreach (var header in nancyResponse.Headers.Where(h => !IgnoredHeaders.Contains(h.Key, StringComparer.OrdinalIgnoreCase)))
                 {
-                    response.AddHeader(header.Key, header.Value);
+                    try
+                    {
+                        response.AddHeader(header.Key, header.Value);
+                    }
+                    catch (ArgumentException)
+                    {
+                        // HttpListener keeps a few headers to itself (e.g. WWW-Authenticate on .NET Framework).
+                    }
                 }
-                nancyResponse.Contents(response.OutputStream);
+                if (withBody)
+                {
+                    nancyResponse.Contents(response.OutputStream);
+                }
             }
             catch (Exception exception) when (exception is HttpListenerException || exception is IOException || exception is ObjectDisposedException)
             {
@@ -237,10 +250,23 @@ namespace Nancy
                 {
                     types = exception.Types;
                 }
-                foreach (var type in types.Where(type => type != null && !type.IsAbstract && baseType.IsAssignableFrom(type)))
+                foreach (var type in types.Where(type => type != null && !type.IsAbstract && IsLoadableSubtype(baseType, type)))
                 {
                     yield return type;
                 }
+            }
+        }
+
+        /// <summary>Mono lists types whose fields name a missing assembly and fails when they are checked.</summary>
+        private static bool IsLoadableSubtype(Type baseType, Type type)
+        {
+            try
+            {
+                return baseType.IsAssignableFrom(type);
+            }
+            catch (TypeLoadException)
+            {
+                return false;
             }
         }
     }

@@ -35,6 +35,8 @@ namespace Torlatro.DownloadCenter
             InitializeComponent();
 
             viewModel = vm;
+            // Closing the window by its frame adds nothing: only the buttons record another result.
+            viewModel.DialogResult = AddBtWindowDialogResult.Cancel;
             this.DataContext = vm;
             // The view model can close this window itself through CloseAction, for example after
             // creating a remote task.

@@ -10,6 +10,7 @@ using log4net.Appender;
 using log4net.Config;
 using log4net.Layout;
 using Microsoft.Shell;
+using ServiceBindings;
 using Torlatro.EventService;
 using Torlatro.EventService.Event;
 using Torlatro.Log;
@@ -54,6 +55,7 @@ namespace PeldeRen.Client
             base.OnStartup(e);
             Logger.Info("Start " + typeof(App).Assembly.GetName().Version);
 
+            ServiceBootstrapper.RegisterServices();
             PlayerRegister.RegisterInjection();
             GlobalConfig.Connection.Load();
         }

@@ -323,14 +323,17 @@ namespace Zensatec.Download.MonoTorrent
                 })).ToList());
         }
 
+        private Tuple<int, int> m_speedLimit = Tuple.Create(-1, -1);
+
         public Task SetSpeedLimit(int download, int upload)
         {
+            m_speedLimit = Tuple.Create(download, upload);
             return Task.CompletedTask;
         }
 
         public Task<Tuple<int, int>> GetSpeedLimit()
         {
-            return Task.FromResult(Tuple.Create(-1, -1));
+            return Task.FromResult(m_speedLimit);
         }
 
         public Task<DownloadingPeerBasicInfo[]> ExecuteAutoBanPeers()

@@ -28,33 +28,6 @@ namespace PeldeRen.Client.Pages
 
     public partial class WelcomeViewModel : InjectedNotifyPropertyChanged
     {
-        public async Task Initialize()
-        {
-
-            // This subscribes to a static event before loading, so the notice works even if
-            // loading is slow.
-            UpdateHandler.ProductUpdateStatusChanged += this.OnProductUpdateStatusChanged;
-
-
-            await this.LoadHomeDataAsync();
-        }
-
-        private void OnProductUpdateStatusChanged( object sender, ProductUpdateStatusChangedEventArgs e )
-        {
-            // A notice is shown only when the user opted in and the update has finished
-            // downloading.
-            if (GlobalConfig.Connection.Config.NotifyOnUpdateDownloaded && e.NewStatus == ProductUpdateStatus.Installed)
-            {
-                new ShowBalloonTipEvent("Zensatec Update", $"{e.NewVersion} 已下载更新可用，重启 Zensatec 应用更新。", 1).Invoke<ShowBalloonTipEvent>(null);
-            }
-        }
-
-        private async Task RefreshHomepageAsync()
-        {
-
-        }
-
-
         private async Task LoadHomeDataAsync()
         {
             this.GetBannerData();
@@ -171,57 +144,6 @@ namespace PeldeRen.Client.Pages
             this.BangumiSeasons = bangumiSeasons;
         }
 
-        private void OnBannerTimerTick(Object t)
-        {
-            // A tick can arrive before any banners have loaded.
-            if (this.BannerPageCollection == null)
-            {
-                return;
-            }
-
-            if (this.BannerPageCollection.Count > 0)
-            {
-                int selectedIndex = this.SelectedBannerIndex;
-
-                // Advance to the next page, wrapping to 0 from the last page or from a negative
-                // index. With 3 pages, index 2 goes to 0 and index -1 goes to 0.
-                if (selectedIndex >= 0 && selectedIndex + 1 < this.BannerPageCollection.Count)
-                {
-                    selectedIndex++;
-                }
-                else
-                {
-                    selectedIndex = 0;
-                }
-                this.SelectedBannerIndex = selectedIndex;
-            }
-        }
-
-        public void SetBannerTimerEnabled(bool enabled)
-        {
-            int dueTime = Timeout.Infinite;
-            int period = Timeout.Infinite;
-
-            // The timer only runs while banners exist. Otherwise both times stay Timeout.Infinite,
-            // which stops the timer.
-            if (enabled && this.BannerPageCollection != null && this.BannerPageCollection.Any())
-            {
-                // 8000 ms for the first tick and for every tick after it.
-                dueTime = 8000;
-                period = 8000;
-            }
-
-            try
-            {
-                // bannerTimer may be null, and any exception from Change is swallowed so toggling
-                // the timer never throws to the caller.
-                this.bannerTimer?.Change(dueTime, period);
-            }
-            catch
-            {
-
-            }
-        }
 
     }
 }

@@ -161,14 +161,14 @@ namespace PeldeRen.Client.Pages
                 // Items are ordered by the favourite sort key first and by title second, so ties
                 // in the favourite key come out alphabetically.
                 this.BangumiDetailsCollection = new ObservableCollection<BangumiIntro>(
-                    r.OrderBy<BangumiIntro, int>(BangumiFilterDelegates.Instance.GetFavoriteSortKey)
-                     .ThenBy<BangumiIntro, string>(BangumiFilterDelegates.Instance.GetTitle));
+                    r.OrderBy<BangumiIntro, int>(GetFavoriteSortKey)
+                     .ThenBy<BangumiIntro, string>(GetTitle));
                 return;
             }
             if (this.SelectedBangumiDay == 7)
             {
                 // The favourites view keeps the order of BangumiOfDays and applies no sort.
-                IEnumerable<BangumiIntro> r = this.BangumiOfDays.Where(BangumiFilterDelegates.Instance.IsFavorited);
+                IEnumerable<BangumiIntro> r = this.BangumiOfDays.Where(IsFavorited);
                 this.BangumiDetailsCollection = new ObservableCollection<BangumiIntro>(r);
                 return;
             }
@@ -205,7 +205,7 @@ namespace PeldeRen.Client.Pages
                 this.OnPropertyChanged("SelectedBangumiSeason");
                 if (seasonChanged)
                 {
-                    this.LoadHomeDataAsync();
+                    this.RefreshBangumiList();
                 }
             }
         }
@@ -362,7 +362,7 @@ namespace PeldeRen.Client.Pages
                 this.OnPropertyChanged("SelectedBannerIndex");
                 // This reads the field after it has been assigned, so the image always matches the
                 // index that was just stored.
-                this.BannerBackgroundImageUrl = selectedBannerIndex < 0 ? null : this.BannerPageCollection[this.selectedBannerIndex].Image;
+                this.BannerBackgroundImageUrl = selectedBannerIndex < 0 ? null : this.BannerPageCollection[this.selectedBannerIndex].imageUrl;
             }
         }
 
@@ -506,7 +506,7 @@ namespace PeldeRen.Client.Pages
         /// </summary>
         private DownloadCenterViewModel GetDownloadCenterViewModel()
         {
-            return ((InjectionContext)GetInjectionContext(this)).GetObject<DownloadCenterViewModel>();
+            return ((InjectionContext)this.GetInjectionContext()).GetObject<DownloadCenterViewModel>();
         }
 
         /// <summary>
@@ -530,7 +530,7 @@ namespace PeldeRen.Client.Pages
         {
             // The weekday match compares AirDay directly with the selected value 0 to 6. It is
             // used only by the weekday branch of the refresh.
-            return a.AirDay == SelectedBangumiDay;
+            return a.airDay == SelectedBangumiDay;
         }
 
         private void OpenAnimeDetails(int guid, string animeName, string animeImage, bool animeOnAir, string animeSearchKeyword, Action<bool> callback)

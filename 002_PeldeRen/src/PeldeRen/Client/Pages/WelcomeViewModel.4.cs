@@ -67,7 +67,7 @@ namespace PeldeRen.Client.Pages
                 FilePath = entity.FilePath,
                 FileName = System.IO.Path.GetFileName(entity.FilePath),
                 Time = TimeSpan.FromSeconds(entity.ExitTime).ToString("mm':'ss"),
-                PlayCommand = new RelayCommand(o => PublishLoadEvent(entity))
+                PlayCommand = new RelayCommand(o => new LoadEvent(entity.FilePath).Invoke())
             };
         }
 
@@ -86,7 +86,7 @@ namespace PeldeRen.Client.Pages
             var vm = new ChooseMatchWindowViewModel(results.ToList(), new FileInformation() { FilePath = filename }, false);
             // Runs the match window on the UI thread and only then reads vm.Result; if the invoke
             // does not wait for the window to close, Result is read before the user has chosen.
-            DispatcherInvoker.InvokeOnUiThread(new Action(() => ShowMatchWindow(vm)), DispatcherPriority.Normal);
+            DispatcherInvoker.InvokeOnUiThread(new Action(() => new ChooseMatchWindow(vm).ShowDialogEx()), DispatcherPriority.Normal);
             return vm.Result;
         }
 

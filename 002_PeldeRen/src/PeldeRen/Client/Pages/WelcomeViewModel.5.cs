@@ -16,7 +16,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using VV1MEpCds6drUuOCml;
+using ResolverErrors;
 
 using static Torlatro.EventService.EventBaseExtension;
 
@@ -67,20 +67,20 @@ namespace PeldeRen.Client.Pages
             catch (ResolveFailedException)
             {
 
-                await EventService.EventBaseExtension.Invoke(new MessageBoxEvent("不支持的链接", "EvveFen: 请将ed2k、magnet、torrent链接拖动到本窗口或输入框中以下载", MessageBoxButton.OK), null);
+                await Invoke(new MessageBoxEvent("不支持的链接", "EvveFen: 请将ed2k、magnet、torrent链接拖动到本窗口或输入框中以下载", MessageBoxButton.OK), null);
                 return;
             }
             catch (UriFormatException)
             {
 
-                await EventService.EventBaseExtension.Invoke(new MessageBoxEvent("请输入正确的链接", "EvveFen: 支持迅雷、FlashGet、旋风、ed2k、magnet、BT链接", MessageBoxButton.OK), null);
+                await Invoke(new MessageBoxEvent("请输入正确的链接", "EvveFen: 支持迅雷、FlashGet、旋风、ed2k、magnet、BT链接", MessageBoxButton.OK), null);
                 return;
             }
 
             // Reached only when resolution did not throw; both failure paths return after their
             // message.
             AppHost.SetSelectedIndex(0);
-            await EventService.EventBaseExtension.Invoke(new LoadEvent(new[] { url }), null);
+            await Invoke(new LoadEvent(new[] { url }), null);
         }
 
         internal async Task OnRegisterRequired(RegisterRequiredEvent arg)
@@ -121,7 +121,7 @@ namespace PeldeRen.Client.Pages
             // Banners reload only on a settled state, not during the transient LoggingIn state.
             if (e.NewLoginStatus != LoginStatus.LoggingIn)
             {
-                await ReloadBannersAsync();
+                await InitLayout();
             }
         }
     }

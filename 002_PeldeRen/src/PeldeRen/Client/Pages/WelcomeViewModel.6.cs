@@ -29,7 +29,7 @@ namespace PeldeRen.Client.Pages
 
             // Starts the fetch on the thread pool so it runs at the same time as
             // RefreshHomepageAsync instead of after it.
-            Task<HomepageResponseV2> homepageTask = Task.Run(() => FetchHomepageAsync());
+            Task<HomepageResponseV2> homepageTask = Task.Run(() => FetchHomepage());
 
             #region init & refresh
             try
@@ -64,11 +64,11 @@ namespace PeldeRen.Client.Pages
             {
                 // One try covers all five updates, so an exception in one skips every later
                 // section; each gets an empty array when the model or its field is null.
-                await UpdateBannersAsync(model?.banners ?? new BannerPageItem[0]);
-                await UpdateBangumiQueueAsync(model?.bangumiQueueIntroList ?? new BangumiQueueIntroV2[0]);
-                await UpdateBangumiSeasonsAsync(model?.bangumiSeasons ?? new BangumiSeason[0]);
-                await UpdateBangumiIntrosAsync(model?.shinBangumiList ?? new BangumiIntro[0]);
-                await LoadPopularTorrentsAsync(model?.popularTorrents ?? new PopularTorrentItem[0]);
+                await LoadBannerListAsync(model?.banners ?? new BannerPageItem[0]);
+                await LoadBangumiQueueAsync(model?.bangumiQueueIntroList ?? new BangumiQueueIntroV2[0]);
+                await LoadBangumiSeasonsAsync(model?.bangumiSeasons ?? new BangumiSeason[0]);
+                await LoadBangumiIntroAsync(model?.shinBangumiList ?? new BangumiIntro[0]);
+                await RefreshPopularTorrentList();
             }
             catch (Exception e)
             {
@@ -76,8 +76,8 @@ namespace PeldeRen.Client.Pages
             }
             #endregion
             #region registered events
-            EventHub.RegisterEventHandler<KeywordSearchEvent>("ReloadHomepage", BangumiFilterDelegates.Instance.ShowBrowserAsync);
-            EventHub.RegisterEventHandler<SearchResourceEvent>("RequestToOpenSearchResourcePage", HandleSearchResourceAsync);
+            EventHub.RegisterEventHandler<KeywordSearchEvent>("SearchEvent", ShowBrowserAsync);
+            EventHub.RegisterEventHandler<SearchResourceEvent>("SearchResourcePage", NavigateToSourceSeries);
             #endregion
         }
 

@@ -42,7 +42,7 @@ namespace PeldeRen.Client.Pages
             await tsk;
         }
 
-        private async Task InitializeLibrary()
+        public async Task InitializeLibrary()
         {
             // GetCommandLineArgs puts the executable path first, so it is dropped to leave only
             // user arguments; on an empty list nothing is removed.
@@ -50,11 +50,9 @@ namespace PeldeRen.Client.Pages
             if (args.Count > 0)
                 args.RemoveAt(0);
 
-            // Arguments carrying the filter-tag prefix are applied first and then removed, so only
-            // the remaining arguments reach LoadEvent as files to open.
-            var filterTags = args.Where(arg => arg.StartsWith(BangumiFilterDelegates.GetResourceText(21186))).ToList();
-            await ApplyFilterTagsAsync(filterTags);
-            args.RemoveAll(arg => arg.StartsWith(BangumiFilterDelegates.GetResourceText(21186)));
+            // Arguments carrying the switch prefix belong to the main window and are removed, so
+            // only the remaining arguments reach LoadEvent as files to open.
+            args.RemoveAll(arg => arg.StartsWith(Resources2.StringResources.GetString(21186)));
 
             // When files were passed in, homepage refreshing stays off until LoadEvent has opened
             // them.
@@ -70,9 +68,9 @@ namespace PeldeRen.Client.Pages
             await new LoadEvent(args.ToArray()).Invoke(null);
             DisableHomepageRefreshing = false;
 
-            // Favorites and queued commands run only after the login attempt has finished.
+            // Queued commands run only after the login attempt has finished.
             await Task.WhenAll(loginTask);
-            await Task.WhenAll(LoadFavoritesAsync(), CommandManager.RunCommands(null));
+            await CommandManager.RunCommands(null);
         }
     }
 }

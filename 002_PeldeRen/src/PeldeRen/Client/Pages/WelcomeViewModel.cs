@@ -2,6 +2,7 @@ namespace PeldeRen.Client.Pages
 {
     using System;
     using System.Collections.ObjectModel;
+    using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
     using System.Windows.Input;
@@ -12,6 +13,7 @@ namespace PeldeRen.Client.Pages
 
     using Zensatec.Cache.Accessor;
     using Zensatec.ClientModel;
+    using Zensatec.Configuration;
 
     using Zensatec.Entity.Model;
 
@@ -36,6 +38,10 @@ namespace PeldeRen.Client.Pages
         private bool isLoggingIn;
         private bool isFirstLoad = true;
         private int pendingCount;
+        private bool byLResAFAe;
+        private bool w9rRfaAYBR;
+        private bool VLER6lnDKk;
+        private ObservableCollection<BangumiIntro> wNORG333Iq;
 
         private ObservableCollection<BangumiIntro> bangumiIntroList;
 
@@ -61,7 +67,7 @@ namespace PeldeRen.Client.Pages
         /// Year and Month set to int.MaxValue make this placeholder season sort after, and never
         /// equal, any real season.
         /// </summary>
-        private readonly BangumiSeason initialSeason = new BangumiSeason() { Year = int.MaxValue, Month = int.MaxValue, SeasonName = "占位番剧" };
+        private readonly BangumiSeason initialSeason = new BangumiSeason() { year = int.MaxValue, month = int.MaxValue, seasonName = "占位番剧" };
         private BangumiSeason selectedBangumiSeason;
         private BangumiIntro[] bangumiOfDays;
         private BangumiQueueIntroV2[] bangumiQueue;
@@ -124,24 +130,24 @@ namespace PeldeRen.Client.Pages
         /// </summary>
         public WelcomeViewModel()
         {
-            ((LoginResult)UserManager.Status).LoginStatusChanged += this.OnLoginStatusChanged;
+            UserManager.Status.LoginStatusChanged += this.OnLoginStatusChanged;
             UpdateManager.StatusChanged += OnProductUpdateStatusChanged;
             // Each handler is registered under a fixed string key, so publishers must raise the
             // event with exactly the same key for it to arrive here.
             EventHub.RegisterEventHandler<LoadEvent>(LoadEvent.IDENTIFY, OnStartAsync);
-            EventHub.RegisterEventHandler<IStreamer>("StopDownloadingTask", StartStreamAsync);
+            EventHub.RegisterEventHandler<IStreamer>("StopDownloadingTask", LoadVideo);
             EventHub.RegisterEventHandler<ShowBrowserEvent>(ShowBrowserEvent.Identity, HandleShowBrowserAsync);
-            EventHub.RegisterEventHandler<RegisterRequiredEvent>("WelcomeViewModel.RegisterRequired", HandleRegisterRequiredAsync);
-            EventHub.RegisterEventHandler<ShowBangumiDetailsEvent>("WelcomeViewModel.ShowBangumiDetails", HandleShowBangumiDetailsAsync);
+            EventHub.RegisterEventHandler<RegisterRequiredEvent>(RegisterRequiredEvent.IDENTITY, OnRegisterRequired);
+            EventHub.RegisterEventHandler<ShowBangumiDetailsEvent>(ShowBangumiDetailsEvent.IDENTITY, DisplayBangumiDetails);
             // Several commands are bound to handlers whose names differ from the command name, so
             // the command name alone does not tell what runs.
-            OpenFileCommand = new RelayCommand(FetchBannersAsync);
-            OpenUrlCommand = new RelayCommand(OpenUrlAsync);
+            OpenFileCommand = new RelayCommand(_ => OpenFile());
+            OpenUrlCommand = new RelayCommand(_ => OpenUrlOrBt());
             NavigateToLoginPageCommand = new RelayCommand(NavigateToSearch);
             NavigateToPlayListPageCommand = new RelayCommand(NavigateToHistory);
             NavigateToWebHostPageCommand = new RelayCommand(NavigateToDownloadCenter);
-            SendCommentCommand = new RelayCommand(InitializeAsync);
-            DiscardOfflineCommentCommand = new RelayCommand(RefreshHomepageAsync);
+            SendCommentCommand = new RelayCommand(_ => SendOfflineDanmaku());
+            DiscardOfflineCommentCommand = new RelayCommand(_ => CleanCommentCache());
             // The private channel window opens as a dialog, so this command returns only after the
             // window is closed.
             EnterPrivateChannelCommand = new RelayCommand(_ =>
@@ -149,9 +155,9 @@ namespace PeldeRen.Client.Pages
                 var wnd = new PrivateChannelWindow();
                 wnd.ShowDialogEx();
             });
-            LoginQQCommand = new RelayCommand(OnAuthStateChanged);
-            LoginWeiboCommand = new RelayCommand(OnConnectionStateChanged);
-            LoginZensatecCommand = new RelayCommand(OnConfigurationChanged);
+            LoginQQCommand = new RelayCommand(_ => LoginWithQQ());
+            LoginWeiboCommand = new RelayCommand(_ => LoginWithWeibo());
+            LoginZensatecCommand = new RelayCommand(_ => ShowLoginWindow());
         }
 
         /// <summary>
@@ -187,6 +193,78 @@ namespace PeldeRen.Client.Pages
             // BeginInvoke queues without waiting, so this handler returns before the closure runs
             // and several status changes run in the order they were queued.
             DispatcherInvoker.BeginInvokeOnUiThread(new Action(closure.RunAsync), DispatcherPriority.Normal);
+        }
+
+        public async Task Initialize()
+        {
+            await this.InitLayout();
+        }
+
+        private void OnProductUpdateStatusChanged( object sender, ProductUpdateStatusChangedEventArgs e )
+        {
+            // A notice is shown only when the user opted in and the update has finished
+            // downloading.
+            if (GlobalConfig.Connection.Config.NotifyOnUpdateDownloaded && e.NewStatus == ProductUpdateStatus.Installed)
+            {
+                new ShowBalloonTipEvent("Zensatec Update", $"{e.NewVersion} 已下载更新可用，重启 Zensatec 应用更新。", 1).Invoke<ShowBalloonTipEvent>(null);
+            }
+        }
+
+        private async Task RefreshHomepageAsync()
+        {
+
+        }
+
+        private void OnBannerTimerTick(Object t)
+        {
+            // A tick can arrive before any banners have loaded.
+            if (this.BannerPageCollection == null)
+            {
+                return;
+            }
+
+            if (this.BannerPageCollection.Count > 0)
+            {
+                int selectedIndex = this.SelectedBannerIndex;
+
+                // Advance to the next page, wrapping to 0 from the last page or from a negative
+                // index. With 3 pages, index 2 goes to 0 and index -1 goes to 0.
+                if (selectedIndex >= 0 && selectedIndex + 1 < this.BannerPageCollection.Count)
+                {
+                    selectedIndex++;
+                }
+                else
+                {
+                    selectedIndex = 0;
+                }
+                this.SelectedBannerIndex = selectedIndex;
+            }
+        }
+
+        public void SetBannerTimerEnabled(bool enabled)
+        {
+            int dueTime = Timeout.Infinite;
+            int period = Timeout.Infinite;
+
+            // The timer only runs while banners exist. Otherwise both times stay Timeout.Infinite,
+            // which stops the timer.
+            if (enabled && this.BannerPageCollection != null && this.BannerPageCollection.Any())
+            {
+                // 8000 ms for the first tick and for every tick after it.
+                dueTime = 8000;
+                period = 8000;
+            }
+
+            try
+            {
+                // bannerTimer may be null, and any exception from Change is swallowed so toggling
+                // the timer never throws to the caller.
+                this.bannerTimer?.Change(dueTime, period);
+            }
+            catch
+            {
+
+            }
         }
     }
 }

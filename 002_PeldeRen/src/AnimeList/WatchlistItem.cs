@@ -105,7 +105,7 @@ namespace AnimeList
             {
                 // An unfollowed or abandoned series never counts as fully watched, whatever its
                 // episode counts.
-                if (!IsFavorited || FavoriteStatus == FavoriteStatus.Abandoned)
+                if (!IsFavorited || FavoriteStatus == FavoriteStatus.abandoned)
                     return false;
                 // Counts alone can mark a series watched: 12 of 12, or 13 of 12, is true with any
                 // status. The nonzero check keeps 0 of 0, an unknown or empty total, from
@@ -114,14 +114,14 @@ namespace AnimeList
                     return true;
                 // Without enough watched episodes, only an explicit Finished status marks the
                 // series watched.
-                return FavoriteStatus == FavoriteStatus.Finished;
+                return FavoriteStatus == FavoriteStatus.finished;
             }
         }
         /// <summary>
         /// Abandoned requires the Abandoned status, and IsAllWatched is already false for that
         /// status, so that term only restates the rule.
         /// </summary>
-        public bool IsAbandoned { get => IsFavorited && !IsAllWatched && FavoriteStatus == FavoriteStatus.Abandoned; }
+        public bool IsAbandoned { get => IsFavorited && !IsAllWatched && FavoriteStatus == FavoriteStatus.abandoned; }
         /// <summary>
         /// Abandoning is offered only for a followed series that is neither abandoned nor fully
         /// watched.

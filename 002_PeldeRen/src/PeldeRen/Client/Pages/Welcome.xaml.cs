@@ -165,13 +165,13 @@ namespace PeldeRen.Client.Pages
         {
             var frameworkElement = sender as Button;
             var viewObject = frameworkElement.Tag as RecentPlayViewObject;
-            await _welcomeModel.RemoveRecentPlay(viewObject);
+            await _welcomeModel.RemoveRecentPlayCollectionItem(viewObject);
         }
 
         private async void OnLoginRefresh(object sender, RoutedEventArgs e)
         {
             BangumiQueueGrid.IsEnabled = false;
-            await _welcomeModel.RefreshBangumiQueue();
+            await _welcomeModel.RefreshBangumiQueueAsync();
             BangumiQueueGrid.IsEnabled = true;
         }
 

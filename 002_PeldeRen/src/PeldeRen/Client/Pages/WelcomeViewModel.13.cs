@@ -61,7 +61,7 @@ namespace PeldeRen.Client.Pages
         {
             // The navigation callback ignores its result; the event is passed as the page
             // argument.
-            FrameHelperManager.Navigate(nameof(ProviderInfo), e, (o) => { });
+            FrameHelperManager.Navigate("/Pages/Search/SearchResourcePage.xaml", e, (o) => { });
         }
     }
 }

@@ -7,6 +7,7 @@ using Torlatro.Injection.ModernUI;
 using Torlatro.Log;
 using Linking;
 using LiveResolver;
+using VV1MEpCds6drUuOCml;
 using ResolverErrors;
 using StreamModels;
 using System;
@@ -16,7 +17,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using ResolverErrors;
 
 using static Torlatro.EventService.EventBaseExtension;
 
@@ -67,20 +67,20 @@ namespace PeldeRen.Client.Pages
             catch (ResolveFailedException)
             {
 
-                await Invoke(new MessageBoxEvent("不支持的链接", "EvveFen: 请将ed2k、magnet、torrent链接拖动到本窗口或输入框中以下载", MessageBoxButton.OK), null);
+                await Torlatro.EventService.EventBaseExtension.Invoke(new MessageBoxEvent("不支持的链接", "EvveFen: 请将ed2k、magnet、torrent链接拖动到本窗口或输入框中以下载", MessageBoxButton.OK), null);
                 return;
             }
             catch (UriFormatException)
             {
 
-                await Invoke(new MessageBoxEvent("请输入正确的链接", "EvveFen: 支持迅雷、FlashGet、旋风、ed2k、magnet、BT链接", MessageBoxButton.OK), null);
+                await Torlatro.EventService.EventBaseExtension.Invoke(new MessageBoxEvent("请输入正确的链接", "EvveFen: 支持迅雷、FlashGet、旋风、ed2k、magnet、BT链接", MessageBoxButton.OK), null);
                 return;
             }
 
             // Reached only when resolution did not throw; both failure paths return after their
             // message.
             AppHost.SetSelectedIndex(0);
-            await Invoke(new LoadEvent(new[] { url }), null);
+            await Torlatro.EventService.EventBaseExtension.Invoke(new LoadEvent(new[] { url }), null);
         }
 
         internal async Task OnRegisterRequired(RegisterRequiredEvent arg)

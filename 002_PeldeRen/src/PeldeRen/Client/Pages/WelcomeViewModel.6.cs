@@ -81,7 +81,7 @@ namespace PeldeRen.Client.Pages
             #endregion
         }
 
-        private async Task RefreshBangumiQueueAsync()
+        public async Task RefreshBangumiQueueAsync()
         {
             try
             {

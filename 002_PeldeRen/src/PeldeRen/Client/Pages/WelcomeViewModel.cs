@@ -266,5 +266,16 @@ namespace PeldeRen.Client.Pages
 
             }
         }
+
+        private sealed class LoginStatusClosure
+        {
+            public LoginStatusChangedEventArgs LoginArgs;
+            public WelcomeViewModel Owner;
+
+            internal void RunAsync()
+            {
+                Owner.UpdateLoginStatus(LoginArgs);
+            }
+        }
     }
 }

@@ -133,6 +133,7 @@ namespace PeldeRen.Client
 
             EventHub.RegisterEventHandler<Tuple<bool, bool>>(EventHubEvents.LoadFile, OnTakeScreenShot);
             EventHub.RegisterEventHandler<string[]>(EventHubEvents.CommentFileToLoad, LoadCommentFile);
+            EventHub.RegisterEventHandler<string>(EventHubEvents.UserNameChanged, name => { UserName = name; return Task.FromResult(0); });
 
             ReadProxyConfiguration();
 

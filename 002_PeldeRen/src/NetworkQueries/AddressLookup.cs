@@ -4,7 +4,7 @@ using System.Net.Sockets;
 
 namespace NetworkQueries
 {
-    internal static class AddressLookup
+    internal static partial class AddressLookup
     {
         /// <summary>
         /// The IPv4 addresses of this machine, as phones and devices on the same network reach it.

@@ -69,7 +69,7 @@ namespace ProductUpdates
 
 		public async Task RefreshProductUpdateStatus()
 		{
-			if (PeldeRen.Client.App.IsUwp)
+			if (PeldeRen.Client.PackageIdentity.IsUwp)
 			{
 				return;
 			}
@@ -94,6 +94,12 @@ namespace ProductUpdates
 			catch (Exception exception)
 			{
 				Logger.Warning(exception, LookupString(90880), LookupString(90936), 72);
+				Status = ProductUpdateStatus.UpdateFailed;
+				return;
+			}
+			// The update service answers null when the check fails.
+			if (result == null)
+			{
 				Status = ProductUpdateStatus.UpdateFailed;
 				return;
 			}

@@ -58,7 +58,7 @@ namespace UpdateSettings
         /// </summary>
         private async Task CheckAndInstallUpdate()
         {
-            if (PeldeRen.Client.App.IsUwp)
+            if (PeldeRen.Client.PackageIdentity.IsUwp)
             {
                 await new MessageBoxEvent(Application.ResourceAssembly.GetLocalizedString("NoUpdateAvailable+"), Application.ResourceAssembly.GetLocalizedString("NotifyUpdate+"), MessageBoxButton.OK).Invoke(null);
             }

@@ -20,12 +20,10 @@ namespace PeldeRen.Client
 {
     public partial class App : Application, ISingleInstanceApp
     {
-        private const int AppModelErrorNoPackage = 15700;
-
         /// <summary>
         /// True when the program runs as a packaged (store) app.
         /// </summary>
-        public static bool IsUwp { get; } = HasPackageIdentity();
+        public static bool IsUwp => PackageIdentity.IsUwp;
 
         public static string GetCurrentMethodName([CallerMemberName] string methodName = null)
         {
@@ -65,23 +63,6 @@ namespace PeldeRen.Client
             new LoadEvent(args.Skip(1).ToArray()).Invoke(null);
             MainWindow?.Activate();
             return true;
-        }
-
-        [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
-        private static extern int GetCurrentPackageFullName(ref int packageFullNameLength, StringBuilder packageFullName);
-
-        private static bool HasPackageIdentity()
-        {
-            try
-            {
-                var length = 0;
-                return GetCurrentPackageFullName(ref length, null) != AppModelErrorNoPackage;
-            }
-            catch (Exception e) when (e is EntryPointNotFoundException || e is DllNotFoundException)
-            {
-                // Before Windows 8 there are no packages.
-                return false;
-            }
         }
     }
 }

@@ -54,8 +54,8 @@ namespace PeldeRen.Client.Pages.Settings
             StartAsMinimized = GlobalConfig.Appearance.Config.StartAsMinized;
             LoadFonts();
             // Assigned to the field directly, so nothing is saved. It stays null when no font's
-            // DisplayName equals the stored FontFamily.
-            selectedFont = FontList.FirstOrDefault(f => f.DisplayName == GlobalConfig.Appearance.Config.FontFamily);
+            // FontName, the value the setter stores, equals the stored FontFamily.
+            selectedFont = FontList.FirstOrDefault(f => f.FontName == GlobalConfig.Appearance.Config.FontFamily);
         }
 
         readonly Color[] accentColors = new Color[]

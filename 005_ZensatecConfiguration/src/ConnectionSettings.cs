@@ -116,6 +116,12 @@ namespace Zensatec.Configuration
         [XmlElement]
         public DateTime LastTrackerUpdateTime = DateTime.Now.AddMonths(-1);
 
+        /// <summary>
+        /// Where the tracker list is fetched from; no address is built in.
+        /// </summary>
+        [XmlElement]
+        public string TrackerListUrl;
+
         [XmlElement]
         public int BtEnginePort = 13323;
 

@@ -19,7 +19,7 @@ namespace TrackerUpdate
         {
             // Appending the current tick count makes each request URL unique, so cached copies are
             // bypassed.
-            var content = await HttpClientFactory.Default.GetHttpClient().GetStringAsync("https://cdn.jsdelivr.net/gh/ngosang/trackerslist@master/trackers_best.txt?" + DateTime.UtcNow.Ticks.ToString());
+            var content = await HttpClientFactory.Default.GetHttpClient().GetStringAsync(GlobalConfig.Connection.Config.TrackerListUrl + "?" + DateTime.UtcNow.Ticks.ToString());
             // Overwrites any earlier list; assumes the Temp folder under the working directory
             // exists.
             File.WriteAllText(Path.Combine(System.Environment.CurrentDirectory, "Temp", "trackers_best.txt"), content);

@@ -42,7 +42,7 @@ namespace PeldeRen.Client.Pages.Converter
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            throw new NotImplementedException();
+            throw new NotSupportedException();
         }
     }
 }

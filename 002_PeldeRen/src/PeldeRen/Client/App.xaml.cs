@@ -6,14 +6,18 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows;
+using System.Windows.Controls;
 using log4net.Appender;
 using log4net.Config;
 using log4net.Layout;
 using Microsoft.Shell;
+using PeldeRen.Client.Pages;
 using ServiceBindings;
 using Torlatro.EventService;
 using Torlatro.EventService.Event;
+using Torlatro.Injection;
 using Torlatro.Log;
+using Zensatec.ClientModel;
 using Zensatec.Configuration;
 using Zensatec.Player;
 
@@ -56,6 +60,19 @@ namespace PeldeRen.Client
             ServiceBootstrapper.RegisterServices();
             PlayerRegister.RegisterInjection();
             GlobalConfig.Connection.Load();
+
+            MainWindow = new MainWindow();
+            MainWindow.ContentRendered += OnMainWindowContentRendered;
+            MainWindow.Show();
+        }
+
+        private async void OnMainWindowContentRendered(object sender, EventArgs e)
+        {
+            // By now the home page has loaded and named its frame; its view model runs the start work
+            // (files from the command line, log-in, library, background commands).
+            var homeFrame = InjectionContext.Default.GetObject<IFrameHelperManager>().HomeFrame as ContentControl;
+            if ((homeFrame?.Content as FrameworkElement)?.DataContext is WelcomeViewModel welcome)
+                await welcome.InitializeLibrary();
         }
 
         public bool SignalExternalCommandLineArgs(IList<string> args)

@@ -76,6 +76,8 @@ namespace Comparison
     {
         private IComparer<T> elementComparer;
 
+        public SequenceComparer() : this(Comparer<T>.Default) { }
+
         public SequenceComparer(IComparer<T> comparer) { elementComparer = comparer; }
 
         public int Compare(IEnumerable<T> x, IEnumerable<T> y)

@@ -15,7 +15,6 @@ namespace FoldableSectionViews
         /// </summary>
         public FoldableSectionHeader(UserControl content, string title)
         {
-            InitializeBase(this);
             InitializeComponent();
             TitleMenuItem.Header = GetResourceString(33580) + title;
             // Content that implements ITitleProvider may rewrite the displayed title; otherwise

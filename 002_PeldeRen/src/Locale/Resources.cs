@@ -1,5 +1,4 @@
-// The library's duration group names; their texts are not in the tree, so these read names that the
-// resources do not hold.
+// The library's duration group names, read from the program's resources.
 namespace Locale
 {
     internal static class Resources

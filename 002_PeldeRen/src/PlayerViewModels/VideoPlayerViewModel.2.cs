@@ -31,10 +31,10 @@ namespace PlayerViewModels
                 }
                 // The comment engine is set before the UI refresh is queued, so comments follow
                 // the new time even if the UI thread is busy.
-                SetEngineTime(commentEngine, (float)cachedPosition.TotalSeconds);
+                SetEngineTime(story, (float)cachedPosition.TotalSeconds);
                 // Time events are raised off the UI thread, so the bound properties are updated
                 // through the dispatcher rather than set here.
-                DispatcherInvoker.BeginInvokeOnUiThread(new Action(RefreshTimeWithoutSource), DispatcherPriority.Normal);
+                DispatcherInvoker.BeginInvokeOnUiThread(new Action(RefreshTime), DispatcherPriority.Normal);
                 return;
             }
 
@@ -50,7 +50,7 @@ namespace PlayerViewModels
                 cachedPosition = ToTimeSpan(GetEventTime(e));
                 SetSourceTime(mediaSource, GetEventTime(e));
             }
-            SetEngineTime(commentEngine, (float)cachedPosition.TotalSeconds);
+            SetEngineTime(story, (float)cachedPosition.TotalSeconds);
             DispatcherInvoker.BeginInvokeOnUiThread(new Action(RefreshTime), DispatcherPriority.Normal);
         }
 
@@ -128,72 +128,28 @@ namespace PlayerViewModels
             SyncProgress(position);
         }
 
-        /// <summary>
-        /// Builds and starts the async state machine by hand. State -1 means not started, and the
-        /// returned task completes when the machine finishes.
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining), AsyncStateMachine(typeof(PositionUpdateStateMachine))]
+        [MethodImpl(MethodImplOptions.NoInlining)]
         private Task SeekAsync(float time)
         {
-            var stateMachine = default(PositionUpdateStateMachine);
-            stateMachine.builder = AsyncTaskMethodBuilder.Create();
-            stateMachine.owner = this;
-            stateMachine.time = time;
-            stateMachine.state = -1;
-            stateMachine.builder.Start(ref stateMachine);
-            return stateMachine.builder.Task;
+            return SeekToTimeAsync(time);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining), AsyncStateMachine(typeof(ControlEventStateMachine))]
-        private Task HandleControlEventAsync(PlayerControlEvent control)
-        {
-            var stateMachine = default(ControlEventStateMachine);
-            stateMachine.builder = AsyncTaskMethodBuilder.Create();
-            stateMachine.owner = this;
-            stateMachine.control = control;
-            stateMachine.state = -1;
-            stateMachine.builder.Start(ref stateMachine);
-            return stateMachine.builder.Task;
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining), AsyncStateMachine(typeof(RecentPlayStateMachine))]
+        [MethodImpl(MethodImplOptions.NoInlining)]
         private Task SaveRecentPlay(object a = null)
         {
-            var stateMachine = default(RecentPlayStateMachine);
-            stateMachine.builder = AsyncTaskMethodBuilder.Create();
-            stateMachine.owner = this;
-            stateMachine.state = -1;
-            stateMachine.builder.Start(ref stateMachine);
-            return stateMachine.builder.Task;
+            return UpdateRecentPlayAsync();
         }
 
-        /// <summary>
-        /// This is async void, so callers cannot await it, and an exception raised in it goes to
-        /// the synchronization context instead of to the caller.
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining), AsyncStateMachine(typeof(FileLoadStateMachine))]
+        [MethodImpl(MethodImplOptions.NoInlining)]
         private void OpenAsync(object from = null)
         {
-            var stateMachine = default(FileLoadStateMachine);
-            stateMachine.builder = AsyncVoidMethodBuilder.Create();
-            stateMachine.owner = this;
-            stateMachine.from = from;
-            stateMachine.state = -1;
-            stateMachine.builder.Start(ref stateMachine);
+            PlayerView_EventMediaLoaded(from);
         }
 
-        /// <summary>
-        /// Also async void, with the same limits as OpenAsync.
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining), AsyncStateMachine(typeof(CloseStateMachine))]
+        [MethodImpl(MethodImplOptions.NoInlining)]
         private void CloseAsync(object from = null)
         {
-            var stateMachine = default(CloseStateMachine);
-            stateMachine.Builder = AsyncVoidMethodBuilder.Create();
-            stateMachine.Owner = this;
-            stateMachine.from = from;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start(ref stateMachine);
+            CloseVideo(from);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -392,34 +348,22 @@ namespace PlayerViewModels
             PreviewBarHeight = GlobalConfig.Appearance.Config.PreviewBarHeight;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining), AsyncStateMachine(typeof(VolumeStateMachine))]
+        [MethodImpl(MethodImplOptions.NoInlining)]
         private Task SetVolumeAsync(int volumeValue)
         {
-            var stateMachine = default(VolumeStateMachine);
-            stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-            stateMachine.Owner = this;
-            stateMachine.Volume2 = volumeValue;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start(ref stateMachine);
-            return stateMachine.Builder.Task;
+            return ChangeVolume(volumeValue);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining), AsyncStateMachine(typeof(ShiftStateMachine))]
+        [MethodImpl(MethodImplOptions.NoInlining)]
         private Task ShiftPositionAsync(float shift)
         {
-            var stateMachine = default(ShiftStateMachine);
-            stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-            stateMachine.Owner = this;
-            stateMachine.shift = shift;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start(ref stateMachine);
-            return stateMachine.Builder.Task;
+            return SetValue(shift);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ReleasePlayer()
         {
-            ReleaseEngine(commentEngine);
+            ReleaseEngine(story);
         }
     }
 }

@@ -12,37 +12,37 @@ namespace PlayerViewModels
         /// </summary>
         private async void UpdatePlaylist()
         {
-            var loadType = _context.GetLoadType();
+            var loadType = context.GetLoadType();
             if (loadType != LoadType.Playlist) return;
 
             // The recent-play record is saved before the playlist lookup, so it still describes
             // the file that was playing, not the one about to load.
             await SaveRecentPlay(null);
 
-            var nextFile = await _playlistManager.GetNextItem(_context.CurrentFile.FilePath);
+            var nextFile = await playListManager.GetNextItem(context.CurrentFile.FilePath);
 
             if (string.IsNullOrWhiteSpace(nextFile)) return;
 
             // Reloading is skipped when the playlist yields the current file again; the
             // previous-item path has no such check and reloads it.
-            if (nextFile != _context.CurrentFile.FilePath)
+            if (nextFile != context.CurrentFile.FilePath)
             {
-                await _fileLoader.LoadFile(nextFile);
+                await frameHelper.LoadFile(nextFile);
             }
         }
 
         private async void UpdatePlaylistPrev()
         {
-            var loadType = _context.GetLoadType();
+            var loadType = context.GetLoadType();
             if (loadType != LoadType.Playlist) return;
 
             await SaveRecentPlay(null);
 
-            var prevFile = await _playlistManager.GetPreviousItem(_context.CurrentFile.FilePath);
+            var prevFile = await playListManager.GetPreviousItem(context.CurrentFile.FilePath);
 
             if (string.IsNullOrWhiteSpace(prevFile)) return;
 
-            await _fileLoader.LoadFile(prevFile);
+            await frameHelper.LoadFile(prevFile);
         }
     }
 }

@@ -28,8 +28,8 @@ namespace PlayerViewModels
 				TrackInfo trackInfo = this.mediaPlayer.GetSubtitleList().FirstOrDefault(this.OhYUmFOK27);
 				if (trackInfo != null)
 				{
-					this.mediaPlayer.SubtitleId = Convert.ToInt32(trackInfo.item);
-					await EventHub.Enqueue<string>(StringResources.uAdqZpf9GZ4(20082), StringResources.uAdqZpf9GZ4(71788) + trackInfo.title, null);
+					this.mediaPlayer.SubtitleId = Convert.ToInt32(trackInfo.Id);
+					await EventHub.Enqueue<string>(StringResources.uAdqZpf9GZ4(20082), StringResources.uAdqZpf9GZ4(71788) + trackInfo.Name, null);
 				}
 			}
 		}
@@ -46,23 +46,23 @@ namespace PlayerViewModels
 			}
 			else
 			{
-				this.ApplyPlaybackRate(this.mNQ1F0pUY7.ShiftTime + offset);
+				this.ApplyPlaybackRate(this.story.ShiftTime + offset);
 			}
 			// Tests the resulting shift, not the requested offset, so small leftover sums also
 			// report as reset.
-			if (Math.Abs(this.mNQ1F0pUY7.ShiftTime) < 0.01f)
+			if (Math.Abs(this.story.ShiftTime) < 0.01f)
 			{
 				await EventHub.Enqueue<string>(StringResources.uAdqZpf9GZ4(20082), StringResources.uAdqZpf9GZ4(71688), null);
 			}
-			else if (this.mNQ1F0pUY7.ShiftTime > 0f)
+			else if (this.story.ShiftTime > 0f)
 			{
-				await EventHub.Enqueue<string>(StringResources.uAdqZpf9GZ4(20082), StringResources.uAdqZpf9GZ4(71704) + this.mNQ1F0pUY7.ShiftTime.ToString() + StringResources.uAdqZpf9GZ4(71718), null);
+				await EventHub.Enqueue<string>(StringResources.uAdqZpf9GZ4(20082), StringResources.uAdqZpf9GZ4(71704) + this.story.ShiftTime.ToString() + StringResources.uAdqZpf9GZ4(71718), null);
 			}
 			else
 			{
 				// Negative values are shown as magnitudes, and the direction comes from the chosen
 				// message prefix.
-				await EventHub.Enqueue<string>(StringResources.uAdqZpf9GZ4(20082), StringResources.uAdqZpf9GZ4(71730) + Math.Abs(this.mNQ1F0pUY7.ShiftTime).ToString() + StringResources.uAdqZpf9GZ4(71718), null);
+				await EventHub.Enqueue<string>(StringResources.uAdqZpf9GZ4(20082), StringResources.uAdqZpf9GZ4(71730) + Math.Abs(this.story.ShiftTime).ToString() + StringResources.uAdqZpf9GZ4(71718), null);
 			}
 		}
 

@@ -31,9 +31,9 @@ namespace PlayerViewModels
             if (this.IsSending) return;
             if (this.mediaPlayer == null)
                 return;
-            if (this.mediaPlayer.Status == MediaStatus.Closed)
+            if (this.mediaPlayer.Status == MediaStatus.Stopped)
                 return;
-            if (this.mediaPlayer.Status == MediaStatus.NotOpen)
+            if (this.mediaPlayer.Status == MediaStatus.NothingSpecial)
                 return;
             if (this.mediaPlayer.Status == MediaStatus.Error)
                 return;

@@ -100,12 +100,12 @@ namespace PlayerViewModels
                 // through to the next item.
                 if (playListManager.LoopMode == LoopMode.SingleLoop && context.GetLoadType() == LoadType.File)
                 {
-                    await playerController.LoadFile(context.CurrentFile.FilePath);
+                    await frameHelper.LoadFile(context.CurrentFile.FilePath);
                     return;
                 }
 
                 // Not awaited, so the dispatcher callback finishes before the next item starts.
-                PlayNextItemAsync(null);
+                UpdatePlaylist();
             }), DispatcherPriority.Normal);
         }
 

@@ -45,10 +45,10 @@ namespace PlayerViewModels
                             Dispose2();
                             break;
                         case PlayerControlEvent.GoPrevious:
-                            PlayPreviousItemAsync(null);
+                            UpdatePlaylistPrev();
                             break;
                         case PlayerControlEvent.GoNext:
-                            PlayNextItemAsync(null);
+                            UpdatePlaylist();
                             break;
                         case PlayerControlEvent.PauseOrStop:
                             CloseAsync("PlayerControl");
@@ -94,7 +94,7 @@ namespace PlayerViewModels
                 // Only an "AutoPlay" trigger reloads the file. Other triggers in the idle case do
                 // nothing.
                 if (from?.ToString() == "AutoPlay")
-                    await playerView.LoadFile(context.CurrentFile.FilePath);
+                    await frameHelper.LoadFile(context.CurrentFile.FilePath);
             }
             else
             {

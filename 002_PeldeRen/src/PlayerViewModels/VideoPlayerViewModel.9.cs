@@ -21,9 +21,9 @@ namespace PlayerViewModels
 			// While the player can still pause, closing only pauses playback and the story and
 			// returns; the video stays open.
 			if (mediaPlayer.Pausable) {
-				if (mediaPlayer.Status != MediaStatus.PlayingVideo && mediaPlayer.Status != MediaStatus.PlayingVideoWithStory)
+				if (mediaPlayer.Status == MediaStatus.Playing)
 					mediaPlayer.Pause();
-				Story.Pause();
+				story.Pause();
 				return;
 			}
 
@@ -45,13 +45,13 @@ namespace PlayerViewModels
 		}
 		private async Task UpdatePlayHistory()
 		{
-			if (Context.CurrentMatch != null && Context.CurrentMatch.IsNormalMatch())
+			if (context.CurrentMatch != null && context.CurrentMatch.IsNormalMatch())
 			{
 				// A failed history upload is logged and swallowed so the library step below still
 				// runs.
 				try
 				{
-					await apiClient.AddPlayHistory(int.Parse(Context.CurrentMatch.EpisodeId));
+					await userManager.AddPlayHistory(int.Parse(context.CurrentMatch.EpisodeId));
 				}
 				catch (Exception e)
 				{
@@ -59,12 +59,12 @@ namespace PlayerViewModels
 				}
 			}
 
-			if (Context.CurrentUri != null && (GlobalConfig.Library.Config.AutoAddToLibrary))
+			if (context.CurrentUri != null && (GlobalConfig.Library.Config.AutoAddToLibrary))
 			{
 				var aniLib = InjectionContext.GetObject<LibraryViewModel>();
 				// The library is refreshed before the current file is added to it.
 				await aniLib.RefreshAsync();
-				await aniLib.AddToLibraryFromLocal(new string[] { Context.CurrentFile.FilePath });
+				await aniLib.ImportFilesAsync(new string[] { context.CurrentFile.FilePath });
 			}
 		}
 		private async Task ChangeVolume(int Volume2)

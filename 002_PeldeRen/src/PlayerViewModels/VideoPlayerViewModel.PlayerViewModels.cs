@@ -44,12 +44,12 @@ namespace PlayerViewModels
             {
                 var nameInList = subtitleNames[i];
                 if (null == selectedTrackInfo)
-                    selectedTrackInfo = audioTrackList.FirstOrDefault(x => x.TrackName == nameInList);
+                    selectedTrackInfo = audioTrackList.FirstOrDefault(x => x.Name == nameInList);
             }
 
             // With no match the current subtitle track is left as it is.
             if (null != selectedTrackInfo)
-                ShiftSubtitleTrack(mediaPlayer, selectedTrackInfo.TrackId);
+                ShiftSubtitleTrack(mediaPlayer, selectedTrackInfo.Id);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -59,41 +59,41 @@ namespace PlayerViewModels
             // exists.
             if (mediaSource != null)
             {
-                ((IDisposable) mediaSource).Dispose();
+                (mediaSource as IDisposable)?.Dispose();
                 mediaSource = null;
             }
 
-            // With comments disabled the field stays null.
-            if (playerContext.CommonOptions.EnableDanmaku)
-                mediaSource = new AppHost(renderSurface, playerContext, renderSettings);
+            // With comments disabled the field stays null; otherwise the overlay keeps the time.
+            if (!context.Options.IsCommentOff)
+                mediaSource = story;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void InitializeCommands()
         {
-            InitCommand = new RelayCommand(Init);
+            InitCommand = new RelayCommand(o => BeginInitialize());
             ResizeCommand = new RelayCommand(OnSizeChanged);
             PlayCommand = new RelayCommand(OpenAsync);
             PauseCommand = new RelayCommand(CloseAsync);
-            StopCommand = new RelayCommand(Stop);
-            RewindCommand = new RelayCommand(Rewind);
-            LargeRewindCommand = new RelayCommand(LargeRewind);
-            ForwardCommand = new RelayCommand(Forward);
-            LargeForwardCommand = new RelayCommand(LargeForward);
-            PlayPreviousItemCommand = new RelayCommand(PlayPreviousItemAsync);
-            PlayNextItemCommand = new RelayCommand(PlayNextItemAsync);
-#pragma warning disable 4014
+            StopCommand = new RelayCommand(o => Dispose2());
+            FullScreenCommand = new RelayCommand(o => ChangeFullScreen(o is bool ctrlKeyPressed && ctrlKeyPressed));
+            RestoreCommand = new RelayCommand(o => ChangeFullScreen());
+            RewindCommand = new RelayCommand(o => Rewind());
+            LargeRewindCommand = new RelayCommand(o => Rewind(true));
+            ForwardCommand = new RelayCommand(o => Forward());
+            LargeForwardCommand = new RelayCommand(o => Forward(true));
+            PlayPreviousItemCommand = new RelayCommand(o => UpdatePlaylistPrev());
+            PlayNextItemCommand = new RelayCommand(o => UpdatePlaylist());
             SeekCommand = new RelayCommand(SyncProgress);
-#pragma warning restore 4014
-            SendCommentCommand = new RelayCommand(ProcessCommentAsync);
-            ShiftCommentsCommand = new RelayCommand(ShiftCommentsAsync);
+            SendCommentCommand = new RelayCommand(Post);
+            ShiftCommentsCommand = new RelayCommand(AdjustShiftTime);
             RestoreCurrentTimeCommand = new RelayCommand(UpdateCurrentTime);
-            SeekProgressCommand = new RelayCommand(SeekProgress);
+            SeekProgressCommand = new RelayCommand(PreviewSeekPosition);
             ChangeAspectRatioCommand = new RelayCommand(ApplyAspectRatio);
-            SetPlaybackRateCommand = new RelayCommand(SetPlaybackRateAsync);
-            ShiftSubtitleCommand = new RelayCommand(ShiftSubtitleAsync);
-            SwitchSubtitleOnOffCommand = new RelayCommand(SwitchSubtitleOnOff);
-            ShiftAudioCommand = new RelayCommand(ShiftAudioAsync);
+            SetPlaybackRateCommand = new RelayCommand(Resetaudioms);
+            ShiftSubtitleCommand = new RelayCommand(AdjustSubtitleDelay);
+            SwitchSubtitleOnOffCommand = new RelayCommand(o => ToggleSubtitle());
+            ShiftAudioCommand = new RelayCommand(Increaseastms);
             NextFrameCommand = new RelayCommand(StepFrame);
             ShareScreenCommand = new RelayCommand(ShareScreen);
         }
@@ -103,22 +103,22 @@ namespace PlayerViewModels
         {
             // Each filter argument is negated, so a set SysFilter flag turns that comment mode
             // off.
-            OmFilter.SetTextModeFilter((IEnumerable<VisualDmItem>) ((VisualItemCollection) Context).VisualDmItems,
+            VisualDmEngine.SetTextModeFilter((IEnumerable<VisualDmItem>) context.VisualItemCollection.VisualDmItems,
                 "Normal", !GlobalConfig.Filter.Config.SysFilterNormal);
-            OmFilter.SetTextModeFilter((IEnumerable<VisualDmItem>) ((VisualItemCollection) Context).VisualDmItems, "Top",
+            VisualDmEngine.SetTextModeFilter((IEnumerable<VisualDmItem>) context.VisualItemCollection.VisualDmItems, "Top",
                 !GlobalConfig.Filter.Config.SysFilterTop);
-            OmFilter.SetTextModeFilter((IEnumerable<VisualDmItem>) ((VisualItemCollection) Context).VisualDmItems,
+            VisualDmEngine.SetTextModeFilter((IEnumerable<VisualDmItem>) context.VisualItemCollection.VisualDmItems,
                 "Bottom", !GlobalConfig.Filter.Config.SysFilterBottom);
-            OmFilter.SetTextModeFilter((IEnumerable<VisualDmItem>) ((VisualItemCollection) Context).VisualDmItems,
+            VisualDmEngine.SetTextModeFilter((IEnumerable<VisualDmItem>) context.VisualItemCollection.VisualDmItems,
                 "Colored", !GlobalConfig.Filter.Config.SysFilterColor);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ApplyPlaybackRate(float playbackRate)
         {
-            PlayPositionManager.UpdatePlayPositionTo(playerView, playbackRate);
-            // The seek UI is refreshed from the cached position after the rate change.
-            UpdateManager.UpdateSeekUiTo(playerView, cachedPosition);
+            story.ShiftTime = playbackRate;
+            // The overlay is moved to the cached position so the new shift shows at once.
+            story.Seek(cachedPosition);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -135,7 +135,7 @@ namespace PlayerViewModels
             // 1920x1080 gives 1.777…; the 0.001 tolerance covers a parsed "0" or "0.0".
             if (Math.Abs(aspectRatio) < 0.001)
             {
-                var videoSize = ((IPlayerKernel) mediaPlayer).GetVideoSize();
+                var videoSize = ((IPlayerKernel) mediaPlayer).VideoSize;
                 ((IPlayerKernel) mediaPlayer).SetAspectRatio((double) videoSize.Width / videoSize.Height);
             }
             else
@@ -145,7 +145,7 @@ namespace PlayerViewModels
 
             // The stored option keeps the parsed value, so a reset is remembered as 0 rather than
             // as the computed ratio.
-            playerContext.CommonOptions.AspectRatio = aspectRatio;
+            context.Options.AspectRatio = aspectRatio;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

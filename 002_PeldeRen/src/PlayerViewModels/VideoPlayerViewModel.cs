@@ -4,8 +4,11 @@ namespace PlayerViewModels
 
     using global::Torlatro.Injection.ModernUI;
     using System;
+    using System.Collections.ObjectModel;
     using System.Diagnostics;
     using System.IO;
+    using System.Threading.Tasks;
+    using System.Windows.Input;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Media;
@@ -20,6 +23,8 @@ namespace PlayerViewModels
 
     using PeldeRen.Client.Player;
     using Torlatro.EventService;
+    using Torlatro.Injection;
+    using App.Notifications;
     #endregion
 
     /// <summary>
@@ -27,6 +32,162 @@ namespace PlayerViewModels
     /// </summary>
     internal partial class VideoPlayerViewModel : InjectedNotifyPropertyChanged, IDisposable, IVideoPlayerViewModel
     {
+        private readonly IContext context = InjectionContext.Default.GetObject<IContext>();
+        private readonly IStory story = InjectionContext.Default.GetObject<IStory>();
+        private readonly IPlayListManager playListManager = InjectionContext.Default.GetObject<IPlayListManager>();
+        private readonly IFrameHelperManager frameHelper = InjectionContext.Default.GetObject<IFrameHelperManager>();
+        private readonly IUserManager userManager = InjectionContext.Default.GetObject<IUserManager>();
+        private readonly ICommentManager commentManager = InjectionContext.Default.GetObject<ICommentManager>();
+        private readonly IRecentPlayManager recentPlayManager = InjectionContext.Default.GetObject<IRecentPlayManager>();
+        private readonly Decorator host;
+        private IPlayerKernel mediaPlayer;
+        private IStory mediaSource;
+        private TimeSpan cachedPosition;
+        private int subtitleTrackIndex = -1;
+        private bool appletExpanding;
+        private bool graphicOptimizeEnabled;
+        private double progress;
+        private TimeSpan currentTime;
+        private TimeSpan totalTime;
+        private string currentMatchName;
+        private int volume;
+        private string volumeText;
+        private double previewBarHeight;
+        private MediaStatus currentState;
+        private bool isSeekMode;
+        private bool isSending;
+        private bool isCommentOn;
+        private bool isInFullScreen;
+        private string inputingComment;
+        private bool isPlaying;
+        private ObservableCollection<NotificationItem> systemTipsCollection = new ObservableCollection<NotificationItem>();
+
+        /// <summary>
+        /// The view hands over the element that holds the video and the canvas the comments are
+        /// drawn on.
+        /// </summary>
+        public VideoPlayerViewModel(Decorator host, Canvas commentCanvas)
+        {
+            this.host = host;
+            this.story.SetCanvas(commentCanvas);
+            this.volume = GlobalConfig.Video.Config.Volume;
+            this.isCommentOn = !this.context.Options.IsCommentOff;
+            this.graphicOptimizeEnabled = GlobalConfig.Video.Config.EnableGraphicOptimize;
+            this.previewBarHeight = GlobalConfig.Appearance.Config.PreviewBarHeight;
+            InitializeCommands();
+            GlobalConfig.CommentAppearance.Saved += this.OnCommentAppearanceSaved;
+            GlobalConfig.Appearance.Saved += this.OnAppearanceRefreshed;
+            this.context.VisualItemCollection.VisualDmItemsChanged += this.OnVisualDmItemsChanged;
+            EventHub.RegisterEventHandler<PlayerControlEvent>("PlayerControl", HandleControlEventAsync);
+        }
+
+        public ICommand InitCommand { get; set; }
+        public ICommand PlayCommand { get; set; }
+        public ICommand PauseCommand { get; set; }
+        public ICommand StopCommand { get; set; }
+        public ICommand FullScreenCommand { get; set; }
+        public ICommand RestoreCommand { get; set; }
+        public ICommand RewindCommand { get; set; }
+        public ICommand LargeRewindCommand { get; set; }
+        public ICommand ForwardCommand { get; set; }
+        public ICommand LargeForwardCommand { get; set; }
+        public ICommand PlayPreviousItemCommand { get; set; }
+        public ICommand PlayNextItemCommand { get; set; }
+        public ICommand SeekCommand { get; set; }
+        public ICommand SendCommentCommand { get; set; }
+        public ICommand ResizeCommand { get; set; }
+        public ICommand RestoreCurrentTimeCommand { get; set; }
+        public ICommand SeekProgressCommand { get; set; }
+        public ICommand ChangeAspectRatioCommand { get; set; }
+        public ICommand ShiftCommentsCommand { get; set; }
+        public ICommand ShiftSubtitleCommand { get; set; }
+        public ICommand SwitchSubtitleOnOffCommand { get; set; }
+        public ICommand ShiftAudioCommand { get; set; }
+        public ICommand SetPlaybackRateCommand { get; set; }
+        public ICommand NextFrameCommand { get; set; }
+        public ICommand ShareScreenCommand { get; set; }
+
+        /// <summary>
+        /// Takes the loaded player and its comments into the view: events, video element, overlay,
+        /// title, preferred subtitle, filters and the play history.
+        /// </summary>
+        private async Task InitializeAsync()
+        {
+            AttachPlayerEvents();
+            ApplyAnime4KEffects();
+            ResetMediaSource();
+            SyncDanmakuItems();
+            RefreshMediaInfo();
+            SelectPreferredSubtitle();
+            ApplyDanmakuFilters();
+            if (this.context.Options.PlaybackRate.HasValue)
+                this.mediaPlayer.PlaybackRate = this.context.Options.PlaybackRate.Value;
+            await UpdatePlayHistory();
+        }
+
+        private Task RunBackgroundWorkAsync() => UpdatePlayHistory();
+
+        private void RefreshTime() => CurrentTime = cachedPosition;
+
+        private void OnEndReached(object sender, EventArgs e) => HandlePlaybackEnded(true);
+
+        private void LoadNextAsync(bool loadNext) => HandlePlaybackEnded(loadNext);
+
+        private void ShareScreen(object preferNative)
+        {
+            // Item1 false: only the application window; Item2: the kernel's own screenshot.
+            EventHub.Enqueue(PeldeRen.Client.EventHubEvents.LoadFile, new Tuple<bool, bool>(false, preferNative is bool native ? native : GlobalConfig.SaveScreen.Config.PreferNative));
+        }
+
+        private bool OhYUmFOK27(TrackInfo track) => this.subtitleTrackIndex > 0 ? track.Id == this.subtitleTrackIndex : track.Id > 0;
+
+        private static long GetEventTime(MediaPlayerTimeChangedEventArgs e) => e.NewTime;
+        private static float GetEventPosition(MediaPlayerPositionChangedEventArgs e) => e.NewPosition;
+        private static TimeSpan ToTimeSpan(long milliseconds) => TimeSpan.FromMilliseconds(milliseconds);
+        private static void SetEngineTime(IStory engine, float seconds) => engine.CurrentTime = seconds;
+        private static long GetSourceTime(IStory source) => (long)(source.CurrentTime * 1000);
+        private static void SetSourceTime(IStory source, long milliseconds) => source.CurrentTime = milliseconds / 1000f;
+        private static float GetPlayerPosition(IPlayerKernel player) => player.Position;
+        private static long GetPlayerLength(IPlayerKernel player) => player.VideoDuration;
+        private static void SetPlayerVolume(IPlayerKernel player, int value) => player.Volume = value;
+        private static void StopPlayer(IPlayerKernel player) => player.Stop();
+        private static void ReleaseEngine(IStory engine) => engine.Clean();
+        private static void ShiftSubtitleTrack(IPlayerKernel player, int trackId) => player.SubtitleId = trackId;
+        private static string FormatString(string format, string value) => string.Format(format, value);
+        private static void SaveConfig<T>(ConfigurationManager<T> configuration) where T : ConfigurationBase, new() => configuration.Save();
+
+        /// <summary>
+        /// Holds the status of one state change until the UI thread applies it.
+        /// </summary>
+        private class MediaStateHandler
+        {
+            public VideoPlayerViewModel viewModel;
+            public MediaStatus status;
+
+            public void StartPlayback()
+            {
+                viewModel.CurrentState = status;
+                viewModel.story.Begin();
+            }
+
+            public void ApplyStatusAndPause()
+            {
+                viewModel.CurrentState = status;
+                viewModel.story.Pause();
+            }
+        }
+
+        /// <summary>
+        /// Holds the position of one change until the UI thread applies it.
+        /// </summary>
+        private class PositionChangeState
+        {
+            public VideoPlayerViewModel viewModel;
+            public float newPosition;
+
+            public void ApplyProgress() => viewModel.Progress = newPosition;
+        }
+
         /// <summary>
         /// Previews a seek target given as a fraction of the media length.
         /// A negative value shows the offset to the target instead of moving the time.
@@ -35,7 +196,7 @@ namespace PlayerViewModels
         private void PreviewSeekPosition(object position)
         {
             // Without a length there is nothing to scale the fraction by, so nothing is shown.
-            if (this.mediaPlayer == null || this.mediaPlayer.Length <= 0)
+            if (this.mediaPlayer == null || this.mediaPlayer.VideoDuration <= 0)
             {
                 return;
             }
@@ -44,17 +205,17 @@ namespace PlayerViewModels
             // A non-negative value is a plain preview: it moves the shown time and nothing else.
             if (progress >= 0)
             {
-                this.CurrentTime = TimeSpan.FromMilliseconds(this.mediaPlayer.Length * progress);
+                this.CurrentTime = TimeSpan.FromMilliseconds(this.mediaPlayer.VideoDuration * progress);
                 return;
             }
 
             // A negative value is a preview that leaves the time alone. Its absolute value is the
             // target fraction.
-            var targetTime = TimeSpan.FromMilliseconds(this.mediaPlayer.Length * Math.Abs(progress));
+            var targetTime = TimeSpan.FromMilliseconds(this.mediaPlayer.VideoDuration * Math.Abs(progress));
             // Position is a fraction of the length, so the difference is turned into milliseconds.
             // For example, length 600000, progress -0.5 and position 0.25 give a target of 300000
             // and an offset of +150000, shown as "+02:30.000 / 05:00.000".
-            double offset = this.mediaPlayer.Length * (Math.Abs(progress) - this.mediaPlayer.Position);
+            double offset = this.mediaPlayer.VideoDuration * (Math.Abs(progress) - this.mediaPlayer.Position);
             var offsetTime = TimeSpan.FromMilliseconds(offset);
 
             // The hour field is shown only when the value reaches an hour.
@@ -75,7 +236,7 @@ namespace PlayerViewModels
         private void OnSizeChanged(object size)
         {
             var newSize = (Size)size;
-            this.dmRenderer.AdjustRenderSurfaceSize(newSize.Width, newSize.Height);
+            this.story.Resize(newSize.Width, newSize.Height);
         }
 
         /// <summary>
@@ -89,7 +250,7 @@ namespace PlayerViewModels
                 return;
             }
 
-            if (!this.mediaPlayer.IsSeekable)
+            if (!this.mediaPlayer.Seekable)
             {
                 return;
             }
@@ -99,8 +260,8 @@ namespace PlayerViewModels
             this.mediaPlayer.Position = (float)progress;
             this.Progress = progress;
             // Comments are moved to the same time as the video so they do not drift after a seek.
-            var time = TimeSpan.FromMilliseconds(progress * this.mediaPlayer.Length);
-            this.dmRenderer.Seek(time);
+            var time = TimeSpan.FromMilliseconds(progress * this.mediaPlayer.VideoDuration);
+            this.story.Seek(time);
         }
 
         /// <summary>
@@ -111,16 +272,13 @@ namespace PlayerViewModels
             Trace.WriteLine("Attaching player events");
             // This replaces any earlier player reference. Events on that earlier player are not
             // removed here.
-            this.mediaPlayer = this.playerService.Player;
-            // Defaults are applied before any event subscription.
-            this.mediaPlayer.Video.Deinterlace = (int)VideoDefaults.Deinterlace;
-            this.mediaPlayer.Video.AspectRatio = (int)VideoDefaults.AspectRatio;
+            this.mediaPlayer = this.context.PlayerKernel;
+            // The volume is applied before any event subscription.
             this.mediaPlayer.Volume = this.Volume;
 
             ((IEventBroker)this.mediaPlayer).PlayerPositionChanged += this.OnPositionChanged;
             ((IEventBroker)this.mediaPlayer).TimeChanged += this.OnTimeChanged;
-            // EndReached is hooked on the player itself, not through IEventBroker.
-            this.mediaPlayer.EndReached += this.OnEndReached;
+            ((IEventBroker)this.mediaPlayer).MediaEnded += this.OnEndReached;
             ((IEventBroker)this.mediaPlayer).DurationChanged += this.OnDurationChanged;
             ((IEventBroker)this.mediaPlayer).StateChanged += this.OnStateChanged;
         }
@@ -131,7 +289,7 @@ namespace PlayerViewModels
         private void ApplyAnime4KEffects()
         {
             // The player's video view must be a FrameworkElement, or this cast throws.
-            var element = (FrameworkElement)this.mediaPlayer.VideoView;
+            var element = (FrameworkElement)this.mediaPlayer.GetUiElement();
 
             if (GlobalConfig.Video.Config.EnableAnime4K)
             {
@@ -182,11 +340,11 @@ namespace PlayerViewModels
             Trace.WriteLine("Syncing danmaku items");
             // The renderer is cleared and reset before the full list is added, so no items are
             // doubled.
-            this.dmRenderer.Cleanup();
-            this.dmRenderer.Reset();
+            this.story.Clean();
+            this.story.Initialize();
             // The renderer is told whether any media source exists.
-            this.dmRenderer.HasSource = this.mediaSource != null;
-            this.dmRenderer.AddItems(((VisualItemCollection)this.playerService.DmList).VisualDmItems);
+            this.story.IsStreamMode = this.mediaSource != null;
+            this.story.AddItems((this.context.VisualItemCollection).VisualDmItems);
         }
 
         /// <summary>
@@ -200,11 +358,11 @@ namespace PlayerViewModels
             // renderer.
             if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Add)
             {
-                this.dmRenderer.AddItems(e.NewAddedDmItems);
+                this.story.AddItems(e.NewAddedDmItems);
             }
             else if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Remove)
             {
-                this.dmRenderer.RemoveItems(e.RemovedDmItems);
+                this.story.RemoveItems(e.RemovedDmItems);
             }
         }
 
@@ -219,22 +377,22 @@ namespace PlayerViewModels
             CurrentTime = TimeSpan.Zero;
             TotalTime = TimeSpan.Zero;
 
-            if (this.playerService.CurrentMatch != null)
+            if (this.context.CurrentMatch != null)
             {
                 // The result is "AnimeTitle - EpisodeTitle", or just the anime title when the
                 // episode title is empty.
-                CurrentMatchName = this.playerService.CurrentMatch.AnimeTitle + (string.IsNullOrEmpty(this.playerService.CurrentMatch.EpisodeTitle) ? "" : " - " + this.playerService.CurrentMatch.EpisodeTitle);
+                CurrentMatchName = this.context.CurrentMatch.AnimeTitle + (string.IsNullOrEmpty(this.context.CurrentMatch.EpisodeTitle) ? "" : " - " + this.context.CurrentMatch.EpisodeTitle);
             }
             else
             {
                 // Without a match, the file name is shown. When no file is open either, the name
                 // is empty.
-                CurrentMatchName = this.playerService.CurrentFile == null ? "" : Path.GetFileName(this.playerService.CurrentFile.FilePath);
+                CurrentMatchName = this.context.CurrentFile == null ? "" : Path.GetFileName(this.context.CurrentFile.FilePath);
             }
 
             // This assumes the host already holds a child, set by ApplyAnime4KEffects.
             this.host.Child.InvalidateVisual();
-            this.dmRenderer.Cleanup();
+            this.story.Clean();
         }
 
         /// <summary>
@@ -244,7 +402,7 @@ namespace PlayerViewModels
         /// <param name="e">Event data.</param>
         private void OnCommentAppearanceSaved(object sender, ConfigurationRefreshedEventArgs<CommentAppearanceSettings> e)
         {
-            this.dmRenderer.RefreshTextEffect();
+            this.story.RefreshTextEffect();
         }
 
         /// <summary>
@@ -295,7 +453,7 @@ namespace PlayerViewModels
             // These removals must match the subscriptions made for this instance, or the view
             // model stays referenced after disposal.
             Zensatec.Configuration.GlobalConfig.CommentAppearance.Saved -= this.OnCommentAppearanceSaved;
-            (this.playerService.DmList as VisualItemCollection).VisualDmItemsChanged -= this.OnVisualDmItemsChanged;
+            this.context.VisualItemCollection.VisualDmItemsChanged -= this.OnVisualDmItemsChanged;
         }
 
         /// <summary>
@@ -304,14 +462,14 @@ namespace PlayerViewModels
         /// <param name="state">Unused.</param>
         public void UpdateCurrentTime(object state)
         {
-            if (this.mediaPlayer == null || this.mediaPlayer.Length <= 0)
+            if (this.mediaPlayer == null || this.mediaPlayer.VideoDuration <= 0)
             {
                 return;
             }
 
             // Position is a fraction, so this gives milliseconds. A NaN position would make NaN,
             // which TimeSpan.FromMilliseconds rejects.
-            float time = this.mediaPlayer.Position * this.mediaPlayer.Length;
+            float time = this.mediaPlayer.Position * this.mediaPlayer.VideoDuration;
             if (float.IsNaN(time))
             {
                 return;
@@ -331,7 +489,7 @@ namespace PlayerViewModels
             // does not read a later state.
             var handler = new MediaStateHandler();
             handler.viewModel = this;
-            handler.status = e.Status;
+            handler.status = e.NewStatus;
             Debug.WriteLine(handler.status.ToString());
 
             if (handler.status == MediaStatus.Playing)

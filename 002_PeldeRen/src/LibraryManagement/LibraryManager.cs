@@ -132,7 +132,7 @@ namespace LibraryManagement
                     catch (Exception ex)
                     {
                         Logger.Warning(ex, "ffff", "Lib", 109);
-                        await new MessageBoxEvent("Configuration file is not accessable, new file will be used", "ffff", MessageBoxButton.OK).Invoke(null);
+                        await this.ReportUnreadableCache();
                         this.LibraryCache = null;
                     }
                 }
@@ -212,6 +212,15 @@ namespace LibraryManagement
 
             // Called outside the lock because Save acquires it itself.
             await this.Save();
+        }
+
+        /// <summary>
+        /// Kept apart from Initialize, so the message box (WPF) is reached only on this path.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private Task ReportUnreadableCache()
+        {
+            return new MessageBoxEvent("Configuration file is not accessable, new file will be used", "ffff", MessageBoxButton.OK).Invoke(null);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

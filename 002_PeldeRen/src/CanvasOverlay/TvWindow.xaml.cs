@@ -172,7 +172,7 @@ namespace CanvasOverlay
         {
             // Playback is stopped first. The window closes only after the user dismisses the
             // message.
-            await EventHub.Enqueue(nameof(PlayerControlEvent), PlayerControlEvent.Stop, null);
+            await EventHub.Enqueue("PlayerControl", PlayerControlEvent.Stop, null);
             await new MessageBoxEvent("提示", "弹幕显示已停止", MessageBoxButton.OK).Invoke(null);
             Close();
         }
@@ -200,7 +200,7 @@ namespace CanvasOverlay
         {
             // A draw may start only when this returns 1 or 3; any other value shows the warning
             // instead.
-            if (AppHost.rGsOHRg5SO() == 1 || AppHost.rGsOHRg5SO() == 3)
+            if (AppHost.GetSelectedIndex() == 1 || AppHost.GetSelectedIndex() == 3)
             {
                 var win = new LotteryWindow();
                 // Settings are read only when the dialog is confirmed; cancelling does nothing.

@@ -71,7 +71,7 @@ namespace DanmakuRelated
             item.IsEditing = false;
             // Delete is hidden for the Default and Me providers, so only linked online sources can
             // be removed and down-voted.
-            item.IsDeleteVisible = grouping.Key.Provider != DmGroup.Default.Provider && grouping.Key.Provider != DmGroup.Me.Provider;
+            item.IsDeleteVisible = grouping.Key.Provider != DmGroup.Default.Provider && grouping.Key.Provider != DmGroup.Personal.Provider;
             item.Title = "\u852c\u835f\u8845\u8895\u865b\u837e\u8443\u891f";
             item.SetConfirmedHandler(new Action<ShiftEditItem>(SaveShift));
             // The cancel action is wired to delete, which asks for confirmation first.

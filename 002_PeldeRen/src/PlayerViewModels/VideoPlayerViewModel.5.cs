@@ -36,17 +36,17 @@ namespace PlayerViewModels
             // of a signed value.
             if (Math.Abs(mediaPlayer.AudioDelay) < 0.01)
             {
-                await EventHub.Enqueue("org:zensatec:notifications", "0啊哈这会儿字幕延时为0用不了");
+                await EventHub.Enqueue("MessagePushEvent", "0啊哈这会儿字幕延时为0用不了");
                 return;
             }
             // A positive delay is reported as a delay; a negative one is reported as its absolute
             // value, shown as being earlier.
             if (mediaPlayer.AudioDelay > 0d)
             {
-                await EventHub.Enqueue("org:zensatec:notifications", "啊哈，字幕延时变为" + mediaPlayer.AudioDelay.ToString() + "s");
+                await EventHub.Enqueue("MessagePushEvent", "啊哈，字幕延时变为" + mediaPlayer.AudioDelay.ToString() + "s");
                 return;
             }
-            await EventHub.Enqueue("org:zensatec:notifications", "啊哈，字幕提前了" + Math.Abs(mediaPlayer.AudioDelay).ToString() + "s");
+            await EventHub.Enqueue("MessagePushEvent", "啊哈，字幕提前了" + Math.Abs(mediaPlayer.AudioDelay).ToString() + "s");
         }
         /// <summary>
         ///  调整播放速度，为0时重置为1x
@@ -69,7 +69,7 @@ namespace PlayerViewModels
             // video.
             story.SetDurationRateFactor(mediaPlayer.PlaybackRate);
             context.Options.PlaybackRate = mediaPlayer.PlaybackRate;
-            await EventHub.Enqueue("org:zensatec:notifications", "原来，" + string.Format("播放速度可以{0}x？", mediaPlayer.PlaybackRate));
+            await EventHub.Enqueue("MessagePushEvent", "原来，" + string.Format("播放速度可以{0}x？", mediaPlayer.PlaybackRate));
         }
 
     }

@@ -226,7 +226,7 @@ namespace PlayerViewModels
             text = text + " / " + targetTime.ToString(targetTime.Hours > 0 ? @"hh\:mm\:ss\.fff" : @"mm\:ss\.fff");
 
             // The preview text goes out as a system event, not through a bound property.
-            EventHub.Enqueue("SystemEvents", text);
+            EventHub.Enqueue("MessagePushEvent", text);
         }
 
         /// <summary>

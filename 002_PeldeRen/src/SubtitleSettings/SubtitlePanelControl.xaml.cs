@@ -35,7 +35,7 @@ namespace SubtitleSettings
         {
             // Injected properties are set before InitializeComponent, so they are already assigned
             // when Loaded fires.
-            Injector.SetProperties(this);
+            this.Inject();
             InitializeComponent();
         }
 
@@ -88,7 +88,7 @@ namespace SubtitleSettings
                 var subtitle = _currentTrackInfos.Single(t => t.Id == selectedSubtitleId.Value);
 
                 var currentPrefer = (string)PreferTextBox.Text;
-                if (!subtitle.IsDefaultName)
+                if (!subtitle.IsDefault)
                 {
                     // A case-insensitive substring test, so a name already contained inside a
                     // longer preferred entry counts as present and is not appended again.

@@ -20,7 +20,7 @@ namespace App.Player
             if (e.Key== Key.Escape)
             {
               HandleSettingsButton(sender, null);
-              await EventHub.Enqueue("ReturnToPlayer", PlayerControlEvent.Play);
+              await EventHub.Enqueue("PlayerControl", PlayerControlEvent.Play);
             }
             else if (string.IsNullOrWhiteSpace(txtInput.Text))
             {
@@ -32,7 +32,7 @@ namespace App.Player
               // runs, so the command sees this message.
               currentDanmaku.Message = txtInput.Text;
               playerHost.SendCommentCommand.Execute(currentDanmaku);
-              await EventHub.Enqueue("ReturnToPlayer", PlayerControlEvent.Play);
+              await EventHub.Enqueue("PlayerControl", PlayerControlEvent.Play);
               HandleSettingsButton(sender, null);
             }
             

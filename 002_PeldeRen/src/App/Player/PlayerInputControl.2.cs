@@ -36,7 +36,7 @@ namespace App.Player
             var c = sender as MenuItem;
             playerHost.IsCommentOn = c.IsChecked;
 
-            await EventHub.Enqueue("PlayerStateChanged", playerHost.IsCommentOn ? "开启了弹幕" : "关闭了弹幕", null);
+            await EventHub.Enqueue("MessagePushEvent", playerHost.IsCommentOn ? "开启了弹幕" : "关闭了弹幕", null);
             // The saved option holds the inverse of the player flag, so a true IsCommentOff means
             // comments stay hidden the next time the option is read.
             Context.Options.IsCommentOff = !playerHost.IsCommentOn;

@@ -64,13 +64,13 @@ namespace App.Player
                 // Seek target is the current position plus the horizontal travel as a fraction of
                 // the width, scaled by speed. For example, 300 px on a 1200 px player at speed 0.2
                 // moves the position by 0.05.
-                pendingValue = playerHost.Position + dx / PlayerHost.ActualWidth * speed;
+                pendingValue = playerHost.Progress + dx / PlayerHost.ActualWidth * speed;
                 // Position is a fraction of the whole video, so it is kept within 0 to 1.
                 if (pendingValue > 1)
                     pendingValue = 1;
                 else if (pendingValue < 0)
                     pendingValue = 0;
-                playerHost.SeekCommand.Execute(-pendingValue);
+                playerHost.SeekProgressCommand.Execute(-pendingValue);
                 gestureState = forward ? GestureState.SeekForward : GestureState.SeekBackward;
             }
             else if (Math.Abs(dy) > 15 && Math.Abs(dy) > Math.Abs(dx))

@@ -210,7 +210,7 @@ internal partial class PlayerInputControl : InjectedUserControl
         {
             // Playing, Pause and Ready go through play/pause; any other status runs the start
             // command instead.
-            if (GetMediaStatus(playerHost) == MediaStatus.Playing || GetMediaStatus(playerHost) == MediaStatus.Pause || GetMediaStatus(playerHost) == MediaStatus.Ready)
+            if (GetMediaStatus(playerHost) == MediaStatus.Playing || GetMediaStatus(playerHost) == MediaStatus.Paused || GetMediaStatus(playerHost) == MediaStatus.NothingSpecial)
             {
                 ExecuteCommand(GetPlayPauseCommand(playerHost), null);
             }

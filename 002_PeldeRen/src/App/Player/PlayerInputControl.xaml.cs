@@ -22,9 +22,9 @@ namespace App.Player
         /// </summary>
         private void btnEmoji_Click(object sender, RoutedEventArgs e)
         {
-            currentDanmaku.Text = txtInput.Text;
+            currentDanmaku.Message = txtInput.Text;
             FirstFloor.ModernUI.WindowExtensions.ShowDialogEx(new ChooseCommentAppearanceWindow(currentDanmaku));
-            txtInput.Text = currentDanmaku.Text;
+            txtInput.Text = currentDanmaku.Message;
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace App.Player
 
             if (button == MouseButton.Left)
             {
-                MediaStatus status = playerHost.Status;
+                MediaStatus status = playerHost.CurrentState;
                 switch (status)
                 {
                     // Opening and buffering count as active playback, so a left click pauses them
@@ -129,8 +129,8 @@ namespace App.Player
                 // screen toggles.
                 if (clickCount == 2)
                 {
-                    if (playerHost.IsFullScreen)
-                        playerHost.ExitFullScreenCommand.Execute(null);
+                    if (playerHost.IsInFullScreen)
+                        playerHost.RestoreCommand.Execute(null);
                     else
                         playerHost.FullScreenCommand.Execute(null);
                 }
@@ -139,10 +139,10 @@ namespace App.Player
             {
                 // The middle button takes the opposite branch from the double click: in full
                 // screen it sends FullScreenCommand, otherwise ExitFullScreenCommand.
-                if (playerHost.IsFullScreen)
+                if (playerHost.IsInFullScreen)
                     playerHost.FullScreenCommand.Execute(null);
                 else
-                    playerHost.ExitFullScreenCommand.Execute(null);
+                    playerHost.RestoreCommand.Execute(null);
             }
         }
 
@@ -176,9 +176,9 @@ namespace App.Player
 
             startPoint = touchpoint.Position;
 
-            // The start point and position saved here are the base for seek gestures worked out
+            // The start point and volume saved here are the base for the gestures worked out
             // later.
-            baseProgress = playerHost.CurrentPosition;
+            baseProgress = playerHost.Volume;
         }
 
 
@@ -225,7 +225,7 @@ namespace App.Player
                     break;
 
                 case GestureState.CommentInput:
-                    ShowCommentInput(null);
+                    ShowInputAreaAndFocus(null, null);
                     break;
 
                 default:

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -35,6 +36,24 @@ namespace PeldeRen.Client.Pages.Settings
                 var item = toDelete[i];
                 vm.FilterItems.Remove(item);
             }
+        }
+    }
+
+    /// <summary>
+    /// The custom filter rules; every added or removed row is saved at once.
+    /// </summary>
+    public class FilterViewModel
+    {
+        public ObservableCollection<Zensatec.Entity.FilterItem> FilterItems { get; }
+
+        public FilterViewModel()
+        {
+            FilterItems = new ObservableCollection<Zensatec.Entity.FilterItem>(Zensatec.Configuration.GlobalConfig.Filter.Config.CustomFilter);
+            FilterItems.CollectionChanged += (sender, e) =>
+            {
+                Zensatec.Configuration.GlobalConfig.Filter.Config.CustomFilter = FilterItems.ToArray();
+                Zensatec.Configuration.GlobalConfig.Filter.Save();
+            };
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
+using FirstFloor.ModernUI;
 using FirstFloor.ModernUI.Windows.Controls;
 using Torlatro.Injection;
 using Torlatro.Log;
@@ -58,7 +59,8 @@ namespace Ch7kDoTnUZLQNe7nLxV
             {
                 return false;
             }
-            return await LoadManager.LoadMediaFile(pathOrUrl, Logger.Info, null);
+            // The loading window loads the file, opens the player and waits until it plays.
+            return new PeldeRen.Client.AppWindow.LoadingWindow(pathOrUrl).ShowDialogEx() == true;
         }
 
         public void Navigate(string pageUrl, object parameter = null, Action<object> onReturn = null)

@@ -25,6 +25,7 @@ namespace PlayerViewModels
     using Torlatro.EventService;
     using Torlatro.Injection;
     using App.Notifications;
+    using CommentInjection;
     #endregion
 
     /// <summary>
@@ -122,6 +123,10 @@ namespace PlayerViewModels
             ApplyDanmakuFilters();
             if (this.context.Options.PlaybackRate.HasValue)
                 this.mediaPlayer.PlaybackRate = this.context.Options.PlaybackRate.Value;
+            // The playback tips of this file are shown one by one at their times.
+            var commentLoader = new CommentLoader();
+            SystemTipsCollection = await commentLoader.LoadCommentsAsync();
+            commentLoader.ScheduleItemActions(SystemTipsCollection);
             await UpdatePlayHistory();
         }
 

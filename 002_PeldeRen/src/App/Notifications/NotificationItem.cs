@@ -22,6 +22,8 @@ namespace App.Notifications {
 
 		private Action _cancelAction;
 
+		private Action _showAction;
+
 		public int StartTime {
 			get {
 				return this._startTime;
@@ -102,6 +104,14 @@ namespace App.Notifications {
 
 		public void SetCancelAction(Action action) {
 			this._cancelAction = action;
+		}
+
+		public Action GetShowAction() {
+			return this._showAction;
+		}
+
+		public void SetShowAction(Action action) {
+			this._showAction = action;
 		}
 
 		public NotificationItem() {

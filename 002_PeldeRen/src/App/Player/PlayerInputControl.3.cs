@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using App.Notifications;
 using FirstFloor.ModernUI.Windows.Controls;
 using ntCCwAJHnm71ijnQyY;
 using PeldeRen.Client.Player;
@@ -126,6 +127,17 @@ namespace App.Player
         }
 
         private Task iGbggqFP1a(object state) => CloseAppletAsync(state);
+
+        /// <summary>
+        /// The button of a playback tip runs its action; some tips close after it.
+        /// </summary>
+        private void OnTipButtonClick(object sender, RoutedEventArgs e)
+        {
+            var item = (NotificationItem)((FrameworkElement)sender).DataContext;
+            item.GetConfirmAction()?.Invoke();
+            if (item.CloseAfterClick)
+                item.IsVisible = false;
+        }
 
         /// <summary>
         /// The canvas window closed: the comments come back to the player.

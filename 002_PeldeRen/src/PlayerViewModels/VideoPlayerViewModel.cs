@@ -80,6 +80,9 @@ namespace PlayerViewModels
             GlobalConfig.Appearance.Saved += this.OnAppearanceRefreshed;
             this.context.VisualItemCollection.VisualDmItemsChanged += this.OnVisualDmItemsChanged;
             EventHub.RegisterEventHandler<PlayerControlEvent>("PlayerControl", HandleControlEventAsync);
+            EventHub.RegisterEventHandler<float>(PeldeRen.Client.WebHost.Events.SetPlayerPosition, SeekAsync);
+            EventHub.RegisterEventHandler<int>(PeldeRen.Client.WebHost.ZensatecPlayerEvent.SetVolume, SetVolumeAsync);
+            EventHub.RegisterEventHandler<float>("/TvApp/SetCurrentPlayingDanmakuShiftedTime", ShiftPositionAsync);
         }
 
         public ICommand InitCommand { get; set; }

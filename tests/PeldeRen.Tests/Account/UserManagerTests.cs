@@ -12,7 +12,7 @@ using SwaggerConfiguration = IO.Swagger.Client.Configuration;
 namespace PeldeRen.Tests.Account
 {
     /// <summary>The account jobs through UserManager against a back end on 127.0.0.1.</summary>
-    // The collection runs one at a time the tests that point Configuration.Default elsewhere.
+    // The collection runs one at a time the tests that point IO.Swagger.Client.Configuration.Default elsewhere.
     [Collection(TemporaryCacheDirectory.Name)]
     public class UserManagerTests
     {

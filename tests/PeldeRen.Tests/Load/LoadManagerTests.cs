@@ -55,7 +55,7 @@ namespace PeldeRen.Tests.Load
                     "{\"cid\":4,\"p\":\"4,4,255,u4\",\"m\":\"bye\"}]}"
                 : null))
             {
-                Configuration.Default.BasePath = backEnd.Address + "api/";
+                IO.Swagger.Client.Configuration.Default.BasePath = backEnd.Address + "api/";
 
                 var comments = await loadManager.LoadCommentsAsync(file, new MatchContext(), true);
 
@@ -70,7 +70,7 @@ namespace PeldeRen.Tests.Load
             var loadManager = InjectionContext.Default.GetObject<ILoadManager>();
             using (var backEnd = new Loopback((request, body) => "{}"))
             {
-                Configuration.Default.BasePath = backEnd.Address + "api/";
+                IO.Swagger.Client.Configuration.Default.BasePath = backEnd.Address + "api/";
 
                 var comments = await loadManager.LoadCommentsAsync("magnet:?xt=urn:btih:0123456789abcdef0123456789abcdef01234567", new MatchContext(), true);
 

@@ -23,7 +23,7 @@ namespace PeldeRen.Tests.Services
             var commentManager = ServiceContext.Get<ICommentManager>();
             var (seen, comments) = await Loopback.CallAsync(c =>
             {
-                Configuration.Default.BasePath = c.BasePath;
+                IO.Swagger.Client.Configuration.Default.BasePath = c.BasePath;
                 return commentManager.GetComments("42");
             }, "{\"comments\":[{\"cid\":5,\"p\":\"12.5,4,255,u1\",\"m\":\"hi\"},{\"cid\":6,\"p\":\"1,6,0,u2\",\"m\":\"x\"}]}");
 
@@ -49,7 +49,7 @@ namespace PeldeRen.Tests.Services
             {
                 var (seen, _) = await Loopback.CallAsync(async c =>
                 {
-                    Configuration.Default.BasePath = c.BasePath;
+                    IO.Swagger.Client.Configuration.Default.BasePath = c.BasePath;
                     await commentManager.SendComment(new DmItem { Message = "hello", Time = 3f, Mode = TextMode.Top, Color = 255 });
                     return 0;
                 }, "{\"success\":true,\"cid\":9}");
@@ -59,7 +59,7 @@ namespace PeldeRen.Tests.Services
 
                 await Loopback.CallAsync(async c =>
                 {
-                    Configuration.Default.BasePath = c.BasePath;
+                    IO.Swagger.Client.Configuration.Default.BasePath = c.BasePath;
                     await commentManager.SendComment(new DmItem { Message = "again" });
                     return 0;
                 }, "{}", 500);

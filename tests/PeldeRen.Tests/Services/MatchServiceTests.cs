@@ -21,7 +21,7 @@ namespace PeldeRen.Tests.Services
         {
             return Loopback.CallAsync(c =>
             {
-                Configuration.Default.BasePath = c.BasePath;
+                IO.Swagger.Client.Configuration.Default.BasePath = c.BasePath;
                 return call();
             }, reply);
         }

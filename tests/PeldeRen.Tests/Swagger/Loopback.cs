@@ -18,7 +18,7 @@ namespace PeldeRen.Tests.Swagger
             public string Body;
         }
 
-        public static async Task<(Seen seen, T result)> CallAsync<T>(Func<Configuration, Task<T>> call, string reply, int status = 200)
+        public static async Task<(Seen seen, T result)> CallAsync<T>(Func<IO.Swagger.Client.Configuration, Task<T>> call, string reply, int status = 200)
         {
             using (var backEnd = new ClientLibrary.Loopback((request, body) => reply) { Status = status })
             {

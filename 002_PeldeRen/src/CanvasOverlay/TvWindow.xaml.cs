@@ -6,7 +6,6 @@ using Torlatro.EventService;
 using Torlatro.EventService.Event;
 using ModernContainers;
 using PlayerOverlay;
-using pokXul71hVJY0LoZEn1;
 using System;
 using System.ComponentModel;
 using System.Drawing;

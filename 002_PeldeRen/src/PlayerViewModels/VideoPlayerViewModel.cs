@@ -128,7 +128,9 @@ namespace PlayerViewModels
                 this.mediaPlayer.PlaybackRate = this.context.Options.PlaybackRate.Value;
             // The playback tips of this file are shown one by one at their times.
             var commentLoader = new CommentLoader();
-            SystemTipsCollection = await commentLoader.LoadCommentsAsync();
+            SystemTipsCollection.Clear();
+            foreach (var tip in await commentLoader.LoadCommentsAsync())
+                SystemTipsCollection.Add(tip);
             commentLoader.ScheduleItemActions(SystemTipsCollection);
             await UpdatePlayHistory();
         }

@@ -43,6 +43,7 @@ namespace App.Player
             RefreshFilterMenuChecks();
             EventHub.RegisterEventHandler<TabPageItem>(TabPageItem.IDENTITY, ShowAppletAsync);
             EventHub.RegisterEventHandler<string>(EventNames.AppEvent.Player.ShowProgessHint, ShowOnScreenTextAsync);
+            EventHub.RegisterEventHandler<Tuple<bool, bool>>("VideoPlayerViewModel_OnTriggerFullScreenSet", ToggleFullScreenAsync);
             Loaded += (sender, e) => playerHost.InitCommand.Execute(null);
             Unloaded += (sender, e) => playerHost.Dispose();
         }
@@ -127,6 +128,18 @@ namespace App.Player
         }
 
         private Task iGbggqFP1a(object state) => CloseAppletAsync(state);
+
+        /// <summary>
+        /// The player's full-screen commands: Item1 tells whether full screen is on already.
+        /// </summary>
+        private Task ToggleFullScreenAsync(Tuple<bool, bool> state)
+        {
+            if (state.Item1)
+                hL9gHw4m3H(this, null);
+            else
+                FullScreenButton_Click(this, null);
+            return Task.FromResult(0);
+        }
 
         /// <summary>
         /// The button of a playback tip runs its action; some tips close after it.

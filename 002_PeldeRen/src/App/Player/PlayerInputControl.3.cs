@@ -44,6 +44,9 @@ namespace App.Player
             EventHub.RegisterEventHandler<TabPageItem>(TabPageItem.IDENTITY, ShowAppletAsync);
             EventHub.RegisterEventHandler<string>(EventNames.AppEvent.Player.ShowProgessHint, ShowOnScreenTextAsync);
             EventHub.RegisterEventHandler<Tuple<bool, bool>>("VideoPlayerViewModel_OnTriggerFullScreenSet", ToggleFullScreenAsync);
+            // The graphic optimization switch turns the deeper-colour effect of the picture on and off.
+            EventHub.RegisterEventHandler<bool>("UIEvents", ApplyColorEffect);
+            ApplyColorEffect(playerHost.IsGraphicOptimizeEnabled);
             Loaded += (sender, e) => playerHost.InitCommand.Execute(null);
             Unloaded += (sender, e) => playerHost.Dispose();
         }

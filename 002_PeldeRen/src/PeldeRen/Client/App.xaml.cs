@@ -6,13 +6,18 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows;
+using System.Windows.Controls;
 using log4net.Appender;
 using log4net.Config;
 using log4net.Layout;
 using Microsoft.Shell;
+using PeldeRen.Client.Pages;
+using ServiceBindings;
 using Torlatro.EventService;
 using Torlatro.EventService.Event;
+using Torlatro.Injection;
 using Torlatro.Log;
+using Zensatec.ClientModel;
 using Zensatec.Configuration;
 using Zensatec.Player;
 
@@ -20,12 +25,10 @@ namespace PeldeRen.Client
 {
     public partial class App : Application, ISingleInstanceApp
     {
-        private const int AppModelErrorNoPackage = 15700;
-
         /// <summary>
         /// True when the program runs as a packaged (store) app.
         /// </summary>
-        public static bool IsUwp { get; } = HasPackageIdentity();
+        public static bool IsUwp => PackageIdentity.IsUwp;
 
         public static string GetCurrentMethodName([CallerMemberName] string methodName = null)
         {
@@ -54,8 +57,22 @@ namespace PeldeRen.Client
             base.OnStartup(e);
             Logger.Info("Start " + typeof(App).Assembly.GetName().Version);
 
+            ServiceBootstrapper.RegisterServices();
             PlayerRegister.RegisterInjection();
             GlobalConfig.Connection.Load();
+
+            MainWindow = new MainWindow();
+            MainWindow.ContentRendered += OnMainWindowContentRendered;
+            MainWindow.Show();
+        }
+
+        private async void OnMainWindowContentRendered(object sender, EventArgs e)
+        {
+            // By now the home page has loaded and named its frame; its view model runs the start work
+            // (files from the command line, log-in, library, background commands).
+            var homeFrame = InjectionContext.Default.GetObject<IFrameHelperManager>().HomeFrame as ContentControl;
+            if ((homeFrame?.Content as FrameworkElement)?.DataContext is WelcomeViewModel welcome)
+                await welcome.InitializeLibrary();
         }
 
         public bool SignalExternalCommandLineArgs(IList<string> args)
@@ -64,23 +81,6 @@ namespace PeldeRen.Client
             new LoadEvent(args.Skip(1).ToArray()).Invoke(null);
             MainWindow?.Activate();
             return true;
-        }
-
-        [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
-        private static extern int GetCurrentPackageFullName(ref int packageFullNameLength, StringBuilder packageFullName);
-
-        private static bool HasPackageIdentity()
-        {
-            try
-            {
-                var length = 0;
-                return GetCurrentPackageFullName(ref length, null) != AppModelErrorNoPackage;
-            }
-            catch (Exception e) when (e is EntryPointNotFoundException || e is DllNotFoundException)
-            {
-                // Before Windows 8 there are no packages.
-                return false;
-            }
         }
     }
 }

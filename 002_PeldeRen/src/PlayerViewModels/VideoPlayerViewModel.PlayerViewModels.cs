@@ -55,16 +55,16 @@ namespace PlayerViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ResetMediaSource()
         {
-            // The previous dispatcher is disposed before it is replaced, so only one instance ever
-            // exists.
+            // The previous source is released before it is replaced, so only one ever exists.
             if (mediaSource != null)
             {
                 (mediaSource as IDisposable)?.Dispose();
                 mediaSource = null;
             }
 
-            // With comments disabled the field stays null; otherwise the overlay keeps the time.
-            if (!context.Options.IsCommentOff)
+            // A network stream with comments on keeps its time in the overlay; otherwise the field
+            // stays null.
+            if (!context.Options.IsCommentOff && context.GetLoadType() == LoadType.Network)
                 mediaSource = story;
         }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -49,16 +48,8 @@ namespace PeldeRen.Tests.MediaLibrary
             Directory.Delete(m_folder, true);
         }
 
-        private string MakeVideo(string name, int seconds)
-        {
-            var path = Path.Combine(m_folder, name);
-            using (var ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg", $"-v error -y -f lavfi -i testsrc=duration={seconds}:size=160x120:rate=10 \"{path}\"") { UseShellExecute = false }))
-            {
-                ffmpeg.WaitForExit();
-                Assert.Equal(0, ffmpeg.ExitCode);
-            }
-            return path;
-        }
+        private string MakeVideo(string name, int seconds) =>
+            Player.VideoParserTests.MakeMedia(m_folder, name, $"testsrc=duration={seconds}:size=160x120:rate=10");
 
         private static async Task RunAsync(ILibraryBackgroundWorker worker, Action start)
         {

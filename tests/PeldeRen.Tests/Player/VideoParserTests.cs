@@ -22,9 +22,12 @@ namespace PeldeRen.Tests.Player
             Directory.Delete(m_folder, true);
         }
 
-        private string MakeMedia(string name, string source)
+        private string MakeMedia(string name, string source) => MakeMedia(m_folder, name, source);
+
+        /// <summary>Writes a media file from an ffmpeg test source into the folder.</summary>
+        internal static string MakeMedia(string folder, string name, string source)
         {
-            var path = Path.Combine(m_folder, name);
+            var path = Path.Combine(folder, name);
             using (var ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg", $"-v error -y -f lavfi -i {source} \"{path}\"") { UseShellExecute = false }))
             {
                 ffmpeg.WaitForExit();

@@ -56,7 +56,9 @@ namespace BackgroundCommands2
                 new UpdateCommands.AutoUpdateCommand(),
                 new WebHostMigration.WebHostMigrationCommand(),
                 new TrackerUpdate.TrackerUpdateCommand(),
-                new BackgroundCommands3.AutoDownloadCommand()
+                new BackgroundCommands3.AutoDownloadCommand(),
+                new AutoLogin.AutoLoginCommand(),
+                new DailyEpisodeTask.DailyEpisodeTaskCommand()
             };
         }
     }

@@ -171,7 +171,7 @@ namespace CanvasOverlay
         {
             // Playback is stopped first. The window closes only after the user dismisses the
             // message.
-            await EventHub.Enqueue(nameof(PlayerControlEvent), PlayerControlEvent.Stop, null);
+            await EventHub.Enqueue("PlayerControl", PlayerControlEvent.Stop, null);
             await new MessageBoxEvent("提示", "弹幕显示已停止", MessageBoxButton.OK).Invoke(null);
             Close();
         }

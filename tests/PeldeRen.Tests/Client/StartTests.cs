@@ -3,6 +3,7 @@ using PeldeRen.Tests.Services;
 using ServiceBindings;
 using Torlatro.Injection;
 using Xunit;
+using Zensatec.Cache.Accessor;
 using Zensatec.ClientModel;
 using Zensatec.Download;
 using Zensatec.Player;
@@ -21,14 +22,42 @@ namespace PeldeRen.Tests.Client
             PlayerRegister.RegisterInjection();
             try
             {
-                // Comment, play list, load and library managers reach the frame helper, whose members
-                // name WPF types, which Mono lacks.
-                var context = InjectionContext.Default;
-                Assert.IsType<PlaybackSession.PlaybackContext>(context.GetObject<IContext>());
-                Assert.IsType<AccountManagement.UserManager>(context.GetObject<IUserManager>());
-                Assert.IsType<Zensatec.Download.MonoTorrent.MonoTorrentEngine>(context.GetObject<IDownloadEngine>());
-                Assert.IsType<HttpStreaming.HttpVideoServer>(context.GetObject<IHttpVideoServer>());
-                Assert.IsType<FFmpegVideoParser>(context.GetObject<IVideoParser>());
+                // The frame helper and the comment renderer name WPF types, which Mono lacks; the
+                // frame helper is held as null so the services that take it still come up.
+                ServiceContext.HoldAsNull(typeof(IFrameHelperManager));
+                var bindings = new[]
+                {
+                    (typeof(IContext), typeof(PlaybackSession.PlaybackContext)),
+                    (typeof(IMatchManager), typeof(RemoteMatching.MatchService)),
+                    (typeof(ICommentManager), typeof(DanmakuComments.CommentManager)),
+                    (typeof(ICacheEntityManager), typeof(CacheEntityManagement.CacheEntityManager)),
+                    (typeof(IUpdateManager), typeof(ProductUpdates.UpdateManager)),
+                    (typeof(IFilterManager), typeof(kF4kISTZLc9n9DNSiPq.FilterManager)),
+                    (typeof(IDistributionTaskManager), typeof(EpisodeDistribution.EpisodeTaskExecutor)),
+                    (typeof(ICommandManager), typeof(BackgroundCommands2.BackgroundCommandManager)),
+                    (typeof(IUserManager), typeof(AccountManagement.UserManager)),
+                    (typeof(IPlayListManager), typeof(PlayListControl.PlayListManager)),
+                    (typeof(ILoadManager), typeof(ycYu4gTKRnrlX5x18ER.LoadManager)),
+                    (typeof(IThirdPartyManager), typeof(ThirdPartyProviders.ThirdPartyManager)),
+                    (typeof(ITvManager), typeof(aWwC2bTCP6R6e8M2m3m.TvManager)),
+                    (typeof(IRecentPlayManager), typeof(RecentPlayClient.RecentPlayManager)),
+                    (typeof(ILibraryManager), typeof(LibraryManagement.LibraryManager)),
+                    (typeof(IAutoDownloadManager), typeof(AutoDownload.AutoDownloadManager)),
+                    (typeof(IDownloadEngine), typeof(Zensatec.Download.MonoTorrent.MonoTorrentEngine)),
+                    (typeof(IHttpVideoServer), typeof(HttpStreaming.HttpVideoServer)),
+                    (typeof(IMatchCacheAccessor), typeof(MatchCacheAccessor)),
+                    (typeof(IPlayListAccessor), typeof(PlayListAccessor)),
+                    (typeof(IRelatedCacheAccessor), typeof(RelatedCacheAccessor)),
+                    (typeof(ICommentCacheAccessor), typeof(CommentCacheAccessor)),
+                    (typeof(ISendCommentCacheAccessor), typeof(SendCommentCacheAccessor)),
+                    (typeof(IRecentPlayAccessor), typeof(RecentPlayAccessor)),
+                    (typeof(IVideoParser), typeof(FFmpegVideoParser)),
+                };
+                foreach (var (service, implementation) in bindings)
+                    Assert.IsType(implementation, InjectionContext.Default.GetObject(service));
+                var commands = InjectionContext.Default.GetObject<ICommandManager>().GetAvailableCommands();
+                Assert.Contains(commands, command => command is AutoLogin.AutoLoginCommand);
+                Assert.Contains(commands, command => command is DailyEpisodeTask.DailyEpisodeTaskCommand);
             }
             finally
             {

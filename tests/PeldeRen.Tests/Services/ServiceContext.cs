@@ -2,20 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using DanmakuComments;
 using PeldeRen.Tests.Cache;
-using PlaybackSession;
-using PlayListControl;
-using RecentPlayClient;
-using RemoteMatching;
+using ServiceBindings;
 using Torlatro.Injection;
-using Zensatec.Cache.Accessor;
 using Zensatec.ClientModel;
 
 namespace PeldeRen.Tests.Services
 {
     /// <summary>
-    /// Binds the services and the cache accessors as the start does, the cache under a temporary
+    /// Binds the services and the cache accessors through the start's own RegisterServices, the cache under a temporary
     /// folder. The frame helper (its members name WPF types, which Mono lacks), the library and the
     /// user manager are held as null.
     /// </summary>
@@ -24,23 +19,19 @@ namespace PeldeRen.Tests.Services
         public static void Bind()
         {
             TemporaryCacheDirectory.Use();
+            ServiceBootstrapper.RegisterServices();
+            HoldAsNull(typeof(IFrameHelperManager), typeof(ILibraryManager), typeof(IUserManager));
+        }
+
+        /// <summary>Makes the context answer null for these services.</summary>
+        public static void HoldAsNull(params Type[] services)
+        {
             var context = InjectionContext.Default;
-            context.Bind<IContext, PlaybackContext>(true);
-            context.Bind<IMatchManager, MatchService>(true);
-            context.Bind<ICommentManager, CommentManager>(true);
-            context.Bind<IPlayListManager, PlayListManager>(true);
-            context.Bind<IRecentPlayManager, RecentPlayManager>(true);
-            context.Bind<IMatchCacheAccessor, MatchCacheAccessor>(true);
-            context.Bind<IPlayListAccessor, PlayListAccessor>(true);
-            context.Bind<IRelatedCacheAccessor, RelatedCacheAccessor>(true);
-            context.Bind<ISendCommentCacheAccessor, SendCommentCacheAccessor>(true);
-            context.Bind<IRecentPlayAccessor, RecentPlayAccessor>(true);
             var instances = (Dictionary<Type, object>)typeof(InjectionContext).GetField("m_instances", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(context);
             lock (typeof(InjectionContext).GetField("m_lock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(context))
             {
-                instances[typeof(IFrameHelperManager)] = null;
-                instances[typeof(ILibraryManager)] = null;
-                instances[typeof(IUserManager)] = null;
+                foreach (var service in services)
+                    instances[service] = null;
             }
         }
 

@@ -10,9 +10,9 @@ using Zensatec.ClientModel;
 namespace PeldeRen.Tests.Services
 {
     /// <summary>
-    /// Binds the services and the cache accessors through the start's own RegisterServices, the cache under a temporary
-    /// folder. The frame helper (its members name WPF types, which Mono lacks), the library and the
-    /// user manager are held as null.
+    /// Binds the services and the cache accessors through the start's own RegisterServices, the
+    /// cache under a temporary folder. The frame helper (its members name WPF types, which Mono
+    /// lacks), the library and the user manager are held as null.
     /// </summary>
     internal static class ServiceContext
     {

@@ -122,6 +122,12 @@ namespace Zensatec.Configuration
         [XmlElement]
         public string TrackerListUrl;
 
+        /// <summary>
+        /// Where the lottery reads a channel's commenters from (its user query); no address is built in.
+        /// </summary>
+        [XmlElement]
+        public string LotteryServiceUrl;
+
         [XmlElement]
         public int BtEnginePort = 13323;
 

@@ -119,7 +119,7 @@ namespace App.Lottery
             var client = HttpClientFactory.Default.GetHttpClient();
             try
             {
-                var str = await client.GetStringAsync("http://203.0.113.10:23331/user?episode=" + episodeId + "&token=" + token);
+                var str = await client.GetStringAsync(Zensatec.Configuration.GlobalConfig.Connection.Config.LotteryServiceUrl + "user?episode=" + episodeId + "&token=" + token);
                 var users = JsonConvert.DeserializeObject<LotteryDanmaku[]>(str);
                 // A null result from the JSON "null" becomes an empty list, so callers can rely on
                 // UserData never being null.

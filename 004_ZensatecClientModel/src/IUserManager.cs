@@ -24,6 +24,11 @@ namespace Zensatec.ClientModel
 
         Task WaitForStableLoginStatus();
 
+        /// <summary>
+        /// Drops the saved and the current token; the status becomes LoggedOut.
+        /// </summary>
+        void LogOff();
+
         Task<bool> UpdateUserScreenName(string screenName);
 
         Task<bool> UpdateUserPassword(string oldPassword, string newPassword);

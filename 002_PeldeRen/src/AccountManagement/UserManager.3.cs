@@ -108,6 +108,8 @@ namespace AccountManagement
                 }
 
                 Logger.Info("LogOff and Login with " + registerRequiredEvent.NewUserId.ToString());
+                // The renewal below is sent with the token of the newly registered user.
+                IO.Swagger.Client.Configuration.Default.JwtToken = registerRequiredEvent.NewJwtToken;
 
                 try
                 {

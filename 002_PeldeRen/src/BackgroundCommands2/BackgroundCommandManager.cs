@@ -57,7 +57,6 @@ namespace BackgroundCommands2
                 new WebHostMigration.WebHostMigrationCommand(),
                 new TrackerUpdate.TrackerUpdateCommand(),
                 new BackgroundCommands3.AutoDownloadCommand(),
-                new AutoLogin.AutoLoginCommand(),
                 new DailyEpisodeTask.DailyEpisodeTaskCommand()
             };
         }

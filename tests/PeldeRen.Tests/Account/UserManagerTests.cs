@@ -4,6 +4,8 @@ using System.Threading.Tasks;
 using AccountManagement;
 using PeldeRen.Tests.Cache;
 using PeldeRen.Tests.ClientLibrary;
+using Torlatro.EventService;
+using Torlatro.EventService.Event;
 using Xunit;
 using Zensatec.ClientModel;
 using Zensatec.Configuration;
@@ -17,6 +19,7 @@ namespace PeldeRen.Tests.Account
     public class UserManagerTests
     {
         private const string LoggedIn = "{\"success\":true,\"userId\":7,\"userName\":\"user\",\"screenName\":\"Name\",\"token\":\"jwt-new\"}";
+        private const string RegisterRequired = "{\"success\":true,\"registerRequired\":true,\"userId\":3}";
 
         private static async Task<(UserManager manager, List<LoginStatus> seen)> RunAsync(Func<string, string, object> answer, Func<UserManager, Task> job)
         {
@@ -68,15 +71,25 @@ namespace PeldeRen.Tests.Account
         }
 
         [Theory]
-        [InlineData(LoggedIn, LoginStatus.LoggedIn, "jwt-new")]
-        [InlineData("{\"success\":false}", LoginStatus.LoggedOut, null)]
+        [InlineData(LoggedIn, null, LoginStatus.LoggedIn, "jwt-new")]
+        [InlineData("{\"success\":false}", null, LoginStatus.LoggedOut, null)]
         // Re-registration is asked for and nobody completes it: the session is dropped.
-        [InlineData("{\"success\":true,\"registerRequired\":true,\"userId\":3}", LoginStatus.LoggedOut, null)]
-        public async Task TryLoginRenewsTheSavedSessionOrLogsOff(string renewal, LoginStatus status, string token)
+        [InlineData(RegisterRequired, null, LoginStatus.LoggedOut, null)]
+        // Re-registration is completed: the session is renewed with the new user's token.
+        [InlineData(RegisterRequired, "jwt-registered", LoginStatus.LoggedIn, "jwt-new")]
+        public async Task TryLoginRenewsTheSavedSessionOrLogsOff(string renewal, string registeredToken, LoginStatus status, string token)
         {
             GlobalConfig.User.Config.JwtToken = "jwt-saved";
+            EventHub.RegisterEventHandler<RegisterRequiredEvent>(RegisterRequiredEvent.IDENTITY, e =>
+            {
+                e.Success = registeredToken != null;
+                e.NewJwtToken = registeredToken;
+                return Task.CompletedTask;
+            });
             var (manager, _) = await RunAsync((request, body) =>
-                request == "GET /Auth/RenewToken" && SwaggerConfiguration.Default.JwtToken == "jwt-saved" ? renewal : null,
+                request != "GET /Auth/RenewToken" ? null
+                : SwaggerConfiguration.Default.JwtToken == "jwt-saved" ? renewal
+                : SwaggerConfiguration.Default.JwtToken == "jwt-registered" ? LoggedIn : null,
                 m => m.TryLogin());
 
             Assert.Equal(status, manager.Status.LoginStatus);
@@ -103,7 +116,8 @@ namespace PeldeRen.Tests.Account
             var (manager, seen) = await RunAsync((request, body) => LoggedIn, async m =>
             {
                 await m.TryLoginMainUser("user", "good");
-                m.LogOff();
+                // The account page logs off through the interface.
+                ((IUserManager)m).LogOff();
             });
 
             Assert.Equal(LoginStatus.LoggedOut, seen[seen.Count - 1]);

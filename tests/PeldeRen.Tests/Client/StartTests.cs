@@ -56,7 +56,8 @@ namespace PeldeRen.Tests.Client
                 foreach (var (service, implementation) in bindings)
                     Assert.IsType(implementation, InjectionContext.Default.GetObject(service));
                 var commands = InjectionContext.Default.GetObject<ICommandManager>().GetAvailableCommands();
-                Assert.Contains(commands, command => command is AutoLogin.AutoLoginCommand);
+                // The start's InitializeLibrary renews the saved session itself.
+                Assert.DoesNotContain(commands, command => command is AutoLogin.AutoLoginCommand);
                 Assert.Contains(commands, command => command is DailyEpisodeTask.DailyEpisodeTaskCommand);
             }
             finally

@@ -1,11 +1,14 @@
 using System;
 using System.Threading.Tasks;
+using PeldeRen.Tests.Cache;
 using Torlatro.EventService;
 using Torlatro.EventService.Event;
 using Xunit;
 
 namespace PeldeRen.Tests.Torlatro
 {
+    // The account tests put their own handler under the re-registration key.
+    [Collection(TemporaryCacheDirectory.Name)]
     public class EventHubTests
     {
         [Fact]

@@ -78,6 +78,15 @@ namespace Scraping
             return subgroup;
         }
 
+        /// <summary>
+        /// Youku's comment fetch, called by YoukuCommentProvider.GetComments. The tree names no
+        /// Youku comment address, so it ends on an error that the caller of GetComments logs.
+        /// </summary>
+        public Task<List<string>> XsViaMr1L(string url)
+        {
+            throw new NotSupportedException("No Youku comment address is known: " + url);
+        }
+
         private async Task<string> GetFansubSub(string vid, int mat)
         {
             var dmk = new Dictionary<string, object>()

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using PeldeRen.ClientLibrary;
 using PeldeRen.ClientLibrary.Properties;
 using PeldeRen.ClientLibrary.Service;
 using Torlatro.DmEngine;
@@ -21,6 +22,9 @@ namespace PeldeRen.Tests.ClientLibrary
             Settings1.Default["GetGenericDanmakuUrl"] = site.Address + "comment/{id}?from={timestamp}";
             Settings1.Default["SendCommentUrl2"] = site.Address + "comment/{id}/{token}";
             Settings1.Default["SendCommentUrl"] = site.Address + "comment/{id}";
+            // The user agent in the form the start sets (MainWindowViewModel), which every request carries.
+            var userAgent = string.Format("Acplay-4/{0}/{1}", "WPF", typeof(ClientConfiguration).Assembly.GetName().Version);
+            ClientConfiguration.Current.UserAgent = userAgent;
             var service = ServiceFactory.CommentService;
 
             var item = (await service.GetComments("ab")).Single();
@@ -32,6 +36,7 @@ namespace PeldeRen.Tests.ClientLibrary
             // Numeric ids are posted encrypted with the hidden key, which is only a placeholder.
             await Assert.ThrowsAsync<FormatException>(() => service.SendComment(new MatchResult { EpisodeId = "7" }, new DmItem(), 1, 2));
             Assert.Equal(2, site.Requests.Count);
+            Assert.All(site.Headers, h => Assert.Equal(userAgent, h["User-Agent"]));
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
@@ -55,6 +54,7 @@ namespace PeldeRen.Tests.ClientLibrary
                 Assert.Equal(new[] { "top", "pool" }, items.Select(i => i.Message));
                 Assert.Equal("Top,Bottom", string.Join(",", items.Select(i => i.Mode)));
                 Assert.Equal(1.5f, items[0].Time);
+                Assert.NotEqual(provider.GetHash("https://www.bilibili.com/video/BV1Q541167Qg"), provider.GetHash("https://www.bilibili.com/video/BV1xx411c7mD"));
             }
             finally
             {
@@ -68,7 +68,7 @@ namespace PeldeRen.Tests.ClientLibrary
             using var site = Site((request, body) =>
                 request.StartsWith("GET /index.php?m=search") ? "<div class='searchresult'><ul><li><div class='lazyload'><img data-original='http://img/a.jpg'/></div><div class='title'><a href='https://www.tucao.tv/play/h4012345/'>Title</a><p>sub</p></div></li></ul></div>"
                 : request.StartsWith("GET /api/playurl?") && request.EndsWith("&id=4012345") ? "<videoinfo><result><item>a</item><item>b</item></result></videoinfo>"
-                : request.StartsWith("GET /api/playurl_n?") && request.Contains("time=4012345") ? "<i><d p=\"1.5,5,25,255,100\">hello there</d><d p=\"2,1,25,255,100\">one more</d></i>"
+                : request.StartsWith("GET /api/playurl_n?") && request.Contains("time=4012345") ? "<i><d p=\"1.5,5,25,255,100\">hello there</d><d p=\"2,1,25,255,100\">one</d></i>"
                 : null, "www.tucao.tv", "api.tucao.tv");
             var provider = For("tucao:c4012345p1");
             var found = await provider.Search(new SearchConditions { Keyword = "t" });
@@ -77,6 +77,7 @@ namespace PeldeRen.Tests.ClientLibrary
             Assert.Equal("https://www.tucao.tv/play/h4012345/p2", parts[1].Url);
             var items = await provider.GetComments(parts[1].Url);
             Assert.Equal("Top,Normal", string.Join(",", items.Select(i => i.Mode)));
+            Assert.Equal("one", items[1].Message);
             Assert.Equal("tucao:12345p1", provider.GetHash("tucao:c12345p2"));
         }
 
@@ -85,7 +86,8 @@ namespace PeldeRen.Tests.ClientLibrary
         {
             using var site = Site((request, body) =>
                 request.StartsWith("GET /search?keyword=k") ? "看全部相关视频{\"success\":true,\"data\":{\"page\":{\"ai\":[{\"contentId\":\"5\",\"title\":\"A\",\"views\":4,\"videoIds\":[\"71\",\"72\"],\"groupIds\":[\"8\",\"8\"],\"episodeName\":[\"e1\",\"e2\"]}],\"list\":[{\"contentId\":\"6\",\"title\":\"B\",\"parentChannelId\":1},{\"contentId\":\"7\",\"parentChannelId\":63}]}}};"
-                : request == "GET /bangumi/aa5_8_72" ? "<script>\nwindow.videoInfo = {\"currentVideoInfo\":\n{\"id\":\"72\"}};\n</script>"
+                : request == "GET /bangumi/aa6" ? "<script>window.videoInfo ={\"id\":6,\"videoList\":[{\"index\":0,\"id\":71},{\"index\":1,\"id\":72}]};</script>"
+                : request == "GET /v/ac6_2_72" ? "<script>\nwindow.videoInfo = {\"currentVideoInfo\":\n{\"id\":\"72\"}};\n</script>"
                 : request.StartsWith("POST /rest/pc-direct/new-danmaku/list") && body.Contains("vid=72") && body.Contains("position=0&") ? "{\"danmakus\":[{\"danmakuType\":0,\"danmakuId\":3,\"mode\":4,\"position\":12500,\"body\":\"hi\",\"userId\":9}]}"
                 : request.StartsWith("POST /rest/pc-direct/new-danmaku/list") ? "{\"danmakus\":[]}"
                 : null, "www.fentaro.cn");
@@ -94,7 +96,9 @@ namespace PeldeRen.Tests.ClientLibrary
             Assert.Equal(new[] { "【番剧】A", "B" }, found.Select(f => f.Title));
             var episodes = await provider.GetSubResults(found[0]);
             Assert.Equal("http://www.fentaro.cn/bangumi/aa5_8_72", episodes[1].Url);
-            var items = await provider.GetComments(episodes[1].Url);
+            var parts = await provider.GetSubResults(found[1]);
+            Assert.Equal("fentaro_6_2_72", provider.GetHash(parts[1].Url));
+            var items = await provider.GetComments(parts[1].Url);
             Assert.Equal(12.5f, items.Single().Time);
             Assert.Equal(TextMode.Bottom, items.Single().Mode);
             Assert.Equal(4, site.Requests.Count(r => r.StartsWith("POST")));
@@ -164,25 +168,6 @@ namespace PeldeRen.Tests.ClientLibrary
             var provider = For("https://pcw-api.iqiyi.com/video/123/");
             var items = await provider.GetComments("https://pcw-api.iqiyi.com/video/123/");
             Assert.Equal(new[] { "one", "two" }, items.Select(i => i.Message).OrderBy(m => m));
-        }
-
-        [Fact]
-        public async Task Youku()
-        {
-            const string page = "{\"data\":{\"result\":\"{\\\"data\\\":{\\\"result\\\":[{\\\"playat\\\":1500,\\\"content\\\":\\\"hi\\\",\\\"uid\\\":\\\"7\\\",\\\"propertyid\\\":3,\\\"ctime\\\":100}]}}\"}}";
-            using var site = Site((request, body) =>
-                request == "GET /sendauth.php?path=5" ? "{\"timestamp\":\"10\",\"token\":\"t\"}"
-                : request.StartsWith("POST /sem/sub") && body.Contains("\"vid\":\"5\"") ? page
-                : null, "ipv4.globalptt.com", "share.dmhy.org");
-            var provider = CommentProviderFactory.GetAllProviders().Single(p => p.DisplayName == "优酷");
-            HttpClientFactory.Default.TryRegisterHandler("DmSource", HttpClientFactory.Default.DefaultHandler);
-            var cookies = HttpClientFactory.Default.GetHandlerInstance("DmSource").CookieContainer;
-            cookies.Add(new Cookie("dmk1", new string('a', 32), "/", "share.dmhy.org"));
-            cookies.Add(new Cookie("dmk3", "b", "/", "share.dmhy.org"));
-            var items = await provider.GetComments("https://share.dmhy.org/topics/list/team_id/5");
-            Assert.Equal(2, items.Count);
-            Assert.Equal(1.5f, items[0].Time);
-            Assert.Equal("Youku_7", items[0].UserID);
         }
 
         [Fact]

@@ -80,7 +80,7 @@ namespace PeldeRen.ClientLibrary.Tool
             // the proxy is fixed when the handler is built.
             if (!string.IsNullOrWhiteSpace(ClientConfiguration.Current.UserAgent))
             {
-                client.DefaultRequestHeaders.Add("User-Agent", ClientConfiguration.Current.UserAgent);
+                client.DefaultRequestHeaders.TryAddWithoutValidation("User-Agent", ClientConfiguration.Current.UserAgent);
             }
             return client;
         }

@@ -120,8 +120,8 @@ namespace PeldeRen.ClientLibrary.Provider.Bilibili
         public string GetHash(string url)
         {
             // Two letters followed by digits, such as av170001 or ep12345, take priority over the
-            // cid and BV forms below.
-            var rx = Regex.Match(url, @"/video(?:/(?<int>[a-zA-Z]{2}[0-9]+))", RegexOptions.IgnoreCase);
+            // cid form below; a BV id is left to the BV form.
+            var rx = Regex.Match(url, @"/video(?:/(?<int>(?!BV)[a-zA-Z]{2}[0-9]+))", RegexOptions.IgnoreCase);
             if (rx.Success)
             {
                 return string.Format("http://api.bilibili.com/x/web-interface/view?aid={0}", rx.Groups["int"]);

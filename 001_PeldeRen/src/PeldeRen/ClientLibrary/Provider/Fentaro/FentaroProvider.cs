@@ -190,7 +190,7 @@ namespace PeldeRen.ClientLibrary.Provider.Fentaro
                 var videoInfo = JsonConvert.DeserializeObject<FentaroNormalVideoInfo>(json_str);
                 var searchResults = videoInfo.videoList.Select(video => new SearchResult()
                 {
-                    Url = string.Format("{0}_{1}", videoInfo.id, video.index + 1),
+                    Url = string.Format("http://www.fentaro.cn/v/ac{0}_{1}_{2}", videoInfo.id, video.index + 1, video.id),
                     Title = video.title,
                     Provider = this,
                     IsCollection = false

@@ -304,8 +304,9 @@ namespace PeldeRen.ClientLibrary.Provider.Tucao
             // Rewrites the short form <d p="..."> into the five-field form that ParseInputString
             // splits on commas. The leading digits become the time field. The rest of p becomes
             // the colour field, with mode 1, size 18 and timestamp 0 filled in. An element with
-            // whitespace in p or in its text does not match and is left unchanged.
-            return Regex.Replace(input, @"<d p=""(\d+)(\S+)"">(\S+)</d>", @"<d p=""$1,1,18,$2,0"">$3</d>");
+            // a comma or whitespace in p, or whitespace in its text, does not match and is left
+            // unchanged.
+            return Regex.Replace(input, @"<d p=""(\d+)([^\s,]+)"">(\S+)</d>", @"<d p=""$1,1,18,$2,0"">$3</d>");
         }
         #endregion
     }

@@ -34,16 +34,19 @@ namespace PeldeRen.Client.AppWindow.ThirdParty
             List<Task<SearchResult[]>> searchTasks = new List<Task<SearchResult[]>>();
             List<DisplaySearchResult> searchResults = new List<DisplaySearchResult>();
 
+            // Each search runs through Task.Run, so a provider that throws before returning its
+            // task (5dm's Search) ends in a faulted task that the loop below logs and skips.
             if (SelectedProvider.CommentProvider == null)
             {
                 searchTasks.AddRange(ProviderList.Where(p => p.CommentProvider != null).
-                    Select(p => p.CommentProvider.Search(new SearchConditions()
-                    { Keyword = searchText })));
+                    Select(p => Task.Run(() => p.CommentProvider.Search(new SearchConditions()
+                    { Keyword = searchText }))));
             }
             else
             {
-                searchTasks.Add(SelectedProvider.CommentProvider.Search(new SearchConditions()
-                { Keyword = searchText }));
+                var provider = SelectedProvider.CommentProvider;
+                searchTasks.Add(Task.Run(() => provider.Search(new SearchConditions()
+                { Keyword = searchText })));
             }
 
             try

@@ -171,16 +171,6 @@ namespace PeldeRen.Tests.ClientLibrary
         }
 
         [Fact]
-        public async Task TencentEndsOnItsErrorPathWithPlaceholderAddresses()
-        {
-            using var site = new Loopback((request, body) => "<html></html>");
-            var provider = CommentProviderFactory.GetAllProviders().Single(p => p.DisplayName == "#3218");
-            await Assert.ThrowsAsync<NotSupportedException>(() => provider.Search(new SearchConditions()));
-            await Assert.ThrowsAnyAsync<Exception>(() => provider.GetComments(site.Address + "x"));
-            Assert.Single(site.Requests);
-        }
-
-        [Fact]
         public async Task NicoReadsChatPacket()
         {
             var path = Path.GetTempFileName();

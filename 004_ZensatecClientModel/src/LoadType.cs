@@ -7,8 +7,6 @@ namespace Zensatec.ClientModel
     {
         Unknown,
         File,
-        Network,
-        Playlist,
-        Bangumi
+        Network
     }
 }

@@ -15,9 +15,9 @@ namespace Torlatro.DmEngine
         private long _id;
         private float _time;
         private string _userId;
-        private TextMode _mode;
-        private int _color;
-        private int _size;
+        private TextMode _mode = TextMode.Normal;
+        private int _color = 0xFFFFFF;
+        private int _size = 25;
         private double _timestamp;
         private int _pool;
         private string _message;

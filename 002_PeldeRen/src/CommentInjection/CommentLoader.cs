@@ -278,8 +278,10 @@ namespace CommentInjection
             await EventHub.Enqueue<PlayerControlEvent>(StringResources.GetLocalizedString(13260), PlayerControlEvent.Pause, null);
             var viewModel = new ThirdPartyWindowViewModel(Context.CurrentMatch, Context.CurrentFile.FilePath);
             new ThirdPartyWindow(viewModel).ShowDialogEx();
-            // ShowDialogEx blocks until the window closes, so Result is final here.
-            Context.VisualItemCollection.AddDmItems(viewModel.Result);
+            // ShowDialogEx blocks until the window closes, so Result is final here; it is null when
+            // the window closed without confirming.
+            if (viewModel.Result != null)
+                Context.VisualItemCollection.AddDmItems(viewModel.Result);
             await EventHub.Enqueue<PlayerControlEvent>(StringResources.GetLocalizedString(13260), PlayerControlEvent.Play, null);
         }
     }

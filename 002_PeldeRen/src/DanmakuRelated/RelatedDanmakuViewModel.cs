@@ -42,7 +42,7 @@ namespace DanmakuRelated
         [MethodImpl(MethodImplOptions.NoInlining)]
         public async Task LoadRelatedDetailsAsync()
         {
-            if (Context.GetLoadType() == LoadType.Network)
+            if (Context.GetLoadType() == LoadType.File)
             {
                 // Items are grouped by their DmGroup, giving one row per source; groups without a
                 // URL or marked Ignored get no row.
@@ -54,7 +54,7 @@ namespace DanmakuRelated
             }
             else
             {
-                // Non-online loads get an empty list rather than null, so bindings always see a
+                // Loads without a file get an empty list rather than null, so bindings always see a
                 // collection.
                 RelatedDetailsCollection = new ObservableCollection<ShiftEditItem>();
             }

@@ -8,12 +8,12 @@ namespace PlayerViewModels
     internal partial class VideoPlayerViewModel : InjectedNotifyPropertyChanged, IDisposable, IVideoPlayerViewModel
     {
         /// <summary>
-        /// Does nothing unless the current load came from a playlist.
+        /// Does nothing unless the current load is a local file, as the play list's items are.
         /// </summary>
         private async void UpdatePlaylist()
         {
             var loadType = context.GetLoadType();
-            if (loadType != LoadType.Playlist) return;
+            if (loadType != LoadType.File) return;
 
             // The recent-play record is saved before the playlist lookup, so it still describes
             // the file that was playing, not the one about to load.
@@ -34,7 +34,7 @@ namespace PlayerViewModels
         private async void UpdatePlaylistPrev()
         {
             var loadType = context.GetLoadType();
-            if (loadType != LoadType.Playlist) return;
+            if (loadType != LoadType.File) return;
 
             await SaveRecentPlay(null);
 

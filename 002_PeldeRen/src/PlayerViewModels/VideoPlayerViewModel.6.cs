@@ -81,8 +81,8 @@ namespace PlayerViewModels
                 dmitem.UserID = this.userManager.Status.UserId.ToString();
             else
                 dmitem.UserID = (string)StringResources.GetString(20492);
-            // Only for Bangumi loads is the comment also added to the visual item collection.
-            if (this.context.GetLoadType() == LoadType.Bangumi)
+            // Only for file loads is the comment also added to the visual item collection.
+            if (this.context.GetLoadType() == LoadType.File)
                 this.context.VisualItemCollection.AddVisualDmItems((VisualDmItem)this.story.AddComment(dmitem));
             // From here on, dmitem carries the player position instead of the display time.
             dmitem.Time = position;

@@ -120,8 +120,8 @@ namespace PlayerViewModels
             AttachPlayerEvents();
             ApplyAnime4KEffects();
             ResetMediaSource();
-            SyncDanmakuItems();
             RefreshMediaInfo();
+            SyncDanmakuItems();
             SelectPreferredSubtitle();
             ApplyDanmakuFilters();
             if (this.context.Options.PlaybackRate.HasValue)

@@ -108,11 +108,13 @@ namespace ycYu4gTKRnrlX5x18ER
         }
 
         /// <summary>
-        /// The big screen has no video: a clock kernel drives the comments.
+        /// The big screen has no video: a clock kernel drives the comments. Ranks 2 and 3, for which
+        /// the channel window announces the 15-minute limit, get the 15-minute trial clock.
         /// </summary>
         private async Task<bool> PrepareBigScreenAsync()
         {
-            Context.PlayerKernel = PlayerGenerator.GetPlayerKernel(PlayerKernel.Transparent);
+            var rank = VV1MEpCds6drUuOCml.AppHost.GetSelectedIndex();
+            Context.PlayerKernel = PlayerGenerator.GetPlayerKernel(rank == 2 || rank == 3 ? PlayerKernel.TransparentTrail : PlayerKernel.Transparent);
             return await Task.Run(() => TryInitializeNetworkKernel());
         }
 

@@ -311,7 +311,8 @@ namespace ycYu4gTKRnrlX5x18ER
                                 return;
                             }
                         }
-                        List<DmItem> comments = awaiter.GetResult();
+                        // A file the provider cannot parse gives null: no comments from it.
+                        List<DmItem> comments = awaiter.GetResult() ?? new List<DmItem>();
                         DmGroup group = (DmGroup)GroupHolder;
                         comments.ForEach(c => c.Group = group);
                         // Files load in parallel, so the shared list is locked while adding.

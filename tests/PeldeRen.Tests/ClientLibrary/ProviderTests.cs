@@ -164,6 +164,8 @@ namespace PeldeRen.Tests.ClientLibrary
             var provider = For("https://pcw-api.iqiyi.com/video/123/");
             var items = await provider.GetComments("https://pcw-api.iqiyi.com/video/123/");
             Assert.Equal(new[] { "one", "two" }, items.Select(i => i.Message).OrderBy(m => m));
+            // The site gives no mode, colour or size: each comment is the plain kind the overlay draws.
+            Assert.All(items, i => Assert.Equal((TextMode.Normal, 0xFFFFFF, 25), (i.Mode, i.Color, i.Size)));
         }
 
         [Fact]

@@ -45,6 +45,8 @@ namespace PeldeRen.Tests.Load
         public async Task LoadingAFileMatchesItAndGivesItsCommentsWithoutTheFilteredOnes()
         {
             var file = ServiceContext.NewVideoFile("ep05.mkv");
+            // A comment file beside it that its provider cannot read costs only its own comments.
+            File.WriteAllText(Path.ChangeExtension(file, ".xml"), "<x><d p=\"1,1,25,16777215,1600000000\">unread</d></x>");
             var loadManager = InjectionContext.Default.GetObject<ILoadManager>();
             using (var backEnd = new Loopback((request, body) =>
                 request.StartsWith("POST /api/Match/MatchAsync") ? "{\"success\":true,\"matches\":[{\"episodeId\":50001,\"animeTitle\":\"A\",\"episodeTitle\":\"E5\",\"type\":1}]}"

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using Torlatro.DmEngine;
@@ -39,20 +40,29 @@ namespace PeldeRen.Tests.Torlatro
         }
 
         [Fact]
-        public void TextModeFilterHidesOnlyTheChosenKind()
+        public void TextModeFilterHidesTheKindsNotShownAndNeverShowsWhatTheContentFilterHid()
         {
             var top = new VisualDmItem(Comment("top"));
             var white = new VisualDmItem(new DmItem { Mode = TextMode.Normal, Color = 0xFFFFFF });
-            var items = new[] { top, white };
+            var filtered = new VisualDmItem(new DmItem { Mode = TextMode.Normal, Color = 0xFFFFFF }) { Ignored = true };
+            var items = new[] { top, white, filtered };
+            bool[] Ignored() => items.Select(i => i.Ignored).ToArray();
 
-            VisualDmEngine.SetTextModeFilter(items, "Color", true);
-            Assert.True(top.Ignored);
-            Assert.False(white.Ignored);
+            // As the player passes fresh settings: every kind shown, the colour kind as "Colored".
+            foreach (var mode in new[] { "Normal", "Top", "Bottom", "Colored" })
+                VisualDmEngine.SetTextModeFilter(items, mode, true);
+            Assert.Equal(new[] { false, false, true }, Ignored());
 
+            VisualDmEngine.SetTextModeFilter(items, "Color", false);
+            VisualDmEngine.SetTextModeFilter(items, "Normal", false);
+            Assert.Equal(new[] { true, true, true }, Ignored());
+
+            // The red top comment stays hidden while its colour is; the hidden normal one returns.
+            VisualDmEngine.SetTextModeFilter(items, "Top", true);
             VisualDmEngine.SetTextModeFilter(items, "Normal", true);
-            VisualDmEngine.SetTextModeFilter(items, "Top", false);
-            Assert.False(top.Ignored);
-            Assert.True(white.Ignored);
+            Assert.Equal(new[] { true, false, true }, Ignored());
+            VisualDmEngine.SetTextModeFilter(items, "Colored", true);
+            Assert.Equal(new[] { false, false, true }, Ignored());
         }
     }
 }

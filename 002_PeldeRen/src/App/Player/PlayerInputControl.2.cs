@@ -18,7 +18,7 @@ namespace App.Player
     /// </summary>
     internal partial class PlayerInputControl : InjectedUserControl
     {
-        private async void TogglePlayListApplet()
+        private async void TogglePlayListApplet(object sender, RoutedEventArgs e)
         {
             // Toggle: opens the playlist applet when absent, otherwise closes.
             if (!IsAppletOpen(typeof(PlayListApplet)))

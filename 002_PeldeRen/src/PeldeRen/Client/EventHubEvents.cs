@@ -9,7 +9,7 @@ namespace PeldeRen.Client
     {
         public const string LoadFile = ScreenshotEvent.IDENTITY;
         public const string CommentFileToLoad = "CommentFileToLoad";
-        public const string PopupMessage = "PopupMessage";
+        public const string PopupMessage = TabPages.EventNames.AppEvent.Player.ShowProgessHint;
         public const string UserNameChanged = "UserNameChanged";
     }
 }

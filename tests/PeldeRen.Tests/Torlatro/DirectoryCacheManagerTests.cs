@@ -1,17 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Torlatro.Cache;
 using Torlatro.DmEngine;
 using Xunit;
+using Zensatec.ClientModel.Cache;
 
 namespace PeldeRen.Tests.Torlatro
 {
-    public class CommentsEntity : CacheEntity
-    {
-        public DmItem[] Comments;
-    }
-
     public class DirectoryCacheManagerTests : IDisposable
     {
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
@@ -25,9 +22,9 @@ namespace PeldeRen.Tests.Torlatro
         public void StoresFindsAndRemovesAnEntityOnDiskSkippingABadFile()
         {
             var comment = new DmItem { ID = 3, Time = 1.5f, Mode = TextMode.Bottom, Color = 0xFFFFFF, Message = "hi" };
-            var cache = new DirectoryCacheManager<CommentsEntity>(m_folder);
-            cache.AddCache(new CommentsEntity { Key = "video1", Comments = new[] { comment } });
-            File.WriteAllText(Path.Combine(m_folder, nameof(CommentsEntity), "broken"), "<CommentsEntity");
+            var cache = new DirectoryCacheManager<CommentCacheEntity>(m_folder);
+            cache.AddCache(new CommentCacheEntity { Key = "video1", Comments = new List<DmItem> { comment } });
+            File.WriteAllText(Path.Combine(m_folder, nameof(CommentCacheEntity), "broken"), "<CommentCacheEntity");
 
             var found = cache.QueryCache("video1").Single();
             Assert.Equal(new[] { comment }, found.Comments);
@@ -37,7 +34,7 @@ namespace PeldeRen.Tests.Torlatro
             cache.RemoveCache("video1");
             Assert.Empty(cache.QueryCache("video1"));
             Assert.Empty(cache.QueryCache("broken"));
-            Assert.False(File.Exists(Path.Combine(m_folder, nameof(CommentsEntity), "broken")));
+            Assert.False(File.Exists(Path.Combine(m_folder, nameof(CommentCacheEntity), "broken")));
         }
     }
 }

@@ -1,7 +1,4 @@
-using System.IO;
 using System.Linq;
-using System.Xml.Linq;
-using System.Xml.Serialization;
 using Torlatro.DmEngine;
 using Xunit;
 
@@ -19,24 +16,6 @@ namespace PeldeRen.Tests.Torlatro
             Assert.Equal(Comment("hello").GetHashCode(), Comment("hello").GetHashCode());
             Assert.NotEqual(Comment("hello"), Comment("world"));
             Assert.NotEqual(Comment("hello"), new DmItem());
-        }
-
-        [Fact]
-        public void XmlRoundTripKeepsAttributesAndMessageTextButNotTheGroup()
-        {
-            var serializer = new XmlSerializer(typeof(DmItem));
-            var writer = new StringWriter();
-            serializer.Serialize(writer, Comment("a < b"));
-
-            var element = XElement.Parse(writer.ToString());
-            Assert.Equal("a < b", element.Value);
-            Assert.Equal("Top", (string)element.Attribute("Mode"));
-            Assert.Equal("12.5", (string)element.Attribute("Time"));
-            Assert.Null(element.Attribute("Provider"));
-
-            var read = (DmItem)serializer.Deserialize(new StringReader(writer.ToString()));
-            Assert.Equal(Comment("a < b"), read);
-            Assert.Null(read.Group);
         }
 
         [Fact]

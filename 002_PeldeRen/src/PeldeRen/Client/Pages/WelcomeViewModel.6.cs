@@ -62,13 +62,14 @@ namespace PeldeRen.Client.Pages
 
             try
             {
-                // One try covers all five updates, so an exception in one skips every later
+                // One try covers all six updates, so an exception in one skips every later
                 // section; each gets an empty array when the model or its field is null.
                 await LoadBannerListAsync(model?.banners ?? new BannerPageItem[0]);
                 await LoadBangumiQueueAsync(model?.bangumiQueueIntroList ?? new BangumiQueueIntroV2[0]);
                 await LoadBangumiSeasonsAsync(model?.bangumiSeasons ?? new BangumiSeason[0]);
                 await LoadBangumiIntroAsync(model?.shinBangumiList ?? new BangumiIntro[0]);
                 await RefreshPopularTorrentList();
+                await RefreshRecentPlayList();
             }
             catch (Exception e)
             {

@@ -70,6 +70,7 @@ namespace PeldeRen.Client.Pages
 
             // Queued commands run only after the login attempt has finished.
             await Task.WhenAll(loginTask);
+            await CheckOfflineComment();
             await CommandManager.RunCommands(null);
         }
     }

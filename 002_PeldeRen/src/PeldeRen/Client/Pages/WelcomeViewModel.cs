@@ -136,7 +136,7 @@ namespace PeldeRen.Client.Pages
             // event with exactly the same key for it to arrive here.
             EventHub.RegisterEventHandler<LoadEvent>(LoadEvent.IDENTIFY, OnStartAsync);
             EventHub.RegisterEventHandler<IStreamer>("StopDownloadingTask", LoadVideo);
-            EventHub.RegisterEventHandler<ShowBrowserEvent>(ShowBrowserEvent.Identity, HandleShowBrowserAsync);
+            EventHub.RegisterEventHandler<ShowBrowserEvent>(ShowBrowserEvent.Identity, OnShowBrowser);
             EventHub.RegisterEventHandler<RegisterRequiredEvent>(RegisterRequiredEvent.IDENTITY, OnRegisterRequired);
             EventHub.RegisterEventHandler<ShowBangumiDetailsEvent>(ShowBangumiDetailsEvent.IDENTITY, DisplayBangumiDetails);
             // Several commands are bound to handlers whose names differ from the command name, so

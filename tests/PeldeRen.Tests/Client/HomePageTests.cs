@@ -35,6 +35,7 @@ namespace PeldeRen.Tests.Client
                     await home.Initialize();
 
                     Assert.Equal(new[] { file }, home.RecentPlayCollection.Select(r => r.FilePath));
+                    Assert.NotNull(home.RecentPlayCollection.Single().PlayCommand);
                     Assert.True(home.IsLastPlayVisible);
                 }
             }

@@ -45,7 +45,7 @@ namespace PeldeRen.Client.Pages
 					rp => File.Exists(rp.FilePath))
                                 .Reverse()
                                 .Take(8)
-				select new RecentPlayViewObject { FilePath = rp.FilePath });
+				select CreateRecentPlayViewObject(rp));
 			foreach (var viewObject in RecentPlayCollection)
 			{
 				var item = await LibraryManager.FindVideoFileByPath(viewObject.FilePath);

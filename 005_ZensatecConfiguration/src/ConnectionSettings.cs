@@ -117,16 +117,17 @@ namespace Zensatec.Configuration
         public DateTime LastTrackerUpdateTime = DateTime.Now.AddMonths(-1);
 
         /// <summary>
-        /// Where the tracker list is fetched from; no address is built in.
+        /// Where the tracker list is fetched from; by default the public list.
         /// </summary>
         [XmlElement]
-        public string TrackerListUrl;
+        public string TrackerListUrl = "https://cdn.jsdelivr.net/gh/ngosang/trackerslist@master/trackers_best.txt";
 
         /// <summary>
-        /// Where the lottery reads a channel's commenters from (its user query); no address is built in.
+        /// Where the lottery reads a channel's commenters from (its user query appended); by
+        /// default the lottery's data service.
         /// </summary>
         [XmlElement]
-        public string LotteryServiceUrl;
+        public string LotteryServiceUrl = "http://203.0.113.10:23331/";
 
         [XmlElement]
         public int BtEnginePort = 13323;

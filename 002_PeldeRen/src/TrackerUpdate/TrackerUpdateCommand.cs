@@ -20,9 +20,11 @@ namespace TrackerUpdate
             // Appending the current tick count makes each request URL unique, so cached copies are
             // bypassed.
             var content = await HttpClientFactory.Default.GetHttpClient().GetStringAsync(GlobalConfig.Connection.Config.TrackerListUrl + "?" + DateTime.UtcNow.Ticks.ToString());
-            // Overwrites any earlier list; assumes the Temp folder under the working directory
-            // exists.
-            File.WriteAllText(Path.Combine(System.Environment.CurrentDirectory, "Temp", "trackers_best.txt"), content);
+            // Overwrites any earlier list in the download engine's working folder (Torrent under
+            // the working directory), where the engine reads tracker.txt for each new download.
+            var trackerFile = Path.Combine(System.Environment.CurrentDirectory, "Torrent", "tracker.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(trackerFile));
+            File.WriteAllText(trackerFile, content);
 
             // Recorded only after a successful write, so a failed download is retried on the next
             // check.

@@ -22,8 +22,8 @@ namespace UpdateSettings
         public UpdateSettingsViewModel()
         {
             // Fields are filled directly rather than through the properties, so loading does not
-            // trigger one save per setting. Every field must be loaded here, because SaveConfig
-            // writes all of them back on any change.
+            // trigger one save per setting. Each setter saves only its own setting, so the pages
+            // built over this class never write back one another's values.
             enableMatchService = GlobalConfig.Connection.Config.EnableMatchService;
             commentThreshold = GlobalConfig.Connection.Config.AcplayCommentThresholdCount;
             preferCache = GlobalConfig.Connection.Config.PreferCache;
@@ -45,12 +45,13 @@ namespace UpdateSettings
             // time this body runs, before the first status is copied and the handler attached.
             updateStatus = UpdateManager.Status;
             UpdateManager.StatusChanged += UpdateManager_StatusChanged;
-            // The command can run only while the status is None, Available or UpdateAvailable. In
-            // any other status the button stays disabled.
+            // The command can run while no check or update is under way: Idle, NoUpdate,
+            // UpdateFailed or WaitForDownloading. In any other status the button stays disabled.
             this.CheckUpdateCommand = new RelayCommand(async a =>
             {
                 await CheckAndInstallUpdate();
-            }, a => UpdateStatus == ProductUpdateStatus.Idle || UpdateStatus == ProductUpdateStatus.WaitForDownloading);
+            }, a => UpdateStatus == ProductUpdateStatus.Idle || UpdateStatus == ProductUpdateStatus.NoUpdate
+                    || UpdateStatus == ProductUpdateStatus.UpdateFailed || UpdateStatus == ProductUpdateStatus.WaitForDownloading);
         }
 
         /// <summary>
@@ -79,7 +80,7 @@ namespace UpdateSettings
             {
                 enableMatchService = value;
                 OnPropertyChanged(nameof(EnableMatchService));
-                SaveConfig();
+                SaveConfig(c => c.EnableMatchService = value);
             }
         }
 
@@ -90,7 +91,7 @@ namespace UpdateSettings
             {
                 commentThreshold = value;
                 OnPropertyChanged(nameof(CommentThreshold));
-                SaveConfig();
+                SaveConfig(c => c.AcplayCommentThresholdCount = value);
             }
         }
         private bool preferCache;
@@ -102,7 +103,7 @@ namespace UpdateSettings
             {
                 preferCache = value;
                 OnPropertyChanged(nameof(PreferCache));
-                SaveConfig();
+                SaveConfig(c => c.PreferCache = value);
             }
         }
         private bool addToFavorite;
@@ -114,7 +115,7 @@ namespace UpdateSettings
             {
                 addToFavorite = value;
                 OnPropertyChanged(nameof(AddToFavorite));
-                SaveConfig();
+                SaveConfig(c => c.AutoAddToFavorite = value);
             }
         }
         private int cacheExpireDays;
@@ -128,7 +129,7 @@ namespace UpdateSettings
             {
                 cacheExpireDays = value;
                 OnPropertyChanged(nameof(CacheExpireDays));
-                SaveConfig();
+                SaveConfig(c => c.CacheExpireDays = value);
             }
         }
         private bool useProxy;
@@ -138,7 +139,7 @@ namespace UpdateSettings
             {
                 useProxy = value;
                 OnPropertyChanged(nameof(UseProxy));
-                SaveConfig();
+                SaveConfig(c => c.UseProxy = value);
             }
         }
         private string proxyServer;
@@ -148,7 +149,7 @@ namespace UpdateSettings
             {
                 proxyServer = value;
                 OnPropertyChanged(nameof(ProxyServer));
-                SaveConfig();
+                SaveConfig(c => c.ProxyServer = value);
             }
         }
 
@@ -162,7 +163,7 @@ namespace UpdateSettings
                 // whitespace. A value that does not parse becomes the "Port" resource.
                 proxyPort = AdjustPortString(value);
                 OnPropertyChanged(nameof(ProxyPort));
-                SaveConfig();
+                SaveConfig(c => c.ProxyPort = proxyPort);
             }
         }
         private bool enableAutoUpdate;
@@ -173,7 +174,7 @@ namespace UpdateSettings
             {
                 enableAutoUpdate = value;
                 OnPropertyChanged(nameof(EnableAutoDownloadUpdate));
-                SaveConfig();
+                SaveConfig(c => c.EnableAutoUpdate = value);
             }
         }
         private bool notifyOnUpdateDownloaded;
@@ -184,7 +185,7 @@ namespace UpdateSettings
             {
                 notifyOnUpdateDownloaded = value;
                 OnPropertyChanged(nameof(NotifyOnUpdateDownloaded));
-                SaveConfig();
+                SaveConfig(c => c.NotifyOnUpdateDownloaded = value);
             }
         }
         private bool useStableChannel;
@@ -195,7 +196,7 @@ namespace UpdateSettings
             {
                 useStableChannel = value;
                 OnPropertyChanged(nameof(UseStableChannel));
-                SaveConfig();
+                SaveConfig(c => c.UpdateChannel = value ? 0 : 1);
             }
         }
 
@@ -243,7 +244,7 @@ namespace UpdateSettings
                 // The live client configuration gets the new address at once, in addition to the
                 // saved setting.
                 ClientConfiguration.Current.EndPoint = endPoint;
-                SaveConfig();
+                SaveConfig(c => c.EndPoint = endPoint);
             }
         }
 
@@ -262,27 +263,13 @@ namespace UpdateSettings
         }
 
         /// <summary>
-        /// Each call copies every setting from this view model into the shared config and saves it,
-        /// whichever property changed. Any value altered elsewhere since this page was built is
-        /// therefore overwritten with this page's copy.
+        /// Writes the one setting that changed into the shared config and saves it, so values
+        /// altered on another page since this one was built are kept. Stable is stored as 0 and
+        /// any other choice as 1.
         /// </summary>
-        private void SaveConfig()
+        private void SaveConfig(Action<ConnectionSettings> write)
         {
-            GlobalConfig.Connection.Config.EnableMatchService = enableMatchService;
-            GlobalConfig.Connection.Config.AcplayCommentThresholdCount = commentThreshold;
-            GlobalConfig.Connection.Config.PreferCache = preferCache;
-            GlobalConfig.Connection.Config.AutoAddToFavorite = addToFavorite;
-            GlobalConfig.Connection.Config.CacheExpireDays = cacheExpireDays;
-
-            GlobalConfig.Connection.Config.UseProxy = useProxy;
-            GlobalConfig.Connection.Config.ProxyServer = proxyServer;
-            GlobalConfig.Connection.Config.ProxyPort = proxyPort;
-            GlobalConfig.Connection.Config.EnableAutoUpdate = enableAutoUpdate;
-            GlobalConfig.Connection.Config.NotifyOnUpdateDownloaded = notifyOnUpdateDownloaded;
-
-            // Stable is stored as 0 and any other choice as 1.
-            GlobalConfig.Connection.Config.UpdateChannel = UseStableChannel ? 0 : 1;
-            GlobalConfig.Connection.Config.EndPoint = endPoint;
+            write(GlobalConfig.Connection.Config);
             GlobalConfig.Connection.Save();            
         }
         #endregion

@@ -3,15 +3,18 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using PeldeRen.ClientLibrary.Properties;
+using PeldeRen.Tests.Cache;
 using PeldeRen.Tests.ClientLibrary;
-using ProductUpdates;
+using PeldeRen.Tests.Services;
 using TrackerUpdate;
+using UpdateSettings;
 using Xunit;
 using Zensatec.ClientModel;
 using Zensatec.Configuration;
 
 namespace PeldeRen.Tests.Settings
 {
+    [Collection(TemporaryCacheDirectory.Name)]
     public class SettingsTests
     {
         [Fact]
@@ -44,12 +47,15 @@ namespace PeldeRen.Tests.Settings
             address = site.Address;
             Settings1.Default["CheckProductUpdate"] = site.Address + "update";
             Settings1.Default["CheckProductUpdateBeta"] = site.Address + "update";
+            ServiceContext.Bind();
             try
             {
-                var manager = new UpdateManager();
-                // A failed check leaves the manager ready for the next one.
+                var manager = ServiceContext.Get<IUpdateManager>();
+                var page = new UpdateSettingsViewModel();
+                // A failed check leaves the manager, and the page's check button, ready for the next one.
                 await manager.RefreshProductUpdateStatus();
                 Assert.Equal(ProductUpdateStatus.UpdateFailed, manager.Status);
+                Assert.True(page.CheckUpdateCommand.CanExecute(null));
 
                 answer = true;
                 ProductUpdateStatusChangedEventArgs found = null;
@@ -72,16 +78,59 @@ namespace PeldeRen.Tests.Settings
         }
 
         [Fact]
-        public async Task TheTrackerUpdateSkipsWhileTheListIsFresh()
+        public void TheConnectionAndServiceTabsKeepEachOthersChanges()
         {
+            ServiceContext.Bind();
             var config = GlobalConfig.Connection.Config;
-            config.EnableTrackerUpdate = true;
-            config.LastTrackerUpdateTime = DateTime.Now.AddDays(-4);
-            Assert.False(await new TrackerUpdateCommand().CanExecute(null));
-            config.LastTrackerUpdateTime = DateTime.Now.AddDays(-6);
-            Assert.True(await new TrackerUpdateCommand().CanExecute(null));
-            config.EnableTrackerUpdate = false;
-            Assert.False(await new TrackerUpdateCommand().CanExecute(null));
+            var (proxy, preferCache) = (config.ProxyServer, config.PreferCache);
+            // Each tab builds its own view model over the same settings.
+            var connectionTab = new UpdateSettingsViewModel();
+            var serviceTab = new UpdateSettingsViewModel();
+            var typed = Guid.NewGuid().ToString("N") + ".test";
+            try
+            {
+                connectionTab.ProxyServer = typed;
+                serviceTab.PreferCache = !preferCache;
+                Assert.Equal(typed, config.ProxyServer);
+                Assert.Equal(!preferCache, config.PreferCache);
+            }
+            finally
+            {
+                (config.ProxyServer, config.PreferCache) = (proxy, preferCache);
+                GlobalConfig.Connection.Save();
+            }
+        }
+
+        [Fact]
+        public async Task TheTrackerUpdateFetchesTheListWhereTheEngineReadsItAndSkipsWhileItIsFresh()
+        {
+            ServiceContext.Bind();
+            var command = ServiceContext.Get<ICommandManager>().GetAvailableCommands().OfType<TrackerUpdateCommand>().Single();
+            Assert.True(Uri.IsWellFormedUriString(new ConnectionSettings().TrackerListUrl, UriKind.Absolute));
+            using var site = new Loopback((request, body) => request.StartsWith("GET /trackers_best.txt?") ? "udp://tracker.test:1337/announce\n\n" : null);
+            var config = GlobalConfig.Connection.Config;
+            var address = config.TrackerListUrl;
+            config.TrackerListUrl = site.Address + "trackers_best.txt";
+            // The download centre starts the engine in Torrent under the working directory.
+            var trackerFile = Path.Combine(Environment.CurrentDirectory, "Torrent", "tracker.txt");
+            try
+            {
+                config.EnableTrackerUpdate = true;
+                config.LastTrackerUpdateTime = DateTime.Now.AddDays(-6);
+                Assert.True(await command.CanExecute(null));
+                await command.Execute(null);
+                Assert.Equal("udp://tracker.test:1337/announce\n\n", File.ReadAllText(trackerFile));
+                Assert.False(await command.CanExecute(null));
+                config.LastTrackerUpdateTime = DateTime.Now.AddDays(-6);
+                config.EnableTrackerUpdate = false;
+                Assert.False(await command.CanExecute(null));
+            }
+            finally
+            {
+                config.TrackerListUrl = address;
+                GlobalConfig.Connection.Save();
+                File.Delete(trackerFile);
+            }
         }
     }
 }

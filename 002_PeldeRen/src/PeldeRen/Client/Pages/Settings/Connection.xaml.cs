@@ -21,9 +21,9 @@ namespace PeldeRen.Client.Pages.Settings
         public Connection()
         {
             InitializeComponent();
-            // Each Connection page creates its own UpdateSettingsViewModel, so separate instances
-            // never share settings state. Markup bindings resolve against this data context once
-            // it is set.
+            // Each Connection page creates its own UpdateSettingsViewModel; each saves only the
+            // setting that changed, so it keeps what the service page wrote. Markup bindings
+            // resolve against this data context once it is set.
             this.DataContext = new UpdateSettingsViewModel();
         }
         #endregion

@@ -1,9 +1,6 @@
-// Stand-in for Nancy.Extensions: redirects from a context, reading a request body as text, and
-// DistinctBy.
+// Stand-in for Nancy.Extensions: redirects from a context and DistinctBy.
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Text;
 using Nancy.Responses;
 
 namespace Nancy.Extensions
@@ -14,21 +11,6 @@ namespace Nancy.Extensions
         public static Response GetRedirect(this NancyContext context, string path)
         {
             return new RedirectResponse(path.StartsWith("~") ? path.Substring(1) : path);
-        }
-    }
-
-    public static class StreamExtensions
-    {
-        public static string AsString(this Stream stream)
-        {
-            if (stream.CanSeek)
-            {
-                stream.Position = 0;
-            }
-            using (var reader = new StreamReader(stream, Encoding.UTF8, true, 4096, true))
-            {
-                return reader.ReadToEnd();
-            }
         }
     }
 

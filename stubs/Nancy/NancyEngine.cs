@@ -1,5 +1,6 @@
 // Stand-in for Nancy's engine: finds the bootstrapper and the modules in the loaded assemblies,
-// matches routes, runs the pipelines, renders views as files and turns route results into responses.
+// matches routes, runs the pipelines, renders views (a view's file with the model's values put in
+// where it names @Model.Name) and turns route results into responses.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -7,9 +8,10 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
-using Nancy.Responses;
+using Nancy.Json;
 using Nancy.ViewEngines;
 
 namespace Nancy
@@ -94,17 +96,33 @@ namespace Nancy
                 {
                     continue;
                 }
-                // The view file is sent as it is; a name without extension may stand for a page file.
+                // A name without extension may stand for a page file.
                 foreach (var candidate in new[] { location, location + ".cshtml", location + ".html" })
                 {
                     var path = Path.Combine(RootPath, candidate);
                     if (File.Exists(path))
                     {
-                        return new GenericFileResponse(path, "text/html; charset=utf-8");
+                        return FillModel(File.ReadAllText(path), model);
                     }
                 }
             }
             return new Response { StatusCode = HttpStatusCode.NotFound };
+        }
+
+        /// <summary>Puts each @Model.Name that the model has in its place: text HTML-encoded, any
+        /// other value as JSON, so that a script can read lists. Names the model lacks stay as written.</summary>
+        private static string FillModel(string view, object model)
+        {
+            return Regex.Replace(view, @"@Model\.(\w+)", match =>
+            {
+                var property = model?.GetType().GetProperty(match.Groups[1].Value);
+                if (property == null)
+                {
+                    return match.Value;
+                }
+                var value = property.GetValue(model);
+                return value is string text ? WebUtility.HtmlEncode(text) : new JavaScriptSerializer().Serialize(value);
+            });
         }
 
         private async Task<Response> ProcessAsync(NancyContext context)

@@ -1,6 +1,5 @@
 // Stand-in for Nancy's modules: route registration in the 1.x form (Get["/path"] = ...,
-// Get["/path", true] = async ...) and the 2.x form (Get("/path", async ...)), module pipelines
-// and View[...].
+// Get["/path", true] = async ...), module pipelines and View[...].
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -26,10 +25,7 @@ namespace Nancy
         public Func<object, CancellationToken, Task<object>> Action;
     }
 
-    /// <summary>
-    /// The route table of a module and the 2.x registration methods; NancyModule hides the names
-    /// with the 1.x indexers, which C# still lets callers invoke as these methods.
-    /// </summary>
+    /// <summary>The route table of a module.</summary>
     public abstract class NancyModuleRoutes
     {
         internal readonly List<Route> Routes = new List<Route>();
@@ -39,16 +35,6 @@ namespace Nancy
         internal void AddRoute(string method, string path, Func<object, CancellationToken, Task<object>> action)
         {
             Routes.Add(new Route { Method = method, Path = ModulePath + "/" + path, Action = action });
-        }
-
-        public void Get(string path, Func<dynamic, Task<object>> action)
-        {
-            AddRoute("GET", path, (parameters, token) => action(parameters));
-        }
-
-        public void Post(string path, Func<dynamic, Task<object>> action)
-        {
-            AddRoute("POST", path, (parameters, token) => action(parameters));
         }
     }
 
@@ -88,9 +74,9 @@ namespace Nancy
             View = new ViewRenderer(this);
         }
 
-        public new RouteBuilder Get { get; }
+        public RouteBuilder Get { get; }
 
-        public new RouteBuilder Post { get; }
+        public RouteBuilder Post { get; }
 
         public BeforePipeline Before { get; } = new BeforePipeline();
 

@@ -23,6 +23,12 @@ namespace PeldeRen.Tests.MediaLibrary
         public LibraryTests()
         {
             Directory.CreateDirectory(m_folder);
+            m_library = StartLibrary();
+        }
+
+        /// <summary>Binds the services and the program's library manager, and initializes it.</summary>
+        internal static ILibraryManager StartLibrary()
+        {
             ServiceContext.Bind();
             PlayerRegister.RegisterInjection();
             InjectionContext.Default.Bind<ILibraryManager, LibraryManager>(true);
@@ -32,8 +38,9 @@ namespace PeldeRen.Tests.MediaLibrary
             Environment.CurrentDirectory = s_workingDirectory;
             try
             {
-                m_library = InjectionContext.Default.GetObject<ILibraryManager>();
-                m_library.Initialize().GetAwaiter().GetResult();
+                var library = InjectionContext.Default.GetObject<ILibraryManager>();
+                library.Initialize().GetAwaiter().GetResult();
+                return library;
             }
             finally
             {

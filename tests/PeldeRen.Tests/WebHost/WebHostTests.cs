@@ -1,5 +1,4 @@
 using System;
-using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -7,27 +6,31 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using PeldeRen.Tests.Cache;
-using Torlatro.Injection;
 using Xunit;
 using Zensatec.ClientModel;
 using Zensatec.ClientModel.Cache;
 using Zensatec.Configuration;
-using Zensatec.Entity.ServiceEntity;
 
 namespace PeldeRen.Tests.WebHost
 {
-    /// <summary>Starts the program's web host on a free loopback port, with one video in the library.</summary>
+    /// <summary>Starts the program's web host on a free loopback port, with two videos in the program's library.</summary>
     public class WebHostFixture : IDisposable
     {
         public const string ApiToken = "api-token";
         public const string DlnaToken = "dlna-token";
 
+        private readonly ILibraryManager library = MediaLibrary.LibraryTests.StartLibrary();
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "PeldeRen.Web." + Guid.NewGuid().ToString("N"));
+
         public WebHostFixture()
         {
-            VideoPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".mp4");
-            File.WriteAllBytes(VideoPath, Enumerable.Range(0, 100).Select(i => (byte)i).ToArray());
-            TestLibrary.Files = new[] { new VideoFile { Id = Guid.NewGuid(), Path = VideoPath, Hash = "hash", AnimeTitle = "Title" } };
-            InjectionContext.Default.Bind<ILibraryManager, TestLibrary>(true);
+            Directory.CreateDirectory(folder);
+            Videos = new[] { 0, 100 }.Select(start =>
+            {
+                var path = Path.Combine(folder, "ep" + start + ".mp4");
+                File.WriteAllBytes(path, Enumerable.Range(start, 100).Select(i => (byte)i).ToArray());
+                return library.AddVideoFile(path).GetAwaiter().GetResult();
+            }).ToArray();
 
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -37,17 +40,20 @@ namespace PeldeRen.Tests.WebHost
             GlobalConfig.WebHost.Config.ApiToken = ApiToken;
             GlobalConfig.WebHost.Config.DlnaToken = DlnaToken;
             FileStorage.HostController.StartHost();
-            Client = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:" + port) };
+            Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri("http://127.0.0.1:" + port) };
         }
 
-        public string VideoPath { get; }
+        public VideoFile[] Videos { get; }
+
+        public string VideoPath => Videos[0].Path;
 
         public HttpClient Client { get; }
 
         public void Dispose()
         {
             FileStorage.HostController.StopHost();
-            File.Delete(VideoPath);
+            library.RemoveVideoFilesByEntities(Videos).GetAwaiter().GetResult();
+            Directory.Delete(folder, true);
         }
     }
 
@@ -102,31 +108,45 @@ namespace PeldeRen.Tests.WebHost
             Assert.Equal(Enumerable.Range(10, 10).Select(i => (byte)i), await response.Content.ReadAsByteArrayAsync());
             Assert.Equal(HttpStatusCode.Forbidden, forbidden.StatusCode);
         }
-    }
 
-    internal class TestLibrary : ILibraryManager
-    {
-        public static VideoFile[] Files;
+        [Fact]
+        public async Task StatusAnswersAtItsRoute()
+        {
+            // The route's path is a hidden string: its placeholder token.
+            var text = await host.Client.GetStringAsync(Api + "/%2317114" + TokenQuery);
 
-        public Task Initialize() => Task.CompletedTask;
-        public ReadOnlyCollection<VideoFile> VideoFiles => new ReadOnlyCollection<VideoFile>(Files);
-        public string[] LibraryFolders => new string[0];
-        public bool IsInitializedBefore => true;
-        public bool IsFileChanged { get; set; }
-        public string ThumbnailCacheFolder => Path.GetTempPath();
-        public Task RemoveVideoFilesByPath(params string[] videoFilePaths) => Task.CompletedTask;
-        public Task<VideoFile> AddVideoFile(string filePath) => Task.FromResult<VideoFile>(null);
-        public Task RemoveVideoFilesByEntities(params VideoFile[] videoFiles) => Task.CompletedTask;
-        public Task Save() => Task.CompletedTask;
-        public ILibraryBackgroundWorker GetBackgroundWorker(IProgress<string> progressReporter = null) => null;
-        public Task<VideoFile> FindVideoFileByPath(string file) => Task.FromResult(Files.FirstOrDefault(f => f.Path == file));
-        public Task AddLastPlay(string filePath) => Task.CompletedTask;
-        public Task<VideoFile> FindVideoFileByEpisodeId(long episodeId) => Task.FromResult(Files.FirstOrDefault(f => f.EpisodeId == episodeId));
-        public Task UpdateMatch(string hash, MatchResult match) => Task.CompletedTask;
-        public Task<VideoFile> FindVideoFileByHash(string hash) => Task.FromResult(Files.FirstOrDefault(f => f.Hash == hash));
-        public bool IsFileSupported(string filePath) => true;
-        public bool AddLibraryFolder(string dirPath) => false;
-        public bool RemoveLibraryFolder(string dirPath) => false;
-        public Task<VideoFile> FindVideoFileById(string id) => Task.FromResult(Files.FirstOrDefault(f => f.Id.ToString() == id));
+            Assert.Contains("\"playing\":false", text);
+            Assert.Contains("\"volume\":100", text);
+        }
+
+        [Fact]
+        public async Task StreamOfALibraryFileByIdNeedsItsTokenAndAnUnknownIdIsNotFound()
+        {
+            // A valid token's text format is a hidden string; a wrong token is refused either way.
+            var refused = await host.Client.GetAsync("/QuickInfo/" + host.Videos[1].Id + ".mp4?token=AAAA");
+            var unknown = await host.Client.GetAsync("/QuickInfo/" + Guid.NewGuid() + ".mp4?token=AAAA");
+
+            // 401, which forms authentication turns into a redirect to its log-in page.
+            Assert.Equal(HttpStatusCode.SeeOther, refused.StatusCode);
+            Assert.StartsWith("/login?returnUrl=", refused.Headers.Location.OriginalString);
+            Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);
+        }
+
+        [Fact]
+        public async Task ThePlayerPagesSubtitlesAndCommentsAreTheFilesBesideTheVideoById()
+        {
+            const string comments = "<i><d p=\"1.5,1,25,16777215\">hello</d></i>";
+            File.WriteAllText(Path.ChangeExtension(host.Videos[0].Path, "xml"), comments);
+            File.WriteAllText(Path.ChangeExtension(host.Videos[0].Path, "srt"), "1\n00:00:01,000 --> 00:00:02,000\nhello\n");
+
+            var subtitles = await host.Client.GetStringAsync("/api/subtitle/?path=" + host.Videos[0].Id);
+            var response = await host.Client.GetAsync("/api/comment/" + host.Videos[0].Id + "/source.xml");
+            var none = await host.Client.GetAsync("/api/comment/" + host.Videos[1].Id + "/source.xml");
+
+            Assert.Contains("\"fileName\":\"ep0.srt\"", subtitles);
+            Assert.Equal(comments, await response.Content.ReadAsStringAsync());
+            Assert.Equal("text/xml", response.Content.Headers.ContentType.MediaType);
+            Assert.Equal(HttpStatusCode.NotFound, none.StatusCode);
+        }
     }
 }

@@ -33,7 +33,7 @@ namespace PeldeRen.Client.WebHost
 
             Get["/api/library/preloadComments", true] = async (x, ct) =>
             {
-                string fileHash = x.path;
+                string fileHash = Request.Query.path;
 
                 ILibraryManager libraryManager = InjectionContext.Default.GetObject<ILibraryManager>();
                 await libraryManager.Initialize();

@@ -16,8 +16,21 @@ namespace PeldeRen.Client.WebHost
 
             Get[(string)GetResourceString(16278), true] = RouteOneAsync;
             Get[(string)GetResourceString(16308), true] = RouteTwoAsync;
+            Get[(string)GetResourceString(16354), true] = OpenLibraryFileAsync;
+            Get[(string)GetResourceString(16432), true] = (parameters, token) => SetMillisecond(parameters);
             Get[(string)GetResourceString(16490), true] = (parameters, token) => RefreshTask(parameters);
             Get[(string)GetResourceString(16682), true] = (parameters, token) => StopTask(parameters);
+            Get[(string)GetResourceString(16714), true] = (parameters, token) => GetVideoInfo(parameters);
+            Get[(string)GetResourceString(16746), true] = (parameters, token) => GetDanmakuCollection();
+            Get[(string)GetResourceString(16782), true] = (parameters, token) => SetVolume(parameters);
+            Get[(string)GetResourceString(16816), true] = (parameters, token) => GetLibraryFileStream(parameters);
+            Get[(string)GetResourceString(16852), true] = (parameters, token) => PickVideo(parameters);
+            Get[(string)GetResourceString(16894), true] = (parameters, token) => GetAsync(parameters);
+            Get[(string)GetResourceString(16936), true] = (parameters, token) => GetCurrentPlayList();
+            Get[(string)GetResourceString(16958), true] = (parameters, token) => GetDownloadTasks();
+            Get[(string)GetResourceString(16992), true] = (parameters, token) => GetSubtitles(parameters);
+            Get[(string)GetResourceString(17044), true] = (parameters, token) => GetSubtitleFile(parameters);
+            Get[(string)GetResourceString(17114), true] = (parameters, token) => GetStatus();
             AddDownloadRoutes();
             AddPlayerRoutes();
         }

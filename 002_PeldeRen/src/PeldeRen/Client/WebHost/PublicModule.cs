@@ -17,7 +17,7 @@ namespace PeldeRen.Client.WebHost
     {
         public PublicModule() : base()
         {
-            Get[@"/ui"] = parameters =>
+            Get[@"/ui"] = Get[@"/ui/login"] = Get[@"/login"] = parameters =>
             {
                 // A visitor who already has a login is sent to the main page instead of seeing the
                 // login form.

@@ -15,7 +15,7 @@ namespace PeldeRen.Client.WebHost
     {
         private void AddLibraryRoutes()
         {
-            Get["/", true] = async (o, ct) =>
+            Get[LookupString(18932), true] = Get["/ui/index", true] = async (o, ct) =>
             {
                 var libraryManager= InjectionContext.Default.GetObject<ILibraryManager>();
                 // Initialization is awaited on every request before VideoFiles is read, so the

@@ -28,5 +28,18 @@ namespace PeldeRen.Client.WebHost
             // Nancy turns the returned integer into the response status code.
             return 404;
         }
+
+        /// <summary>
+        /// The player page names the video by its id; the comment files are found by its hash.
+        /// </summary>
+        private async Task<object> GetCommentsById(dynamic o)
+        {
+            var libraryManager = InjectionContext.Default.GetObject<ILibraryManager>();
+            await libraryManager.Initialize();
+            VideoFile file = await libraryManager.FindVideoFileById(o.id);
+            if (file == null)
+                return 404;
+            return await GetComments(new { hash = file.Hash });
+        }
     }
 }

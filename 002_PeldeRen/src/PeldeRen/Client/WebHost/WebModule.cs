@@ -47,9 +47,16 @@ namespace PeldeRen.Client.WebHost
             // Runs after forms authentication has set Context.CurrentUser, which this check reads.
             Before.AddItemToEndOfPipeline(CheckAuthentication);
 
-            Get[LookupString(18954), true] = (parameters, token) => GetComments(parameters);
-            Post[LookupString(19046), true] = HandleAsync;
             AddLibraryRoutes();
+            Get[LookupString(18954), true] = (parameters, token) => GetComments(parameters);
+            Get[LookupString(18980), true] = (parameters, token) => Player(parameters);
+            Get[LookupString(19006), true] = Get["/QuickInfo/{id}", true] = (parameters, token) => GetVideoItemById(parameters);
+            Get[LookupString(19046), true] = (parameters, token) => GetCoverImage(parameters);
+            Post[LookupString(19046), true] = HandleAsync;
+            // The player page links its subtitles and comments by the video's id and without the API
+            // token, so they answer here, outside the API module's path and token check.
+            Get["/api/subtitle", true] = (parameters, token) => new ApiModule { Context = Context }.GetSubtitles(new { filename = (string)Request.Query.path });
+            Get["/api/comment/{id}/source.xml", true] = (parameters, token) => GetCommentsById(parameters);
         }
 
         private static string PreferNonBlank(object a, object b)

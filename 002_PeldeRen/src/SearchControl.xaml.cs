@@ -8,10 +8,9 @@ using BangumiSearch;
 internal partial class SearchControl : UserControl
 {
     /// <summary>
-    /// The address of the resource search service; no setting or readable string in the tree
-    /// holds it, so the filter lists and the RSS link go without it.
+    /// The address of the resource search service, from the connection settings.
     /// </summary>
-    internal static object LQHr0Xo5va;
+    internal static object LQHr0Xo5va => Zensatec.Configuration.GlobalConfig.Connection.Config.ResourceServiceEndPoint;
 
     public SearchControl()
     {

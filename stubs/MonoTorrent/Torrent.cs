@@ -1,4 +1,5 @@
-// Stands in for MonoTorrent.Torrent and TorrentFile: a .torrent file read with the bencode decoder.
+// Stands in for MonoTorrent.Torrent and TorrentFile: a .torrent file read with the bencode decoder;
+// a file counts the bytes of the pieces its manager verified.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,6 +26,8 @@ namespace MonoTorrent
 
             Name = ((BEncodedString)info["name"]).Text;
             Publisher = (metadata.GetValueOrDefault("publisher") as BEncodedString)?.Text;
+            PieceLength = ((BEncodedNumber)info["piece length"]).Number;
+            PieceHashes = ((BEncodedString)info["pieces"]).Bytes;
             if (info.GetValueOrDefault("files") is BEncodedList files)
             {
                 // Multi-file torrents keep their files in a folder named after the torrent.
@@ -36,6 +39,15 @@ namespace MonoTorrent
             else
             {
                 Files = new[] { new TorrentFile(Name, ((BEncodedNumber)info["length"]).Number) };
+            }
+
+            // The pieces run over the files one after another, in the torrent's order.
+            long offset = 0;
+            foreach (var file in Files)
+            {
+                file.Offset = offset;
+                file.PieceLength = PieceLength;
+                offset += file.Length;
             }
 
             if (metadata.GetValueOrDefault("announce-list") is BEncodedList tiers)
@@ -62,6 +74,15 @@ namespace MonoTorrent
         public TorrentFile[] Files { get; }
 
         public long Size => Files.Sum(file => file.Length);
+
+        internal long PieceLength { get; }
+
+        /// <summary>
+        /// The SHA-1 of each piece, 20 bytes one after another.
+        /// </summary>
+        internal byte[] PieceHashes { get; }
+
+        internal int PieceCount => PieceHashes.Length / 20;
 
         public List<RawTrackerTier> AnnounceUrls { get; } = new List<RawTrackerTier>();
 
@@ -104,11 +125,31 @@ namespace MonoTorrent
         public string FullPath => SavePath == null ? Path : System.IO.Path.Combine(SavePath, Path);
 
         /// <summary>
-        /// The bytes of this file on disk, up to its length.
+        /// Where the file starts among the bytes of the whole torrent.
         /// </summary>
-        public long BytesDownloaded => SavePath != null && File.Exists(FullPath)
-            ? Math.Min(new FileInfo(FullPath).Length, Length)
-            : 0;
+        internal long Offset { get; set; }
+
+        internal long PieceLength { get; set; }
+
+        /// <summary>
+        /// The verified pieces; set when a TorrentManager takes the torrent.
+        /// </summary>
+        internal bool[] Verified { get; set; }
+
+        /// <summary>
+        /// The pieces that hold bytes of this file.
+        /// </summary>
+        internal IEnumerable<int> Pieces => Length == 0
+            ? Enumerable.Empty<int>()
+            : Enumerable.Range((int)(Offset / PieceLength), (int)((Offset + Length - 1) / PieceLength - Offset / PieceLength) + 1);
+
+        /// <summary>
+        /// The bytes of this file in verified pieces.
+        /// </summary>
+        public long BytesDownloaded => Verified == null
+            ? 0
+            : Pieces.Where(piece => Verified[piece])
+                .Sum(piece => Math.Min((piece + 1) * PieceLength, Offset + Length) - Math.Max(piece * PieceLength, Offset));
     }
 
     public class RawTrackerTier : List<string>

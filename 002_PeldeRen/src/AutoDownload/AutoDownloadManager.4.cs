@@ -33,7 +33,10 @@ namespace AutoDownload
             return false;
         }
 
-        public async Task<int> AddAutoDownloadTask(AutoDownloadRule rule, List<ResourceInfo> resourceInfos)
+        /// <summary>
+        /// A folder, when given, takes the place of the rule's folder for the local centre.
+        /// </summary>
+        public async Task<int> AddAutoDownloadTask(AutoDownloadRule rule, List<ResourceInfo> resourceInfos, string folder = null)
         {
             if (resourceInfos.Any())
             {
@@ -57,7 +60,7 @@ namespace AutoDownload
                     {
                         b = await AddMagnetAsync(
                                         item.Magnet,
-                                        rule.Folder);
+                                        folder ?? rule.Folder);
                     }
                     else
                     {

@@ -95,7 +95,7 @@ namespace AutoDownload
                 try
                 {
                     Logger.Info(Resources2.StringResources.uAdqZpf9GZ4(48894) + resourceInfo.Title + Resources2.StringResources.uAdqZpf9GZ4(48968) + resourceInfo.FileSizeInMB + Resources2.StringResources.uAdqZpf9GZ4(48978) + resourceInfo.Magnet);
-                    bool result = await this.AddMagnetAsync(resourceInfo.Magnet, directory.FullName);
+                    bool result = await this.AddAutoDownloadTask(rule, new List<ResourceInfo> { resourceInfo }, directory.FullName) > 0;
                     if (result)
                     {
                         Logger.Info(Resources2.StringResources.uAdqZpf9GZ4(48998));

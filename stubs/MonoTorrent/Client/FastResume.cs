@@ -1,4 +1,4 @@
-// Stands in for MonoTorrent.Client.FastResume: the info hash and the bytes each file had on disk.
+// Stands in for MonoTorrent.Client.FastResume: the info hash and which pieces were verified.
 using System.Linq;
 using MonoTorrent.BEncoding;
 
@@ -6,29 +6,27 @@ namespace MonoTorrent.Client
 {
     public class FastResume
     {
-        internal FastResume(InfoHash infoHash, long[] fileBytes)
+        internal FastResume(InfoHash infoHash, bool[] bitfield)
         {
             InfoHash = infoHash;
-            FileBytes = fileBytes;
+            Bitfield = bitfield;
         }
 
         public FastResume(BEncodedDictionary dictionary)
         {
             InfoHash = new InfoHash(((BEncodedString)dictionary["infohash"]).Bytes);
-            FileBytes = ((BEncodedList)dictionary["files"]).Items.Select(item => ((BEncodedNumber)item).Number).ToArray();
+            Bitfield = ((BEncodedString)dictionary["bitfield"]).Bytes.Select(b => b == 1).ToArray();
         }
 
         public InfoHash InfoHash { get; }
 
-        public long[] FileBytes { get; }
+        internal bool[] Bitfield { get; }
 
         public BEncodedDictionary Encode()
         {
-            var files = new BEncodedList();
-            files.Items.AddRange(FileBytes.Select(bytes => new BEncodedNumber(bytes)));
             var dictionary = new BEncodedDictionary();
             dictionary.Add("infohash", new BEncodedString(InfoHash.Span.ToArray()));
-            dictionary.Add("files", files);
+            dictionary.Add("bitfield", new BEncodedString(Bitfield.Select(verified => verified ? (byte)1 : (byte)0).ToArray()));
             return dictionary;
         }
     }

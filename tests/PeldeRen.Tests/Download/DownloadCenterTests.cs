@@ -23,10 +23,6 @@ namespace PeldeRen.Tests.Download
     [Collection(Cache.TemporaryCacheDirectory.Name)]
     public class DownloadCenterTests : IDisposable
     {
-        // Two files: show/a.mkv (4 bytes) and show/b.txt (6 bytes).
-        private const string Torrent = "d4:infod5:filesld6:lengthi4e4:pathl5:a.mkveed6:lengthi6e4:pathl5:b.txteee"
-                                       + "4:name4:show12:piece lengthi16384e6:pieces20:01234567890123456789ee";
-
         private readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         private readonly string saveFolder;
         private readonly string hash;
@@ -35,20 +31,22 @@ namespace PeldeRen.Tests.Download
         {
             saveFolder = Path.Combine(folder, "save");
             Directory.CreateDirectory(Path.Combine(saveFolder, "show"));
-            File.WriteAllBytes(Path.Combine(saveFolder, "show", "a.mkv"), new byte[2]);
+            // The first of the first file's two pieces is on disk.
+            File.WriteAllBytes(Path.Combine(saveFolder, "show", "a.mkv"), Encoding.ASCII.GetBytes("ab"));
             Defaults<IContext>.Provide();
             Defaults<IUserManager>.Provide();
             GlobalConfig.Connection.Config.DownloadSaveDirectory = saveFolder;
 
-            // The .torrent sits in the centre's store, as adding it left it, and the saved list names
-            // the task with its second file unchecked.
+            // Adding a torrent runs through WPF dialog models, which Mono cannot load; the store and the
+            // saved list hold what adding the torrent with its second file unchecked, pausing it and
+            // closing left there.
             var torrentFile = Path.Combine(folder, "show.torrent");
-            File.WriteAllBytes(torrentFile, Encoding.ASCII.GetBytes(Torrent));
+            File.WriteAllBytes(torrentFile, MonoTorrentEngineTests.Torrent());
             hash = new MonoTorrentEngine().GetIdentify(torrentFile);
-            var store = Path.Combine(folder, "Torrent", "metadata");
+            var store = Path.Combine(folder, "Torrent", Resources2.StringResources.GetString(7734));
             Directory.CreateDirectory(store);
             File.Copy(torrentFile, Path.Combine(store, hash + ".torrent"));
-            var task = new TaskItem { Id = hash, Title = "show", SavePath = saveFolder, Ignore = "1", LazyLoad = true, DownloadState = DownloadState.Paused };
+            var task = new TaskItem { Id = hash, Title = "show", SavePath = saveFolder, Ignore = "1", DownloadState = DownloadState.Paused };
             using (var stream = File.Create(Path.Combine(folder, "Torrent", Resources2.StringResources.GetString(8232))))
             {
                 new XmlSerializer(typeof(List<TaskItem>)).Serialize(stream, new List<TaskItem> { task });
@@ -82,7 +80,6 @@ namespace PeldeRen.Tests.Download
             var centre = StartCentre();
             var engine = InjectionContext.Default.GetObject<IDownloadEngine>();
             var task = centre.AllTasks.Single();
-            Assert.Null(task.Downloader);
 
             centre.StartCommand.Execute(task);
             Assert.Equal(DownloadState.Downloading, task.DownloadState);
@@ -103,19 +100,20 @@ namespace PeldeRen.Tests.Download
         }
 
         [Fact]
-        public void TheTaskListSurvivesARestart()
+        public void APausedTaskStaysPausedAcrossRestartsAndResumesFromTheStore()
         {
             var centre = StartCentre();
-            centre.StartCommand.Execute(centre.AllTasks.Single());
+            centre.RefreshAllTasksStatus();
+            Assert.Equal(DownloadState.Paused, centre.AllTasks.Single().DownloadState);
             centre.Shutdown();
 
-            var task = StartCentre().AllTasks.Single();
-            Assert.Equal(hash, task.Id);
-            Assert.Equal("show", task.Title);
-            Assert.Equal("1", task.Ignore);
-            // It was downloading: after the restart it waits for a free slot.
-            Assert.Equal(DownloadState.Stopped, task.DownloadState);
+            // Now restored without a downloader, which starting it makes from the stored .torrent.
+            centre = StartCentre();
+            var task = centre.AllTasks.Single();
+            Assert.Equal((hash, "show", "1", DownloadState.Paused), (task.Id, task.Title, task.Ignore, task.DownloadState));
             Assert.True(File.Exists(Path.Combine(folder, "Torrent", "FastResume")));
+            centre.StartCommand.Execute(task);
+            Assert.Equal(DownloadState.Downloading, task.DownloadState);
         }
 
         /// <summary>

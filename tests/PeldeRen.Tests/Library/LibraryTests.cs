@@ -76,6 +76,14 @@ namespace PeldeRen.Tests.MediaLibrary
             await RunAsync(worker, () => worker.StartFiles(Directory.GetFiles(m_folder)));
 
             Assert.Equal(new (string, int?, bool)[] { ("ep01.mp4", 2, false), ("ep02.mp4", 3, false) }, FilesOfTheFolder());
+
+            // The library page lists them under one node per folder level of their path.
+            var page = new LibraryViewModels.LibraryViewModel();
+            await page.RefreshAsync();
+            var level = page.GroupingByFolderList;
+            foreach (var folder in m_folder.Split(new[] { Path.DirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries))
+                level = level.Single(item => item.Title == folder).Items;
+            Assert.Empty(level);
         }
 
         [Fact]

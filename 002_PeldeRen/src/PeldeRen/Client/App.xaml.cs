@@ -60,6 +60,8 @@ namespace PeldeRen.Client
             ServiceBootstrapper.RegisterServices();
             PlayerRegister.RegisterInjection();
             GlobalConfig.Connection.Load();
+            // The download centre starts its engine and resumes the saved tasks from the start.
+            InjectionContext.Default.GetObject<Torlatro.DownloadCenter.DownloadCenterViewModel>();
 
             MainWindow = new MainWindow();
             MainWindow.ContentRendered += OnMainWindowContentRendered;

@@ -178,7 +178,7 @@ namespace Torlatro.DownloadCenter {
       foreach (string file in Enumerable.Reverse(a)) {
         Logger.Info(@"添加下载文件：" + file);
         string s = downloadEngine.GetIdentify(file);
-        string s1 = Path.Combine(dataDirectory, "metadata");
+        string s1 = Path.Combine(dataDirectory, (string)GetIndexedValue(7734));
         Directory.CreateDirectory(s1);
         string torrentFilePath = Path.Combine(s1, s + ".torrent");
         // The torrent is copied into the metadata folder under its identity, so StartTasks can
@@ -289,7 +289,7 @@ namespace Torlatro.DownloadCenter {
 
       foreach (var taskItem in task) {
         if (taskItem.Downloader == null) {
-          string fileName = Path.Combine(dataDirectory, "metadata", $"{taskItem.Id}.torrent");
+          string fileName = Path.Combine(dataDirectory, (string)GetIndexedValue(7734), $"{taskItem.Id}.torrent");
           taskItem.Downloader = downloadEngine.CreateDownloader(
                                                                 fileName,
                                                                 taskItem.SavePath,

@@ -151,6 +151,12 @@ namespace Torlatro.DownloadCenter
                             task.Downloader = downloadEngine.CreateDownloader(torrentPath, task.SavePath,
                                 new Dictionary<string, string> { { (string)GetIndexedValue(7814), task.Ignore } }).GetAwaiter().GetResult();
                             task.Files = task.Downloader.GetFiles();
+                            // A new downloader reports Stopped, which the queue takes for waiting,
+                            // so a paused task is paused again.
+                            if (task.DownloadState == DownloadState.Paused)
+                            {
+                                task.Downloader.Pause().GetAwaiter().GetResult();
+                            }
                             // After this the task counts as loaded. It is saved that way by the
                             // SaveTasks call below, so the next start skips this step for it.
                             task.LazyLoad = true;

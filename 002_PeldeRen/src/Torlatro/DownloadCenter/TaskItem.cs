@@ -93,8 +93,6 @@ namespace Torlatro.DownloadCenter
             }
         }
 
-        public string DoneDate { get; set; }
-
         public DateTime? CreatedTime { get; set; }
 
         public DateTime? FirstFinishTime { get; set; }

@@ -8,11 +8,6 @@ namespace PeldeRen.Client.Pages
 {
     public partial class WelcomeViewModel : InjectedNotifyPropertyChanged
     {
-        private Task StartStreamAsync(IStreamer streamer)
-        {
-            return LoadVideo(streamer);
-        }
-
         /// <summary>
         /// Runs only after the waiting dialog closes; every path that does not end in the player
         /// loading the URL reaches RequestCancel, so a failed start or failed load stops the

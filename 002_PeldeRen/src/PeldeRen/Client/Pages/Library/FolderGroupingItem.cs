@@ -28,8 +28,7 @@ namespace PeldeRen.Client.Pages.Library
                 _isExpanded = value;
                 OnPropertyChanged(nameof(IsExpanded));
                 // Setting a single child's IsExpanded runs this same setter, so a chain of
-                // one-child folders expands all the way down. Items must be set before expanding,
-                // or Items.Count throws.
+                // one-child folders expands all the way down.
                 if (value == true && Items.Count == 1)
                 {
                     Items[0].IsExpanded = true;
@@ -37,7 +36,7 @@ namespace PeldeRen.Client.Pages.Library
             }
         }
 
-        private ObservableCollection<FolderGroupingItem> _items;
+        private ObservableCollection<FolderGroupingItem> _items = new ObservableCollection<FolderGroupingItem>();
         private bool _isExpanded;
 
         public event PropertyChangedEventHandler PropertyChanged;

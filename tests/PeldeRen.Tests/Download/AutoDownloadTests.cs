@@ -6,6 +6,8 @@ using System.Text;
 using System.Threading.Tasks;
 using AutoDownload;
 using PeldeRen.Tests.ClientLibrary;
+using PeldeRen.Tests.Services;
+using ServiceBindings;
 using Torlatro.DownloadCenter;
 using Torlatro.EventService;
 using Torlatro.Injection;
@@ -28,11 +30,15 @@ namespace PeldeRen.Tests.Download
         public AutoDownloadTests()
         {
             File.WriteAllBytes(torrentFile, Encoding.ASCII.GetBytes(Torrent));
-            DownloadCenterTests.Defaults<IUserManager>.Provide();
-            InjectionContext.Default.Bind<IDownloadEngine, MonoTorrentEngine>(true);
+            ServiceBootstrapper.RegisterServices();
+            ServiceContext.HoldAsNull(typeof(IFrameHelperManager));
         }
 
-        public void Dispose() => File.Delete(torrentFile);
+        public void Dispose()
+        {
+            File.Delete(torrentFile);
+            ServiceContext.Bind();
+        }
 
         /// <summary>
         /// The rule's search address is a hidden string, so the feed is given as ParseOneRule would
@@ -41,32 +47,41 @@ namespace PeldeRen.Tests.Download
         [Fact]
         public async Task ARuleAddsTheNewestOfEachTitleWithinTheSizeLimitAskingOnce()
         {
-            var centre = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DownloadCenterViewModel));
-            DownloadCenterTests.Defaults<DownloadCenterViewModel>.Provide(centre);
+            // The start creates the centre, whose data lives under the working directory.
+            var previous = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            InjectionContext.Default.GetObject<DownloadCenterViewModel>();
+            Environment.CurrentDirectory = previous;
             var events = new List<AddDownloadTaskEvent>();
             EventHub.RegisterEventHandler<AddDownloadTaskEvent>("OnAddDownloadTask", async e =>
             {
                 events.Add(e);
                 e.IsSuccess = true;
             });
-            var folder = Path.Combine(Path.GetTempPath(), "rule");
-            var rule = new AutoDownloadRule { Keyword = "show", Folder = folder, ChooseNewerIfDuplicate = true, LimitFileSize = 500 };
-            var feed = new[]
+            try
             {
-                new ResourceInfo { Title = "show 01", Magnet = "m1-old", PublishDate = "2024-01-01", FileSizeInMB = 300, SubgroupName = "G" },
-                new ResourceInfo { Title = "show 01", Magnet = "m1-new", PublishDate = "2024-01-02", FileSizeInMB = 300, SubgroupName = "G" },
-                new ResourceInfo { Title = "show 02", Magnet = "m2", PublishDate = "2024-01-08", FileSizeInMB = 900, SubgroupName = "G" },
-                new ResourceInfo { Title = "show 03", Magnet = "m3", PublishDate = "2024-01-15", FileSizeInMB = 400 },
-            };
-            IAutoDownloadManager manager = new AutoDownloadManager();
+                var folder = Path.Combine(Path.GetTempPath(), "rule");
+                var rule = new AutoDownloadRule { Keyword = "show", Folder = folder, ChooseNewerIfDuplicate = true, LimitFileSize = 500 };
+                var feed = new[]
+                {
+                    new ResourceInfo { Title = "show 01", Magnet = "m1-old", PublishDate = "2024-01-01", FileSizeInMB = 300, SubgroupName = "G" },
+                    new ResourceInfo { Title = "show 01", Magnet = "m1-new", PublishDate = "2024-01-02", FileSizeInMB = 300, SubgroupName = "G" },
+                    new ResourceInfo { Title = "show 02", Magnet = "m2", PublishDate = "2024-01-08", FileSizeInMB = 900, SubgroupName = "G" },
+                    new ResourceInfo { Title = "show 03", Magnet = "m3", PublishDate = "2024-01-15", FileSizeInMB = 400 },
+                };
+                var manager = InjectionContext.Default.GetObject<IAutoDownloadManager>();
 
-            var matched = manager.FilterResources(feed, rule.ChooseNewerIfDuplicate, rule.LimitFileSize);
-            Assert.Equal(2, await manager.DownloadRule(rule, matched.ToList()));
+                var matched = manager.FilterResources(feed, rule.ChooseNewerIfDuplicate, rule.LimitFileSize);
+                Assert.Equal(2, await manager.DownloadRule(rule, matched.ToList()));
 
-            Assert.Equal(new[] { "m3", "m1-new" }, events.Select(e => e.MagnetUrl));
-            Assert.All(events, e => Assert.True(e.SkipIfTaskExists));
-            Assert.Equal(new[] { folder, Path.Combine(folder, "G") }, events.Select(e => e.SavePath));
-            DownloadCenterTests.Defaults<DownloadCenterViewModel>.Withdraw(centre);
+                Assert.Equal(new[] { "m3", "m1-new" }, events.Select(e => e.MagnetUrl));
+                Assert.All(events, e => Assert.True(e.SkipIfTaskExists));
+                Assert.Equal(new[] { folder, Path.Combine(folder, "G") }, events.Select(e => e.SavePath));
+            }
+            finally
+            {
+                EventHub.UnregisterHandler("OnAddDownloadTask");
+            }
         }
 
         [Fact]
@@ -89,7 +104,7 @@ namespace PeldeRen.Tests.Download
             {
                 var port = new Uri(aria2.Address).Port;
                 GlobalConfig.Connection.Config.Aria2 = new Aria2Integration { Host = "127.0.0.1", Port = port, Token = "secret" };
-                IAutoDownloadManager manager = new AutoDownloadManager();
+                var manager = InjectionContext.Default.GetObject<IAutoDownloadManager>();
 
                 await manager.AddRemoteTask(torrentFile, 1);
                 Assert.Equal("[\"token:secret\",\"" + Convert.ToBase64String(File.ReadAllBytes(torrentFile)) + "\"]",

@@ -110,7 +110,7 @@ namespace Nancy
         }
 
         /// <summary>Puts each @Model.Name that the model has in its place: text HTML-encoded, any
-        /// other value as JSON, so that a script can read lists. Names the model lacks stay as written.</summary>
+        /// other value as JSON, so that a script can read lists; a null value as nothing. Names the model lacks stay as written.</summary>
         private static string FillModel(string view, object model)
         {
             return Regex.Replace(view, @"@Model\.(\w+)", match =>
@@ -121,6 +121,10 @@ namespace Nancy
                     return match.Value;
                 }
                 var value = property.GetValue(model);
+                if (value == null)
+                {
+                    return string.Empty;
+                }
                 return value is string text ? WebUtility.HtmlEncode(text) : new JavaScriptSerializer().Serialize(value);
             });
         }

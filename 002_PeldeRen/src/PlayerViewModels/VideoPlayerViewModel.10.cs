@@ -13,6 +13,9 @@ namespace PlayerViewModels
         async void BeginInitialize()
         {
             await InitializeAsync();
+            // The VLC kernels and the big-screen clocks play only on Play(); the others already play.
+            if (mediaPlayer.Status != Zensatec.Player.MediaStatus.Playing)
+                mediaPlayer.Play();
         }
         async void ChangeFullScreen(bool ctrlKeyPressed = false)
         {

@@ -93,7 +93,7 @@ namespace Nancy.Hosting.Self
                 catch (Exception exception) when (exception is HttpListenerException || exception is ObjectDisposedException || exception is InvalidOperationException)
                 {
                     // Stop closed the listener.
-                    continue;
+                    return;
                 }
                 _ = Task.Run(() => engine.HandleAsync(context));
             }

@@ -47,6 +47,7 @@ namespace App.Player
             // The graphic optimization switch turns the deeper-colour effect of the picture on and off.
             EventHub.RegisterEventHandler<bool>("UIEvents", ApplyColorEffect);
             ApplyColorEffect(playerHost.IsGraphicOptimizeEnabled);
+            DmCanvas.SizeChanged += (sender, e) => playerHost.ResizeCommand.Execute(e.NewSize);
             Loaded += (sender, e) => playerHost.InitCommand.Execute(null);
             Unloaded += (sender, e) => playerHost.Dispose();
         }

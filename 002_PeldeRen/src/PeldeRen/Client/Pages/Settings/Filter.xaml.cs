@@ -37,10 +37,20 @@ namespace PeldeRen.Client.Pages.Settings
                 vm.FilterItems.Remove(item);
             }
         }
+
+        private void CustomRulesDataGrid_RowEditEnding(object sender, DataGridRowEditEndingEventArgs e)
+        {
+            // The typed text is written to the row's item before this event and a new row is
+            // committed after it, so the rules are saved once the commit has finished.
+            if (e.EditAction == DataGridEditAction.Commit)
+            {
+                Dispatcher.BeginInvoke(new System.Action(vm.Save));
+            }
+        }
     }
 
     /// <summary>
-    /// The custom filter rules; every added or removed row is saved at once.
+    /// The custom filter rules; every added or removed row, and every committed row edit, is saved at once.
     /// </summary>
     public class FilterViewModel
     {
@@ -49,11 +59,13 @@ namespace PeldeRen.Client.Pages.Settings
         public FilterViewModel()
         {
             FilterItems = new ObservableCollection<Zensatec.Entity.FilterItem>(Zensatec.Configuration.GlobalConfig.Filter.Config.CustomFilter);
-            FilterItems.CollectionChanged += (sender, e) =>
-            {
-                Zensatec.Configuration.GlobalConfig.Filter.Config.CustomFilter = FilterItems.ToArray();
-                Zensatec.Configuration.GlobalConfig.Filter.Save();
-            };
+            FilterItems.CollectionChanged += (sender, e) => Save();
+        }
+
+        public void Save()
+        {
+            Zensatec.Configuration.GlobalConfig.Filter.Config.CustomFilter = FilterItems.ToArray();
+            Zensatec.Configuration.GlobalConfig.Filter.Save();
         }
     }
 }

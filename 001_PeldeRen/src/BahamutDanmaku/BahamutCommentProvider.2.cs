@@ -23,7 +23,7 @@ namespace BahamutDanmaku
         /// Shared by URL recognition, hashing, episode lookup and comment download, so changing the
         /// pattern changes which links all four accept.
         /// </summary>
-        readonly Regex r_AnimeSN = new Regex(@"animeVideo.php\?sn=(\d+)", RegexOptions.IgnoreCase);
+        readonly Regex r_AnimeSN = new Regex(@"animeVideo.php\?sn=(?<sn>\d+)", RegexOptions.IgnoreCase);
 
         /// <summary>
         /// My internal provider version
@@ -84,12 +84,9 @@ namespace BahamutDanmaku
             foreach (var matche in matches.OfType<Match>())
             {
                 var content = matche.Value;
-                var href = Regex.Match(content, @"href=""\S*""", RegexOptions.IgnoreCase).Value;
-                var title = Regex.Match(content, @"
-
-gt;[\s\S]*?</p>", RegexOptions.IgnoreCase).Value;
-                var score = Regex.Match(content, @"
-gt;[\s\S]*?</p>", RegexOptions.IgnoreCase).Value;
+                var href = matche.Groups[1].Value;
+                var title = matche.Groups[2].Value;
+                var score = Regex.Match(content, @"<img[^>]*?src=""([^""]+)""", RegexOptions.IgnoreCase).Groups[1].Value;
                 // Every hit is marked as a collection, so the player asks GetSubResults for its
                 // episodes.
                 results.Add(new SearchResult

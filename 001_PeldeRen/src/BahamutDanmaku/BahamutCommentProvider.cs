@@ -114,7 +114,7 @@ namespace BahamutDanmaku
             SearchResult SelectFunc(HtmlNode aNode)
             {
                 var href = aNode.Attributes["contenturl"].Value;
-                var title = aNode.SelectSingleNode("//*[@id=\"magnet\"]").InnerText;
+                var title = aNode.SelectSingleNode(".//*[@id=\"magnet\"]").InnerText;
                 var details = aNode.SelectSingleNode(".//details-placeholder")?.InnerText;
                 var imageUrl = aNode.SelectSingleNode(".//image-placeholder")?.Attributes["image-placeholder"]?.Value;
                 return new SearchResult

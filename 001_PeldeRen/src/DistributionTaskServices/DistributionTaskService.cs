@@ -42,7 +42,7 @@ namespace DistributionTaskServices
 			{
 				EpTaskRequest epRequest = (EpTaskRequest)request;
 				HttpClient httpClient = HttpClientFactory.Default.GetHttpClient();
-				string mediaUrl = "http://api.zensatec.com/api/v2/media/" + epRequest.AppId + "&aid=" + epRequest.AID.ToString();
+				string mediaUrl = "http://api.zensatec.com/api/v2/media/" + epRequest.AppId + "?aid=" + epRequest.AID.ToString();
 				string body = await httpClient.GetStringAsync(mediaUrl);
 				if (body.Contains("[{\"ServiceId\":\"LibraryService.LibraryConsumer\""))
 				{

@@ -21,7 +21,7 @@ namespace PeldeRen.Tests.Services
             ServiceContext.Bind();
             using (var site = new Loopback((request, body) =>
                 request == "GET /task" ? task
-                : request == "GET /api/v2/media/app&aid=5" ? media
+                : request == "GET /api/v2/media/app?aid=5" ? media
                 : request == "PUT /report/5" && body == media ? "" : null))
             {
                 Settings1.Default["DistributionTaskApi"] = site.Address + "task";

@@ -84,7 +84,8 @@ namespace OmoFunDanmaku
             var ms = OmoRegex.Match(searchResultUrl);
             var f = ms.Groups["f"].Value;
             var e = ms.Groups["e"].Value;
-            input = "https://omofun.tv/" + f + e;
+            var ep = ms.Groups["ep"].Value;
+            input = "https://omofun.tv/" + f + e + (string.IsNullOrEmpty(ep) ? "" : "/" + ep);
 
             var comments = await ParseInputString(await HttpClientFactory.GetHttpClient().GetStringAsync(input));
             return comments;

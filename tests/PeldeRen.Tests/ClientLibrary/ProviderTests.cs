@@ -138,7 +138,7 @@ namespace PeldeRen.Tests.ClientLibrary
         public async Task OmoFun()
         {
             using var site = Site((request, body) =>
-                request == "GET /vod/abc" ? "{\"danmuku\":[[\"1.5\",\"1\",\"#fff\",\"x\",\"hi\",\"\",\"a\",\"b\"],[\"2\",\"U\",\"#fff\",\"x\",\"lo\",\"u\",\"a\",\"b\"]]}"
+                request == "GET /vod/abc/1" ? "{\"danmuku\":[[\"1.5\",\"1\",\"#fff\",\"x\",\"hi\",\"\",\"a\",\"b\"],[\"2\",\"U\",\"#fff\",\"x\",\"lo\",\"u\",\"a\",\"b\"]]}"
                 : null, "omofun.tv");
             var provider = For("https://omofun.tv/vod/abc/1");
             var items = await provider.GetComments("https://omofun.tv/vod/abc/1");

@@ -58,7 +58,7 @@ namespace PeldeRen.ClientLibrary.Tool
             // An unregistered key throws KeyNotFoundException. Every client built for a key shares
             // one handler, so disposing a client here would break the others unless it is created
             // with disposeHandler false.
-            HttpClient client = new HttpClient(HttpHandlers[key])
+            HttpClient client = new HttpClient(HttpHandlers[key], false)
             {
                 Timeout = TimeSpan.FromSeconds(20),
                 DefaultRequestHeaders =

@@ -138,7 +138,11 @@ namespace Scraping
 
             var url = "https://share.dmhy.org/sem/sub";
 
-            using var request = new HttpRequestMessage(HttpMethod.Post, url + string.Join("&", headers.Select(v => v.Key + "=" + v.Value)));
+            using var request = new HttpRequestMessage(HttpMethod.Post, url);
+            foreach (var header in headers)
+            {
+                request.Headers.TryAddWithoutValidation(header.Key, header.Value);
+            }
 
             request.Headers.Referrer = new Uri("https://share.dmhy.org/sem/sub?tid=20170035");
 

@@ -47,16 +47,26 @@ namespace AnimeSearch
                 // The mask spans both grid rows and blocks input to the box and the results while
                 // the search is awaited.
                 MaskGrid.Visibility = Visibility.Visible;
-                var response = await MatchManager.SearchAnime(SearchTextBox.Text);
-                // A null response or a null anime list yields an empty result list, so an earlier
-                // search's results are cleared.
-                SearchResultListControl.ItemsSource = new ObservableCollection<SearchAnimeDetailsViewModel>(
-                    (response?.animes ?? new SearchAnimeDetails[] { })
-                    .Select(a => CreateItemModel(a))
-                    );
-                // Each new search starts at the top rather than at the previous scroll position.
-                SearchResultScrollViewer.ScrollToTop();
-                MaskGrid.Visibility = Visibility.Collapsed;
+                try
+                {
+                    var response = await MatchManager.SearchAnime(SearchTextBox.Text);
+                    // A null response or a null anime list yields an empty result list, so an earlier
+                    // search's results are cleared.
+                    SearchResultListControl.ItemsSource = new ObservableCollection<SearchAnimeDetailsViewModel>(
+                        (response?.animes ?? new SearchAnimeDetails[] { })
+                        .Select(a => CreateItemModel(a))
+                        );
+                    // Each new search starts at the top rather than at the previous scroll position.
+                    SearchResultScrollViewer.ScrollToTop();
+                }
+                catch (Exception ex)
+                {
+                    Torlatro.Log.Logger.Warning(ex, "SearchAnime", "Failed to search anime.");
+                }
+                finally
+                {
+                    MaskGrid.Visibility = Visibility.Collapsed;
+                }
             }
         }
 
@@ -76,6 +86,8 @@ namespace AnimeSearch
                 catch (Exception e)
                 {
                     Torlatro.Log.Logger.Warning(e, "AddToFavorite", "Failed to add to favorite.");
+                    MaskGrid.Visibility = Visibility.Collapsed;
+                    return;
                 }
 
                 item.IsFavorited = true;

@@ -48,7 +48,7 @@ namespace AnnouncementBanners
         {
             Text.Text = model.Text;
             LinkButton.Content = model.AnchorText;
-            url = model.Url;
+            url = model.Url ?? string.Empty;
             // Each $word$ token is found by a non-greedy match, and Replace swaps every copy of
             // that token. A key that repeats in the list finds nothing left to replace the second
             // time.

@@ -98,10 +98,11 @@ namespace AutoDownload
                 if(latest != null)
                 {
                     GlobalConfig.Connection.Config.AutoDownloadRules = GlobalConfig.Connection.Config.AutoDownloadRules ?? new List<AutoDownloadRule>(0);
-                    // The stored rule is found by matching folder, so the first rule sharing this
-                    // folder gets the date; if none matches, nothing is updated but the config is
-                    // still saved.
-                    var r = GlobalConfig.Connection.Config.AutoDownloadRules.FirstOrDefault(it=>it.Folder == rule.Folder);
+                    // The stored rule is the same instance when present, otherwise the first rule
+                    // sharing this folder gets the date; if none matches, nothing is updated but
+                    // the config is still saved.
+                    var r = GlobalConfig.Connection.Config.AutoDownloadRules.FirstOrDefault(it => ReferenceEquals(it, rule))
+                            ?? GlobalConfig.Connection.Config.AutoDownloadRules.FirstOrDefault(it=>it.Folder == rule.Folder);
                     if (r != null)
                         r.LastDownloadTime = latest.Value;
                     GlobalConfig.Connection.Save();

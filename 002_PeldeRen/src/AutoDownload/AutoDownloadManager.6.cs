@@ -43,15 +43,20 @@ namespace AutoDownload
                     {
                         currentRuleIds = localRules.Select(q => q.Id).ToArray(),
                     });
-                // When success is false, this returns without resetting the sync state raised
-                // above, and the exception path also skips that reset.
-                if (!response.success) return;
+                // When success is false, this resets the sync state raised above and returns;
+                // the exception path does the same.
+                if (!response.success)
+                {
+                    RaiseSyncStateChanged(false, true);
+                    return;
+                }
                 remoteRules = response?.rules?.ToList() ?? new List<Zensatec.Entity.Model.AutoDownloadRule>(0);
                 removedRuleIds = response?.removedRuleIds?.ToList() ?? new List<string>(0);
             }
             catch (Exception e)
             {
                 Logger.Warning(e, "AutoDownloadRuleSyncError", "ConnectionError");
+                RaiseSyncStateChanged(false, true);
                 return;
             }
 

@@ -133,7 +133,14 @@ namespace BackgroundCommands3
 
         private async void OnLibraryRefreshTimer(object a)
         {
-            await RefreshLibraryAsync();
+            try
+            {
+                await RefreshLibraryAsync();
+            }
+            catch (Exception exception)
+            {
+                Logger.Warning(exception, "刷新库错误", "[AutoDownloadCommand.cs]OnLibraryRefreshTimer", 142);
+            }
         }
 
         private async void OnTelemetryTimer(object a)

@@ -47,27 +47,48 @@ namespace DanmakuClient
         [MethodImpl(MethodImplOptions.NoInlining)]
         public async void Connect()
         {
-            string text = await GetServerIP();
-            if (text == null)
+            try
             {
-                throw new Exception(LookupString(81798));
+                string text = await GetServerIP();
+                if (text == null)
+                {
+                    throw new Exception(LookupString(81798));
+                }
+                douyuClientSocket = new TcpClient();
+                // The host comes from GetServerIP, and the port is fixed.
+                await ((TcpClient)douyuClientSocket).ConnectAsync(text, 788);
+                douyuBuffer = ((TcpClient)douyuClientSocket).GetStream();
+                // The room id is parsed from the string given to the constructor. A non-numeric id
+                // throws FormatException here, after the socket is already open.
+                if (!SendJoinRoom(int.Parse((string)douyuRoomID)))
+                {
+                    WriteLog(LookupString(81824), LookupString(81838));
+                    throw new Exception(LookupString(81854));
+                }
+                // loop must be true before the heartbeat and receive loops start, because both exit as
+                // soon as they see it false.
+                loop = true;
+                Task2();
+                Task.Run(new Action(RunReceiveLoop));
             }
-            douyuClientSocket = new TcpClient();
-            // The host comes from GetServerIP, and the port is fixed.
-            await ((TcpClient)douyuClientSocket).ConnectAsync(text, 788);
-            douyuBuffer = ((TcpClient)douyuClientSocket).GetStream();
-            // The room id is parsed from the string given to the constructor. A non-numeric id
-            // throws FormatException here, after the socket is already open.
-            if (!SendJoinRoom(int.Parse((string)douyuRoomID)))
+            catch (Exception ex)
             {
-                WriteLog(LookupString(81824), LookupString(81838));
-                throw new Exception(LookupString(81854));
+                WriteLog(LookupString(81824), ex.Message);
+                loop = false;
+                TcpClient client = douyuClientSocket as TcpClient;
+                if (client != null)
+                {
+                    try
+                    {
+                        client.Close();
+                    }
+                    catch
+                    {
+                    }
+                }
+                douyuBuffer = null;
+                OnErrorOccurred(new ProviderErrorEventArgs(this, ex));
             }
-            // loop must be true before the heartbeat and receive loops start, because both exit as
-            // soon as they see it false.
-            loop = true;
-            Task2();
-            Task.Run(new Action(RunReceiveLoop));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -300,8 +321,8 @@ namespace DanmakuClient
                 {
                     memoryStream.Write(bodyBytes, 0, bodyBytes.Length);
                 }
-                ((Stream)douyuBuffer).WriteAsync(packet, 0, packet.Length);
-                ((Stream)douyuBuffer).FlushAsync();
+                ((Stream)douyuBuffer).Write(packet, 0, packet.Length);
+                ((Stream)douyuBuffer).Flush();
             }
         }
 

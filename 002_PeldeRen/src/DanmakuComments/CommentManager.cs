@@ -133,10 +133,10 @@ namespace DanmakuComments
         public async Task SendCommentsInCache(Func<MatchResult[], string, MatchResult> chooseMatch)
         {
             var cachedComments = await SendCommentCache.GetAllSendCommentCache();
-            // ForEach with an async lambda runs each body as async void, so this method returns
-            // before the resends finish and exceptions escape the returned task; each body catches
-            // its own errors for that reason.
-            cachedComments.ForEach(async cacheEntity =>
+            // Each entry is resent in turn and awaited, so this method returns only after all
+            // resends finish; each body catches its own errors so one failure does not stop the
+            // rest.
+            foreach (var cacheEntity in cachedComments)
             {
                 try
                 {
@@ -145,7 +145,7 @@ namespace DanmakuComments
                     if (!File.Exists(cacheEntity.FileName))
                     {
                         await SendCommentCache.RemoveSendCommentCache(cacheEntity.CID);
-                        return;
+                        continue;
                     }
 
                     var fileInformation = new FileInformation { FilePath = cacheEntity.FileName };
@@ -198,7 +198,7 @@ namespace DanmakuComments
                 {
                     Logger.Warning(ex, GetResourceString(101088), GetResourceString(87630), 195);
                 }
-            });
+            }
         }
 
         public async Task<List<DmItem>> GetComments(string episodeId, long from = 0L)

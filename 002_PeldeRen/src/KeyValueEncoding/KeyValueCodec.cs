@@ -56,9 +56,8 @@ namespace KeyValueEncoding
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static long GetUnixTimestamp()
         {
-            System.DateTime now = GetNow();
-            // The epoch takes the Kind of DateTime.Now (local), so the result counts local
-            // wall-clock seconds, not UTC seconds.
+            System.DateTime now = GetNow().ToUniversalTime();
+            // The epoch takes the Kind of the UTC time, so the result counts UTC seconds.
             System.DateTime epoch = new System.DateTime(1970, 1, 1, 0, 0, 0, now.Kind);
             System.TimeSpan elapsed = Subtract(now, epoch);
             // Convert.ToInt64 rounds half to even instead of truncating, so 1.5 s becomes 2.

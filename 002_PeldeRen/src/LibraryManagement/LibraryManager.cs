@@ -292,12 +292,12 @@ namespace LibraryManagement
                     continue;
                 }
 
-                // The index is looked up before the lock is taken, so another writer can shift
+                // The index is looked up under the lock, so no other writer can shift
                 // entries between the lookup and the replace or add below.
-                int index = this.LibraryCache.VideoFiles.FindIndex(vf => vf.Hash.Equals(item.Hash, StringComparison.InvariantCultureIgnoreCase) && vf.Path.Equals(item.Path, StringComparison.CurrentCultureIgnoreCase));
                 libraryLock.Wait();
                 try
                 {
+                    int index = this.LibraryCache.VideoFiles.FindIndex(vf => vf.Hash.Equals(item.Hash, StringComparison.InvariantCultureIgnoreCase) && vf.Path.Equals(item.Path, StringComparison.CurrentCultureIgnoreCase));
                     if (index >= 0)
                     {
                         this.LibraryCache.VideoFiles[index] = item;
@@ -425,8 +425,12 @@ namespace LibraryManagement
 
             // The MD5 instance is shared by every call on this manager, so concurrent hash
             // computations on the same instance must not overlap.
-            this.hashAlgorithm.Initialize();
-            byte[] hashedData = this.hashAlgorithm.ComputeHash(buffer);
+            byte[] hashedData;
+            lock (this.hashAlgorithm)
+            {
+                this.hashAlgorithm.Initialize();
+                hashedData = this.hashAlgorithm.ComputeHash(buffer);
+            }
             // MD5 yields 16 bytes, each written as two upper-case hex digits, giving a 32
             // character string.
             var sb = new StringBuilder(32);
@@ -531,7 +535,7 @@ namespace LibraryManagement
                     return false;
                 }
 
-                List<string> folders = GlobalConfig.Library.Config.LibraryFolders.ToList();
+                List<string> folders = (GlobalConfig.Library.Config.LibraryFolders ?? new string[0]).ToList();
                 // Rejects a folder lying under an already configured folder unless both share the
                 // same parent. The match is a plain prefix test, so a sibling whose name starts
                 // with a configured name is also caught.

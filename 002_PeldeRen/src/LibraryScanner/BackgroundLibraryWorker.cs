@@ -59,7 +59,7 @@ namespace LibraryScanner
 
         /// <summary>
         /// This runs on the thread pool without being awaited, so WorkerFinished is the only
-        /// completion signal. An exception would end the task before the event is raised.
+        /// completion signal. An exception is logged and the event is still raised.
         /// </summary>
         public void Start()
         {
@@ -455,8 +455,18 @@ namespace LibraryScanner
 
         private async Task RunWorkerAsync()
         {
-            await this.ProcessLibraryAsync();
-            this.WorkerFinished?.Invoke(this, EventArgs.Empty);
+            try
+            {
+                await this.ProcessLibraryAsync();
+            }
+            catch (Exception ex)
+            {
+                Logger.Warning(ex, "媒体库处理失败：", "LibraryListModel.cs", 457);
+            }
+            finally
+            {
+                this.WorkerFinished?.Invoke(this, EventArgs.Empty);
+            }
         }
     }
 }

@@ -47,8 +47,7 @@ namespace LiveResolver
                     if (parseStreamAddress)
                     {
                         // Makes at most six API calls about 500 ms apart. If every reply is still
-                        // the not-ready text, the loop ends and the page address is returned as
-                        // though resolved.
+                        // the not-ready text, the call fails.
                         for (int i = 0; i < 6; i++)
                         {
                             string apiUrl;
@@ -60,6 +59,10 @@ namespace LiveResolver
                             // the call waits and retries.
                             if (StringContains(content, LookupString(81092)))
                             {
+                                if (i == 5)
+                                {
+                                    throw new ResolveFailedException();
+                                }
                                 await (Task)CreateDelayTask(MillisecondsToTimeSpan(500d));
                             }
                             else

@@ -62,7 +62,7 @@ namespace NetworkHelpers
                 if (clientSocket.Available > 0)
                 {
                     int receiveLength = clientSocket.Receive(response);
-                    string replyStr = Encoding.UTF32.GetString(response).ToLower();
+                    string replyStr = Encoding.UTF8.GetString(response, 0, receiveLength).ToLower();
                     // The length is parsed only once, from the first chunk that holds both a blank
                     // line and the length marker.
                     if (contentLength == 0

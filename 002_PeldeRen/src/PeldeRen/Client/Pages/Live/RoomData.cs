@@ -21,7 +21,7 @@ namespace PeldeRen.Client.Pages.Live
         public int GOLD { get; set; }
         public int BLOCK_TYPE { get; set; }
         public int BLOCK_TIME { get; set; }
-        public int UNAME { get; set; }
+        public string UNAME { get; set; }
         public int MASTERID { get; set; }
         public string ANCHOR_NICK_NAME { get; set; }
         public int ROOMID { get; set; }

@@ -43,9 +43,9 @@ namespace PeldeRen.Client.Pages.Settings
             // the stored name with an installed font, saves it and refreshes the preview.
             if ( !System.Windows.Media.Fonts.SystemFontFamilies.Contains( fontFamily ) )
             {
-                // This indexer lookup throws if the first system family has no zh-cn name, and
-                // FirstOrDefault returns null when no fonts are installed.
-                SelectedFontName = ( string ) System.Windows.Media.Fonts.SystemFontFamilies.FirstOrDefault().FamilyNames[ XmlLanguage.GetLanguage( "zh-cn" ) ];
+                // The first installed family's Source name is stored, and FirstOrDefault returns
+                // null when no fonts are installed.
+                SelectedFontName = System.Windows.Media.Fonts.SystemFontFamilies.FirstOrDefault().Source;
             }
             else
             {

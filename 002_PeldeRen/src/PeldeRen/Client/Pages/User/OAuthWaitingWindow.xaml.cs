@@ -60,17 +60,23 @@ namespace PeldeRen.Client.Pages.User
             }
 
             Process.Start(oAuthUrl);
+            var closed = false;
+            this.Closed += (s, args) => closed = true;
             await Task.Delay(1000);
             var queryUrl = this.UserManager.GetAuthenticationQueryUrl(uuid);
             var client = HttpClientFactory.Default.GetHttpClient();
             // Template for DeserializeAnonymousType; the property name must match the server's
             // JSON field exactly, or jwtToken stays empty and polling continues.
             var result = new { jwtToken = "" };
-            while (true)
+            while (!closed)
             {
                 try
                 {
                     var content = await client.GetStringAsync(queryUrl);
+                    if (closed)
+                    {
+                        return;
+                    }
                     if (!string.IsNullOrEmpty(content))
                     {
                         result = JsonConvert.DeserializeAnonymousType(content, result);

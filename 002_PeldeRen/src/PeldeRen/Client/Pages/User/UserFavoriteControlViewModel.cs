@@ -216,6 +216,8 @@ namespace PeldeRen.Client.Pages.User
         {
             // Sorting re-sorts only what is currently shown, so filtered-out items stay hidden
             // until ApplyFilter runs again from allFavorites.
+            if (FavoriteCollection == null)
+                return;
             SortFavorites(FavoriteCollection);
         }
 

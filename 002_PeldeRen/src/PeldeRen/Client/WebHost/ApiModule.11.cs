@@ -22,7 +22,7 @@ namespace PeldeRen.Client.WebHost
             // Initialize is awaited before the lookup so the library is ready to resolve the path.
             await library.Initialize();
             VideoFile file = await library.FindVideoFileByPath(o.path);
-            if (string.IsNullOrWhiteSpace(file.ImageFilePath) || !File.Exists(file.ImageFilePath))
+            if (file == null || string.IsNullOrWhiteSpace(file.ImageFilePath) || !File.Exists(file.ImageFilePath))
             {
                 return Response.FromStream(Application.GetResourceStream(new Uri("icons/video.png", UriKind.Relative)).Stream, "image/png");
             }

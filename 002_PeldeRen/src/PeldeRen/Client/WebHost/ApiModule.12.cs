@@ -24,7 +24,7 @@ namespace PeldeRen.Client.WebHost
             await libraryManager.Initialize();
             VideoFile file = await libraryManager.FindVideoFileByHash(o.id);
             // Both checks are needed: an empty path is not a file.
-            if (!string.IsNullOrWhiteSpace(file.ImageFilePath) && File.Exists(file.ImageFilePath))
+            if (file != null && !string.IsNullOrWhiteSpace(file.ImageFilePath) && File.Exists(file.ImageFilePath))
             {
                 return Response.AsFile(file.ImageFilePath, "image/png");
             }

@@ -45,7 +45,7 @@ namespace PeldeRen.Client.WebHost
                 ctx.Response.WithHeader("Access-Control-Allow-Methods", "*")
                     .WithHeader("Access-Control-Allow-Origin", "*")
                     .WithHeader("Access-Control-Allow-Headers", "*");
-                Logger.Info(string.Format("API Access: {0}, {1}", ctx.Request.Method, ctx.Request.Url));
+                Logger.Info(string.Format("API Access: {0}, {1}", ctx.Request.Method, ctx.Request.Path));
                 FileStorage.HostController.LastAccessTime = DateTime.Now;
             });
             #endregion

@@ -46,6 +46,7 @@ namespace PeldeRen.Client.WebHost
                     return;
                 }
                 Headers["Content-Range"] = $"bytes {_rangeStart}-{_rangeEnd}/{_totalLength}";
+                Headers["Content-Length"] = (_rangeEnd - _rangeStart + 1).ToString(CultureInfo.InvariantCulture);
                 StatusCode = HttpStatusCode.PartialContent;
                 Contents = CopyByteRange(source);
             }

@@ -27,11 +27,11 @@ namespace PeldeRen.Client.WebHost
                     .ThenBy(vf => vf.EpisodeId).ThenBy(vf => vf.Path).ToArray();
 
                 var animeIdParameter = Request.Query[Resources2.StringResources.GetString(70100)];
-                var keywordParameter = Request.Form[Resources2.StringResources.GetString(70118)];
+                var keywordParameter = Request.Query[Resources2.StringResources.GetString(70118)];
                 // Starts at -1 so that, if parsing is skipped, no series filter is applied.
                 var animeId = -1;
                 bool filteredByAnime = false;
-                // A series id in the query wins over a title search in the form; a negative or
+                // A series id in the query wins over a title search keyword; a negative or
                 // unparsable id falls through to the keyword check.
                 if (animeIdParameter.HasValue && int.TryParse(animeIdParameter.Value, out animeId) && animeId >= 0)
                 {

@@ -25,6 +25,10 @@ namespace PeldeRen.Client.WebHost
             string videoId = o.id;
             string themeColorHtml;
             VideoFile video = await libraryManager.FindVideoFileById(videoId);
+            if (video == null)
+            {
+                return HttpStatusCode.NotFound;
+            }
             string fileExtension = Path.GetExtension(video.Path);
             IEnumerable<VideoFile> videoFiles;
             // Last play is recorded as soon as the page is requested, before anything is rendered.

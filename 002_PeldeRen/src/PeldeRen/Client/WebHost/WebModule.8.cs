@@ -13,7 +13,7 @@ namespace PeldeRen.Client.WebHost
         {
             Get("/danmu/all/{id}" , async (parameters) =>
             {
-                string id = Request.Query.id;
+                string id = parameters.id;
                 var libraryManager = InjectionContext.Default.GetObject<Zensatec.ClientModel.ILibraryManager>();
                 // The library is initialized before each lookup so FindVideoFileById can be
                 // called.

@@ -73,7 +73,7 @@ namespace PlayListControl
                 files1.ToList()
                     .ForEach(file =>
                     {
-                        PlayListAccessor.AddToPlayList(file);
+                        PlayListAccessor.AddToPlayList(file).Wait();
                     });
             });
         }
@@ -107,10 +107,10 @@ namespace PlayListControl
             var file = PlayList[index];
             if (File.Exists(file))
                 return file;
-            // The next item is found from the missing file before removing it, because IndexOf
-            // needs it still in the list; each missing file is dropped as the search goes on.
-            var nextFile = await GetNextItem(file);
+            // The missing file is removed first and the search repeats from the current file;
+            // each missing file is dropped as the search goes on.
             await RemoveFile(file);
+            var nextFile = await GetNextItem(currentFile);
             return nextFile;
         }
 
@@ -139,9 +139,9 @@ namespace PlayListControl
             var file = PlayList[index];
             if (File.Exists(file))
                 return file;
-            // As with GetNextItem, the neighbour is looked up before the missing file is removed.
-            var previousFile = await GetPreviousItem(file);
+            // As with GetNextItem, the missing file is removed before the search repeats.
             await RemoveFile(file);
+            var previousFile = await GetPreviousItem(currentFile);
             return previousFile;
         }
 

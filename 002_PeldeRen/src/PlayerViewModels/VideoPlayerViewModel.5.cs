@@ -5,6 +5,7 @@ using Torlatro.EventService.Event;
 using Torlatro.Injection;
 using Torlatro.Injection.ModernUI;
 using System;
+using System.Globalization;
 using System.Windows.Controls;
 
 namespace PlayerViewModels
@@ -24,7 +25,7 @@ namespace PlayerViewModels
                 return;
             if (mediaPlayer == null)
                 return;
-            var delta = double.Parse(obj.ToString());
+            var delta = double.Parse(Convert.ToString(obj, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
             // A step smaller than 0.01 in either direction counts as zero and resets the delay, so
             // a rounding leftover such as 1e-17 still resets.
             if (Math.Abs(delta) < 0.01)
@@ -58,7 +59,7 @@ namespace PlayerViewModels
             if (mediaPlayer == null)
                 return;
             // The step text must parse as a number, or Parse throws.
-            var delta = float.Parse(obj.ToString());
+            var delta = float.Parse(Convert.ToString(obj, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
             // A zero step resets to 1x; otherwise the step is added, e.g. 1 + (-0.25) gives 0.75x.
             if (Math.Abs(delta) < 0.001)
                 mediaPlayer.PlaybackRate = 1f;

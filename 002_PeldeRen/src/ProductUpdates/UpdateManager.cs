@@ -105,7 +105,12 @@ namespace ProductUpdates
 			}
 
 			Version currentVersion = Assembly.GetExecutingAssembly().GetName().Version;
-			Version newVersion = new Version(result.NewVersion);
+			Version newVersion;
+			if (!Version.TryParse(result.NewVersion, out newVersion))
+			{
+				Status = ProductUpdateStatus.UpdateFailed;
+				return;
+			}
 			Logger.Info(string.Concat(LookupString(91128), currentVersion?.ToString(), LookupString(91170), newVersion?.ToString()));
 			if (currentVersion < newVersion)
 			{

@@ -30,7 +30,7 @@ namespace RequestBuilding
         {
             // Dictionary.Add throws on a duplicate key, and a null value throws at ToString;
             // values are stored already escaped.
-            queryParams.Add(key, Uri.EscapeUriString(value.ToString()));
+            queryParams.Add(key, Uri.EscapeDataString(value.ToString()));
             return this;
         }
 
@@ -42,7 +42,7 @@ namespace RequestBuilding
 
         public RequestBuilder AddForm(string key, object value)
         {
-            formParams.Add(key, Uri.EscapeUriString(value.ToString()));
+            formParams.Add(key, Uri.EscapeDataString(value.ToString()));
             return this;
         }
 

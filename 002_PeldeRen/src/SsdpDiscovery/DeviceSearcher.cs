@@ -124,7 +124,12 @@ namespace SsdpDiscovery
                     {
                         continue;
                     }
-                    res = Extentions.ChopOffAfter(Extentions.ChopOffBefore(res, "HTTP/1.1 200 OK"), Environment.NewLine);
+                    int locationIndex = res.IndexOf("LOCATION:", StringComparison.OrdinalIgnoreCase);
+                    if (locationIndex <= -1)
+                    {
+                        continue;
+                    }
+                    res = Extentions.ChopOffAfter(res.Substring(locationIndex + "LOCATION:".Length), Environment.NewLine).Trim();
                     // Each distinct location string is recorded and announced only once per
                     // searcher, across restarts too, since the list is never cleared.
                     if (!_servicesFound.Contains(res))
@@ -144,6 +149,7 @@ namespace SsdpDiscovery
             finally
             {
                 if (socket != null) socket.Dispose();
+                _isSearching = false;
             }
         }
     }

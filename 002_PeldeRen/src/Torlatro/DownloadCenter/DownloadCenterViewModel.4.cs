@@ -7,11 +7,11 @@ namespace Torlatro.DownloadCenter
     {
         private bool MatchesSearch(TaskItem task)
         {
-            // Null, empty or whitespace-only search text hides every task rather than showing all
+            // Null, empty or whitespace-only search text shows every task rather than hiding all
             // of them.
             if (string.IsNullOrWhiteSpace(SearchText))
             {
-                return false;
+                return true;
             }
 
             var text = SearchText.Trim();

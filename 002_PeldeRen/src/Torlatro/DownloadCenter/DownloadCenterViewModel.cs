@@ -259,6 +259,8 @@ namespace Torlatro.DownloadCenter
         {
             if (isRefreshing) return;
             isRefreshing = true;
+            try
+            {
             long totalDownload = 0;
             long totalUpload = 0;
             // ConcurrentDictionary enumeration does not throw when tasks are added or removed
@@ -293,7 +295,15 @@ namespace Torlatro.DownloadCenter
                 return;
             }
             StartTasks(waitingTasks);
-            isRefreshing = false;
+            }
+            catch (Exception ex)
+            {
+                Torlatro.Log.Logger.Warning(ex);
+            }
+            finally
+            {
+                isRefreshing = false;
+            }
         }
 
         public int SelectedTaskFilter

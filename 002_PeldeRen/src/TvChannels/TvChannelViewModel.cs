@@ -207,8 +207,8 @@ namespace TvChannels
         }
 
         /// <summary>
-        /// Unlike LoadUrl, an address that cannot form a Uri is not caught here. The Uri is built
-        /// outside the try, so the exception escapes the async void method.
+        /// As in LoadUrl, an address that cannot form an absolute Uri shows a message and the page
+        /// returns to idle.
         /// </summary>
         private async void PlayChannel(object a)
         {
@@ -251,10 +251,18 @@ namespace TvChannels
                 return;
             }
 
+            Uri uri;
+            if (!Uri.TryCreate(url, UriKind.Absolute, out uri))
+            {
+                await EventBaseExtension.Invoke(
+                    new MessageBoxEvent(GetResourceString(72662), GetResourceString(72704), MessageBoxButton.OK), null);
+                IsIdle = true;
+                return;
+            }
             // Clears the current file so the player treats the stream as the only source. The
             // channel supplies the match that LoadUrl leaves null.
             Context.CurrentFile = null;
-            Context.CurrentUri = new Uri(url);
+            Context.CurrentUri = uri;
             Context.CurrentMatch = ac.ToMatchResult();
             AppHost.SetSelectedIndex(0);
             await FrameHelperManager.LoadFile(url);
@@ -263,10 +271,12 @@ namespace TvChannels
 
         /// <summary>
         /// Filters the cached list and does not refetch. allChannels is null until the first
-        /// successful RefreshChannels, so searching earlier throws.
+        /// successful RefreshChannels, so searching earlier does nothing.
         /// </summary>
         private void Search(object a)
         {
+            if (allChannels == null)
+                return;
             ChannelList.Clear();
             allChannels.Where(Filter).ToList().ForEach(ChannelList.Add);
         }

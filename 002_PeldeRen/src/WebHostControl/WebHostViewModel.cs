@@ -90,6 +90,7 @@ namespace WebHostControl
             // available by this point.
             UpdatePreview();
             enableDebugTool = GlobalConfig.WebHost.Config.EnableDebugTool;
+            debugToolPassword = GlobalConfig.WebHost.Config.DebugToolPassword;
             apiToken = GlobalConfig.WebHost.Config.ApiToken;
             enableWebAuthentication = GlobalConfig.WebHost.Config.EnableWebAuthentication;
             // A missing user list in the config gives an empty collection, never null. Entries are

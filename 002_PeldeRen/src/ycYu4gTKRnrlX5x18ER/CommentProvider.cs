@@ -136,7 +136,7 @@ namespace ycYu4gTKRnrlX5x18ER
 
                         comments.ForEach(c => c.Group = group);
 
-                        commentsFromXml.AddRange(comments);
+                        lock (commentsFromXml) commentsFromXml.AddRange(comments);
                     })));
             }
             catch (Exception e)

@@ -29,7 +29,7 @@ namespace Zensatec.Cache.Accessor.Implementation
                 {
                     // This fixed id is the same one the migration gives the default list, so a
                     // list created here and a migrated one share the same id.
-                    defaultPlayList = CreateNewPlayList(new Guid("7C160697-8B46-45F6-B500-90A31271B103"));
+                    defaultPlayList = collection.FindById(new Guid("7C160697-8B46-45F6-B500-90A31271B103")) ?? CreateNewPlayList(new Guid("7C160697-8B46-45F6-B500-90A31271B103"));
                     // CreateNewPlayList marks the list default only when the collection is empty;
                     // this call makes it default even when other lists exist.
                     SetPlayListAsDefault(defaultPlayList.Id);

@@ -80,9 +80,8 @@ namespace Zensatec.Cache.Accessor.Implementation
                 var entity = col.FindOne(x => x.FileName == fileName);
                 if(entity != null)
                 {
-                    // Assumes Related is non-null on any stored document. A document saved with a
-                    // null list would throw here.
-                    entity.Related.RemoveAll(x => x.Url == url);
+                    // A document saved with a null list has no links to remove.
+                    entity.Related?.RemoveAll(x => x.Url == url);
                     entity.IsEdited = true;
                     col.Update(entity);
                 }
@@ -102,10 +101,9 @@ namespace Zensatec.Cache.Accessor.Implementation
                     entity = new RelatedLiteEntity();
                     entity.Id = ObjectId.NewObjectId();
                     entity.FileName = fileName;
-                    // Only newly created documents are flagged as edited. An existing document
-                    // written by OverwriteRelated keeps IsEdited false even after a manual add.
-                    entity.IsEdited = true;
                 }
+                // A manual add flags the document as edited, also when OverwriteRelated wrote it.
+                entity.IsEdited = true;
                 entity.Related ??= new List<FileRelatedLiteEntity>();
                 // The URL acts as the key inside a file's list. Adding a URL that is already
                 // present only updates its shift, so the list never holds that URL twice.

@@ -65,11 +65,13 @@ namespace Zensatec.Configuration
             // Two threads saving at the same time are serialized by m_saveLockObject. Loading does
             // not take this lock.
             var serializer = new XmlSerializer(typeof(T));
+            // Read before the file is truncated, so settings never loaded are loaded from it first.
+            var config = Config;
             lock (m_saveLockObject)
             {
                 using (var stream = new FileStream(m_filename, FileMode.Create))
                 {
-                    serializer.Serialize(stream, m_config);
+                    serializer.Serialize(stream, config);
                 }
             }
             Saved?.Invoke(this, new ConfigurationRefreshedEventArgs<T>(m_config));

@@ -32,9 +32,13 @@ public class CidrRule
             }
 
             _network = IPAddress.Parse(parts[0]);
-            // The prefix is not range-checked. A value above the address width makes IsIpInRange
-            // index past the address bytes, and a negative value makes b or r negative.
+            // The prefix must lie between 0 and the address width, so IsIpInRange stays within the
+            // address bytes and b and r are never negative.
             _prefixLength = int.Parse(parts[1]);
+            if (_prefixLength < 0 || _prefixLength > _network.GetAddressBytes().Length * 8)
+            {
+                throw new ArgumentException("Invalid CIDR notation");
+            }
             _isSingleIp = false;
         }
         else

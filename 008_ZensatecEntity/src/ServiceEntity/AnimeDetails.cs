@@ -25,8 +25,22 @@ namespace Zensatec.Entity.ServiceEntity
 		[XmlAttribute]
 		public int TypeId { get; set; }
 
-		[XmlAttribute]
+		[XmlIgnore]
 		public DateTime? StartDate { get; set; }
+
+		[XmlAttribute("StartDate")]
+		public DateTime StartDateValue
+		{
+			get { return StartDate.GetValueOrDefault(); }
+			set { StartDate = value; }
+		}
+
+		[XmlIgnore]
+		public bool StartDateValueSpecified
+		{
+			get { return StartDate.HasValue; }
+			set { if (!value) StartDate = null; }
+		}
 
 		[XmlAttribute]
 		public string ImageUrl { get; set; }

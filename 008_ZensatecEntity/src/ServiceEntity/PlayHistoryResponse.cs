@@ -1,4 +1,5 @@
 using System;
+using System.Xml;
 using System.Xml.Serialization;
 
 namespace Zensatec.Entity.ServiceEntity
@@ -132,7 +133,17 @@ namespace Zensatec.Entity.ServiceEntity
 		/// <summary>
 		/// 获取或设置剧集上映日期
 		/// </summary>
-		[XmlAttribute("AirDate")] 
+		[XmlIgnore]
 		public DateTime? AirDate { get; set; }
+
+		/// <summary>
+		/// AirDate as written in the AirDate attribute
+		/// </summary>
+		[XmlAttribute("AirDate")]
+		public string AirDateText
+		{
+			get { return AirDate.HasValue ? XmlConvert.ToString(AirDate.Value, XmlDateTimeSerializationMode.RoundtripKind) : null; }
+			set { AirDate = string.IsNullOrEmpty(value) ? (DateTime?)null : XmlConvert.ToDateTime(value, XmlDateTimeSerializationMode.RoundtripKind); }
+		}
 	}
 }

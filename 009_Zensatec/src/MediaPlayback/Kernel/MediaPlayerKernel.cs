@@ -203,8 +203,12 @@ namespace MediaPlayback.Kernel
         {
             this.Seekable = true;
 
-            TimeSpan duration = m_Player.NaturalDuration.TimeSpan;
-            this.OnDurationChanged(new MediaDurationChangedEventArgs(Convert.ToInt64(duration.TotalMilliseconds)));
+            Duration naturalDuration = m_Player.NaturalDuration;
+            if (naturalDuration.HasTimeSpan)
+            {
+                TimeSpan duration = naturalDuration.TimeSpan;
+                this.OnDurationChanged(new MediaDurationChangedEventArgs(Convert.ToInt64(duration.TotalMilliseconds)));
+            }
             this.Status = MediaStatus.Playing;
             this.OnStateChanged(new MediaStateChangedEventArgs(this.Status));
         }
@@ -347,7 +351,7 @@ namespace MediaPlayback.Kernel
             {
                 // A new position is ignored until MediaOpened has made the media seekable; the
                 // value is a fraction of the duration, so 0.5 seeks to the midpoint.
-                if (this.Seekable && m_Player != null)
+                if (this.Seekable && m_Player != null && m_Player.NaturalDuration.HasTimeSpan)
                 {
                     this.position = value;
                     m_Player.Position = TimeSpan.FromMilliseconds(this.position * m_Player.NaturalDuration.TimeSpan.TotalMilliseconds);

@@ -61,8 +61,9 @@ namespace TimerPlaybackKernel
         public void LoadMediaFile(string filePath)
         {
             // The timer starts counting as soon as the file is loaded, not when Play is called.
-            // Loading again replaces the field without stopping the earlier timer, so both keep
-            // advancing the same position.
+            // Loading again disposes the earlier timer before replacing the field, so only one
+            // timer advances the position.
+            (playerTimer as Timer)?.Dispose();
             playerTimer = new Timer(PositionTimer, null, 0, 500);
         }
 
@@ -73,6 +74,7 @@ namespace TimerPlaybackKernel
         {
             // Same as a file load: the stream address is not used and position starts advancing at
             // once.
+            (playerTimer as Timer)?.Dispose();
             playerTimer = new Timer(PositionTimer, null, 0, 500);
         }
 
@@ -148,6 +150,10 @@ namespace TimerPlaybackKernel
             // load, or after Dispose, it does nothing.
             if (playerTimer != null)
             {
+                if (Status == MediaStatus.Stopped)
+                {
+                    ((Timer)playerTimer).Change(0, 500);
+                }
                 //播放时间
                 OnDurationChanged(new MediaDurationChangedEventArgs(VideoDuration));
                 Status = MediaStatus.Playing;
@@ -168,8 +174,8 @@ namespace TimerPlaybackKernel
         /// </summary>
         public void Stop()
         {
-            // Stop only reports the state. The timer keeps running, so TimeChanged and MediaEnded
-            // can still be raised after Stopped.
+            // Stop halts the timer and reports the state. Play restarts the timer.
+            (playerTimer as Timer)?.Change(Timeout.Infinite, Timeout.Infinite);
             Status = MediaStatus.Stopped;
             OnStateChanged(new MediaStateChangedEventArgs(MediaStatus.Stopped));
         }
@@ -226,15 +232,15 @@ namespace TimerPlaybackKernel
         public MediaStatus Status { get; private set; }
 
         /// <summary>
-        /// Change(0, 0) sets the due time to zero with no period, so the callback may run one more
-        /// time after Dispose. The timer itself is not disposed here. Resetting position makes the
+        /// Change with infinite due time and period stops the timer from firing again. The timer
+        /// itself is not disposed here. Resetting position makes the
         /// next load count from zero again.
         /// </summary>
         public void Dispose()
         {
             if (playerTimer != null)
             {
-                ((Timer)playerTimer).Change(0, 0);
+                ((Timer)playerTimer).Change(Timeout.Infinite, Timeout.Infinite);
             }
             playerTimer = null;
             position = 0;

@@ -117,8 +117,8 @@ namespace VlcPlayerKernel
         /// <param name="uri">URL。</param>
         public void LoadNetworkStream(Uri uri)
         {
-            // Network streams get the same option sequence as local files except the proxy option,
-            // which is applied only in LoadMediaFile.
+            // Network streams get the same option sequence as local files, including the proxy
+            // option.
             vlcPlayer?.LoadMedia(uri);
             if (InitializeParameter.UseCustomMediaOptions)
             {
@@ -129,6 +129,12 @@ namespace VlcPlayerKernel
             vlcPlayer?.AddOption(new[] { "" });
             vlcPlayer?.AddOption(new[] { "" });
             vlcPlayer?.AddOption(new[] { "" });
+
+            if (!string.IsNullOrEmpty(InitializeParameter.ProxyUrl))
+            {
+                string proxy = new Uri(InitializeParameter.ProxyUrl).Authority;
+                vlcPlayer?.AddOption(new[] { "" + proxy });
+            }
         }
 
         /// <summary>

@@ -54,6 +54,7 @@ namespace WpfMediaPlayer
             }
 
             UriString = string.Empty;
+            _MediaDuration = 0L;
             Status = MediaStatus.NothingSpecial;
             Seekable = false;
         }
@@ -232,7 +233,7 @@ namespace WpfMediaPlayer
             }
 
             // Duration is read lazily from the timer because it is zero until the graph has opened
-            // the media. Once a nonzero value is stored it is never re-read for this instance.
+            // the media. Once a nonzero value is stored it is not re-read until Dispose resets it.
             if (_MediaDuration == 0L)
             {
                 // MediaDuration is in 100-nanosecond units; dividing by 10000 gives milliseconds,

@@ -1,5 +1,7 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Threading;
 using Torlatro.DmEngine;
 using Torlatro.EventService;
 
@@ -9,8 +11,8 @@ namespace Zensatec.Player.Controls
     {
         private static ContextMenu _menu;
         /// <summary>
-        /// Holds the item the shared menu was last opened on. It is set on Opened and cleared on
-        /// Closed, and the click handlers read it.
+        /// Holds the item the shared menu was last opened on. It is set on Opened and cleared once
+        /// Closed has been handled, and the click handlers read it.
         /// </summary>
         private static DmItem currentDmItem;
 
@@ -82,7 +84,14 @@ namespace Zensatec.Player.Controls
             };
             _menu.Closed += (sender, args) =>
             {
-                currentDmItem = null;
+                var closedItem = currentDmItem;
+                _menu.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    if (currentDmItem == closedItem)
+                    {
+                        currentDmItem = null;
+                    }
+                }), DispatcherPriority.Background);
                 (sender as ContextMenu)?.SetValue(TagProperty, null);
             };
 

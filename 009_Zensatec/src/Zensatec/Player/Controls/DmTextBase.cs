@@ -228,7 +228,7 @@ namespace Zensatec.Player.Controls
                 Color = Colors.Black,
                 ShadowDepth = 0,
                 BlurRadius = 5,
-                Opacity = 0,
+                Opacity = 1,
                 RenderingBias = System.Windows.Media.Effects.RenderingBias.Quality
             };
             s_whiteGlow = new DropShadowEffect()
@@ -236,7 +236,7 @@ namespace Zensatec.Player.Controls
                 Color = Colors.White,
                 ShadowDepth = 0,
                 BlurRadius = 5,
-                Opacity = 0,
+                Opacity = 1,
                 RenderingBias = System.Windows.Media.Effects.RenderingBias.Quality
             };
 

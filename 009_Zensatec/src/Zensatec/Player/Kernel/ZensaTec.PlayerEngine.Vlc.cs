@@ -119,6 +119,9 @@ namespace Zensatec.Player.Kernel
             m_fileName = fileName;
             // A new disk player is created on every load, and its events are attached to that new
             // instance; Initialize must have run first or the factory is null.
+            m_player?.Stop();
+            m_player?.Dispose();
+            videoSize = null;
             m_player = m_vlc!.CreatePlayer<IDiskPlayer>();
             AttachPlayerEvents();
             if (m_media != null)
@@ -143,6 +146,9 @@ namespace Zensatec.Player.Kernel
         {
             // Streams use a plain video player, so the track, subtitle and delay members that need
             // a disk player return their defaults here.
+            m_player?.Stop();
+            m_player?.Dispose();
+            videoSize = null;
             m_player = m_vlc!.CreatePlayer<IVideoPlayer>();
             AttachPlayerEvents();
             if (m_media != null)
@@ -240,7 +246,7 @@ namespace Zensatec.Player.Kernel
                 m_player.Pause();
             }
         }
-        public void Stop() => Pause();
+        public void Stop() => m_player?.Stop();
         public void SetAspectRatio(double ratio)
         {
             // A ratio of about zero means the video's own proportions; with a 1920x1080 video this

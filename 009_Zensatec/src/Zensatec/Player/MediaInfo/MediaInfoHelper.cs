@@ -158,7 +158,7 @@ namespace Zensatec.Player.MediaInfo
                 result.VideoCount = mediaInfo.Count_Get(StreamKind.Video);
                 if (double.TryParse(videoText, out double result2))
                 {
-                    result.Duration = TimeSpan.FromSeconds(result2);
+                    result.Duration = TimeSpan.FromMilliseconds(result2);
                 }
                 else
                 {
@@ -189,9 +189,9 @@ namespace Zensatec.Player.MediaInfo
                 List<(TimeSpan, string)> resoult = new List<(TimeSpan, string)>(menus.Length);
                 foreach (var line in menus)
                 {
-                    var match = new Regex(@"(.*?)\.([0-9]{3})>").Match(line);
+                    var match = new Regex(@"(.*?)\.([0-9]{3})(.*)").Match(line);
                     TimeSpan span = TimeSpan.Parse(match.Groups[1].Value);
-                    string name = match.Groups[2].Value.Trim(new char[] { ':' });
+                    string name = match.Groups[3].Value.Trim().Trim(new char[] { ':' }).Trim();
                     resoult.Add((span, name));
                 }
                 return resoult;

@@ -65,10 +65,12 @@ namespace Zensatec.Player
             if (storyTimer == null)
             {
                 // The timer is created only once and is never disposed here. Later calls only
-                // clear the pause flag. The callback runs off the UI thread, so canvas changes go
-                // through the Dispatcher.
+                // clear the pause flag. The callback runs off the UI thread, so each tick's work is
+                // handed to the Dispatcher and runs on the UI thread.
                 storyTimer = new Timer(delegate
               {
+                  DispatchHelper.Invoke(() =>
+                  {
                   // A paused tick does not advance endTimeofLastRenderring. After a resume, the
                   // next window still starts at the old bound and covers the whole paused span.
                   if (isPausedTemporarily)
@@ -146,6 +148,8 @@ namespace Zensatec.Player
                       this.animations.RemoveAll(dmaToRemove.Contains);
                   }
                   catch { } //容错
+                  }
+                  , DispatcherPriority.Normal);
               }, null, 0, TIME_PER_RENDER_TICKS);
             }
 

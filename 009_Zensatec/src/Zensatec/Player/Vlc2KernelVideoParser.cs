@@ -65,7 +65,7 @@ namespace Zensatec.Player
             // result marked as timed out.
             while (MediaPlayer.State != MediaState.Playing
                    && MediaPlayer.State != MediaState.Ended
-                   && MediaPlayer.State != MediaState.NothingSpecial)
+                   && MediaPlayer.State != MediaState.Error)
             {
                 System.Threading.Thread.Sleep(100);
                 ptr += 100;

@@ -150,6 +150,7 @@ namespace Zensatec.Player.VlcPlayer
             currentFilePath = filePath;
             // Requires Initialize to have run, since the factory is used here. A new player is
             // created on every load.
+            ReleasePlayer();
             player = mediaFactory.CreatePlayer<IDiskPlayer>();
             BindPlayerEvents();
             //如果存在当前媒体文件，释放资源
@@ -168,6 +169,20 @@ namespace Zensatec.Player.VlcPlayer
             currentMedia.Events.StateChanged += new EventHandler<MediaStateChange>(Events_StateChanged);
         }
 
+        private void ReleasePlayer()
+        {
+            if (player == null)
+            {
+                return;
+            }
+            player.Events.MediaEnded -= new EventHandler(Events_MediaEnded);
+            player.Events.TimeChanged -= new EventHandler<MediaPlayerTimeChanged>(Events_TimeChanged);
+            player.Events.PlayerPositionChanged -= new EventHandler<MediaPlayerPositionChanged>(Events_PlayerPositionChanged);
+            player.Stop();
+            player.Dispose();
+            player = null;
+        }
+
         private void BindPlayerEvents()
         {
             player.Events.MediaEnded += new EventHandler(Events_MediaEnded);
@@ -180,6 +195,7 @@ namespace Zensatec.Player.VlcPlayer
             // A network stream gets a plain video player. Members that cast to IDiskPlayer fall
             // back to their defaults or do nothing when the player does not implement that
             // interface.
+            ReleasePlayer();
             player = mediaFactory.CreatePlayer<IVideoPlayer>();
             BindPlayerEvents();
             //如果存在当前媒体文件，释放资源

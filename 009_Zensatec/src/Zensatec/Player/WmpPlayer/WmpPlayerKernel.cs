@@ -138,7 +138,7 @@ namespace Zensatec.Player.WmpPlayer
     {
       mediaPlayer = new MediaPlayer
       {
-        Volume = volume
+        Volume = volume / 100d
       };
       // Seeking is enabled only from here on, once the duration is known.
       mediaPlayer.MediaOpened += (media, arg) =>

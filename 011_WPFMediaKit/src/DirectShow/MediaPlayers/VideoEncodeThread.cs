@@ -44,7 +44,11 @@ namespace WPFMediaKit.DirectShow.MediaPlayers
                     {
                         while (_allMediaSamples.Count > 0)
                         {
-                            VideoFrameInfo frameInfo = _allMediaSamples[0];
+                            VideoFrameInfo frameInfo;
+                            lock (_allMediaSamples)
+                            {
+                                frameInfo = _allMediaSamples[0];
+                            }
                             int width = frameInfo.Stride;
                             // The buffer size is taken as stride times height, the same size that
                             // WriteVideoSample copies.
@@ -54,11 +58,17 @@ namespace WPFMediaKit.DirectShow.MediaPlayers
                             _cameraRecorder.WriteVideoSample(frameInfo.MediaSamplePtr, bufferSize, width, frameInfo.Height, (long)(frameInfo.SampleTime * 10000000L), frameInfo.Duration);
                             // The frame is removed only after it is written, so Count stays above
                             // zero while the write is running.
-                            _allMediaSamples.RemoveAt(0);
+                            lock (_allMediaSamples)
+                            {
+                                _allMediaSamples.RemoveAt(0);
+                            }
                         }
                         Thread.Sleep(1);
                     }
-                    _allMediaSamples.Clear();
+                    lock (_allMediaSamples)
+                    {
+                        _allMediaSamples.Clear();
+                    }
                 });
             }
             // Calling Start twice would throw here, because a thread can only be started once.
@@ -82,13 +92,16 @@ namespace WPFMediaKit.DirectShow.MediaPlayers
             // the same List.
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                _allMediaSamples.Add(frameInfo);
+                lock (_allMediaSamples)
+                {
+                    _allMediaSamples.Add(frameInfo);
+                }
             }));
         }
 
         public void Dispose()
         {
-
+            Stop();
         }
     }
 }

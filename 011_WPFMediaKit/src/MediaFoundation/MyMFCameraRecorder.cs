@@ -154,7 +154,7 @@ namespace WPFMediaKit.MediaFoundation
                                 hr = mediaTypeOut.SetRatio(MFAttributesClsid.MF_MT_FRAME_RATE, fps, 1);
                                 if (hr == HResult.S_OK)
                                 {
-                                    hr = mediaTypeOut.SetUINT32(MFAttributesClsid.MF_MT_INTERLACE_MODE, (int)MFVideoInterlaceMode.FieldInterleavedUpperFirst);
+                                    hr = mediaTypeOut.SetUINT32(MFAttributesClsid.MF_MT_INTERLACE_MODE, (int)MFVideoInterlaceMode.Progressive);
                                     if (hr == HResult.S_OK)
                                     {
                                         // A value of 66 is the H.264 Baseline profile.
@@ -565,11 +565,11 @@ namespace WPFMediaKit.MediaFoundation
                 {
                     _llVideoBaseTime = sampleTime;
                     _llVideoBaseTicks = DateTime.Now.Ticks;
+                }
 
-                    if (_llAudioBaseTicks != 0)
-                    {
-                        _llBaseTicks = _llVideoBaseTicks;
-                    }
+                if (_llBaseTicks == 0 && _llAudioBaseTicks != 0)
+                {
+                    _llBaseTicks = _llVideoBaseTicks;
                 }
 
                 if (_llBaseTicks != 0)
@@ -615,9 +615,11 @@ namespace WPFMediaKit.MediaFoundation
                 Sample = sample,
                 SampleData = samplePtr
             };
-            // The Queue is not synchronized, yet it is filled here and drained on the worker
-            // thread.
-            m_allVideoFrame.Enqueue(videoData);
+            // The Queue is filled here and drained on the worker thread, so both sides lock it.
+            lock (m_allVideoFrame)
+            {
+                m_allVideoFrame.Enqueue(videoData);
+            }
             if(m_videoThread == null)
             {
                 m_videoThread = new Thread(() =>
@@ -628,9 +630,17 @@ namespace WPFMediaKit.MediaFoundation
                         {
                             break;
                         }
-                        while(m_allVideoFrame.Count > 0)
+                        while(true)
                         {
-                            VideoData ptr = m_allVideoFrame.Dequeue();
+                            VideoData ptr;
+                            lock (m_allVideoFrame)
+                            {
+                                if (m_allVideoFrame.Count == 0)
+                                {
+                                    break;
+                                }
+                                ptr = m_allVideoFrame.Dequeue();
+                            }
                             WriteVideoSample(ptr.SampleData, ptr.DataSize, ptr.Stride, ptr.VideoHeight, ptr.SampleTime, ptr.SampleDuartion);
                         }
                         Thread.Sleep(1);

@@ -596,10 +596,9 @@ namespace BangumiSearch
                 catch (Exception ex)
                 {
                     Logger.Warning(ex);
+                    return;
                 }
 
-                // The item is marked as favourited even when AddFavorite threw, because the
-                // exception is only logged.
                 item.IsFavorited = true;
             });
             return item;

@@ -74,22 +74,32 @@ namespace LibraryScanner
         {
             Task.Run(async () =>
             {
-                foreach (string file in filePaths)
+                try
                 {
-                    if (await this.ScanFileAsync(file))
+                    foreach (string file in filePaths)
                     {
-                        VideoFile videoFile = await this.LibraryManager.FindVideoFileByPath(file);
-                        if (videoFile != null)
+                        if (await this.ScanFileAsync(file))
                         {
-                            await this.MatchVideoAsync(videoFile);
-                            // Only one parser instance is fetched for each accepted file here.
-                            IVideoParser videoParser = InjectionContext.Default.GetObject<IVideoParser>();
-                            await this.UpdateVideoInfoAsync(videoFile, videoParser);
+                            VideoFile videoFile = await this.LibraryManager.FindVideoFileByPath(file);
+                            if (videoFile != null)
+                            {
+                                await this.MatchVideoAsync(videoFile);
+                                // Only one parser instance is fetched for each accepted file here.
+                                IVideoParser videoParser = InjectionContext.Default.GetObject<IVideoParser>();
+                                await this.UpdateVideoInfoAsync(videoFile, videoParser);
+                            }
                         }
                     }
+                    await this.LibraryManager.Save();
                 }
-                await this.LibraryManager.Save();
-                this.WorkerFinished?.Invoke(this, EventArgs.Empty);
+                catch (Exception ex)
+                {
+                    Logger.Warning(ex, "媒体库处理失败：", "LibraryListModel.cs", 97);
+                }
+                finally
+                {
+                    this.WorkerFinished?.Invoke(this, EventArgs.Empty);
+                }
             });
         }
 

@@ -555,7 +555,7 @@ namespace LibraryManagement
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool RemoveLibraryFolder(string dirPath)
         {
-            List<string> folders = GlobalConfig.Library.Config.LibraryFolders.ToList();
+            List<string> folders = (GlobalConfig.Library.Config.LibraryFolders ?? new string[0]).ToList();
             // Removal matches the stored string exactly, with case and trailing separators as
             // given.
             if (folders.Remove(dirPath))

@@ -72,5 +72,40 @@ namespace PeldeRen.Tests.Services
                 await sendCache.RemoveSendCommentCache(file);
             }
         }
+
+        [Fact]
+        public async Task ResendingTheCachedCommentsEndsOnceTheyAreSent()
+        {
+            var file = ServiceContext.NewVideoFile("ep04.mkv");
+            var context = ServiceContext.Get<IContext>();
+            context.CurrentFile = new FileInformation { FilePath = file };
+            context.CurrentMatch = new MatchResult { EpisodeId = "42" };
+            var commentManager = ServiceContext.Get<ICommentManager>();
+            var sendCache = ServiceContext.Get<ISendCommentCacheAccessor>();
+            try
+            {
+                await Loopback.CallAsync(async c =>
+                {
+                    IO.Swagger.Client.Configuration.Default.BasePath = c.BasePath;
+                    await commentManager.SendComment(new DmItem { Message = "later" });
+                    return 0;
+                }, "{}", 500);
+                Assert.Single(await sendCache.GetAllSendCommentCache(), s => s.FileName == file);
+
+                await Loopback.CallAsync(async c =>
+                {
+                    IO.Swagger.Client.Configuration.Default.BasePath = c.BasePath;
+                    await commentManager.SendCommentsInCache((matches, path) => matches[0]);
+                    return 0;
+                }, "{\"success\":true,\"matches\":[{\"episodeId\":42,\"animeTitle\":\"A\",\"episodeTitle\":\"E4\",\"type\":1}]}");
+                Assert.DoesNotContain(await sendCache.GetAllSendCommentCache(), s => s.FileName == file);
+            }
+            finally
+            {
+                context.CurrentFile = new FileInformation();
+                context.CurrentMatch = null;
+                await sendCache.RemoveSendCommentCache(file);
+            }
+        }
     }
 }

@@ -85,6 +85,37 @@ namespace PeldeRen.Tests.Download
         }
 
         [Fact]
+        public async Task OnlyTheRuleThatRanTakesTheDateOfItsNewestAddedItem()
+        {
+            var previous = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            InjectionContext.Default.GetObject<DownloadCenterViewModel>();
+            Environment.CurrentDirectory = previous;
+            EventHub.RegisterEventHandler<AddDownloadTaskEvent>("OnAddDownloadTask", async e => e.IsSuccess = true);
+            var rules = GlobalConfig.Connection.Config.AutoDownloadRules;
+            try
+            {
+                // Two stored rules share a folder.
+                var folder = Path.Combine(Path.GetTempPath(), "rule");
+                var other = new AutoDownloadRule { Keyword = "other", Folder = folder };
+                var rule = new AutoDownloadRule { Keyword = "show", Folder = folder };
+                GlobalConfig.Connection.Config.AutoDownloadRules = new List<AutoDownloadRule> { other, rule };
+                var manager = InjectionContext.Default.GetObject<IAutoDownloadManager>();
+
+                var feed = new List<ResourceInfo> { new ResourceInfo { Title = "show 01", Magnet = "m1", PublishDate = "2024-01-02" } };
+                Assert.Equal(1, await manager.DownloadRule(rule, feed));
+
+                Assert.Equal(new DateTime(2024, 1, 2), rule.LastDownloadTime);
+                Assert.Equal(default(DateTime), other.LastDownloadTime);
+            }
+            finally
+            {
+                GlobalConfig.Connection.Config.AutoDownloadRules = rules;
+                EventHub.UnregisterHandler("OnAddDownloadTask");
+            }
+        }
+
+        [Fact]
         public async Task ARemoteTaskReachesAria2OnceWithTheTorrent()
         {
             var hash = new MonoTorrentEngine().GetIdentify(torrentFile).ToLowerInvariant();

@@ -53,6 +53,28 @@ namespace PeldeRen.Tests.Services
         }
 
         [Fact]
+        public async Task PreviousPassesOverAFirstFileGoneFromDisk()
+        {
+            var files = new[] { "d.mkv", "e.mkv" }.Select(ServiceContext.NewVideoFile).ToArray();
+            var playList = ServiceContext.Get<IPlayListManager>();
+            var loopMode = playList.LoopMode;
+            playList.ClearPlayList();
+            try
+            {
+                Assert.All(files, f => Assert.True(playList.AddFile(f)));
+                playList.LoopMode = LoopMode.Sequence;
+                File.Delete(files[0]);
+                Assert.Equal(files[1], await playList.GetPreviousItem(files[1]));
+                Assert.Equal(new[] { files[1] }, playList.PlayList);
+            }
+            finally
+            {
+                playList.ClearPlayList();
+                playList.LoopMode = loopMode;
+            }
+        }
+
+        [Fact]
         public async Task TheExitTimeIsKeptPerFile()
         {
             var first = new FileInformation { FilePath = ServiceContext.NewVideoFile("ep04.mkv") };

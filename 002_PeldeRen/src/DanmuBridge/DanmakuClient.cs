@@ -16,8 +16,8 @@ using System.Threading;
 namespace DanmuBridge
 {
     /// <summary>
-    /// Connect is async void, so exceptions from DNS lookup or connecting are not observed by the
-    /// caller.
+    /// Connect is async void, so exceptions from DNS lookup or connecting are reported through
+    /// StateChanged instead of reaching the caller.
     /// </summary>
     internal class DanmakuClient : IDanmakuProvider, IDisposable
     {
@@ -50,18 +50,25 @@ namespace DanmuBridge
 
         public async void Connect()
         {
-            IPAddress[] addresses = Dns.GetHostAddresses(Host);
-            // Only the first resolved address is tried, and the Closed handler is attached only
-            // after a successful connect, so a failed connect raises no StateChanged event.
-            if (await _client.ConnectAsync(new IPEndPoint(addresses.First(), Port)))
+            try
             {
-                _client.Closed += OnClientClosed;
-                // Join is sent before login; both go out before the first heartbeat.
-                SendJoinRoom();
-                SendLogin();
-                // Due time zero sends the first heartbeat at once, then one every 30 seconds until
-                // Disconnect2 disposes the timer.
-                _heartBeatTimer = new Timer(new TimerCallback(OnHeartbeatTimer), null, TimeSpan.Zero, TimeSpan.FromSeconds(30));
+                IPAddress[] addresses = Dns.GetHostAddresses(Host);
+                // Only the first resolved address is tried, and the Closed handler is attached only
+                // after a successful connect, so a connect that returns false raises no StateChanged event.
+                if (await _client.ConnectAsync(new IPEndPoint(addresses.First(), Port)))
+                {
+                    _client.Closed += OnClientClosed;
+                    // Join is sent before login; both go out before the first heartbeat.
+                    SendJoinRoom();
+                    SendLogin();
+                    // Due time zero sends the first heartbeat at once, then one every 30 seconds until
+                    // Disconnect2 disposes the timer.
+                    _heartBeatTimer = new Timer(new TimerCallback(OnHeartbeatTimer), null, TimeSpan.Zero, TimeSpan.FromSeconds(30));
+                }
+            }
+            catch (Exception ex)
+            {
+                this.OnDisconnected(new ProviderErrorEventArgs(this, ex));
             }
         }
 

@@ -22,7 +22,7 @@ namespace PeldeRen.Client.WebHost
             // Both checks must pass before sending the stored file: a missing, empty or whitespace
             // path, or a file no longer on disk, falls through to the placeholder. The file is
             // always sent as image/png.
-            if (!string.IsNullOrWhiteSpace(videoFile.ImageFilePath) && File.Exists(videoFile.ImageFilePath))
+            if (videoFile != null && !string.IsNullOrWhiteSpace(videoFile.ImageFilePath) && File.Exists(videoFile.ImageFilePath))
                 return Response.AsFile(videoFile.ImageFilePath, "image/png");
             // The placeholder is read from the WPF application's bundled resources, so an
             // Application with that resource must be present.

@@ -15,6 +15,8 @@ namespace PeldeRen.Client.WebHost
             // The library is initialized before the file lookup.
             await libraryManager.Initialize();
             VideoFile file = await libraryManager.FindVideoFileByHash(Context.hash);
+            if (file == null)
+                return 404;
             // First candidate replaces the extension, so "a.mp4" becomes "a.xml".
             var path = System.IO.Path.ChangeExtension(file.Path, "xml");
 

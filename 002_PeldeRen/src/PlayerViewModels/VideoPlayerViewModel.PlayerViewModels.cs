@@ -7,6 +7,7 @@ using Torlatro.DmEngine;
 using Torlatro.Injection.ModernUI;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
@@ -128,9 +129,9 @@ namespace PlayerViewModels
                 return;
             if (mediaPlayer == null)
                 return;
-            // The parameter must be text that double.Parse accepts under the current culture;
+            // The parameter must be text that double.Parse accepts under the invariant culture;
             // anything else throws and the player is left unchanged.
-            var aspectRatio = double.Parse(parameter.ToString());
+            var aspectRatio = double.Parse(Convert.ToString(parameter, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
             // Zero is the "reset" value: the ratio is recomputed from the video's own size, so
             // 1920x1080 gives 1.777…; the 0.001 tolerance covers a parsed "0" or "0.0".
             if (Math.Abs(aspectRatio) < 0.001)

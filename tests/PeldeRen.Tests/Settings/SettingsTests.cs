@@ -39,9 +39,11 @@ namespace PeldeRen.Tests.Settings
             var updateFolder = Path.Combine(Environment.CurrentDirectory, Resources2.StringResources.GetString(6864));
             if (Directory.Exists(updateFolder)) Directory.Delete(updateFolder, true);
             var answer = false;
+            var noVersion = false;
             string address = null;
             using var site = new Loopback((request, body) =>
-                request == "GET /update" && answer ? "<Update Version=\"999.0\"><File Path=\"data.bin\" Size=\"5\" Md5=\"5d41402abc4b2a76b9719d911017c592\" Url=\"" + address + "files/data.bin\" /></Update>"
+                request == "GET /update" && noVersion ? "<Update />"
+                : request == "GET /update" && answer ? "<Update Version=\"999.0\"><File Path=\"data.bin\" Size=\"5\" Md5=\"5d41402abc4b2a76b9719d911017c592\" Url=\"" + address + "files/data.bin\" /></Update>"
                 : request == "GET /files/data.bin" ? "hello"
                 : null);
             address = site.Address;
@@ -56,6 +58,12 @@ namespace PeldeRen.Tests.Settings
                 await manager.RefreshProductUpdateStatus();
                 Assert.Equal(ProductUpdateStatus.UpdateFailed, manager.Status);
                 Assert.True(page.CheckUpdateCommand.CanExecute(null));
+
+                // An answer without a version fails the check the same way.
+                noVersion = true;
+                await manager.RefreshProductUpdateStatus();
+                Assert.Equal(ProductUpdateStatus.UpdateFailed, manager.Status);
+                noVersion = false;
 
                 answer = true;
                 ProductUpdateStatusChangedEventArgs found = null;

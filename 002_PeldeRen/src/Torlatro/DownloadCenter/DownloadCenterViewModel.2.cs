@@ -276,8 +276,9 @@ namespace Torlatro.DownloadCenter {
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void StartTasks(params TaskItem[] task) {
       // isRefreshing stays set while tasks are being changed here. If an exception is thrown, it
-      // is not cleared.
+      // is cleared all the same.
       isRefreshing = true;
+      try {
       task = task?.Where(t => t != null).ToArray();
       task = task ?? new TaskItem[0];
       // An empty or all-null argument means "start the selected tasks".
@@ -331,8 +332,10 @@ namespace Torlatro.DownloadCenter {
         // straight away.
         RefreshSingleTaskStatus(taskItem, false);
       }
-
-      isRefreshing = false;
+      }
+      finally {
+        isRefreshing = false;
+      }
     }
   }
 }

@@ -88,5 +88,13 @@ namespace PeldeRen.Tests.Download
             centre.StartCommand.Execute(task);
             Assert.Equal(DownloadState.Downloading, task.DownloadState);
         }
+
+        [Fact]
+        public void ClearingTheSearchShowsEveryTask()
+        {
+            var centre = StartCentre();
+            centre.SearchText = "";
+            Assert.Equal(hash, centre.TaskCollectionOnUi.Single().Id);
+        }
     }
 }

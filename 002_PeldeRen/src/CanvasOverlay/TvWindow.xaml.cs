@@ -103,7 +103,7 @@ namespace CanvasOverlay
         private void Window_Closing(object sender, CancelEventArgs e)
         {
             EventHub.UnregisterHandler("TrayIconActivatedState");
-            _timer.Change(0, 0);
+            _timer.Change(Timeout.Infinite, Timeout.Infinite);
             _timer.Dispose();
             _timer = null;
             RootGrid.Child = null;

@@ -76,6 +76,13 @@ namespace DanmakuOverlay
         void UpdateThreadHandler(object? _)
         {
             if (isPaused) return;
+            // The tick runs on the UI thread, where Seek, Pause, Resize and Clean change the same
+            // list and window bound.
+            if (commentsCanvas != null && !commentsCanvas.Dispatcher.CheckAccess())
+            {
+                commentsCanvas.Dispatcher.BeginInvoke(new Action(() => UpdateThreadHandler(null)));
+                return;
+            }
             try
             {
                 // The 0.333 lookahead matches the 333 ms timer period, so each tick picks up

@@ -1,8 +1,0 @@
-using Nancy;
-
-namespace PeldeRen.Client.WebHost
-{
-    public partial class ApiModule : NancyModule
-    {
-    }
-}

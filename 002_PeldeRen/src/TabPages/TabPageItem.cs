@@ -19,7 +19,7 @@ namespace TabPages
 
         public string Title { get; }
 
-        public object H0HJp7Putc()
+        public object GetContent()
         {
             return content;
         }

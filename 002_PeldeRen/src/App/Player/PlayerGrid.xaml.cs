@@ -25,19 +25,19 @@ namespace App.Player
         {
             // Panels whose content type the check rejects are not pushed or shown, so history,
             // title and content stay as they were.
-            if (dOag0c2icZ(arg.H0HJp7Putc().GetType()))
+            if (IsAppletOpen(arg.GetContent().GetType()))
             {
                 return;
             }
 
             // Pushed before the content swaps, so the history holds every panel shown, including
             // the current one.
-            h0DTNe4bGt.Push(arg);
+            appletHistory.Push(arg);
             AppletTitleTextBlock.Text = arg.Title;
             // Cleared first so the previous panel's content is detached before the new one is
             // assigned.
             AppletGrid.Content = null;
-            AppletGrid.Content = arg.H0HJp7Putc();
+            AppletGrid.Content = arg.GetContent();
             playerHost.IsAppletExpanding = true;
         }
 
@@ -45,13 +45,13 @@ namespace App.Player
         {
             // With history left, step back; with none, the null argument goes to the other handler
             // instead.
-            if (h0DTNe4bGt.Count > 0)
+            if (appletHistory.Count > 0)
             {
-                await nu0g15lSOL(obj);
+                await ShowPreviousAppletAsync(obj);
             }
             else
             {
-                await iGbggqFP1a(null);
+                await CloseAppletAsync(null);
             }
         }
 
@@ -69,8 +69,8 @@ namespace App.Player
                 return;
             }
 
-            if (ls9T2fdQhO.GetLoadType() == LoadType.Network
-                && MatchResultExtensions.IsBigScreenUri(ls9T2fdQhO.CurrentUri))
+            if (Context.GetLoadType() == LoadType.Network
+                && MatchResultExtensions.IsBigScreenUri(Context.CurrentUri))
             {
                 // The overlay canvas is taken out of this grid before the window receives it,
                 // since a WPF element can have only one parent.
@@ -82,11 +82,11 @@ namespace App.Player
                 canvasWindow.Show();
                 // The full-screen flag is cleared only by the Closed handler on this path, so the
                 // flag stays set until the window closes.
-                canvasWindow.Closed += new EventHandler(EnnTUqiND7);
+                canvasWindow.Closed += new EventHandler(CanvasWindow_Closed);
                 return;
             }
 
-            await nu0g15lSOL(null);
+            await ShowPreviousAppletAsync(null);
             Content = null;
             btnRestore.Visibility = Visibility.Visible;
             // 隐藏全屏按钮
@@ -100,7 +100,7 @@ namespace App.Player
             // ShowDialogEx blocks until the dialog closes, so the lines after it run on exit from
             // full screen.
             playerDialog.ShowDialogEx();
-            await nu0g15lSOL(null);
+            await ShowPreviousAppletAsync(null);
             playerHost.IsInFullScreen = false;
             hL9gHw4m3H(this, e);
         }

@@ -25,7 +25,7 @@ namespace App.Player
         private readonly IFrameHelperManager frameHelper = InjectionContext.Default.GetObject<IFrameHelperManager>();
         private readonly IVideoPlayerViewModel playerHost;
         private readonly DmItem currentDanmaku = new DmItem();
-        private readonly Stack<TabPageItem> h0DTNe4bGt = new Stack<TabPageItem>();
+        private readonly Stack<TabPageItem> appletHistory = new Stack<TabPageItem>();
         private Point startPoint;
         private int baseProgress;
         private int lastTapTime;
@@ -62,8 +62,6 @@ namespace App.Player
             if (isBigScreen)
                 player.Loaded += (sender, e) => player.FullScreenButton_Click(sender, (RoutedEventArgs)e);
         }
-
-        private IContext ls9T2fdQhO => Context;
 
         private bool IsInputBlocked(IVideoPlayerViewModel host) => host.IsSending;
         private static bool IsElementFocused(UIElement element) => element.IsKeyboardFocused;
@@ -105,13 +103,12 @@ namespace App.Player
         private static KeyboardDevice GetKeyboardDevice(object args) => ((KeyEventArgs)args).KeyboardDevice;
         private static ModifierKeys GetModifiers(KeyboardDevice device) => device.Modifiers;
         private bool IsAppletOpen(Type appletType) => AppletGrid.Content != null && AppletGrid.Content.GetType() == appletType;
-        private bool dOag0c2icZ(Type appletType) => IsAppletOpen(appletType);
         private Task OpenAppletAsync(TabPageItem item) => ShowAppletAsync(item);
         private Task LoadAsync(object state) => frameHelper.LoadFile(Context.CurrentFile.FilePath);
 
         private Task CloseAppletAsync(object state)
         {
-            h0DTNe4bGt.Clear();
+            appletHistory.Clear();
             AppletTitleTextBlock.Text = null;
             AppletGrid.Content = null;
             playerHost.IsAppletExpanding = false;
@@ -121,17 +118,15 @@ namespace App.Player
         /// <summary>
         /// Steps back to the applet shown before the current one, or closes the panel.
         /// </summary>
-        private Task nu0g15lSOL(object state)
+        private Task ShowPreviousAppletAsync(object state)
         {
-            if (h0DTNe4bGt.Count > 0)
-                h0DTNe4bGt.Pop();
-            if (h0DTNe4bGt.Count == 0)
+            if (appletHistory.Count > 0)
+                appletHistory.Pop();
+            if (appletHistory.Count == 0)
                 return CloseAppletAsync(state);
-            var previous = h0DTNe4bGt.Pop();
+            var previous = appletHistory.Pop();
             return ShowAppletAsync(previous);
         }
-
-        private Task iGbggqFP1a(object state) => CloseAppletAsync(state);
 
         /// <summary>
         /// The player's full-screen commands: Item1 tells whether full screen is on already.
@@ -159,7 +154,7 @@ namespace App.Player
         /// <summary>
         /// The canvas window closed: the comments come back to the player.
         /// </summary>
-        private void EnnTUqiND7(object sender, EventArgs e)
+        private void CanvasWindow_Closed(object sender, EventArgs e)
         {
             if (!PlayerGrid.Children.Contains(DmCanvas))
                 PlayerGrid.Children.Add(DmCanvas);

@@ -35,12 +35,12 @@ namespace PeldeRen.Client.Pages
         {
             get
             {
-                return this.byLResAFAe;
+                return this.isSendingComment;
             }
 
             set
             {
-                this.byLResAFAe = value;
+                this.isSendingComment = value;
                 this.OnPropertyChanged("IsSendingComment");
             }
         }
@@ -80,12 +80,12 @@ namespace PeldeRen.Client.Pages
         {
             get
             {
-                return this.w9rRfaAYBR;
+                return this.isLoggedOut;
             }
 
             set
             {
-                this.w9rRfaAYBR = value;
+                this.isLoggedOut = value;
                 this.OnPropertyChanged("IsLoggedOut");
             }
         }
@@ -96,14 +96,14 @@ namespace PeldeRen.Client.Pages
         {
             get
             {
-                return this.VLER6lnDKk;
+                return this.disableHomepageRefreshing;
             }
 
             // No change notification is raised here, so bindings will not see updates to this
             // flag.
             set
             {
-                this.VLER6lnDKk = value;
+                this.disableHomepageRefreshing = value;
             }
         }
         #endregion
@@ -113,13 +113,13 @@ namespace PeldeRen.Client.Pages
         {
             get
             {
-                return this.pendingCount;
+                return this.selectedBangumiDay;
             }
 
             // Setting the day always rebuilds the list, even when the value has not changed.
             set
             {
-                this.pendingCount = value;
+                this.selectedBangumiDay = value;
                 this.OnPropertyChanged("SelectedBangumiDay");
                 this.RefreshBangumiOfCurrent(true);
             }
@@ -234,12 +234,12 @@ namespace PeldeRen.Client.Pages
         {
             get
             {
-                return this.wNORG333Iq;
+                return this.bangumiDetailsCollection;
             }
 
             set
             {
-                this.wNORG333Iq = value;
+                this.bangumiDetailsCollection = value;
                 this.OnPropertyChanged("BangumiDetailsCollection");
             }
         }

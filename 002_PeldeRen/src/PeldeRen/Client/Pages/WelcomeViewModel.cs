@@ -37,11 +37,11 @@ namespace PeldeRen.Client.Pages
         private bool isLoggedIn;
         private bool isLoggingIn;
         private bool isFirstLoad = true;
-        private int pendingCount;
-        private bool byLResAFAe;
-        private bool w9rRfaAYBR;
-        private bool VLER6lnDKk;
-        private ObservableCollection<BangumiIntro> wNORG333Iq;
+        private int selectedBangumiDay;
+        private bool isSendingComment;
+        private bool isLoggedOut;
+        private bool disableHomepageRefreshing;
+        private ObservableCollection<BangumiIntro> bangumiDetailsCollection;
 
         private ObservableCollection<BangumiIntro> bangumiIntroList;
 

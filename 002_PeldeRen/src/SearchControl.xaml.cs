@@ -10,7 +10,7 @@ internal partial class SearchControl : UserControl
     /// <summary>
     /// The address of the resource search service, from the connection settings.
     /// </summary>
-    internal static object LQHr0Xo5va => Zensatec.Configuration.GlobalConfig.Connection.Config.ResourceServiceEndPoint;
+    internal static object ResourceServiceEndPoint => Zensatec.Configuration.GlobalConfig.Connection.Config.ResourceServiceEndPoint;
 
     public SearchControl()
     {

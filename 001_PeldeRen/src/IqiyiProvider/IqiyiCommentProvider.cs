@@ -43,7 +43,7 @@ namespace IqiyiProvider
                 {
                     // Both alternatives in the pattern fill the same named group, so the hash is
                     // keyed on the video id whichever address form matched.
-                    return "iqiyi#" + i.Groups["HgyIvY5gDy"].Value;
+                    return "iqiyi#" + i.Groups["tvId"].Value;
                 }
             }
             return null;
@@ -143,7 +143,7 @@ namespace IqiyiProvider
 
         public IqiyiCommentProvider()
         {
-            urlRegex = new Regex("^(?:https?://|www\\.)pcw-api\\.iqiyi\\.com/.*?(?:video/(?<HgyIvY5gDy>.*?)/|playlist/(?<RKIIfCNn7Q>\\d+)\\?tvId=(?<HgyIvY5gDy>\\d+))", RegexOptions.IgnoreCase);
+            urlRegex = new Regex("^(?:https?://|www\\.)pcw-api\\.iqiyi\\.com/.*?(?:video/(?<tvId>.*?)/|playlist/(?<albumId>\\d+)\\?tvId=(?<tvId>\\d+))", RegexOptions.IgnoreCase);
         }
 
         private sealed class CommentLoadState

@@ -82,7 +82,7 @@ namespace Scraping
         /// Youku's comment fetch, called by YoukuCommentProvider.GetComments. The tree names no
         /// Youku comment address, so it ends on an error that the caller of GetComments logs.
         /// </summary>
-        public Task<List<string>> XsViaMr1L(string url)
+        public Task<List<string>> GetCommentPagesAsync(string url)
         {
             throw new NotSupportedException("No Youku comment address is known: " + url);
         }

@@ -378,7 +378,7 @@ namespace LibraryManagement
                 vf.EpisodeId = match.EID;
                 vf.AnimeTitle = match.ATitle;
                 vf.EpisodeTitle = match.ETitle;
-                vf.AnimeId = AddressLookup.QTpAk8w6gs(match.EID);
+                vf.AnimeId = AddressLookup.GetAnimeId(match.EID);
             }
 
             await this.UpsertVideoFiles(vf);
@@ -508,7 +508,7 @@ namespace LibraryManagement
                 // Throws if the episode id is not numeric, after possibly updating earlier
                 // entries.
                 long episodeId = long.Parse(match.EpisodeId);
-                item.AnimeId = AddressLookup.QTpAk8w6gs(episodeId);
+                item.AnimeId = AddressLookup.GetAnimeId(episodeId);
                 item.AnimeTitle = match.AnimeTitle;
                 item.EpisodeId = episodeId;
                 item.EpisodeTitle = match.EpisodeTitle;

@@ -356,7 +356,7 @@ namespace LibraryScanner
                 bool removeAllHistory = videoFile.EpisodeId != 0L && match.EpisodeId != videoFile.EpisodeId.ToString();
                 // match.EpisodeId must parse as a long. A non-numeric value throws out of this
                 // method, and nothing here catches it.
-                videoFile.AnimeId = NetworkQueries.AddressLookup.QTpAk8w6gs(long.Parse(match.EpisodeId));
+                videoFile.AnimeId = NetworkQueries.AddressLookup.GetAnimeId(long.Parse(match.EpisodeId));
                 videoFile.AnimeTitle = match.AnimeTitle;
                 videoFile.EpisodeId = long.Parse(match.EpisodeId);
                 videoFile.EpisodeTitle = match.EpisodeTitle;

@@ -24,7 +24,7 @@ namespace NetworkQueries
         /// <summary>
         /// The anime id is the episode id without its last four digits (MatchResult.GetAnimeId).
         /// </summary>
-        public static int QTpAk8w6gs(long episodeId)
+        public static int GetAnimeId(long episodeId)
         {
             return (int)(episodeId / 10000);
         }

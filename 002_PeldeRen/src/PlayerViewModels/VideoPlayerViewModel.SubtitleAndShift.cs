@@ -25,7 +25,7 @@ namespace PlayerViewModels
 			else
 			{
 				// When no track matches, subtitles stay off and nothing is posted.
-				TrackInfo trackInfo = this.mediaPlayer.GetSubtitleList().FirstOrDefault(this.OhYUmFOK27);
+				TrackInfo trackInfo = this.mediaPlayer.GetSubtitleList().FirstOrDefault(this.IsSubtitleTrackToRestore);
 				if (trackInfo != null)
 				{
 					this.mediaPlayer.SubtitleId = Convert.ToInt32(trackInfo.Id);

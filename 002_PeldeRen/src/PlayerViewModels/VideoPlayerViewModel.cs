@@ -149,7 +149,7 @@ namespace PlayerViewModels
             EventHub.Enqueue(PeldeRen.Client.EventHubEvents.LoadFile, new Tuple<bool, bool>(false, preferNative is bool native ? native : GlobalConfig.SaveScreen.Config.PreferNative));
         }
 
-        private bool OhYUmFOK27(TrackInfo track) => this.subtitleTrackIndex > 0 ? track.Id == this.subtitleTrackIndex : track.Id > 0;
+        private bool IsSubtitleTrackToRestore(TrackInfo track) => this.subtitleTrackIndex > 0 ? track.Id == this.subtitleTrackIndex : track.Id > 0;
 
         private static long GetEventTime(MediaPlayerTimeChangedEventArgs e) => e.NewTime;
         private static float GetEventPosition(MediaPlayerPositionChangedEventArgs e) => e.NewPosition;

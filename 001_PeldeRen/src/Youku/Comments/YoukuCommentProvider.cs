@@ -101,7 +101,7 @@ namespace Youku.Comments
             // The handler is registered before it is fetched by the same name, so the first call
             // on a fresh factory still finds a "DmSource" handler.
             HttpClientFactory.TryRegisterHandler("DmSource", HttpClientFactory.DefaultHandler);
-            commentsJson = await new HttpPageClient(HttpClientFactory.GetHandlerInstance("DmSource")).XsViaMr1L(searchResultUrl);
+            commentsJson = await new HttpPageClient(HttpClientFactory.GetHandlerInstance("DmSource")).GetCommentPagesAsync(searchResultUrl);
 
             foreach (string json in commentsJson)
             {

@@ -44,11 +44,11 @@ namespace PeldeRen.Client.AppWindow
         {
             // Source is only set in the constructor when the file existed, so a missing file
             // leaves it null and the copy does nothing.
-            var JfACJQefoc = PreviewImage.Source as BitmapImage;
-            if (JfACJQefoc != null)
+            var image = PreviewImage.Source as BitmapImage;
+            if (image != null)
             {
                 // 复制图片
-                Clipboard.SetImage(JfACJQefoc);
+                Clipboard.SetImage(image);
                 await EventBaseExtension.Invoke(new MessageBoxEvent("成功", "图片已复制到剪贴板", MessageBoxButton.OK), null);
             }
         }

@@ -32,7 +32,7 @@ namespace PeldeRen.Client.Pages.Search
         public SearchResourcePage()
         {
             InitializeComponent();
-            searchControl.DataContext = new SearchViewModel((string)SearchControl.LQHr0Xo5va);
+            searchControl.DataContext = new SearchViewModel((string)SearchControl.ResourceServiceEndPoint);
         }
 
         public async void OnFragmentNavigation(FragmentNavigationEventArgs e)
@@ -44,7 +44,7 @@ namespace PeldeRen.Client.Pages.Search
             // default view model in place.
             var param = FrameHelperManager.GetPageParameter<SearchResourceEvent>(_ParameterId, true);
             if (param == null) return;
-            var viewModel = new SearchViewModel((string)SearchControl.LQHr0Xo5va)
+            var viewModel = new SearchViewModel((string)SearchControl.ResourceServiceEndPoint)
             {
                 SearchText = param.Keyword,
                 SelectedFilterSubgroupId = param.SubgroupId,

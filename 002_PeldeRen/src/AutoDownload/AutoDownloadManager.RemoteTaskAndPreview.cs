@@ -44,7 +44,7 @@ namespace AutoDownload
         {
             var filter = new AriaStatusHashFilter();
             filter.hash = hash;
-            Logger.Info((string)StringResources.uAdqZpf9GZ4(85286) + filter.hash);
+            Logger.Info(StringResources.GetString(85286) + filter.hash);
             try
             {
                 var manager = new AriaManager(GlobalConfig.Connection.Config.Aria2.ToString(), GlobalConfig.Connection.Config.Aria2.Token, HttpClientFactory.Default.GetHttpClient());
@@ -59,11 +59,11 @@ namespace AutoDownload
                 // The session is saved only after the torrent was added, so the new task is in the
                 // saved session; a failed add skips the save.
                 await manager.SaveSession();
-                Logger.Info((string)StringResources.uAdqZpf9GZ4(85328) + gidTask);
+                Logger.Info(StringResources.GetString(85328) + gidTask);
             }
             catch (Exception ex) when (!(ex is RemoteTaskFailedException))
             {
-                Logger.Info((string)StringResources.uAdqZpf9GZ4(85394));
+                Logger.Info(StringResources.GetString(85394));
                 Logger.Error(ex);
                 // Every other failure leaves this method as a RemoteTaskFailedException with
                 // reason Unknown; the duplicate-task check above keeps its own reason.
@@ -73,20 +73,20 @@ namespace AutoDownload
 
         public async Task<ResourceList> PreviewResults(string keyword, int? subgroupId, int? typeId)
         {
-            var url = (string)StringResources.uAdqZpf9GZ4(84416) + Uri.EscapeDataString(keyword);
+            var url = StringResources.GetString(84416) + Uri.EscapeDataString(keyword);
             // Both null and int.MinValue mean no filter, and that parameter is left out of the
             // query.
             if (subgroupId.HasValue && subgroupId != int.MinValue)
             {
-                url = url + (string)StringResources.uAdqZpf9GZ4(75996) + subgroupId.ToString();
+                url = url + StringResources.GetString(75996) + subgroupId.ToString();
             }
             if (typeId.HasValue && typeId != int.MinValue)
             {
-                url = url + (string)StringResources.uAdqZpf9GZ4(75980) + typeId.ToString();
+                url = url + StringResources.GetString(75980) + typeId.ToString();
             }
             // A random number is appended to every request, so two identical searches never share
             // a URL.
-            url = url + (string)StringResources.uAdqZpf9GZ4(84490) + new Random().Next().ToString();
+            url = url + StringResources.GetString(84490) + new Random().Next().ToString();
             var json = await HttpClientFactory.Default.GetHttpClient().GetStringAsync(url);
             var result = JsonConvert.DeserializeObject<ResourceList>(json);
             // A missing resource list becomes an empty array, so callers can enumerate it without

@@ -58,12 +58,12 @@ namespace AutoDownload
             AutoDownloadRule rule,
             bool logDetails = false)
         {
-            Logger.Info(Resources2.StringResources.uAdqZpf9GZ4(47506) + rule.Keyword);
+            Logger.Info(Resources2.StringResources.GetString(47506) + rule.Keyword);
             ResourceList resourceList = await this.PreviewResults(rule.Keyword, null, null);
             // Extra resources go after the main ones, newest first among themselves; the filter
             // re-sorts everything by date at the end anyway.
             resourceList.Resources = resourceList.Resources.Concat(resourceList.ExtraResources.OrderByDescending<ResourceInfo, DateTime>(n => n.PublishDateTime)).ToArray();
-            Logger.Info(Resources2.StringResources.uAdqZpf9GZ4(47804));
+            Logger.Info(Resources2.StringResources.GetString(47804));
             ResourceInfo[] resources = this.FilterResources(resourceList.Resources, rule.ChooseNewerIfDuplicate, rule.LimitFileSize, logDetails);
             return new KeyValuePair<AutoDownloadRule, List<ResourceInfo>>(rule, resources.ToList());
         }
@@ -72,7 +72,7 @@ namespace AutoDownload
         {
             List<string> magnets = new List<string>();
             DirectoryInfo directory = new DirectoryInfo(rule.Folder);
-            Logger.Info(Resources2.StringResources.uAdqZpf9GZ4(48828) + rule.Keyword + Resources2.StringResources.uAdqZpf9GZ4(48852) + directory.FullName);
+            Logger.Info(Resources2.StringResources.GetString(48828) + rule.Keyword + Resources2.StringResources.GetString(48852) + directory.FullName);
             foreach (ResourceInfo resourceInfo in resourceInfos)
             {
                 if (resourceInfo.SubgroupName != null)
@@ -89,21 +89,21 @@ namespace AutoDownload
                             rule.Folder,
                             resourceInfo.SubgroupName
                         }));
-                        Logger.Info(Resources2.StringResources.uAdqZpf9GZ4(48854) + directory.FullName);
+                        Logger.Info(Resources2.StringResources.GetString(48854) + directory.FullName);
                     }
                 }
                 try
                 {
-                    Logger.Info(Resources2.StringResources.uAdqZpf9GZ4(48894) + resourceInfo.Title + Resources2.StringResources.uAdqZpf9GZ4(48968) + resourceInfo.FileSizeInMB + Resources2.StringResources.uAdqZpf9GZ4(48978) + resourceInfo.Magnet);
+                    Logger.Info(Resources2.StringResources.GetString(48894) + resourceInfo.Title + Resources2.StringResources.GetString(48968) + resourceInfo.FileSizeInMB + Resources2.StringResources.GetString(48978) + resourceInfo.Magnet);
                     bool result = await this.AddAutoDownloadTask(rule, new List<ResourceInfo> { resourceInfo }, directory.FullName) > 0;
                     if (result)
                     {
-                        Logger.Info(Resources2.StringResources.uAdqZpf9GZ4(48998));
+                        Logger.Info(Resources2.StringResources.GetString(48998));
                         magnets.Add(resourceInfo.Magnet);
                     }
                     else
                     {
-                        Logger.Info(Resources2.StringResources.uAdqZpf9GZ4(49028));
+                        Logger.Info(Resources2.StringResources.GetString(49028));
                     }
                 }
                 catch (Exception ex)
@@ -158,8 +158,8 @@ namespace AutoDownload
                 if (logDetails)
                 {
                     foreach (var resourceInfo in resourceInfoList)
-                        Logger.Info(Resources2.StringResources.uAdqZpf9GZ4(48480) + resourceInfo.Title +
-                                    Resources2.StringResources.uAdqZpf9GZ4(48542) + resourceInfo.Magnet);
+                        Logger.Info(Resources2.StringResources.GetString(48480) + resourceInfo.Title +
+                                    Resources2.StringResources.GetString(48542) + resourceInfo.Magnet);
                 }
                 List<ResourceInfo> collection = new List<ResourceInfo>();
                 foreach (ResourceInfo resource in resourceInfoList)
@@ -172,40 +172,40 @@ namespace AutoDownload
                     // releases of the same episode compare equal; the lookup below strips with its
                     // own pattern before comparing.
                     string normalizedTitle = Regex.Replace(resource.Title,
-                        Resources2.StringResources.uAdqZpf9GZ4(48562), string.Empty,
+                        Resources2.StringResources.GetString(48562), string.Empty,
                         RegexOptions.IgnoreCase);
                     // A resource whose title holds one of these two markers pulls into the removal
                     // set every other entry with the same stripped title that lacks the third
                     // marker.
-                    if (resource.Title.Contains(Resources2.StringResources.uAdqZpf9GZ4(48582)) ||
-                        resource.Title.Contains(Resources2.StringResources.uAdqZpf9GZ4(48590)))
+                    if (resource.Title.Contains(Resources2.StringResources.GetString(48582)) ||
+                        resource.Title.Contains(Resources2.StringResources.GetString(48590)))
                     {
                         var infoEnumerable = resourceInfoList.Where(
                             item =>
                             {
                                 if (Regex.Replace(item.Title,
-                                        Resources2.StringResources.uAdqZpf9GZ4(49466), string.Empty,
+                                        Resources2.StringResources.GetString(49466), string.Empty,
                                         RegexOptions.IgnoreCase) == normalizedTitle)
                                     return !item.Title.Contains(
-                                        Resources2.StringResources.uAdqZpf9GZ4(49662));
+                                        Resources2.StringResources.GetString(49662));
                                 return false;
                             }
                         );
                         collection.AddRange(infoEnumerable);
                     }
                     else if (resource.Title.Contains(
-                                 Resources2.StringResources.uAdqZpf9GZ4(48598)) ||
+                                 Resources2.StringResources.GetString(48598)) ||
                              resource.Title.Contains(
-                                 Resources2.StringResources.uAdqZpf9GZ4(48606)))
+                                 Resources2.StringResources.GetString(48606)))
                     {
                         var infoEnumerable = resourceInfoList.Where(
                             item =>
                             {
                                 if (Regex.Replace(item.Title,
-                                        Resources2.StringResources.uAdqZpf9GZ4(49544), string.Empty,
+                                        Resources2.StringResources.GetString(49544), string.Empty,
                                         RegexOptions.IgnoreCase) == normalizedTitle)
                                     return !item.Title.Contains(
-                                        Resources2.StringResources.uAdqZpf9GZ4(49796));
+                                        Resources2.StringResources.GetString(49796));
                                 return false;
                             }
                         );
@@ -219,8 +219,8 @@ namespace AutoDownload
                 if (logDetails)
                 {
                     foreach (var resourceInfo in resourceInfoList)
-                        Logger.Info(Resources2.StringResources.uAdqZpf9GZ4(48614) + resourceInfo.Title +
-                                    Resources2.StringResources.uAdqZpf9GZ4(48542) + resourceInfo.Magnet);
+                        Logger.Info(Resources2.StringResources.GetString(48614) + resourceInfo.Title +
+                                    Resources2.StringResources.GetString(48542) + resourceInfo.Magnet);
                 }
             }
             // Zero or a negative limit turns the size filter off; otherwise an entry of exactly
@@ -231,7 +231,7 @@ namespace AutoDownload
                 if (logDetails)
                 {
                     foreach (var resourceInfo in resourceInfoList)
-                        Logger.Info(string.Format(Resources2.StringResources.uAdqZpf9GZ4(48684), limitFileSize,
+                        Logger.Info(string.Format(Resources2.StringResources.GetString(48684), limitFileSize,
                             resourceInfo.Title, resourceInfo.FileSizeInMB, resourceInfo.Magnet));
                 }
             }
@@ -243,7 +243,7 @@ namespace AutoDownload
             if (logDetails)
             {
                 foreach (var resourceInfo in resourceInfoList)
-                    Logger.Info(string.Format(Resources2.StringResources.uAdqZpf9GZ4(48808), resourceInfo.Title,
+                    Logger.Info(string.Format(Resources2.StringResources.GetString(48808), resourceInfo.Title,
                         resourceInfo.PublishDateTime, resourceInfo.Magnet));
             }
             return resourceInfoList.ToArray();

@@ -22,7 +22,7 @@ namespace CacheEntityManagement
         {
             // Resolved once per process from the current working directory, so the folder follows
             // wherever the process was started.
-            CacheDirectory = System.IO.Path.Combine(Environment.CurrentDirectory, (string)StringResources.uAdqZpf9GZ4(6864));
+            CacheDirectory = System.IO.Path.Combine(Environment.CurrentDirectory, StringResources.GetString(6864));
         }
 
         public CacheEntityManager()

@@ -139,7 +139,7 @@ namespace CommandParsing
         internal static Object GetItem(Object a, Int32 b) => ((JArray)a)[b];
         internal static Object GetToken(Object a, Object b) => ((JToken)a)[b];
         internal static Object ParseObject(Object a) => JObject.Parse((string)a);
-        internal static Object GetText(Int32 a) => Resources2.StringResources.uAdqZpf9GZ4(a);
+        internal static Object GetText(Int32 a) => Resources2.StringResources.GetString(a);
         internal static Object GetMember(Object a, Object b) => ((JObject)a)[(String)b];
         /// <summary>
         /// The == operator on strings compares by value, and two nulls count as equal.

@@ -20,7 +20,7 @@ namespace Configuration
 
         internal static string LookUpString(int id)
         {
-            return (string)Resources2.StringResources.uAdqZpf9GZ4(id);
+            return Resources2.StringResources.GetString(id);
         }
     }
 }

@@ -252,7 +252,7 @@ namespace DanmakuComments
 
         private static string GetResourceString(int id)
         {
-            return (string)StringResources.uAdqZpf9GZ4(id);
+            return StringResources.GetString(id);
         }
     }
 }

@@ -5,7 +5,7 @@ namespace DelayedCommands
         // 命令显示名称
         public string Name
         {
-            get { return (string)Resources2.StringResources.uAdqZpf9GZ4(54008); }
+            get { return Resources2.StringResources.GetString(54008); }
         }
         // 执行后台命令
         public async System.Threading.Tasks.Task Execute(object a)

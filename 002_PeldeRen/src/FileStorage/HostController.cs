@@ -220,7 +220,7 @@ namespace FileStorage
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static string GetLocalizedText(int id)
         {
-            return (string)Resources2.StringResources.uAdqZpf9GZ4(id);
+            return Resources2.StringResources.GetString(id);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -7,7 +7,7 @@ namespace FontCommands
         // 命令名称
         public string Name
         {
-            get { return (string)Resources2.StringResources.uAdqZpf9GZ4(54050); }
+            get { return Resources2.StringResources.GetString(54050); }
         }
 
 
@@ -19,8 +19,8 @@ namespace FontCommands
         // 执行后台命令
         async public System.Threading.Tasks.Task Execute(object a)
         {
-            string folder = (string)Resources2.StringResources.uAdqZpf9GZ4(93672);
-            InstallFontFile(folder + System.IO.Path.DirectorySeparatorChar + (string)Resources2.StringResources.uAdqZpf9GZ4(54076), Resources2.StringResources.uAdqZpf9GZ4(93684));
+            string folder = Resources2.StringResources.GetString(93672);
+            InstallFontFile(folder + System.IO.Path.DirectorySeparatorChar + Resources2.StringResources.GetString(54076), Resources2.StringResources.GetString(93684));
         }
 
         // 判断是否能执行
@@ -28,7 +28,7 @@ namespace FontCommands
         {
             // Runs only while no file of this name exists in the fonts folder; whether the font is
             // registered is not checked.
-            return System.Threading.Tasks.Task.FromResult(!IsInstalled(Resources2.StringResources.uAdqZpf9GZ4(54076)));
+            return System.Threading.Tasks.Task.FromResult(!IsInstalled(Resources2.StringResources.GetString(54076)));
         }
 
         // 安装字体文件
@@ -54,7 +54,7 @@ namespace FontCommands
                 // told the font list changed.
                 SendMessage(65535, 29u, 0, 0);
                 // Records the font under the key b with its installed path.
-                WriteProfileString((string)Resources2.StringResources.uAdqZpf9GZ4(54104), (string)b, c);
+                WriteProfileString(Resources2.StringResources.GetString(54104), (string)b, c);
             }
             return d;
         }

@@ -10,7 +10,7 @@ namespace KeyValueEncoding
             {
                 string key = EscapeComponent(pair.Key.ToString());
                 string value = EscapeComponent(pair.Value.ToString());
-                builder.Append(key + Resources2.StringResources.uAdqZpf9GZ4(42118) + value + Resources2.StringResources.uAdqZpf9GZ4(15562));
+                builder.Append(key + Resources2.StringResources.GetString(42118) + value + Resources2.StringResources.GetString(15562));
             }
             return builder.ToString();
         }
@@ -23,7 +23,7 @@ namespace KeyValueEncoding
             // round trip to work.
             foreach (string part in ((string)text).Split(new char[] { '/' }))
             {
-                int separatorIndex = part.IndexOf(Resources2.StringResources.uAdqZpf9GZ4(42118));
+                int separatorIndex = part.IndexOf(Resources2.StringResources.GetString(42118));
                 // Parts with no separator, or with an empty key, are dropped. A repeated key keeps
                 // the last value.
                 if (separatorIndex > 0)
@@ -67,7 +67,7 @@ namespace KeyValueEncoding
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetSymbol(int id)
         {
-            return Resources2.StringResources.uAdqZpf9GZ4(id);
+            return Resources2.StringResources.GetString(id);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -121,7 +121,7 @@ namespace LibraryScanner
 
         private async Task ScanFoldersAsync()
         {
-            Logger.Info(Resources2.StringResources.uAdqZpf9GZ4(85900));
+            Logger.Info(Resources2.StringResources.GetString(85900));
             // The flags are reset before the pass, so it starts with every entry unscanned, also
             // those that StartFiles scanned. Without this reset, stale entries would survive it.
             foreach (VideoFile videoFile in this.LibraryManager.VideoFiles)
@@ -136,8 +136,8 @@ namespace LibraryScanner
                                   select vf.Path).ToList();
             foreach (string folder in this.LibraryManager.LibraryFolders.Where(Directory.Exists))
             {
-                Logger.Info(Resources2.StringResources.uAdqZpf9GZ4(85980) + folder);
-                using (IEnumerator<string> enumerator = Directory.EnumerateFiles(folder, Resources2.StringResources.uAdqZpf9GZ4(86016), SearchOption.AllDirectories).GetEnumerator())
+                Logger.Info(Resources2.StringResources.GetString(85980) + folder);
+                using (IEnumerator<string> enumerator = Directory.EnumerateFiles(folder, Resources2.StringResources.GetString(86016), SearchOption.AllDirectories).GetEnumerator())
                 {
                     // The enumerator is advanced by hand inside try/catch so that one unreadable
                     // subfolder or file is logged and skipped without ending the walk of the whole
@@ -154,7 +154,7 @@ namespace LibraryScanner
                         }
                         catch (Exception ex)
                         {
-                            Logger.Debug(ex, Resources2.StringResources.uAdqZpf9GZ4(86026), "LibraryListModel.cs", 119);
+                            Logger.Debug(ex, Resources2.StringResources.GetString(86026), "LibraryListModel.cs", 119);
                         }
                     }
                 }
@@ -166,7 +166,7 @@ namespace LibraryScanner
             {
                 await this.ScanFileAsync(file);
             }
-            this.ReportProgress(Resources2.StringResources.uAdqZpf9GZ4(86274));
+            this.ReportProgress(Resources2.StringResources.GetString(86274));
             // ScanFileAsync sets IsScanned only on entries it accepted this pass. Anything still
             // unscanned was neither found on disk nor kept as a standalone path, so it is removed
             // and reported as deleted.
@@ -177,7 +177,7 @@ namespace LibraryScanner
                 foreach (VideoFile videoFile in unscannedFiles)
                 {
                     this.VideoDeleted?.Invoke(this, new VideoUpdatedEventArgs(videoFile));
-                    Logger.Info(string.Format(Resources2.StringResources.uAdqZpf9GZ4(86290), videoFile));
+                    Logger.Info(string.Format(Resources2.StringResources.GetString(86290), videoFile));
                 }
             }
         }
@@ -232,7 +232,7 @@ namespace LibraryScanner
                 if (videoFile2 == null)
                 {
                     videoFile2 = await this.LibraryManager.AddVideoFile(file);
-                    this.ReportProgress(Resources2.StringResources.uAdqZpf9GZ4(86456) + videoFile2.Name);
+                    this.ReportProgress(Resources2.StringResources.GetString(86456) + videoFile2.Name);
                     this.VideoAdded?.Invoke(this, new VideoUpdatedEventArgs(videoFile2));
                     Logger.Info("新文件: " + file);
                 }
@@ -289,7 +289,7 @@ namespace LibraryScanner
         {
             if (this.ProcessMatch)
             {
-                this.ReportProgress(Resources2.StringResources.uAdqZpf9GZ4(86538));
+                this.ReportProgress(Resources2.StringResources.GetString(86538));
                 foreach (VideoFile videoFile in this.LibraryManager.VideoFiles)
                 {
                     await this.MatchVideoAsync(videoFile);
@@ -326,7 +326,7 @@ namespace LibraryScanner
             }
             string noting = Path.GetFileName(videoFile.Path);
             this.ReportProgress("读取信息: " + noting);
-            Logger.Info("准备开始匹配: " + videoFile.Hash + Resources2.StringResources.uAdqZpf9GZ4(27776) + noting);
+            Logger.Info("准备开始匹配: " + videoFile.Hash + Resources2.StringResources.GetString(27776) + noting);
             List<MatchResult> matches;
             try
             {
@@ -404,7 +404,7 @@ namespace LibraryScanner
                 return;
             }
             string fileName = Path.GetFileName(videoFile.Path);
-            this.ReportProgress(Resources2.StringResources.uAdqZpf9GZ4(86922) + fileName);
+            this.ReportProgress(Resources2.StringResources.GetString(86922) + fileName);
             while (this.Context.IsPlaying)
             {
                 this.ReportProgress("等待文件写入 ");
@@ -445,7 +445,7 @@ namespace LibraryScanner
                     // have written one.
                     videoFile.ImageFilePath = File.Exists(thumbnailPath) ? thumbnailPath : null;
                     this.VideoPropertyChanged?.Invoke(this, new VideoUpdatedEventArgs(videoFile));
-                    Logger.Info("媒体文件信息读取成功：" + videoFile.Hash + Resources2.StringResources.uAdqZpf9GZ4(27776) + fileName);
+                    Logger.Info("媒体文件信息读取成功：" + videoFile.Hash + Resources2.StringResources.GetString(27776) + fileName);
                 }
                 else
                 {

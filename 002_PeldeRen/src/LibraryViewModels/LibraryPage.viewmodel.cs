@@ -21,7 +21,7 @@ namespace LibraryViewModels
                 groupingByFolderList = value;
                 // The property name comes from the string resources rather than nameof, so it has
                 // to stay equal to this property's name for bindings to update.
-                OnPropertyChanged(StringResources.uAdqZpf9GZ4(45084));
+                OnPropertyChanged(StringResources.GetString(45084));
             }
         }
 
@@ -278,7 +278,7 @@ namespace LibraryViewModels
 
         internal static object GetLocalizedString(int id)
         {
-            return StringResources.uAdqZpf9GZ4(id);
+            return StringResources.GetString(id);
         }
 
         internal static void LogInfo(object message)

@@ -35,7 +35,7 @@ namespace LibraryViewModels
                 CheckFileExists = true,
                 Multiselect = true,
 
-                Title = Resources2.StringResources.uAdqZpf9GZ4(82700),
+                Title = Resources2.StringResources.GetString(82700),
             };
             // Only Cancel stops here, so any other result goes on to read FileNames.
             if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.Cancel) return;
@@ -43,7 +43,7 @@ namespace LibraryViewModels
             // With Multiselect on, FileNames holds every chosen path, so its Length is the count
             // logged below.
             var files = dialog.FileNames;
-            Torlatro.Log.Logger.Info(string.Format(Resources2.StringResources.uAdqZpf9GZ4(82726), files.Length));
+            Torlatro.Log.Logger.Info(string.Format(Resources2.StringResources.GetString(82726), files.Length));
             await RefreshLibraryGrids(files);
         }
 
@@ -54,25 +54,25 @@ namespace LibraryViewModels
         public async void AddFolder()
         {
             System.Windows.Forms.FolderBrowserDialog dlg = new System.Windows.Forms.FolderBrowserDialog();
-            dlg.Description = Resources2.StringResources.uAdqZpf9GZ4(82796);
+            dlg.Description = Resources2.StringResources.GetString(82796);
             dlg.ShowNewFolderButton = true;
             if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.Cancel)
             {
                 return;
             }
 
-            Torlatro.Log.Logger.Info(Resources2.StringResources.uAdqZpf9GZ4(82820) + dlg.SelectedPath);
+            Torlatro.Log.Logger.Info(Resources2.StringResources.GetString(82820) + dlg.SelectedPath);
 
             // A false result is only logged and skips both the confirmation message and the
             // refresh.
             if (!LibraryManager.AddLibraryFolder(dlg.SelectedPath))
             {
-                Torlatro.Log.Logger.Info(Resources2.StringResources.uAdqZpf9GZ4(82820) + dlg.SelectedPath + Resources2.StringResources.uAdqZpf9GZ4(82932));
+                Torlatro.Log.Logger.Info(Resources2.StringResources.GetString(82820) + dlg.SelectedPath + Resources2.StringResources.GetString(82932));
                 return;
             }
 
             // The refresh waits until the message event's task completes.
-            await Torlatro.EventService.EventBaseExtension.Invoke<MessageBoxEvent>(new MessageBoxEvent(Resources2.StringResources.uAdqZpf9GZ4(82872) + dlg.SelectedPath + Resources2.StringResources.uAdqZpf9GZ4(82890), Resources2.StringResources.uAdqZpf9GZ4(82910), MessageBoxButton.OK), null);
+            await Torlatro.EventService.EventBaseExtension.Invoke<MessageBoxEvent>(new MessageBoxEvent(Resources2.StringResources.GetString(82872) + dlg.SelectedPath + Resources2.StringResources.GetString(82890), Resources2.StringResources.GetString(82910), MessageBoxButton.OK), null);
             RefreshOnLoad();
         }
 

@@ -29,7 +29,7 @@ namespace PlayerViewModels
 				if (trackInfo != null)
 				{
 					this.mediaPlayer.SubtitleId = Convert.ToInt32(trackInfo.Id);
-					await EventHub.Enqueue<string>(StringResources.uAdqZpf9GZ4(20082), StringResources.uAdqZpf9GZ4(71788) + trackInfo.Name, null);
+					await EventHub.Enqueue<string>(StringResources.GetString(20082), StringResources.GetString(71788) + trackInfo.Name, null);
 				}
 			}
 		}
@@ -52,17 +52,17 @@ namespace PlayerViewModels
 			// report as reset.
 			if (Math.Abs(this.story.ShiftTime) < 0.01f)
 			{
-				await EventHub.Enqueue<string>(StringResources.uAdqZpf9GZ4(20082), StringResources.uAdqZpf9GZ4(71688), null);
+				await EventHub.Enqueue<string>(StringResources.GetString(20082), StringResources.GetString(71688), null);
 			}
 			else if (this.story.ShiftTime > 0f)
 			{
-				await EventHub.Enqueue<string>(StringResources.uAdqZpf9GZ4(20082), StringResources.uAdqZpf9GZ4(71704) + this.story.ShiftTime.ToString() + StringResources.uAdqZpf9GZ4(71718), null);
+				await EventHub.Enqueue<string>(StringResources.GetString(20082), StringResources.GetString(71704) + this.story.ShiftTime.ToString() + StringResources.GetString(71718), null);
 			}
 			else
 			{
 				// Negative values are shown as magnitudes, and the direction comes from the chosen
 				// message prefix.
-				await EventHub.Enqueue<string>(StringResources.uAdqZpf9GZ4(20082), StringResources.uAdqZpf9GZ4(71730) + Math.Abs(this.story.ShiftTime).ToString() + StringResources.uAdqZpf9GZ4(71718), null);
+				await EventHub.Enqueue<string>(StringResources.GetString(20082), StringResources.GetString(71730) + Math.Abs(this.story.ShiftTime).ToString() + StringResources.GetString(71718), null);
 			}
 		}
 
@@ -85,15 +85,15 @@ namespace PlayerViewModels
 			}
 			if (Math.Abs(this.mediaPlayer.SubtitleDelay) < 0.01)
 			{
-				await EventHub.Enqueue<string>(StringResources.uAdqZpf9GZ4(20082), StringResources.uAdqZpf9GZ4(71744), null);
+				await EventHub.Enqueue<string>(StringResources.GetString(20082), StringResources.GetString(71744), null);
 			}
 			else if (this.mediaPlayer.SubtitleDelay > 0d)
 			{
-				await EventHub.Enqueue<string>(StringResources.uAdqZpf9GZ4(20082), StringResources.uAdqZpf9GZ4(71760) + this.mediaPlayer.SubtitleDelay.ToString() + StringResources.uAdqZpf9GZ4(71718), null);
+				await EventHub.Enqueue<string>(StringResources.GetString(20082), StringResources.GetString(71760) + this.mediaPlayer.SubtitleDelay.ToString() + StringResources.GetString(71718), null);
 			}
 			else
 			{
-				await EventHub.Enqueue<string>(StringResources.uAdqZpf9GZ4(20082), StringResources.uAdqZpf9GZ4(71774) + Math.Abs(this.mediaPlayer.SubtitleDelay).ToString() + StringResources.uAdqZpf9GZ4(71718), null);
+				await EventHub.Enqueue<string>(StringResources.GetString(20082), StringResources.GetString(71774) + Math.Abs(this.mediaPlayer.SubtitleDelay).ToString() + StringResources.GetString(71718), null);
 			}
 		}
 	}

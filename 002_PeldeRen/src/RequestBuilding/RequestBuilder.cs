@@ -173,7 +173,7 @@ namespace RequestBuilding
 
         internal static string LookUpString(int id)
         {
-            return (string)Resources2.StringResources.uAdqZpf9GZ4(id);
+            return Resources2.StringResources.GetString(id);
         }
     }
 }

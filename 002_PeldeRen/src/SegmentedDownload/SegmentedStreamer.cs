@@ -292,7 +292,7 @@ namespace SegmentedDownload
                 }
             }
 
-            Console.WriteLine(Resources2.StringResources.uAdqZpf9GZ4(15394));
+            Console.WriteLine(Resources2.StringResources.GetString(15394));
         }
 
         public void RequestCancel()

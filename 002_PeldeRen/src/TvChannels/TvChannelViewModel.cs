@@ -391,7 +391,7 @@ namespace TvChannels
 
         private static string GetResourceString(int id)
         {
-            return (string)StringResources.uAdqZpf9GZ4(id);
+            return StringResources.GetString(id);
         }
     }
 }

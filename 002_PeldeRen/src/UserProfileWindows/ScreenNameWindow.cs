@@ -54,7 +54,7 @@ namespace UserProfileWindows
             // Whitespace-only names are rejected before any service call.
             if (string.IsNullOrWhiteSpace(ScreenNameTextBox.Text))
             {
-                await new MessageBoxEvent((string)Resources2.StringResources.uAdqZpf9GZ4(99242), "", MessageBoxButton.OK).Invoke((Exception)null);
+                await new MessageBoxEvent(Resources2.StringResources.GetString(99242), "", MessageBoxButton.OK).Invoke((Exception)null);
                 return;
             }
 
@@ -75,7 +75,7 @@ namespace UserProfileWindows
                 }
                 else
                 {
-                    await new MessageBoxEvent((string)Resources2.StringResources.uAdqZpf9GZ4(91960), "", MessageBoxButton.OK).Invoke((Exception)null);
+                    await new MessageBoxEvent(Resources2.StringResources.GetString(91960), "", MessageBoxButton.OK).Invoke((Exception)null);
                 }
             }
             catch (Exception ex)

@@ -22,22 +22,22 @@ namespace PeldeRen.Client {
 
             // Each matching switch ends handling here, so the first match wins and the later
             // switches, the minimize setting and the saved bounds are not applied.
-            if (args.Contains((string)Resources2.StringResources.uAdqZpf9GZ4(68790))) {
+            if (args.Contains(Resources2.StringResources.GetString(68790))) {
                 await HideMainWindow();
                 return;
             }
 
-            if (args.Contains((string)Resources2.StringResources.uAdqZpf9GZ4(10338))) {
+            if (args.Contains(Resources2.StringResources.GetString(10338))) {
                 await MaximizeMainWindow();
                 return;
             }
 
-            if (args.Contains((string)Resources2.StringResources.uAdqZpf9GZ4(10226))) {
+            if (args.Contains(Resources2.StringResources.GetString(10226))) {
                 await MinimizeMainWindow();
                 return;
             }
 
-            if (args.Contains((string)Resources2.StringResources.uAdqZpf9GZ4(10288))) {
+            if (args.Contains(Resources2.StringResources.GetString(10288))) {
                 dialogResult = true;
             }
 
@@ -97,13 +97,13 @@ namespace PeldeRen.Client {
 
             internal void RunShutdownSequence() {
                 Task.WaitAll(
-                    EventHub.Enqueue((string)Resources2.StringResources.uAdqZpf9GZ4(21058), new object(), null)
+                    EventHub.Enqueue(Resources2.StringResources.GetString(21058), new object(), null)
                 );
 
                 // These four steps run in parallel and the window only proceeds once all have
                 // finished; the event before is awaited on its own and always completes first.
                 Task.WaitAll(
-                    EventHub.Enqueue((string)Resources2.StringResources.uAdqZpf9GZ4(13260), PlayerControlEvent.Stop, null),
+                    EventHub.Enqueue(Resources2.StringResources.GetString(13260), PlayerControlEvent.Stop, null),
                     owner.SaveWindowStateAsync(windowBounds, isMaximized),
                     Task.Run(
                         () => ClickHelper.Instance.ResetState()

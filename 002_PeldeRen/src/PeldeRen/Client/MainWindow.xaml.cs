@@ -58,7 +58,7 @@ namespace PeldeRen.Client
         {
             ApplyThemeMode();
             ApplyFontFamily();
-            EventHub.RegisterEventHandler<System.Drawing.Size>((string)Resources2.StringResources.uAdqZpf9GZ4(12550), UpdateWindowSizeAsync);
+            EventHub.RegisterEventHandler<System.Drawing.Size>(Resources2.StringResources.GetString(12550), UpdateWindowSizeAsync);
             EventHub.RegisterEventHandler<MessageBoxEvent>("MessageBox", HandleMessageBox);
             EventHub.RegisterEventHandler<string[]>("OpenPath", paths => viewModel.FileDropped(paths));
             ApplyBackgroundImage(Path.Combine("Background", "CustomBG", Zensatec.Configuration.GlobalConfig.Appearance.Config.BackgroundImageFile), Zensatec.Configuration.GlobalConfig.Appearance.Config.BackgroundImageBlur);

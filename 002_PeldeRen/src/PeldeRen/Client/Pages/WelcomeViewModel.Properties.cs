@@ -486,17 +486,17 @@ namespace PeldeRen.Client.Pages
         #region TabHeaderControl
         private void NavigateToSearch(object o)
         {
-            this.FrameHelperManager.Navigate(StringResources.uAdqZpf9GZ4(12472));
+            this.FrameHelperManager.Navigate(StringResources.GetString(12472));
         }
 
         private void NavigateToHistory(object o)
         {
-            this.FrameHelperManager.Navigate(StringResources.uAdqZpf9GZ4(25334));
+            this.FrameHelperManager.Navigate(StringResources.GetString(25334));
         }
 
         private void NavigateToDownloadCenter(object o)
         {
-            this.FrameHelperManager.Navigate(StringResources.uAdqZpf9GZ4(25378));
+            this.FrameHelperManager.Navigate(StringResources.GetString(25378));
         }
         #endregion
 
@@ -545,7 +545,7 @@ namespace PeldeRen.Client.Pages
             };
             // The callback runs only when the details page returns a bool. Any other result,
             // including null, is ignored and the callback is not invoked.
-            this.FrameHelperManager.Navigate(StringResources.uAdqZpf9GZ4(24360), searchResultAnimeTitle, x =>
+            this.FrameHelperManager.Navigate(StringResources.GetString(24360), searchResultAnimeTitle, x =>
             {
                 if (x is bool result)
                 {

@@ -40,13 +40,13 @@ namespace PeldeRen.Client.Pages
                         pendingUrl = url.ToLower().Substring("acplay://".Length);
                     }
                 }
-                else if (url.StartsWith(Resources2.StringResources.uAdqZpf9GZ4(73810)))
+                else if (url.StartsWith(Resources2.StringResources.GetString(73810)))
                 {
                     // This branch prepends a prefix to the argument; the next branch forwards it
                     // unchanged.
-                    pendingUrl = Resources2.StringResources.uAdqZpf9GZ4(5902) + url;
+                    pendingUrl = Resources2.StringResources.GetString(5902) + url;
                 }
-                else if (url.StartsWith(Resources2.StringResources.uAdqZpf9GZ4(5902)))
+                else if (url.StartsWith(Resources2.StringResources.GetString(5902)))
                 {
                     pendingUrl = url;
                 }
@@ -62,8 +62,8 @@ namespace PeldeRen.Client.Pages
             if (arg.FilesOrUrl.Any())
             {
                 var firstFile = arg.FilesOrUrl[0].Trim('"');
-                if (firstFile.StartsWith(Resources2.StringResources.uAdqZpf9GZ4(65074), StringComparison.InvariantCultureIgnoreCase)
-                    || firstFile.StartsWith(Resources2.StringResources.uAdqZpf9GZ4(73822), StringComparison.InvariantCultureIgnoreCase))
+                if (firstFile.StartsWith(Resources2.StringResources.GetString(65074), StringComparison.InvariantCultureIgnoreCase)
+                    || firstFile.StartsWith(Resources2.StringResources.GetString(73822), StringComparison.InvariantCultureIgnoreCase))
                 {
                     await FrameHelperManager.LoadFile(firstFile);
                     // Only arguments after the first are considered, and only those the frame

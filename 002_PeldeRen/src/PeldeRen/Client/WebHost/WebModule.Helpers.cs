@@ -157,7 +157,7 @@ namespace PeldeRen.Client.WebHost
 
         private static async Task<object> HandleAsync(object parameters, CancellationToken token)
         {
-            return Resources2.StringResources.uAdqZpf9GZ4(100604);
+            return Resources2.StringResources.GetString(100604);
         }
 
         private static string GetAnimeTitle(VideoFile vf)
@@ -193,7 +193,7 @@ namespace PeldeRen.Client.WebHost
         /// </summary>
         private static AnimeGroup BuildAnimeGroup(IGrouping<int, VideoFile> g)
         {
-            return new AnimeGroup(g.Key, PreferNonBlank(g.FirstOrDefault()?.AnimeTitle, Resources2.StringResources.uAdqZpf9GZ4(70090)), g.Count());
+            return new AnimeGroup(g.Key, PreferNonBlank(g.FirstOrDefault()?.AnimeTitle, Resources2.StringResources.GetString(70090)), g.Count());
         }
 
         private static long GetEpisodeKey(VideoFile vf)
@@ -234,7 +234,7 @@ namespace PeldeRen.Client.WebHost
                     vf.Hash,
                     vf.Name,
                     vf.AnimeId,
-                    PreferNonBlank(vf.AnimeTitle, Resources2.StringResources.uAdqZpf9GZ4(70090)),
+                    PreferNonBlank(vf.AnimeTitle, Resources2.StringResources.GetString(70090)),
                     vf.EpisodeId,
                     vf.EpisodeTitle,
                     vf.Duration.GetValueOrDefault(),
@@ -243,7 +243,7 @@ namespace PeldeRen.Client.WebHost
                     sizeToTextConverter.Convert(vf.Size, typeof(long), null, CultureInfo.CurrentCulture),
                     vf.LastPlay.HasValue
                         ? dateTimeTextToStringConverter.Convert(vf.LastPlay, typeof(DateTime?), null, CultureInfo.CurrentCulture)
-                        : Resources2.StringResources.uAdqZpf9GZ4(28956));
+                        : Resources2.StringResources.GetString(28956));
             }
         }
 

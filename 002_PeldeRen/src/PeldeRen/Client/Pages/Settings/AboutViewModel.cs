@@ -58,7 +58,7 @@ namespace PeldeRen.Client.Pages.Settings
 
 		private static string GetResourceString(int id)
 		{
-			return (string)Resources2.StringResources.uAdqZpf9GZ4(id);
+			return Resources2.StringResources.GetString(id);
 		}
 
 		#region binding

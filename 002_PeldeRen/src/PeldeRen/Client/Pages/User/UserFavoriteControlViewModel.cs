@@ -209,7 +209,7 @@ namespace PeldeRen.Client.Pages.User
 
         internal static object GetString(int index)
         {
-            return Resources2.StringResources.uAdqZpf9GZ4(index);
+            return Resources2.StringResources.GetString(index);
         }
 
         private void Sort(object parameter)

@@ -40,7 +40,7 @@ namespace Zensatec.Download.MonoTorrent
             {
                 AllowHaveSuppression = true,
                 AllowedEncryption = EncryptionTypes.All,
-                ListenPort = (int) settings.Port,
+                ListenPort = settings.Port,
                 PreferEncryption = true,
                 SavePath = Path.Combine(workingFolder, "Torrents"),
             };

@@ -166,7 +166,7 @@ internal partial class TencentCommentProvider : ICommentProvider
                             ID = danmu.id,
                             UserID = string.Format(Lookup(14528), danmu.id),
                             Time = (danmu.time_offset + random.Next(0, 1000)) / 1000f,
-                            Timestamp = (double)danmu.create_time,
+                            Timestamp = danmu.create_time,
                             Message = danmu.content
                         });
         return result;

@@ -143,7 +143,7 @@ namespace Zensatec.Entity.ServiceEntity
 		public string AirDateText
 		{
 			get { return AirDate.HasValue ? XmlConvert.ToString(AirDate.Value, XmlDateTimeSerializationMode.RoundtripKind) : null; }
-			set { AirDate = string.IsNullOrEmpty(value) ? (DateTime?)null : XmlConvert.ToDateTime(value, XmlDateTimeSerializationMode.RoundtripKind); }
+			set { AirDate = string.IsNullOrEmpty(value) ? null : XmlConvert.ToDateTime(value, XmlDateTimeSerializationMode.RoundtripKind); }
 		}
 	}
 }

@@ -65,7 +65,7 @@ namespace WpfMediaPlayer
         {
             EventHandler mediaEnded = this.MediaEnded;
             if (mediaEnded != null)
-                mediaEnded((object)this, EventArgs.Empty);
+                mediaEnded(this, EventArgs.Empty);
         }
 
         public event EventHandler<MediaPlayerTimeChangedEventArgs> TimeChanged;
@@ -75,7 +75,7 @@ namespace WpfMediaPlayer
             EventHandler<MediaPlayerTimeChangedEventArgs> timeChanged = this.TimeChanged;
             if (timeChanged == null)
                 return;
-            timeChanged((object)this, e);
+            timeChanged(this, e);
         }
 
         public event EventHandler<MediaPlayerPositionChangedEventArgs> PlayerPositionChanged;
@@ -84,7 +84,7 @@ namespace WpfMediaPlayer
         {
             EventHandler<MediaPlayerPositionChangedEventArgs> positionChanged = this.PlayerPositionChanged;
             if (positionChanged != null)
-                positionChanged((object)this, e);
+                positionChanged(this, e);
         }
 
         public event EventHandler<MediaDurationChangedEventArgs> DurationChanged;
@@ -94,7 +94,7 @@ namespace WpfMediaPlayer
             EventHandler<MediaDurationChangedEventArgs> durationChanged = this.DurationChanged;
             if (durationChanged == null)
                 return;
-            durationChanged((object)this, e);
+            durationChanged(this, e);
         }
 
         public event EventHandler<MediaStateChangedEventArgs> StateChanged;
@@ -104,7 +104,7 @@ namespace WpfMediaPlayer
             EventHandler<MediaStateChangedEventArgs> stateChanged = this.StateChanged;
             if (stateChanged == null)
                 return;
-            stateChanged((object)this, e);
+            stateChanged(this, e);
         }
 
         public PlayerInitParameter InitializeParameter { get; } = new PlayerInitParameter();

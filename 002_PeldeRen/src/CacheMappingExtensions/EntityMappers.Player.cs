@@ -13,12 +13,12 @@ namespace CacheMappingExtensions
         {
             DmItem item = new DmItem()
             {
-                Color = (int)((CommentEntity)comment).Color,
-                Message = (string)((CommentEntity)comment).Message,
+                Color = ((CommentEntity)comment).Color,
+                Message = ((CommentEntity)comment).Message,
                 Mode = (TextMode)((CommentEntity)comment).Mode,
-                Pool = (int)((CommentEntity)comment).Pool,
+                Pool = ((CommentEntity)comment).Pool,
                 Time = (float)((CommentEntity)comment).Time,
-                UserID = (string)((CommentEntity)comment).UserID
+                UserID = ((CommentEntity)comment).UserID
             };
             return item;
         }

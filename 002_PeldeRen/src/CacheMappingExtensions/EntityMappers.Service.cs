@@ -25,15 +25,15 @@ namespace CacheMappingExtensions
             }
             MatchEntity entity = new MatchEntity();
             // A null hash is stored as an empty string, never as null.
-            entity.FileHash = (string)((FileInformation)fileInfo).Hash ?? string.Empty;
+            entity.FileHash = ((FileInformation)fileInfo).Hash ?? string.Empty;
             entity.FileName = ((FileInformation)fileInfo).ToVideoInformation().FileName;
             // int.Parse throws if EpisodeId is null or not a whole number, so a malformed match
             // fails here and no record is built.
-            entity.EID = int.Parse((string)((MatchResult)matchResult).EpisodeId);
-            entity.ATitle = (string)((MatchResult)matchResult).AnimeTitle;
-            entity.ETitle = (string)((MatchResult)matchResult).EpisodeTitle;
+            entity.EID = int.Parse(((MatchResult)matchResult).EpisodeId);
+            entity.ATitle = ((MatchResult)matchResult).AnimeTitle;
+            entity.ETitle = ((MatchResult)matchResult).EpisodeTitle;
             entity.Shift = (double)((MatchResult)matchResult).Shift;
-            entity.Type = (int)((MatchResult)matchResult).Type;
+            entity.Type = ((MatchResult)matchResult).Type;
             return entity;
         }
 
@@ -48,10 +48,10 @@ namespace CacheMappingExtensions
             MatchResult result = new MatchResult()
             {
                 EpisodeId = ((MatchEntity)matchEntity).EID.ToString(),
-                AnimeTitle = (string)((MatchEntity)matchEntity).ATitle,
-                EpisodeTitle = (string)((MatchEntity)matchEntity).ETitle,
+                AnimeTitle = ((MatchEntity)matchEntity).ATitle,
+                EpisodeTitle = ((MatchEntity)matchEntity).ETitle,
                 Shift = (double)((MatchEntity)matchEntity).Shift,
-                Type = (int)((MatchEntity)matchEntity).Type
+                Type = ((MatchEntity)matchEntity).Type
             };
             return result;
         }
@@ -64,7 +64,7 @@ namespace CacheMappingExtensions
             RelatedEntity entity = new RelatedEntity()
             {
                 FileName = ((FileInformation)fileInfo).ToVideoInformation().FileName,
-                Url = (string)((RelatedItem)relatedItem).Url,
+                Url = ((RelatedItem)relatedItem).Url,
                 Shift = (double)((RelatedItem)relatedItem).Shift,
             };
             return entity;
@@ -94,14 +94,14 @@ namespace CacheMappingExtensions
         /// </summary>
         public static RelatedItem ToRelatedItem(this object relatedEntity)
         {
-            ICommentProvider provider = CommentProviderFactory.GetProviderFromUrl((string)((RelatedEntity)relatedEntity).Url);
+            ICommentProvider provider = CommentProviderFactory.GetProviderFromUrl(((RelatedEntity)relatedEntity).Url);
             if (provider == null)
                 return null;
             RelatedItem item = new RelatedItem()
             {
-                Url = (string)((RelatedEntity)relatedEntity).Url,
+                Url = ((RelatedEntity)relatedEntity).Url,
                 Shift = System.Convert.ToSingle(((RelatedEntity)relatedEntity).Shift),
-                Provider = (string)provider.DisplayName
+                Provider = provider.DisplayName
             };
             return item;
         }

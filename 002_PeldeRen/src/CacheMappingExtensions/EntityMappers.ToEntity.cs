@@ -13,12 +13,12 @@ namespace CacheMappingExtensions
             SendCommentEntity entity = new SendCommentEntity()
             {
                 FileName = (string)fileName,
-                Color = (int)((DmItem)dmItem).Color,
-                Message = (string)((DmItem)dmItem).Message,
+                Color = ((DmItem)dmItem).Color,
+                Message = ((DmItem)dmItem).Message,
                 Mode = (int)((DmItem)dmItem).Mode,
-                Pool = (int)((DmItem)dmItem).Pool,
+                Pool = ((DmItem)dmItem).Pool,
                 Time = (float)((DmItem)dmItem).Time,
-                UserID = (string)((DmItem)dmItem).UserID,
+                UserID = ((DmItem)dmItem).UserID,
             };
             return entity;
         }

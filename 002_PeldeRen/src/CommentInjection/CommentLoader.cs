@@ -57,7 +57,7 @@ namespace CommentInjection
                 var videoData = await LibraryManager.FindVideoFileByHash(Context.CurrentFile.Hash);
                 if (videoData != null)
                 {
-                    totalCount = (((LibraryFile)videoData).Duration ?? 0) * 1000L;
+                    totalCount = (videoData.Duration ?? 0) * 1000L;
                 }
             }
             // Without a known length the density can't be judged, so the count counts as too low
@@ -66,7 +66,7 @@ namespace CommentInjection
             // A count above the threshold already passed at line 50; otherwise the threshold is
             // scaled per minute of video, with the duration taken as milliseconds. For example, a
             // threshold of 1440 on a 10-minute video (600000) needs at least 10 items.
-            return (double)currentCount * 60000.0 / totalCount >= (double)configCount / (24.0 * 60.0);
+            return currentCount * 60000.0 / totalCount >= configCount / (24.0 * 60.0);
         }
 
         /// <summary>

@@ -46,7 +46,7 @@ namespace DanmakuRelated
             {
                 // Items are grouped by their DmGroup, giving one row per source; groups without a
                 // URL or marked Ignored get no row.
-                var items = from grouping in ((VisualItemCollection)Context.VisualItemCollection).VisualDmItems.GroupBy((VisualDmItem dm) => (DmGroup)dm.Group)
+                var items = from grouping in Context.VisualItemCollection.VisualDmItems.GroupBy((VisualDmItem dm) => dm.Group)
                             where !string.IsNullOrWhiteSpace(grouping.Key.Url)
                             where !grouping.Key.Ignored
                             select CreateEditItem(grouping);
@@ -93,9 +93,9 @@ namespace DanmakuRelated
 
             // The entity is built from the row's current values, so the cache lookup uses the
             // shift as edited, not necessarily the one loaded.
-            var relatedEntity = (RelatedEntity)EntityMappers.ToRelatedEntity(new RelatedItem { Provider = item.Provider, Url = item.Url, Shift = item.Shift }, Context.CurrentFile);
+            var relatedEntity = EntityMappers.ToRelatedEntity(new RelatedItem { Provider = item.Provider, Url = item.Url, Shift = item.Shift }, Context.CurrentFile);
             await RelatedCacheAccessor.RemoveRelated(relatedEntity);
-            ((VisualItemCollection)Context.VisualItemCollection).RemoveVisualDmItems(((VisualItemCollection)Context.VisualItemCollection).VisualDmItems.Where(di => ReferenceEquals(di.Group, item.GetDanmakuGroup())));
+            Context.VisualItemCollection.RemoveVisualDmItems(Context.VisualItemCollection.VisualDmItems.Where(di => ReferenceEquals(di.Group, item.GetDanmakuGroup())));
             RelatedDetailsCollection.Remove(item);
             // The down-vote needs an episode id, so it is sent only for a normal match; with no
             // match the source is still removed locally.
@@ -111,7 +111,7 @@ namespace DanmakuRelated
             // The live group takes the new shift first, so the display follows the edit even
             // before the cache write finishes.
             item.GetDanmakuGroup().Shift = item.Shift;
-            var relatedEntity = (RelatedEntity)EntityMappers.ToRelatedEntity(new RelatedItem { Provider = item.Provider, Url = item.Url, Shift = item.Shift }, Context.CurrentFile);
+            var relatedEntity = EntityMappers.ToRelatedEntity(new RelatedItem { Provider = item.Provider, Url = item.Url, Shift = item.Shift }, Context.CurrentFile);
             await RelatedCacheAccessor.AddRelated(new[] { relatedEntity });
         }
     }

@@ -28,7 +28,7 @@ namespace RecentPlayClient
     public Task<float> GetExitTimeOfFile(FileInformation file)
     {
       // The file path is the only key used to look up, add and remove an entry.
-      return this.RecentPlayAccessor.GetExitTimeOfFile((string) file.FilePath);
+      return this.RecentPlayAccessor.GetExitTimeOfFile(file.FilePath);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -36,7 +36,7 @@ namespace RecentPlayClient
     {
       IRecentPlayAccessor recentPlayAccessor = this.RecentPlayAccessor;
       RecentPlayEntity entity = new RecentPlayEntity();
-      entity.FilePath = (string) file.FilePath;
+      entity.FilePath = file.FilePath;
       // Position is stored as whole-file seconds in a float, so 1 min 30.5 s becomes 90.5;
       // fractions below float precision are lost on long files.
       entity.ExitTime = (float) position.TotalSeconds;
@@ -48,7 +48,7 @@ namespace RecentPlayClient
     [MethodImpl(MethodImplOptions.NoInlining)]
     public Task RemoveRecentPlay(FileInformation file)
     {
-      return (Task) this.RecentPlayAccessor.RemoveRecentPlay((string) file.FilePath);
+      return this.RecentPlayAccessor.RemoveRecentPlay(file.FilePath);
     }
   }
 }

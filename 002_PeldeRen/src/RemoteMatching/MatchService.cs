@@ -137,7 +137,7 @@ namespace RemoteMatching
             MatchEntity matchEntity = await MatchCache.FindMatchByHash(videoInfo.Hash);
             if (matchEntity != null)
             {
-                cachedMatch = (MatchResult)EntityMappers.ToMatchResult(matchEntity);
+                cachedMatch = EntityMappers.ToMatchResult(matchEntity);
                 // An empty cached match is returned right away so the service results are ignored
                 // for this file.
                 if (cachedMatch.IsEmptyMatch())
@@ -151,7 +151,7 @@ namespace RemoteMatching
                 matchEntity = await MatchCache.FindMatchByName(videoInfo.FileName);
                 if (matchEntity != null)
                 {
-                    cachedMatch = (MatchResult)EntityMappers.ToMatchResult(matchEntity);
+                    cachedMatch = EntityMappers.ToMatchResult(matchEntity);
                     if (cachedMatch.IsEmptyMatch())
                     {
                         return new List<MatchResult> {cachedMatch};
@@ -202,10 +202,10 @@ namespace RemoteMatching
                     // different match replaces it.
                     if (currentMatch != null && !currentMatch.Equals(match))
                     {
-                        await (Task)EntityMappers.RemoveRelatedAsync(RelatedCache, fileInfo);
+                        await EntityMappers.RemoveRelatedAsync(RelatedCache, fileInfo);
                     }
 
-                    await MatchCache.AddOrUpdate((MatchEntity)EntityMappers.ToMatchEntity(match, fileInfo));
+                    await MatchCache.AddOrUpdate(EntityMappers.ToMatchEntity(match, fileInfo));
                 }
 
                 // The library is updated only with a real 32-character hash, never with a null or
@@ -273,11 +273,11 @@ namespace RemoteMatching
             }
 
             MatchEntity matchEntity = await MatchCache.FindMatchByHash(fileInfo.Hash);
-            MatchResult match = (MatchResult)EntityMappers.ToMatchResult(matchEntity);
+            MatchResult match = EntityMappers.ToMatchResult(matchEntity);
             if (match == null)
             {
                 matchEntity = await MatchCache.FindMatchByName(fileInfo.ToVideoInformation().FileName);
-                match = (MatchResult)EntityMappers.ToMatchResult(matchEntity);
+                match = EntityMappers.ToMatchResult(matchEntity);
                 // Unlike the hash lookup, an empty match found by name ends the search here.
                 if (match == null || match.IsEmptyMatch())
                 {
@@ -298,7 +298,7 @@ namespace RemoteMatching
                 RelatedItem[] relateds = relatedResponseV?.relateds.Select((RelatedItemV2 r)=> new RelatedItem{Provider = string.Empty, Url = r.url,Shift = (float)r.shift}).ToArray() ?? new RelatedItem[0];
                 if (relateds.Any())
                 {
-                    await RelatedCache.AddRelated(relateds.Select((RelatedItem ri)=> (RelatedEntity)EntityMappers.ToRelatedEntity(ri, fileInfo)).ToArray());
+                    await RelatedCache.AddRelated(relateds.Select((RelatedItem ri)=> EntityMappers.ToRelatedEntity(ri, fileInfo)).ToArray());
                     list = await EntityMappers.FindRelatedItemsAsync(RelatedCache, fileInfo);
                 }
             }
@@ -322,7 +322,7 @@ namespace RemoteMatching
             try
             {
                 IRelatedCacheAccessor relatedCacheAccessor = RelatedCache;
-                RelatedEntity[] newRelateds = new RelatedEntity[1] {(RelatedEntity)EntityMappers.ToRelatedEntity(new RelatedItem
+                RelatedEntity[] newRelateds = new RelatedEntity[1] {EntityMappers.ToRelatedEntity(new RelatedItem
                 {
                     Provider = provider,
                     Url = url,
@@ -332,7 +332,7 @@ namespace RemoteMatching
                 // server post is skipped or fails.
                 await relatedCacheAccessor.AddRelated(newRelateds);
                 MatchEntity matchEntity = await MatchCache.FindMatchByName(fileInfo.ToVideoInformation().FileName);
-                MatchResult match = (MatchResult)EntityMappers.ToMatchResult(matchEntity);
+                MatchResult match = EntityMappers.ToMatchResult(matchEntity);
                 // Without a normal cached match the item is kept only locally and false is
                 // returned.
                 if (match == null || !match.IsNormalMatch())

@@ -20,7 +20,7 @@ namespace ycYu4gTKRnrlX5x18ER
             Logger.Info("手动匹配网络视频：" + uri?.ToString());
             ChooseMatchWindowViewModel vm = new ChooseMatchWindowViewModel(new List<MatchResult>(0), null, true);
             ShowChooseMatchWindow(vm);
-            MatchResult result = (MatchResult)vm.Result;
+            MatchResult result = vm.Result;
             // An empty match means the user chose nothing, so the status is no match rather than a
             // selection.
             Context.MatchType = (result.IsEmptyMatch()) ? MatchType.MatchNone : MatchType.MatchDirectly;
@@ -59,7 +59,7 @@ namespace ycYu4gTKRnrlX5x18ER
                         {
                             ShowChooseMatchWindow(vm);
                         }
-                        result = (MatchResult)vm.Result;
+                        result = vm.Result;
                         Context.MatchType = (result.IsEmptyMatch()) ? MatchType.MatchNone : MatchType.MatchDirectly;
                     }
                 }

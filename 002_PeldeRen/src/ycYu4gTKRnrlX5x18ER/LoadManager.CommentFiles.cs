@@ -21,7 +21,7 @@ namespace ycYu4gTKRnrlX5x18ER
         public async Task LoadLocalCommentFileAsync(string filePath,
             Func<string, List<DmItem>, DmGroup, bool> preAddFunc)
         {
-            var provider = (ICommentProvider)ThirdPartyManager.GetProvider(filePath, true);
+            var provider = ThirdPartyManager.GetProvider(filePath, true);
             if (provider == null) return;
             try
             {

@@ -283,7 +283,7 @@ namespace ycYu4gTKRnrlX5x18ER {
 										// The context is kept in a field because the match result
 										// is stored after a possible suspension.
 										context3 = owner.Context;
-										matchResultAwaiter = owner.Match((FileInformation)GetCurrentFile(owner.Context), (MatchContext)owner.matchContext, false).GetAwaiter();
+										matchResultAwaiter = owner.Match((FileInformation)GetCurrentFile(owner.Context), owner.matchContext, false).GetAwaiter();
 										if (!matchResultAwaiter.IsCompleted) {
 											state = State = 9;
 											matchAwaiter = matchResultAwaiter;

@@ -37,7 +37,7 @@ namespace PlayerViewModels
             // doubled or trailing separators are dropped.
             var subtitleNames = videoSubtitleName.Split(new[] {",", "，"},
                 StringSplitOptions.RemoveEmptyEntries);
-            var audioTrackList = ((IPlayerKernel) mediaPlayer).GetSubtitleList();
+            var audioTrackList = mediaPlayer.GetSubtitleList();
             TrackInfo selectedTrackInfo = null;
             // Names are tried in the order the user listed them; once a match is found, later
             // names are skipped, so the first listed name present in the track list wins.
@@ -104,13 +104,13 @@ namespace PlayerViewModels
         {
             // Each filter argument is negated, so a set SysFilter flag turns that comment mode
             // off.
-            VisualDmEngine.SetTextModeFilter((IEnumerable<VisualDmItem>) context.VisualItemCollection.VisualDmItems,
+            VisualDmEngine.SetTextModeFilter(context.VisualItemCollection.VisualDmItems,
                 "Normal", !GlobalConfig.Filter.Config.SysFilterNormal);
-            VisualDmEngine.SetTextModeFilter((IEnumerable<VisualDmItem>) context.VisualItemCollection.VisualDmItems, "Top",
+            VisualDmEngine.SetTextModeFilter(context.VisualItemCollection.VisualDmItems, "Top",
                 !GlobalConfig.Filter.Config.SysFilterTop);
-            VisualDmEngine.SetTextModeFilter((IEnumerable<VisualDmItem>) context.VisualItemCollection.VisualDmItems,
+            VisualDmEngine.SetTextModeFilter(context.VisualItemCollection.VisualDmItems,
                 "Bottom", !GlobalConfig.Filter.Config.SysFilterBottom);
-            VisualDmEngine.SetTextModeFilter((IEnumerable<VisualDmItem>) context.VisualItemCollection.VisualDmItems,
+            VisualDmEngine.SetTextModeFilter(context.VisualItemCollection.VisualDmItems,
                 "Colored", !GlobalConfig.Filter.Config.SysFilterColor);
         }
 
@@ -136,12 +136,12 @@ namespace PlayerViewModels
             // 1920x1080 gives 1.777…; the 0.001 tolerance covers a parsed "0" or "0.0".
             if (Math.Abs(aspectRatio) < 0.001)
             {
-                var videoSize = ((IPlayerKernel) mediaPlayer).VideoSize;
-                ((IPlayerKernel) mediaPlayer).SetAspectRatio((double) videoSize.Width / videoSize.Height);
+                var videoSize = mediaPlayer.VideoSize;
+                mediaPlayer.SetAspectRatio((double) videoSize.Width / videoSize.Height);
             }
             else
             {
-                ((IPlayerKernel) mediaPlayer).SetAspectRatio(aspectRatio);
+                mediaPlayer.SetAspectRatio(aspectRatio);
             }
 
             // The stored option keeps the parsed value, so a reset is remembered as 0 rather than
@@ -157,7 +157,7 @@ namespace PlayerViewModels
             var player = mediaPlayer;
             if (null == player)
                 return;
-            ((IPlayerKernel) player).NextFrame();
+            player.NextFrame();
         }
     }
 }

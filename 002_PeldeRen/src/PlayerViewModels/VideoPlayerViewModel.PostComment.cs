@@ -24,7 +24,7 @@ namespace PlayerViewModels
         {
             // Runs on the UI thread as an async void command handler, so an exception after an
             // await is not returned to any caller.
-            Logger.Info((string)StringResources.GetString(71890));
+            Logger.Info(StringResources.GetString(71890));
             DmItem dmitem = (DmItem)comment;
             // While a send is pending or inside the five-second pause, further posts are dropped
             // silently.
@@ -43,9 +43,9 @@ namespace PlayerViewModels
             // carry on; cancelling ends the post.
             if (this.context.CurrentMatch == null || this.context.CurrentMatch.IsEmptyMatch())
             {
-                Logger.Info((string)StringResources.GetString(71936));
-                var matchMessageBox = new MessageBoxEvent((string)StringResources.GetString(71984) + Environment.NewLine + (string)StringResources.GetString(72042),
-                                    (string)StringResources.GetString(72062),
+                Logger.Info(StringResources.GetString(71936));
+                var matchMessageBox = new MessageBoxEvent(StringResources.GetString(71984) + Environment.NewLine + StringResources.GetString(72042),
+                                    StringResources.GetString(72062),
                                     MessageBoxButton.OKCancel);
                 await matchMessageBox.Invoke();
                 if (matchMessageBox.MessageBoxResult != MessageBoxResult.OK)
@@ -58,16 +58,16 @@ namespace PlayerViewModels
             // and the user must post again.
             if (this.userManager.Status.LoginStatus != LoginStatus.LoggedIn)
             {
-                var loginMessageBox = new MessageBoxEvent((string)StringResources.GetString(72076),
-                                    (string)StringResources.GetString(72188),
+                var loginMessageBox = new MessageBoxEvent(StringResources.GetString(72076),
+                                    StringResources.GetString(72188),
                                     MessageBoxButton.OKCancel);
                 await loginMessageBox.Invoke();
                 if (loginMessageBox.MessageBoxResult == MessageBoxResult.OK)
-                    this.frameHelper.Navigate((string)StringResources.GetString(12472));
+                    this.frameHelper.Navigate(StringResources.GetString(12472));
                 return;
             }
             IsSending = true;
-            Logger.Info((string)StringResources.GetString(72210) + dmitem.Message);
+            Logger.Info(StringResources.GetString(72210) + dmitem.Message);
             // Taken before the time is overwritten so that the sent time is the player position,
             // not the local display time.
             float position = (float)this.cachedPosition.TotalSeconds;
@@ -80,14 +80,14 @@ namespace PlayerViewModels
             if (this.userManager.Status.LoginStatus == LoginStatus.LoggedIn)
                 dmitem.UserID = this.userManager.Status.UserId.ToString();
             else
-                dmitem.UserID = (string)StringResources.GetString(20492);
+                dmitem.UserID = StringResources.GetString(20492);
             // Only for file loads is the comment also added to the visual item collection.
             if (this.context.GetLoadType() == LoadType.File)
-                this.context.VisualItemCollection.AddVisualDmItems((VisualDmItem)this.story.AddComment(dmitem));
+                this.context.VisualItemCollection.AddVisualDmItems(this.story.AddComment(dmitem));
             // From here on, dmitem carries the player position instead of the display time.
             dmitem.Time = position;
             await this.commentManager.SendComment(dmitem);
-            await EventHub.Enqueue<string>((string)StringResources.GetString(20082), (string)StringResources.GetString(72260), null);
+            await EventHub.Enqueue<string>(StringResources.GetString(20082), StringResources.GetString(72260), null);
             // The five-second pause is why IsSending stays true after the send finishes; the input
             // box is cleared only after it.
             await Task.Delay(TimeSpan.FromSeconds(5));

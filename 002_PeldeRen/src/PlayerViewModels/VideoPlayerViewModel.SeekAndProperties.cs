@@ -93,7 +93,7 @@ namespace PlayerViewModels
             // dividing by zero.
             if (length != 0L)
             {
-                position -= (float)milliseconds / (float)length;
+                position -= milliseconds / (float)length;
             }
             // Rewinding near the start would go below zero, so the position is held at the
             // beginning.
@@ -118,7 +118,7 @@ namespace PlayerViewModels
             // adds 0.05.
             if (length != 0L)
             {
-                position += (float)milliseconds / (float)length;
+                position += milliseconds / (float)length;
             }
             // Forwarding near the end would pass 1, so the position is held at the end.
             if (position > 1f)

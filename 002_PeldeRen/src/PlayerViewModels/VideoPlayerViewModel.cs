@@ -286,11 +286,11 @@ namespace PlayerViewModels
             // The volume is applied before any event subscription.
             this.mediaPlayer.Volume = this.Volume;
 
-            ((IEventBroker)this.mediaPlayer).PlayerPositionChanged += this.OnPositionChanged;
-            ((IEventBroker)this.mediaPlayer).TimeChanged += this.OnTimeChanged;
-            ((IEventBroker)this.mediaPlayer).MediaEnded += this.OnEndReached;
-            ((IEventBroker)this.mediaPlayer).DurationChanged += this.OnDurationChanged;
-            ((IEventBroker)this.mediaPlayer).StateChanged += this.OnStateChanged;
+            this.mediaPlayer.PlayerPositionChanged += this.OnPositionChanged;
+            this.mediaPlayer.TimeChanged += this.OnTimeChanged;
+            this.mediaPlayer.MediaEnded += this.OnEndReached;
+            this.mediaPlayer.DurationChanged += this.OnDurationChanged;
+            this.mediaPlayer.StateChanged += this.OnStateChanged;
         }
 
         /// <summary>
@@ -299,7 +299,7 @@ namespace PlayerViewModels
         private void ApplyAnime4KEffects()
         {
             // The player's video view must be a FrameworkElement, or this cast throws.
-            var element = (FrameworkElement)this.mediaPlayer.GetUiElement();
+            var element = this.mediaPlayer.GetUiElement();
 
             if (GlobalConfig.Video.Config.EnableAnime4K)
             {

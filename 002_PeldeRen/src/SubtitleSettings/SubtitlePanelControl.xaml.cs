@@ -87,7 +87,7 @@ namespace SubtitleSettings
                 // ListBox items from this same collection.
                 var subtitle = _currentTrackInfos.Single(t => t.Id == selectedSubtitleId.Value);
 
-                var currentPrefer = (string)PreferTextBox.Text;
+                var currentPrefer = PreferTextBox.Text;
                 if (!subtitle.IsDefault)
                 {
                     // A case-insensitive substring test, so a name already contained inside a
@@ -138,7 +138,7 @@ namespace SubtitleSettings
             // "，Chinese," is saved as "Chinese". Commas between names are kept.
             PreferTextBox.Text = PreferTextBox.Text.Trim().Trim(',', '，');
 
-            GlobalConfig.Video.Config.PreferredSubtitleName = (string) PreferTextBox.Text;
+            GlobalConfig.Video.Config.PreferredSubtitleName = PreferTextBox.Text;
             GlobalConfig.Video.Save();
         }
 

@@ -23,7 +23,7 @@ namespace App.Player
             // Toggle: opens the playlist applet when absent, otherwise closes.
             if (!IsAppletOpen(typeof(PlayListApplet)))
             {
-                await OpenAppletAsync(new TabPageItem((string)Resources2.StringResources.GetString(71170), new PlayListApplet()));
+                await OpenAppletAsync(new TabPageItem(Resources2.StringResources.GetString(71170), new PlayListApplet()));
             }
             else
             {

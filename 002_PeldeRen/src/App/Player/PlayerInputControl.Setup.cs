@@ -60,7 +60,7 @@ namespace App.Player
             var player = new PlayerInputControl();
             frame.Content = player;
             if (isBigScreen)
-                player.Loaded += (sender, e) => player.FullScreenButton_Click(sender, (RoutedEventArgs)e);
+                player.Loaded += (sender, e) => player.FullScreenButton_Click(sender, e);
         }
 
         private bool IsInputBlocked(IVideoPlayerViewModel host) => host.IsSending;

@@ -70,7 +70,7 @@ namespace PeldeRen.Client.Player
 			this.CommentTextBox.Text = this._currentComment.Message;
 			// Selecting by value only works if the converted colour equals a palette entry
 			// exactly; otherwise the selection stays null and the preview keeps its default brush.
-			this.ColorListBox.SelectedItem = ((Color)this._currentComment.Color.ToColor());
+			this.ColorListBox.SelectedItem = this._currentComment.Color.ToColor();
 			// Guards the cast when the comment's colour matched nothing in the palette.
 			if (this.ColorListBox.SelectedItem is Color)
 				this.PreviewTextBlock.Foreground = new SolidColorBrush((Color)this.ColorListBox.SelectedItem);

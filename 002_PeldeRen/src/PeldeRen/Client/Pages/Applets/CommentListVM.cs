@@ -56,7 +56,7 @@ namespace PeldeRen.Client.Pages.Applets
             // The sources of the selected comments are posted again with their current shift.
             UpdateRelated = new RelayCommand(async o =>
             {
-                foreach (var group in SelectedItems.Select(item => item.Group as DmGroup).Where(group => group != null && !string.IsNullOrWhiteSpace(group.Url)).Distinct())
+                foreach (var group in SelectedItems.Select(item => item.Group).Where(group => group != null && !string.IsNullOrWhiteSpace(group.Url)).Distinct())
                     await MatchManager.PostRelated(Context.CurrentFile.FilePath, group.Provider, group.Url, group.Shift);
             });
         }

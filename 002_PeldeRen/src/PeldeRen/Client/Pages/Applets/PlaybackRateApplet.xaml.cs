@@ -14,7 +14,7 @@ namespace PeldeRen.Client.Pages.Applets {
             // Every sender is one of the three Buttons wired in Connect; the command receives the
             // parameter as a string, not a number.
             var rate = (sender as global::System.Windows.Controls.Button).CommandParameter.ToString();
-            ((global::System.Windows.Input.ICommand)_viewModel.SetPlaybackRateCommand).Execute(rate);
+            _viewModel.SetPlaybackRateCommand.Execute(rate);
         }
     }
 }

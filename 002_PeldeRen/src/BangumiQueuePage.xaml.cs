@@ -52,7 +52,7 @@ internal partial class BangumiQueuePage : Torlatro.Injection.ModernUI.InjectedUs
         // because ViewModel reads it back from DataContext.
         this.DataContext = new BangumiQueueViewModel();
         this.ViewModel.RefreshCommand.Execute(null);
-        ((Zensatec.ClientModel.LoginResult)this.ViewModel.UserManager.Status).LoginStatusChanged += new EventHandler<Zensatec.ClientModel.LoginStatusChangedEventArgs>(this.OnLoginStatusChanged);
+        this.ViewModel.UserManager.Status.LoginStatusChanged += new EventHandler<Zensatec.ClientModel.LoginStatusChangedEventArgs>(this.OnLoginStatusChanged);
     }
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void OnLoginStatusChanged(object sender, Zensatec.ClientModel.LoginStatusChangedEventArgs e)
@@ -104,7 +104,7 @@ internal partial class BangumiQueuePage : Torlatro.Injection.ModernUI.InjectedUs
             searchEvent.AutoStartSearch = true;
             // Searches resources directly by keyword rather than by bangumi, and starts at once.
             searchEvent.SearchBangumi = false;
-            searchEvent.Keyword = (string)details.searchKeyword;
+            searchEvent.Keyword = details.searchKeyword;
             await Torlatro.EventService.EventBaseExtension.Invoke(searchEvent);
         }
     }

@@ -17,7 +17,7 @@ namespace AccountManagement
             // Ids of zero or below are refused locally and never reach the service; the caller
             // just gets false.
             if (animeId <= 0) return false;
-            var res = await ((IFavoriteApi)favoriteApi).FavoriteDeleteFavoriteAsync(animeId);
+            var res = await favoriteApi.FavoriteDeleteFavoriteAsync(animeId);
             // The result is the service's own success flag.
             return res.success;
         }
@@ -27,7 +27,7 @@ namespace AccountManagement
             if (Status.LoginStatus != LoginStatus.LoggedIn) return false;
             if (animeId <= 0) return false;
             // A null status, zero rating or null comment is still sent as given.
-            var res = await ((IFavoriteApi)favoriteApi).FavoriteAddFavoriteAsync(new UserAddFavoriteRequest()
+            var res = await favoriteApi.FavoriteAddFavoriteAsync(new UserAddFavoriteRequest()
             {
                 animeId = animeId,
                 favoriteStatus = favoriteStatus,

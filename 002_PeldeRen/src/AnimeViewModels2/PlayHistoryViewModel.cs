@@ -187,7 +187,7 @@ namespace AnimeViewModels2
                 var @event = new MessageBoxEvent("确认", "您确认取消收藏该剧集吗？", System.Windows.MessageBoxButton.YesNo);
                 // Execution waits here until the user answers the prompt, and nothing changes
                 // unless the answer is Yes.
-                await (@event.Invoke() as Task);
+                await @event.Invoke();
 
                 if (@event.MessageBoxResult == System.Windows.MessageBoxResult.Yes)
                 {

@@ -253,11 +253,11 @@ namespace AutoDownloadViews
             this.rule.Keyword = this.JoinKeywords();
             var subgroupId = SubgroupComboBox.SelectedValue as int?;
             // Maps the "all" sentinel back to null; a missing selection also gives null.
-            this.rule.SubgroupId = subgroupId == int.MinValue ? (int?)null : subgroupId;
+            this.rule.SubgroupId = subgroupId == int.MinValue ? null : subgroupId;
             // An empty combo text is stored as "所有", matching the name of the sentinel entry.
             this.rule.SubgroupName = string.IsNullOrWhiteSpace(SubgroupComboBox.Text) ? "所有" : SubgroupComboBox.Text;
             var typeId = TypeComboBox.SelectedValue as int?;
-            this.rule.TypeId = typeId == int.MinValue ? (int?)null : typeId;
+            this.rule.TypeId = typeId == int.MinValue ? null : typeId;
             this.rule.TypeName = string.IsNullOrWhiteSpace(TypeComboBox.Text) ? "所有" : TypeComboBox.Text;
             this.rule.Folder = FolderTextBox.Text;
             this.rule.IsEnabled = this.EnableRuleCheckBox.IsChecked == true;
@@ -266,7 +266,7 @@ namespace AutoDownloadViews
             this.rule.Description = DescriptionTextBox.Text;
             // This second parse cannot fail because the same text passed TryParse above when the
             // box is checked.
-            this.rule.StartTime = SetStartTimeCheckBox.IsChecked == true ? (DateTime?)DateTime.Parse(this.StartTimeTextBox.Text) : null;
+            this.rule.StartTime = SetStartTimeCheckBox.IsChecked == true ? DateTime.Parse(this.StartTimeTextBox.Text) : null;
             this.rule.CreatedTime = DateTime.Now;
             this.rule.ChooseNewerIfDuplicate = this.ChooseNewerWhenDuplicateCheckBox.IsChecked == true;
             this.rule.LimitFileSize = limitFileSize;

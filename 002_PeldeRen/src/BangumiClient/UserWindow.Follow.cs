@@ -15,7 +15,7 @@ namespace BangumiClient {
         /// Throws if the sender has no ContextMenu.
         /// </summary>
         private void LocalAnimePanelItemsControl_MouseLeftButtonUp(object sender, RoutedEventArgs e) {
-            ((ContextMenu) ((FrameworkElement) sender).ContextMenu).IsOpen = true;
+            ((FrameworkElement) sender).ContextMenu.IsOpen = true;
         }
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace BangumiClient {
 
         // 菜单
         private void Plan_MenuItemClick(object sender, RoutedEventArgs e) {
-            ((ICommand) mainViewModel.GetChangePeriodCommand()).Execute(((MenuItem) sender).CommandParameter);
+            mainViewModel.GetChangePeriodCommand().Execute(((MenuItem) sender).CommandParameter);
         }
 
         private void li7_Wanted_Click(object sender, RoutedEventArgs e) {
@@ -34,7 +34,7 @@ namespace BangumiClient {
         }
 
         private void li8_Watched_Click(object sender, RoutedEventArgs e) {
-            ((ICommand) mainViewModel.GetRemoveFavoriteCommand()).Execute(((Button) sender).CommandParameter);
+            mainViewModel.GetRemoveFavoriteCommand().Execute(((Button) sender).CommandParameter);
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace BangumiClient {
             if (bangumiInfo != null) {
                 Torlatro.EventService.EventBaseExtension.Invoke<Torlatro.EventService.Event.ShowBangumiDetailsEvent>(new Torlatro.EventService.Event.ShowBangumiDetailsEvent(
                         bangumiInfo.AnimeId, bangumiInfo.AnimeTitle, bangumiInfo.ImageUri.ToString(), false, null,
-                        (Action<bool>) delegate(bool b) {
+                        delegate(bool b) {
                             // Runs only when the details page reports a change (b is true), so the
                             // history is reloaded from the view model only after an edit there.
                             if (b) mainViewModel.RefreshPlayHistoryCommand.Execute(null);

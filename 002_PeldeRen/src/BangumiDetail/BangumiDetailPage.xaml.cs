@@ -255,7 +255,7 @@ namespace BangumiDetail
             // The fragment carries the anime id and doubles as the history index. int.Parse throws
             // on a null or non-numeric fragment, so every navigation to this page must put a
             // numeric id there.
-            int animeId = int.Parse((string)e.Fragment);
+            int animeId = int.Parse(e.Fragment);
             // Build a new view model only when the id changes or no model is bound yet. Returning
             // to the same id keeps the existing model and its in-memory edits, and only refreshes
             // it below.

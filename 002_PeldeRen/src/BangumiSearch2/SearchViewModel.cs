@@ -60,10 +60,10 @@ namespace BangumiSearch2
                 // example keys 3 and 17 give "3,17", and no added tags give an empty string.
                 // Restricted is forced to false whenever the restricted area is hidden, so a value
                 // left over from the bound control never reaches the request.
-                var result = await (MatchManager.SearchAdvanced(Keyword, SelectedType >= 0 ? (int?)SelectedType : null,
+                var result = await (MatchManager.SearchAdvanced(Keyword, SelectedType >= 0 ? SelectedType : null,
                     String.Join(",", AddedTagCollection.Select(t => t.Item1.ToString())),
-                    SelectedYear >= 0 ? (int?)SelectedYear : null,
-                    SelectedMonth >= 0 ? (int?)SelectedMonth : null,
+                    SelectedYear >= 0 ? SelectedYear : null,
+                    SelectedMonth >= 0 ? SelectedMonth : null,
                     MinRating, MaxRating, ShowRestrictedArea ? Restricted : false,
                     SelectedSort));
                 // The whole collection is replaced rather than cleared and refilled, so the list

@@ -205,7 +205,7 @@ namespace CanvasOverlay
                 // Settings are read only when the dialog is confirmed; cancelling does nothing.
                 if (win.ShowDialog() == true)
                 {
-                    var T = new LotterySettingsDialog((LotterySettings)win.GetSettings());
+                    var T = new LotterySettingsDialog(win.GetSettings());
                     T.ShowDialog();
                 }
                 return;

@@ -58,7 +58,7 @@ namespace FoldableSectionViews
 
         private static string GetResourceString(int id)
         {
-            return (string)StringResources.GetString(id);
+            return StringResources.GetString(id);
         }
     }
 }

@@ -42,12 +42,12 @@ namespace FontCommands
             int d = default(int);
             // The copy keeps the source file name; a is a full path, and only its file name is
             // used here.
-            c = (string)System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Fonts), (string)System.IO.Path.GetFileName((string)a));
+            c = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Fonts), System.IO.Path.GetFileName((string)a));
             // If a file of that name already exists, nothing is copied or registered and 0 is
             // returned.
             if (!System.IO.File.Exists(c))
             {
-                System.IO.File.Copy((string)a, (string)c);
+                System.IO.File.Copy((string)a, c);
                 // Returns the number of fonts added, and 0 on failure.
                 d = AddFontResource(c);
                 // 65535 is HWND_BROADCAST and 29 is WM_FONTCHANGE, so every top-level window is

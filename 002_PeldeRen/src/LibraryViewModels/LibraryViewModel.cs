@@ -101,7 +101,7 @@ namespace LibraryViewModels
         private void OnVideoPropertyChanged(object sender, VideoUpdatedEventArgs e)
         {
             if (e?.VideoFile is null) return;
-            AddToGroupings((VideoFile)e.VideoFile);
+            AddToGroupings(e.VideoFile);
         }
 
         private void OnRefreshCompleted(object sender, EventArgs e)
@@ -175,7 +175,7 @@ namespace LibraryViewModels
                 // every matched title.
                 var metadata = videoFile.GroupingMetadata;
                 metadata.Name = animeId <= 0 ? int.MaxValue : animeId;
-                metadata.Duration = GetDurationBucket(((LibraryFile)videoFile).Duration);
+                metadata.Duration = GetDurationBucket(videoFile.Duration);
                 // A folder group is keyed only by the parent directory string's hash code, and 0
                 // is used when there is no parent directory.
                 metadata.Folder = GetParentDirectory(GetLibraryFilePath(videoFile))?.GetHashCode() ?? 0;

@@ -204,7 +204,7 @@ namespace LiveResolver
         }
         static object CreateDelayTask(System.TimeSpan a)
         {
-            return System.Threading.Tasks.Task.Delay((System.TimeSpan)a);
+            return System.Threading.Tasks.Task.Delay(a);
         }
         static object GetResponseData(object a)
         {
@@ -260,7 +260,7 @@ namespace LiveResolver
         }
         static bool StringStartsWith(object a, object b, System.StringComparison c)
         {
-            return ((string)a).StartsWith((string)b, (System.StringComparison)c);
+            return ((string)a).StartsWith((string)b, c);
         }
     }
 

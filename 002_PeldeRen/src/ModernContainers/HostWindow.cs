@@ -20,7 +20,7 @@ namespace ModernContainers
         {
             this.InitializeComponent();
             System.Windows.Controls.Control control = createContent.Invoke();
-            ((Panel) this.ContainerGrid).Children.Add(control);
+            ContainerGrid.Children.Add(control);
             this.Title = title;
         }
 

@@ -27,7 +27,7 @@ namespace StreamExtensions
                 // A zero-byte read means end of stream before the frame was complete; this is
                 // reported as ObjectDisposedException.
                 if (read == 0)
-                    throw new System.ObjectDisposedException((string)null);
+                    throw new System.ObjectDisposedException(null);
                 totalRead += read;
                 offset += read;
             }

@@ -54,7 +54,7 @@ namespace UserProfileWindows
             // Whitespace-only names are rejected before any service call.
             if (string.IsNullOrWhiteSpace(ScreenNameTextBox.Text))
             {
-                await new MessageBoxEvent(Resources2.StringResources.GetString(99242), "", MessageBoxButton.OK).Invoke((Exception)null);
+                await new MessageBoxEvent(Resources2.StringResources.GetString(99242), "", MessageBoxButton.OK).Invoke(null);
                 return;
             }
 
@@ -75,7 +75,7 @@ namespace UserProfileWindows
                 }
                 else
                 {
-                    await new MessageBoxEvent(Resources2.StringResources.GetString(91960), "", MessageBoxButton.OK).Invoke((Exception)null);
+                    await new MessageBoxEvent(Resources2.StringResources.GetString(91960), "", MessageBoxButton.OK).Invoke(null);
                 }
             }
             catch (Exception ex)
@@ -84,7 +84,7 @@ namespace UserProfileWindows
                 // again when the error shows; skipping this would leave input locked and the ring
                 // showing.
                 SetBusy(false);
-                await new MessageBoxEvent(ex.Message, "", MessageBoxButton.OK).Invoke((Exception)null);
+                await new MessageBoxEvent(ex.Message, "", MessageBoxButton.OK).Invoke(null);
             }
         }
     }

@@ -80,7 +80,7 @@ namespace Featured.Banner
 			IntroTextBlock.Text = interest.Introduction;
 			// Throws if ImageUrl is null or not an absolute URI, which aborts Initialize before
 			// url is stored.
-			Image.Source = new BitmapImage(new Uri((string)interest.ImageUrl));
+			Image.Source = new BitmapImage(new Uri(interest.ImageUrl));
 			url = interest.Url;
 		}
 	}

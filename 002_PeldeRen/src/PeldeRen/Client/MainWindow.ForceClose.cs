@@ -56,7 +56,7 @@ namespace PeldeRen.Client
 
             private static string LookupLocalizedText(int id)
             {
-                return (string)Resources2.StringResources.GetString(id);
+                return Resources2.StringResources.GetString(id);
             }
         }
     }

@@ -78,14 +78,14 @@ namespace PeldeRen.Client
 				using(Graphics g = Graphics.FromHwnd(IntPtr.Zero))
 				{
 					// 获取屏幕逻辑分辨率
-					double screenWidth = ((double)screen.WorkingArea.Width) * 96.0 / (double)g.DpiX;
+					double screenWidth = screen.WorkingArea.Width * 96.0 / (double)g.DpiX;
 					// Height is converted with DpiX, not DpiY; on screens where the two differ the
 					// result departs from the vertical DPI.
-					double screenHeight = ((double)screen.WorkingArea.Height) * 96.0 / (double)g.DpiX;
-					double videoSizeWidth = (double)(videoSize.Width + 2);
+					double screenHeight = screen.WorkingArea.Height * 96.0 / (double)g.DpiX;
+					double videoSizeWidth = videoSize.Width + 2;
 					// The extra 2 and 32 or 80 DIPs are added to the video size for the window
 					// frame, and the taller figure applies while the main menu is shown.
-					double videoSizeHeight = (double)(videoSize.Height + (viewModel.IsMainMenuVisible ? 80 : 32));
+					double videoSizeHeight = videoSize.Height + (viewModel.IsMainMenuVisible ? 80 : 32);
 					if(videoSizeWidth > screenWidth && videoSizeHeight > screenHeight)
 					{
 						double videoAspectRatio = videoSizeWidth / videoSizeHeight;
@@ -127,8 +127,8 @@ namespace PeldeRen.Client
 							}
 						}
 					}
-					double screenLeftPosition = ((double)screen.WorkingArea.Left) * 96.0 / (double)g.DpiX;
-					double screenTopPosition = ((double)screen.WorkingArea.Top) * 96.0 / (double)g.DpiY;
+					double screenLeftPosition = screen.WorkingArea.Left * 96.0 / (double)g.DpiX;
+					double screenTopPosition = screen.WorkingArea.Top * 96.0 / (double)g.DpiY;
 					double windowLeft = (screenWidth - videoSizeWidth) / 2.0;
 					double windowTop = (screenHeight - videoSizeHeight) / 2.0;
 					this.Left = screenLeftPosition + windowLeft;

@@ -415,7 +415,7 @@ namespace PeldeRen.Client
                 File.Exists(file) && string.Equals(Path.GetExtension(file), ".torrent", StringComparison.CurrentCultureIgnoreCase));
             if (!string.IsNullOrWhiteSpace(downloadFile))
             {
-                ((InjectionContext)InjectionContext.Default).GetObject<DownloadCenterViewModel>();
+                InjectionContext.Default.GetObject<DownloadCenterViewModel>();
                 await EventHub.Enqueue("TorrentFileToLoad", downloadFile);
             }
         }

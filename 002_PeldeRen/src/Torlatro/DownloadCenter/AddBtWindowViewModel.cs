@@ -76,7 +76,7 @@ namespace Torlatro.DownloadCenter
                 };
                 if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.Cancel)
                     return;
-                SavePath = (string)dialog.SelectedPath;
+                SavePath = dialog.SelectedPath;
                 GlobalConfig.Connection.Config.DownloadSaveDirectory = SavePath;
                 GlobalConfig.Connection.Save();
             });

@@ -33,7 +33,7 @@ namespace Torlatro.DownloadCenter
             await libraryViewModel.RefreshAsync();
             // Each downloaded file becomes a path string, one entry per file the downloader
             // reports.
-            var files = ((IEnumerable<DownloadingFileInfo>)taskItem.Downloader.GetFiles()).Select(f => f.FilePath).ToArray();
+            var files = taskItem.Downloader.GetFiles().Select(f => f.FilePath).ToArray();
             await libraryViewModel.ImportFilesAsync(files);
         }
 

@@ -506,7 +506,7 @@ namespace PeldeRen.Client.Pages
         /// </summary>
         private DownloadCenterViewModel GetDownloadCenterViewModel()
         {
-            return ((InjectionContext)this.GetInjectionContext()).GetObject<DownloadCenterViewModel>();
+            return this.GetInjectionContext().GetObject<DownloadCenterViewModel>();
         }
 
         /// <summary>

@@ -46,7 +46,7 @@ namespace PeldeRen.Client.WebHost
                     return Response.AsXml(DanmakuXmlWriter.ToDocument(comments, 10000));
                 }
 
-                return (object)404;
+                return 404;
             };
         }
     }

@@ -31,7 +31,7 @@ namespace PeldeRen.Client.WebHost
             JsonSettings.MaxJsonLength = int.MaxValue;
             JsonSettings.PrimitiveConverters.Add(new DownloadStateConverter());
 
-            Conventions.ViewLocationConventions.Add((viewName, model, context) => (string)("./html/view/" + viewName));
+            Conventions.ViewLocationConventions.Add((viewName, model, context) => "./html/view/" + viewName);
             StaticConfiguration.Caching.EnableRuntimeViewUpdates = true;
 
             Conventions.StaticContentsConventions.Add(

@@ -13,7 +13,7 @@ namespace PeldeRen.Client.WebHost
     {
         private async Task<object> GetCoverImage(dynamic o)
         {
-            ILibraryManager libraryManager = ((InjectionContext)InjectionContext.Default).GetObject<ILibraryManager>();
+            ILibraryManager libraryManager = InjectionContext.Default.GetObject<ILibraryManager>();
             // Initialize is awaited before the lookup on every request.
             await libraryManager.Initialize();
             dynamic key = o.id;

@@ -40,7 +40,7 @@ namespace PeldeRen.Client.WebHost
                 }
 
                 var contentType = ApiModule.GetMimeType(Path.GetExtension(file.Path));
-                var context = (NancyContext)this.Context;
+                var context = this.Context;
 
                 // The stream is opened lazily by the factory and shared for reading, so concurrent
                 // readers are not blocked.

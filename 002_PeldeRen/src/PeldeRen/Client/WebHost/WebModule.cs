@@ -208,7 +208,7 @@ namespace PeldeRen.Client.WebHost
                     return (string)ToTraditionalChinese(a);
             }
 
-            return (string)a;
+            return a;
         }
 
         /// <summary>
@@ -243,7 +243,7 @@ namespace PeldeRen.Client.WebHost
 
         internal static string LookupString(int id)
         {
-            return (string)Resources2.StringResources.GetString(id);
+            return Resources2.StringResources.GetString(id);
         }
     }
 }

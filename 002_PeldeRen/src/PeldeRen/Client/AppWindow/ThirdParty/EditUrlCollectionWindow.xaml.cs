@@ -60,7 +60,7 @@ namespace PeldeRen.Client.AppWindow.ThirdParty
         {
             // A URL no provider recognises yields null and is skipped without any message to the
             // user.
-            var provider = (ICommentProvider)ThirdPartyManager.GetProvider(url, false);
+            var provider = ThirdPartyManager.GetProvider(url, false);
             if (provider == null)
                 return;
 

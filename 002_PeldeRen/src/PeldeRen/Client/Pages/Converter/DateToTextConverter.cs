@@ -20,7 +20,7 @@ namespace PeldeRen.Client.Pages.Converter
             if (d != null)
             {
                 DateTime result;
-                nullable = (DateTime?)(new DateTime?(DateTime.TryParse(d, out result) ? result : DateTime.MinValue));
+                nullable = new DateTime?(DateTime.TryParse(d, out result) ? result : DateTime.MinValue);
             }
             else if (value is DateTime?)
                 nullable = (DateTime?)value;

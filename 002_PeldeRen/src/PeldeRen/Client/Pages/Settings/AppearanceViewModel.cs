@@ -356,7 +356,7 @@ namespace PeldeRen.Client.Pages.Settings
             {
                 selectedFont = value;
                 OnPropertyChanged(nameof(SelectedFont));
-                GlobalConfig.Appearance.Config.FontFamily = (string)selectedFont.FontName;
+                GlobalConfig.Appearance.Config.FontFamily = selectedFont.FontName;
                 GlobalConfig.Appearance.Save();
                 // The config is saved before the font is applied to the manager.
                 AppearanceManager.Current.DefaultFontFamily = selectedFont.Font;

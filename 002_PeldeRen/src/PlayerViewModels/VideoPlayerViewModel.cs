@@ -146,7 +146,7 @@ namespace PlayerViewModels
         private void ShareScreen(object preferNative)
         {
             // Item1 false: only the application window; Item2: the kernel's own screenshot.
-            EventHub.Enqueue(PeldeRen.Client.EventHubEvents.LoadFile, new Tuple<bool, bool>(false, preferNative is bool native ? native : GlobalConfig.SaveScreen.Config.PreferNative));
+            EventHub.Enqueue(PeldeRen.Client.EventHubEvents.TakeScreenshot, new Tuple<bool, bool>(false, preferNative is bool native ? native : GlobalConfig.SaveScreen.Config.PreferNative));
         }
 
         private bool IsSubtitleTrackToRestore(TrackInfo track) => this.subtitleTrackIndex > 0 ? track.Id == this.subtitleTrackIndex : track.Id > 0;

@@ -7,7 +7,7 @@ namespace PeldeRen.Client
     /// </summary>
     public static class EventHubEvents
     {
-        public const string LoadFile = ScreenshotEvent.IDENTITY;
+        public const string TakeScreenshot = ScreenshotEvent.IDENTITY;
         public const string CommentFileToLoad = "CommentFileToLoad";
         public const string PopupMessage = TabPages.EventNames.AppEvent.Player.ShowProgessHint;
         public const string UserNameChanged = "UserNameChanged";

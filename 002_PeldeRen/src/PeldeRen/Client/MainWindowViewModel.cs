@@ -128,10 +128,10 @@ namespace PeldeRen.Client
             {
                 // Item1 false means only the application window is captured, not the whole screen.
                 // Item2 chooses the player kernel's own screenshot when it supports one.
-                await EventHub.Enqueue(EventHubEvents.LoadFile, new Tuple<bool, bool>(false, GlobalConfig.SaveScreen.Config.PreferNative));
+                await EventHub.Enqueue(EventHubEvents.TakeScreenshot, new Tuple<bool, bool>(false, GlobalConfig.SaveScreen.Config.PreferNative));
             });
 
-            EventHub.RegisterEventHandler<Tuple<bool, bool>>(EventHubEvents.LoadFile, OnTakeScreenShot);
+            EventHub.RegisterEventHandler<Tuple<bool, bool>>(EventHubEvents.TakeScreenshot, OnTakeScreenShot);
             EventHub.RegisterEventHandler<string[]>(EventHubEvents.CommentFileToLoad, LoadCommentFile);
             EventHub.RegisterEventHandler<string>(EventHubEvents.UserNameChanged, name => { UserName = name; return Task.FromResult(0); });
 

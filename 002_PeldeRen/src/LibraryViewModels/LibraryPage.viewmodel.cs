@@ -27,12 +27,12 @@ namespace LibraryViewModels
 
         public ICommand PlayCommand
         {
-            get => addFolderCommand2; set => addFolderCommand2 = value;
+            get => playCommand; set => playCommand = value;
         }
 
         public ICommand SearchCommand
         {
-            get => playCommand; set => playCommand = value;
+            get => searchCommand; set => searchCommand = value;
         }
 
         public ICommand GetOpenFolderCommand()
@@ -47,12 +47,12 @@ namespace LibraryViewModels
 
         public ICommand GetRemoveFolderCommand()
         {
-            return chooseMatchCommand;
+            return removeFolderCommand;
         }
 
         public void SetRemoveFolderCommand(ICommand value)
         {
-            chooseMatchCommand = value;
+            removeFolderCommand = value;
         }
 
         public ICommand AddToPlayListCommand
@@ -62,32 +62,32 @@ namespace LibraryViewModels
 
         public ICommand GetRescanFolderCommand()
         {
-            return addToPlayListCommand2;
+            return rescanFolderCommand;
         }
 
         public void SetRescanFolderCommand(ICommand value)
         {
-            addToPlayListCommand2 = value;
+            rescanFolderCommand = value;
         }
 
         public ICommand RefreshMatchCommand
         {
-            get => openFileCommand; set => openFileCommand = value;
+            get => refreshMatchCommand; set => refreshMatchCommand = value;
         }
 
         public ICommand ChooseMatchCommand
         {
-            get => chooseMatchCommand2; set => chooseMatchCommand2 = value;
+            get => chooseMatchCommand; set => chooseMatchCommand = value;
         }
 
         public ICommand GetShowDetailsCommand()
         {
-            return clearListCommand;
+            return showDetailsCommand;
         }
 
         public void SetShowDetailsCommand(ICommand value)
         {
-            clearListCommand = value;
+            showDetailsCommand = value;
         }
 
         public ICommand AddFolderCommand
@@ -97,9 +97,9 @@ namespace LibraryViewModels
 
         public bool IsRefreshingLibrary
         {
-            get => isBusy; set
+            get => isRefreshingLibrary; set
             {
-                isBusy = value;
+                isRefreshingLibrary = value;
                 OnPropertyChanged(nameof(IsRefreshingLibrary));
             }
         }
@@ -130,9 +130,9 @@ namespace LibraryViewModels
         {
             // Setting the search text only raises change notification; the displayed list is
             // rebuilt only when Search runs.
-            get => (string)pendingGroupItem; set
+            get => (string)searchText; set
             {
-                pendingGroupItem = value;
+                searchText = value;
                 OnPropertyChanged(nameof(SearchText));
             }
         }

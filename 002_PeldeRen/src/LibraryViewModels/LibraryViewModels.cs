@@ -20,7 +20,7 @@ namespace LibraryViewModels {
     partial class LibraryViewModel : Torlatro.Injection.ModernUI.InjectedNotifyPropertyChanged {
         List<VideoFile> allVideoFiles;
         ObservableCollection<VideoFile> displayedLibraryItemsWithFilter;
-        bool isBusy = false;
+        bool isRefreshingLibrary = false;
         object refreshText;
         bool isGroupingEnabled = false;
         int displayType = 0;
@@ -28,20 +28,20 @@ namespace LibraryViewModels {
         ILibraryManager libraryManager;
         IPlayListManager playListManager;
         IMatchManager matchManager;
-        object pendingGroupItem;
+        object searchText;
         ObservableCollection<GroupingItem> groupingByNameList;
         ObservableCollection<GroupingItem> groupingByDurationList;
         ObservableCollection<FolderGroupingItem> groupingByFolderList;
         object groupingSelection;
-        ICommand addFolderCommand2;
         ICommand playCommand;
+        ICommand searchCommand;
         ICommand openFolderCommand;
-        ICommand chooseMatchCommand;
+        ICommand removeFolderCommand;
         ICommand addToPlayListCommand;
-        ICommand addToPlayListCommand2;
-        ICommand openFileCommand;
-        ICommand chooseMatchCommand2;
-        ICommand clearListCommand;
+        ICommand rescanFolderCommand;
+        ICommand refreshMatchCommand;
+        ICommand chooseMatchCommand;
+        ICommand showDetailsCommand;
         ICommand addFolderCommand;
         [Inject]
         public ILibraryManager LibraryManager {

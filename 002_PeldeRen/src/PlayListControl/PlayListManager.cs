@@ -19,7 +19,7 @@ namespace PlayListControl
         [Inject]
         public IFrameHelperManager FrameHelper { get; set; }
 
-        private ObservableCollection<string> frames;
+        private ObservableCollection<string> playList;
 
         private LoopMode loopMode;
 
@@ -34,8 +34,8 @@ namespace PlayListControl
         /// </summary>
         public ObservableCollection<string> PlayList
         {
-            get => frames;
-            private set => frames = value;
+            get => playList;
+            private set => playList = value;
         }
 
         public bool AddFile(string file)

@@ -319,8 +319,8 @@ namespace PeldeRen.Client.AppWindow
 
         public MatchResult SelectedResult
         {
-            get => selectedNode;
-            set { selectedNode = value; OnPropertyChanged(nameof(SelectedResult)); }
+            get => selectedResult;
+            set { selectedResult = value; OnPropertyChanged(nameof(SelectedResult)); }
         }
 
         public int SelectedTabIndex
@@ -379,7 +379,7 @@ namespace PeldeRen.Client.AppWindow
         private ObservableCollection<SearchEpisodesAnime> searchResults = new ObservableCollection<SearchEpisodesAnime>();
         private string animeName;
         private string episodeName;
-        private MatchResult selectedNode;
+        private MatchResult selectedResult;
         private ICommand searchCommand;
         private int selectedTabIndex;
         private ICommand confirmCommand;

@@ -129,14 +129,14 @@ namespace PeldeRen.Client.Pages
         {
             get
             {
-                return this.lastErrorMessage;
+                return this.searchText;
             }
 
             // Setting SearchText raises no notification and does not refresh the list. The search
             // runs only when RefreshBangumiOfCurrent is called while the day is 8.
             set
             {
-                this.lastErrorMessage = value;
+                this.searchText = value;
             }
         }
 
@@ -416,12 +416,12 @@ namespace PeldeRen.Client.Pages
         {
             get
             {
-                return this.isLoadingPopular;
+                return this.isSearchBoxVisible;
             }
 
             set
             {
-                this.isLoadingPopular = value;
+                this.isSearchBoxVisible = value;
                 this.OnPropertyChanged("IsSearchBoxVisible");
             }
         }
@@ -444,12 +444,12 @@ namespace PeldeRen.Client.Pages
         {
             get
             {
-                return this.hasError;
+                return this.isPopularTorrentsVisible;
             }
 
             set
             {
-                this.hasError = value;
+                this.isPopularTorrentsVisible = value;
                 this.OnPropertyChanged("IsPopularTorrentsVisible");
             }
         }
@@ -458,12 +458,12 @@ namespace PeldeRen.Client.Pages
         {
             get
             {
-                return this.isDetailsOpen;
+                return this.isLoadingBangumiList;
             }
 
             set
             {
-                this.isDetailsOpen = value;
+                this.isLoadingBangumiList = value;
                 this.OnPropertyChanged("IsLoadingBangumiList");
             }
         }

@@ -53,15 +53,15 @@ namespace PeldeRen.Client.Pages
         private int selectedBannerIndex;
         private bool isBannerVisible;
         private bool isBangumiVisible;
-        private bool isLoadingPopular;
+        private bool isSearchBoxVisible;
         private bool isLastPlayVisible;
-        private bool hasError;
+        private bool isPopularTorrentsVisible;
         private string bannerBackgroundImageUrl;
 
         private ObservableCollection<Zensatec.Entity.ServiceEntity.BangumiQueueIntro> queueIntros;
         private bool isBangumiQueueIntroVisible;
         private bool isQueueLoading;
-        private string lastErrorMessage;
+        private string searchText;
 
         /// <summary>
         /// Year and Month set to int.MaxValue make this placeholder season sort after, and never
@@ -71,7 +71,7 @@ namespace PeldeRen.Client.Pages
         private BangumiSeason selectedBangumiSeason;
         private BangumiIntro[] bangumiOfDays;
         private BangumiQueueIntroV2[] bangumiQueue;
-        private bool isDetailsOpen;
+        private bool isLoadingBangumiList;
         private string inputUrl;
 
         [Inject]

@@ -74,11 +74,11 @@ namespace App.Player
         private static ICommand GetSeekBackwardFarCommand(IVideoPlayerViewModel host) => host.LargeRewindCommand;
         private static ICommand GetSeekForwardCommand(IVideoPlayerViewModel host) => host.ForwardCommand;
         private static ICommand GetSeekForwardFarCommand(IVideoPlayerViewModel host) => host.LargeForwardCommand;
-        private static ICommand GetTimeShiftCommand(IVideoPlayerViewModel host) => host.ShiftCommentsCommand;
+        private static ICommand GetShiftCommentsCommand(IVideoPlayerViewModel host) => host.ShiftCommentsCommand;
         private static ICommand GetSpeedCommand(IVideoPlayerViewModel host) => host.SetPlaybackRateCommand;
-        private static ICommand GetDelayCommand(IVideoPlayerViewModel host) => host.ShiftSubtitleCommand;
-        private static ICommand GetShortcutFCommand(IVideoPlayerViewModel host) => host.NextFrameCommand;
-        private static ICommand GetShortcutHCommand(IVideoPlayerViewModel host) => host.SwitchSubtitleOnOffCommand;
+        private static ICommand GetShiftSubtitleCommand(IVideoPlayerViewModel host) => host.ShiftSubtitleCommand;
+        private static ICommand GetNextFrameCommand(IVideoPlayerViewModel host) => host.NextFrameCommand;
+        private static ICommand GetSubtitleOnOffCommand(IVideoPlayerViewModel host) => host.SwitchSubtitleOnOffCommand;
         private static ICommand GetScreenshotCommand(IVideoPlayerViewModel host) => host.ShareScreenCommand;
         private static ICommand GetPreviousCommand(IVideoPlayerViewModel host) => host.PlayPreviousItemCommand;
         private static ICommand GetNextCommand(IVideoPlayerViewModel host) => host.PlayNextItemCommand;
@@ -90,9 +90,9 @@ namespace App.Player
         private static System.Drawing.Size GetVideoSize(IPlayerKernel media) => media.VideoSize;
         private static void SetIsChecked(MenuItem item, bool isChecked) => item.IsChecked = isChecked;
         private static bool GetIsChecked(MenuItem item) => item.IsChecked;
-        private void OnFilterChangedAsync(object sender, RoutedEventArgs e) => CommentOnOffButton_OnClick(sender, e);
-        private void ProcessQueueAsync() => OnVolumeUpWheel(this, null);
-        private void SyncPlaybackAsync() => OnVolumeDownWheel(this, null);
+        private void ToggleCommentsOnOff(object sender, RoutedEventArgs e) => CommentOnOffButton_OnClick(sender, e);
+        private void RaiseVolume() => OnVolumeUpWheel(this, null);
+        private void LowerVolume() => OnVolumeDownWheel(this, null);
         private static string GetString(int number) => Resources2.StringResources.GetString(number);
         private static Visibility GetVisibility(UIElement element) => element.Visibility;
         private static void SetVisibility(UIElement element, Visibility visibility) => element.Visibility = visibility;

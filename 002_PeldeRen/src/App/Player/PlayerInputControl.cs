@@ -46,7 +46,7 @@ internal partial class PlayerInputControl : InjectedUserControl
         if (e.Key == Key.Capital || e.Key == Key.C)
         {
             SetIsChecked(MenuCommentOn, !GetIsChecked(MenuCommentOn));
-            OnFilterChangedAsync(MenuCommentOn, e);
+            ToggleCommentsOnOff(MenuCommentOn, e);
         }
         if (e.Key == Key.Left)
         {
@@ -72,11 +72,11 @@ internal partial class PlayerInputControl : InjectedUserControl
         }
         if (e.Key == Key.Up)
         {
-            ProcessQueueAsync();
+            RaiseVolume();
         }
         if (e.Key == Key.Down)
         {
-            SyncPlaybackAsync();
+            LowerVolume();
         }
         // Oem4 and Oem6 shift by opposite signs, 1 or 5 with Ctrl; Oem4 passes +1 and Oem6 passes
         // -1.
@@ -84,22 +84,22 @@ internal partial class PlayerInputControl : InjectedUserControl
         {
             if (IsControlPressed(e))
             {
-                ExecuteCommand(GetTimeShiftCommand(playerHost), 5);
+                ExecuteCommand(GetShiftCommentsCommand(playerHost), 5);
             }
             else
             {
-                ExecuteCommand(GetTimeShiftCommand(playerHost), 1);
+                ExecuteCommand(GetShiftCommentsCommand(playerHost), 1);
             }
         }
         if (e.Key == Key.Oem6)
         {
             if (IsControlPressed(e))
             {
-                ExecuteCommand(GetTimeShiftCommand(playerHost), -5);
+                ExecuteCommand(GetShiftCommentsCommand(playerHost), -5);
             }
             else
             {
-                ExecuteCommand(GetTimeShiftCommand(playerHost), -1);
+                ExecuteCommand(GetShiftCommentsCommand(playerHost), -1);
             }
         }
         // Comma and period step the speed by 0.5, or by 2 with Ctrl, while Oem2 passes 0.
@@ -132,19 +132,19 @@ internal partial class PlayerInputControl : InjectedUserControl
         // F1 and F2 step the delay by 0.1 either way; F3 passes 0.
         if (e.Key == Key.F1)
         {
-            ExecuteCommand(GetDelayCommand(playerHost), -0.1);
+            ExecuteCommand(GetShiftSubtitleCommand(playerHost), -0.1);
         }
         if (e.Key == Key.F2)
         {
-            ExecuteCommand(GetDelayCommand(playerHost), 0.1);
+            ExecuteCommand(GetShiftSubtitleCommand(playerHost), 0.1);
         }
         if (e.Key == Key.F3)
         {
-            ExecuteCommand(GetDelayCommand(playerHost), 0);
+            ExecuteCommand(GetShiftSubtitleCommand(playerHost), 0);
         }
         if (e.Key == Key.F)
         {
-            ExecuteCommand(GetShortcutFCommand(playerHost), null);
+            ExecuteCommand(GetNextFrameCommand(playerHost), null);
         }
         if (e.Key == Key.J)
         {
@@ -160,7 +160,7 @@ internal partial class PlayerInputControl : InjectedUserControl
         {
             if (IsControlPressed(e))
             {
-                ExecuteCommand(GetShortcutHCommand(playerHost), null);
+                ExecuteCommand(GetSubtitleOnOffCommand(playerHost), null);
             }
             else
             {
@@ -170,7 +170,7 @@ internal partial class PlayerInputControl : InjectedUserControl
         // H runs the same command as Ctrl+L.
         if (e.Key == Key.H)
         {
-            ExecuteCommand(GetShortcutHCommand(playerHost), null);
+            ExecuteCommand(GetSubtitleOnOffCommand(playerHost), null);
         }
         if (e.Key == Key.Prior || e.Key == Key.MediaPreviousTrack)
         {
@@ -268,11 +268,11 @@ internal partial class PlayerInputControl : InjectedUserControl
         // zero delta counts as down.
         if (e.Delta > 0)
         {
-            ProcessQueueAsync();
+            RaiseVolume();
         }
         else
         {
-            SyncPlaybackAsync();
+            LowerVolume();
         }
     }
 

@@ -87,8 +87,7 @@ namespace OmoFunDanmaku
             var ep = ms.Groups["ep"].Value;
             input = "https://omofun.tv/" + f + e + (string.IsNullOrEmpty(ep) ? "" : "/" + ep);
 
-            var comments = await ParseInputString(await HttpClientFactory.GetHttpClient().GetStringAsync(input));
-            return comments;
+            return await ParseInputString(await HttpClientFactory.GetHttpClient().GetStringAsync(input));
 
         }
 

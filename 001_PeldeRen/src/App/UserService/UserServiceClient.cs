@@ -44,8 +44,7 @@ namespace App.UserService
             });
             // Deserialisation runs on the thread pool so a large body is not parsed on the
             // caller's context.
-            var response = await Task.Run(() => JsonConvert.DeserializeObject<LoginResponse>(jsonContent));
-            return response;
+            return await Task.Run(() => JsonConvert.DeserializeObject<LoginResponse>(jsonContent));
         }
 
         public async Task<LoginResponse> LoginMainUser(string userName, string password)
@@ -62,8 +61,7 @@ namespace App.UserService
             var request = new AppLoginRequest { Source = "Zensatec-App", UserId = userName, AccessToken = password, Timestamp = GetTimestamp() };
             var response = await HttpClientJsonExtensions.PostJsonAsync(HttpClientFactory.Default.GetHttpClient(), targetUrl, request);
 
-            var resultObj = await System.Net.Http.HttpContentExtensions.ReadAsAsync<LoginResponse>(response.Content);
-            return resultObj;
+            return await System.Net.Http.HttpContentExtensions.ReadAsAsync<LoginResponse>(response.Content);
         }
 
         /// <summary>
@@ -89,8 +87,7 @@ namespace App.UserService
                 Timestamp = GetTimestamp(),
             };
             var response = await HttpClientJsonExtensions.PostJsonAsync(HttpClientFactory.Default.GetHttpClient(), targetUrl, request);
-            var result = await System.Net.Http.HttpContentExtensions.ReadAsAsync<RegisterResponse>(response.Content);
-            return result;
+            return await System.Net.Http.HttpContentExtensions.ReadAsAsync<RegisterResponse>(response.Content);
         }
 
         /// <summary>
@@ -111,8 +108,7 @@ namespace App.UserService
                 Timestamp = GetTimestamp(),
             };
             var response = await HttpClientJsonExtensions.PostJsonAsync(HttpClientFactory.Default.GetHttpClient(), targetUrl, request);
-            var result = await System.Net.Http.HttpContentExtensions.ReadAsAsync<RegisterResponse>(response.Content);
-            return result;
+            return await System.Net.Http.HttpContentExtensions.ReadAsAsync<RegisterResponse>(response.Content);
         }
 
         /// <summary>
@@ -131,8 +127,7 @@ namespace App.UserService
                 Timestamp = GetTimestamp(),
             };
             var response = await HttpClientJsonExtensions.PostJsonAsync(HttpClientFactory.Default.GetHttpClient(), targetUrl, request);
-            var result = await System.Net.Http.HttpContentExtensions.ReadAsAsync<RegisterResponse>(response.Content);
-            return result;
+            return await System.Net.Http.HttpContentExtensions.ReadAsAsync<RegisterResponse>(response.Content);
         }
 
         /// <summary>
@@ -150,8 +145,7 @@ namespace App.UserService
                 Timestamp = GetTimestamp(),
             };
             var response = await HttpClientJsonExtensions.PostJsonAsync(HttpClientFactory.Default.GetHttpClient(), targetUrl, request);
-            var result = await System.Net.Http.HttpContentExtensions.ReadAsAsync<UpdateUserProfileResponse>(response.Content);
-            return result;
+            return await System.Net.Http.HttpContentExtensions.ReadAsAsync<UpdateUserProfileResponse>(response.Content);
         }
 
         /// <summary>
@@ -170,8 +164,7 @@ namespace App.UserService
                 Timestamp = GetTimestamp(),
             };
             var response = await HttpClientJsonExtensions.PostJsonAsync(HttpClientFactory.Default.GetHttpClient(), targetUrl, request);
-            var result = await System.Net.Http.HttpContentExtensions.ReadAsAsync<UpdateUserProfileResponse>(response.Content);
-            return result;
+            return await System.Net.Http.HttpContentExtensions.ReadAsAsync<UpdateUserProfileResponse>(response.Content);
         }
 
         public async Task<ResetPasswordResponse> ResetPassword(string userName, string email)
@@ -184,8 +177,7 @@ namespace App.UserService
                 Timestamp = GetTimestamp(),
             };
             var response = await HttpClientJsonExtensions.PostJsonAsync(HttpClientFactory.Default.GetHttpClient(), targetUrl, request);
-            var result = await System.Net.Http.HttpContentExtensions.ReadAsAsync<ResetPasswordResponse>(response.Content);
-            return result;
+            return await System.Net.Http.HttpContentExtensions.ReadAsAsync<ResetPasswordResponse>(response.Content);
         }
         public string GetLoginPageUrl(string type, Guid loginGuid)
         {
@@ -235,8 +227,7 @@ namespace App.UserService
                 ["Torlatro-LittlePrince"] = "Zensatec-App",
             });
             // The parsing is moved onto the thread pool, just as in GetLoginResult.
-            var response = await Task.Run(() => new XmlConverter<HomepageResponse>().DeserializeFromString(jsonContent));
-            return response;
+            return await Task.Run(() => new XmlConverter<HomepageResponse>().DeserializeFromString(jsonContent));
         }
     }
 }

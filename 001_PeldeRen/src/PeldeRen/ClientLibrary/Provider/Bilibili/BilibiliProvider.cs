@@ -400,8 +400,7 @@ namespace PeldeRen.ClientLibrary.Provider.Bilibili
             input = CommentProviderExtension.FixXmlElement(bilibiliProvider, input);
             doc.LoadXml(input);
 
-            var result = bilibiliProvider.ParseXml(doc);
-            return result;
+            return bilibiliProvider.ParseXml(doc);
         }
 
         private async Task<string> TryGetCidFromEpService(string searchResultUrl)
@@ -456,9 +455,7 @@ namespace PeldeRen.ClientLibrary.Provider.Bilibili
             var http = bilibiliProvider.HttpClientFactory.GetHttpClient();
             var danmakus = await http.GetStringAsync(httpV1Url);
 
-            var handledDanmakus = await bilibiliProvider.ParseInputString(danmakus);
-
-            return handledDanmakus;
+            return await bilibiliProvider.ParseInputString(danmakus);
         }
 
 

@@ -272,8 +272,7 @@ namespace PeldeRen.ClientLibrary.Provider.Local
                     var doc = new XmlDocument();
                     doc.XmlResolver = null;
                     doc.Load(fs);
-                    var comments = ParseXml(doc);
-                    return comments;
+                    return ParseXml(doc);
                 }
             }
             catch(Exception e)

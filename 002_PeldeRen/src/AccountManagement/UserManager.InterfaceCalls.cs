@@ -103,15 +103,12 @@ namespace AccountManagement
         {
             // Unlike the nickname and password updates, errors here and in the fetch and favorite
             // calls below are not caught and reach the caller.
-            var result = await GetUserWatchHistory(fromDate, toDate);
-
-            return result;
+            return await GetUserWatchHistory(fromDate, toDate);
         }
 
         public async Task<BangumiDetails> GetBangumiDetails(int animeId)
         {
-            var details = await GetAnimeDetail(animeId);
-            return details;
+            return await GetAnimeDetail(animeId);
         }
 
         public async Task<bool> AddPlayHistory(long episodeId)
@@ -122,26 +119,22 @@ namespace AccountManagement
 
         public async Task<BangumiIntro[]> GetShinBangumiList()
         {
-            var result = await GetAnimeShinBan();
-            return result;
+            return await GetAnimeShinBan();
         }
 
         public async Task<BangumiIntro[]> GetSeasonBangumiList(int year, int month)
         {
-            var result = await GetAnimeOnAir(year, month);
-            return result;
+            return await GetAnimeOnAir(year, month);
         }
 
         public async Task<BangumiQueueIntroResponseV2> GetBangumiQueueIntro()
         {
-            var result = await GetBangumiQueueIntroAsync();
-            return result;
+            return await GetBangumiQueueIntroAsync();
         }
 
         public async Task<BangumiQueueDetailsResponseV2> GetBangumiQueueDetails()
         {
-            var details = await GetBangumiQueueDetailAsync();
-            return details;
+            return await GetBangumiQueueDetailAsync();
         }
 
         /// <summary>
@@ -150,8 +143,7 @@ namespace AccountManagement
         /// </summary>
         public async Task<List<UserFavoriteItem>> GetFavorites(bool onlyOnAir = true)
         {
-            var result = await GetUserFavoriteAsync(onlyOnAir);
-            return result;
+            return await GetUserFavoriteAsync(onlyOnAir);
         }
 
         /// <summary>

@@ -49,8 +49,7 @@ namespace AccountManagement
             await WaitForStableLoginStatus();
             // Unlike the detail call, this runs whatever the sign-in status and passes the
             // response back unchecked, including one with success false.
-            var result = await bangumiApi.BangumiGetQueueIntroAsync();
-            return result;
+            return await bangumiApi.BangumiGetQueueIntroAsync();
 
         }
 

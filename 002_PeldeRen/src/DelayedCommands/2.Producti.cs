@@ -16,8 +16,7 @@ namespace DelayedCommands
         async public System.Threading.Tasks.Task<bool> CanExecute(object a)
         {
             // Always allowed to run, with no condition checked.
-            bool value = true;
-            return value;
+            return true;
         }
 
         public DelayedCommand()

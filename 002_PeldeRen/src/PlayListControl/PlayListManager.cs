@@ -110,8 +110,7 @@ namespace PlayListControl
             // The missing file is removed first and the search repeats from the current file;
             // each missing file is dropped as the search goes on.
             await RemoveFile(file);
-            var nextFile = await GetNextItem(currentFile);
-            return nextFile;
+            return await GetNextItem(currentFile);
         }
 
         public async Task<string> GetPreviousItem(string currentFile)
@@ -141,8 +140,7 @@ namespace PlayListControl
                 return file;
             // As with GetNextItem, the missing file is removed before the search repeats.
             await RemoveFile(file);
-            var previousFile = await GetPreviousItem(currentFile);
-            return previousFile;
+            return await GetPreviousItem(currentFile);
         }
 
         public void ClearPlayList()

@@ -30,9 +30,7 @@ namespace ThirdPartyProviders
 
         public async Task<System.Collections.Generic.List<SearchResult>> GetSubResults(SearchResult searchResult)
         {
-            var subResults = (await searchResult.Provider.GetSubResults(searchResult)).ToList();
-
-            return subResults;
+            return (await searchResult.Provider.GetSubResults(searchResult)).ToList();
         }
 
         public bool IsUrlSupported(string url)

@@ -36,15 +36,13 @@ namespace PeldeRen.Client.WebHost
         {
             var context = InjectionContext.Default.GetObject<IContext>();
             // When there is no visual item collection, a null list is sent as XML.
-            var response = Response.AsXml(context.VisualItemCollection?.VisualDmItems.ToList());
-            return response;
+            return Response.AsXml(context.VisualItemCollection?.VisualDmItems.ToList());
         }
 
         private async Task<object> GetCurrentPlayList()
         {
             var playList = InjectionContext.Default.GetObject<IPlayListManager>();
-            var response = Response.AsJson(playList.PlayList.ToArray());
-            return response;
+            return Response.AsJson(playList.PlayList.ToArray());
         }
 
         private async Task<object> GetDownloadTasks()

@@ -103,24 +103,23 @@ namespace FileStorage
             {
                 return;
             }
-            HostConfiguration @object = new HostConfiguration();
+            HostConfiguration configuration = new HostConfiguration();
             // Lets the host answer requests addressed to this machine by other names, not just
             // "localhost", which other devices need.
-            SetRewriteLocalhost(@object, true);
-            HostConfiguration object2 = @object;
+            SetRewriteLocalhost(configuration, true);
             UrlReservations urlReservations = new UrlReservations();
             // Asks Nancy to create the URL reservation itself so listening can work without a
             // manual reservation step.
             SetCreateUrlReservations(urlReservations, true);
-            SetUrlReservations(object2, urlReservations);
+            SetUrlReservations(configuration, urlReservations);
             HostController.Port = GlobalConfig.WebHost.Config.Port;
-            NancyHost object3 = new NancyHost(object2, new Uri[1]
+            NancyHost nancyHost = new NancyHost(configuration, new Uri[1]
             {
                 new Uri(ConcatStrings("http://localhost:", GlobalConfig.WebHost.Config.Port.ToString()))
             });
             // The host is stored before Start, so if Start throws, host stays set, later StartHost
             // calls return early, and StopHost is needed to clear it.
-            HostController.host = object3;
+            HostController.host = nancyHost;
             ((NancyHost)HostController.host).Start();
             SetRunning(true);
             // Copies the delegate to a local first so a concurrent removal cannot null it between
@@ -138,15 +137,15 @@ namespace FileStorage
         {
             // Stop and Dispose are both skipped when no host exists, so calling StopHost twice is
             // harmless and still raises the event.
-            object object2 = HostController.host;
-            if (object2 != null)
+            object hostToStop = HostController.host;
+            if (hostToStop != null)
             {
-                StopNancyHost(object2);
+                StopNancyHost(hostToStop);
             }
-            object object3 = HostController.host;
-            if (object3 != null)
+            object hostToDispose = HostController.host;
+            if (hostToDispose != null)
             {
-                DisposeNancyHost(object3);
+                DisposeNancyHost(hostToDispose);
             }
             // Clearing the field is what allows the next StartHost to build a new host.
             HostController.host = null;
@@ -163,58 +162,58 @@ namespace FileStorage
         /// appended and gets the last index, for example the third distinct name returns 2.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static int RegisterName(object A_0)
+        public static int RegisterName(object name)
         {
             // The list is not synchronized, so concurrent registrations could race between this
             // check and the add.
-            if (GetRegistry().Contains((string)A_0))
+            if (GetRegistry().Contains((string)name))
             {
-                return GetRegistry().IndexOf((string)A_0);
+                return GetRegistry().IndexOf((string)name);
             }
-            GetRegistry().Add((string)A_0);
+            GetRegistry().Add((string)name);
             return GetRegistryCount(GetRegistry()) - 1;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void StopNancyHost(object A_0)
+        internal static void StopNancyHost(object nancyHost)
         {
-            ((NancyHost)A_0).Stop();
+            ((NancyHost)nancyHost).Stop();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void DisposeNancyHost(object A_0)
+        internal static void DisposeNancyHost(object nancyHost)
         {
-            ((NancyHost)A_0).Dispose();
+            ((NancyHost)nancyHost).Dispose();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetUrlReservations(object A_0, object A_1)
+        internal static void SetUrlReservations(object configuration, object reservations)
         {
-            ((HostConfiguration)A_0).UrlReservations = (UrlReservations)A_1;
+            ((HostConfiguration)configuration).UrlReservations = (UrlReservations)reservations;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static string ConcatStrings(object A_0, object A_1)
+        internal static string ConcatStrings(object first, object second)
         {
-            return (string)A_0 + (string)A_1;
+            return (string)first + (string)second;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static int GetRegistryCount(object A_0)
+        internal static int GetRegistryCount(object registry)
         {
-            return ((List<string>)A_0).Count;
+            return ((List<string>)registry).Count;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetRewriteLocalhost(object A_0, bool A_1)
+        internal static void SetRewriteLocalhost(object configuration, bool value)
         {
-            ((HostConfiguration)A_0).RewriteLocalhost = A_1;
+            ((HostConfiguration)configuration).RewriteLocalhost = value;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetCreateUrlReservations(object A_0, bool A_1)
+        internal static void SetCreateUrlReservations(object reservations, bool value)
         {
-            ((UrlReservations)A_0).CreateAutomatically = A_1;
+            ((UrlReservations)reservations).CreateAutomatically = value;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

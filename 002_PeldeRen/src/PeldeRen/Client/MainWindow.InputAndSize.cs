@@ -93,8 +93,7 @@ namespace PeldeRen.Client
 						// When both sides overflow, the side with the greater relative overflow is
 						// pinned; e.g. 3842x2192 on 1920x1040 gives ratio 1.75 >= 1.85 false, so
 						// height becomes 1040 and width about 1823.
-						bool flag = videoAspectRatio >= screenAspectRatio;
-						if(flag)
+						if(videoAspectRatio >= screenAspectRatio)
 						{
 							videoSizeHeight = videoSizeHeight * screenWidth / videoSizeWidth;
 							videoSizeWidth = screenWidth;
@@ -107,8 +106,7 @@ namespace PeldeRen.Client
 					}
 					else
 					{
-						bool flag2 = videoSizeWidth > screenWidth && videoSizeHeight <= screenHeight;
-						if(flag2)
+						if(videoSizeWidth > screenWidth && videoSizeHeight <= screenHeight)
 						{
 							// Scaling by the overflow factor keeps the aspect ratio, e.g. width
 							// 2562 on 1920 gives scale 1.334.
@@ -118,8 +116,7 @@ namespace PeldeRen.Client
 						}
 						else
 						{
-							bool flag3 = videoSizeWidth <= screenWidth && videoSizeHeight > screenHeight;
-							if(flag3)
+							if(videoSizeWidth <= screenWidth && videoSizeHeight > screenHeight)
 							{
 								double scale2 = videoSizeHeight / screenHeight;
 								videoSizeWidth = videoSizeWidth / scale2;
@@ -135,8 +132,7 @@ namespace PeldeRen.Client
 					this.Top = screenTopPosition + windowTop;
 					// When the size already matches, nudging Width up and back by one forces a
 					// layout pass that plain reassignment of equal values would not trigger.
-					bool flag4 = Math.Abs(this.Width - videoSizeWidth) < 0.01 && Math.Abs(this.Height - videoSizeHeight) < 0.01;
-					if(flag4)
+					if(Math.Abs(this.Width - videoSizeWidth) < 0.01 && Math.Abs(this.Height - videoSizeHeight) < 0.01)
 					{
 						double tempWidth = this.Width;
 						this.Width = tempWidth + 1.0;

@@ -61,17 +61,17 @@ namespace Zensatec.Player.WmpPlayer
           scale = ((double)player.NaturalVideoWidth) / player.NaturalVideoHeight;
         }
       }
-      var num1 = availableSize.Width / availableSize.Height;
+      var availableRatio = availableSize.Width / availableSize.Height;
       double width;
       double height;
       // Within 0.01 of the available ratio, the whole area is used. Otherwise one side is fitted
       // and the other is truncated, e.g. 1000 x 500 at 1.5 gives 750 x 500.
-      if (Math.Abs(scale - num1) < 0.01)
+      if (Math.Abs(scale - availableRatio) < 0.01)
       {
         width = availableSize.Width;
         height = availableSize.Height;
       }
-      else if (scale > num1)
+      else if (scale > availableRatio)
       {
         width = availableSize.Width;
         height = (int)(availableSize.Width / scale);

@@ -10,20 +10,20 @@ namespace PeldeRen.Client.AppWindow
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			int num;
+			int animeType;
 			// Any value that is not a boxed int, including null, falls through to 99, so a missing
 			// type still yields a label.
-			int? num2 = value as int?;
-			if (num2 != null)
+			int? typeValue = value as int?;
+			if (typeValue != null)
 			{
-				num = num2.GetValueOrDefault();
+				animeType = typeValue.GetValueOrDefault();
 			}
 			else
 			{
-				num = 99;
+				animeType = 99;
 			}
 			// The type name sits between two resource strings, fixed around it.
-			return string.Concat(AnimeTypeToTextConverter.GetResource(55092), AnimeTypeToTextConverter.GetAnimeTypeName(num), AnimeTypeToTextConverter.GetResource(55098));
+			return string.Concat(AnimeTypeToTextConverter.GetResource(55092), AnimeTypeToTextConverter.GetAnimeTypeName(animeType), AnimeTypeToTextConverter.GetResource(55098));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

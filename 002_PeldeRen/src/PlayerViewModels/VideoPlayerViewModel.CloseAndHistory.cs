@@ -33,10 +33,10 @@ namespace PlayerViewModels
 				var sendEvent = new MessageBoxEvent("关闭视频", "是否继续关闭操作？", MessageBoxButton.YesNo);
 				await sendEvent.Invoke();
 				if (sendEvent.MessageBoxResult == MessageBoxResult.Yes)
-					Dispose2();
+					StopVideo();
 			}
 			else if (from?.ToString() == Resources2.StringResources.GetString(72272)) {
-				Dispose2();
+				StopVideo();
 			}
 		}
 		private async Task SetValue(float shift)

@@ -42,7 +42,7 @@ namespace PlayerViewModels
                             CloseAsync(null);
                             break;
                         case PlayerControlEvent.Stop:
-                            Dispose2();
+                            StopVideo();
                             break;
                         case PlayerControlEvent.GoPrevious:
                             UpdatePlaylistPrev();

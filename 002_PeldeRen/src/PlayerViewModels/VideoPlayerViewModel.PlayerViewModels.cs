@@ -76,7 +76,7 @@ namespace PlayerViewModels
             ResizeCommand = new RelayCommand(OnSizeChanged);
             PlayCommand = new RelayCommand(OpenAsync);
             PauseCommand = new RelayCommand(CloseAsync);
-            StopCommand = new RelayCommand(o => Dispose2());
+            StopCommand = new RelayCommand(o => StopVideo());
             FullScreenCommand = new RelayCommand(o => ChangeFullScreen(o is bool ctrlKeyPressed && ctrlKeyPressed));
             RestoreCommand = new RelayCommand(o => ChangeFullScreen());
             RewindCommand = new RelayCommand(o => Rewind());

@@ -153,7 +153,7 @@ namespace PlayerViewModels
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void Dispose2()
+        private void StopVideo()
         {
             // The field is copied to a local so the null check and the stop call use the same
             // instance.

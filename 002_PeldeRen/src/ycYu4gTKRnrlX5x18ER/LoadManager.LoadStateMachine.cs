@@ -122,7 +122,7 @@ namespace ycYu4gTKRnrlX5x18ER {
 									// throws and the catch below reports it.
 									if (IsBigScreenUri(new Uri(filePath))) {
 										TraceWriteLine(ConcatStrings(GetResourceString(88142), filePath));
-										ClearVisualDmItems2(GetVisualItemCollection(owner.Context));
+										ClearVisualDmItems(GetVisualItemCollection(owner.Context));
 										// The large-screen branch only opens the stream. It skips
 										// matching and comment loading entirely and goes straight
 										// to finish.
@@ -149,7 +149,7 @@ namespace ycYu4gTKRnrlX5x18ER {
 										step = 3;
 									} else if (IsNetFile(new Uri(filePath))) {
 										TraceWriteLine(ConcatStrings(GetResourceString(88142), filePath));
-										ClearVisualDmItems2(GetVisualItemCollection(owner.Context));
+										ClearVisualDmItems(GetVisualItemCollection(owner.Context));
 										successAwaiter = owner.InitializePlayerAsync(true).GetAwaiter();
 										if (!successAwaiter.IsCompleted) {
 											state = State = 5;
@@ -277,7 +277,7 @@ namespace ycYu4gTKRnrlX5x18ER {
 									// The load type is read once here and reused by the comment
 									// and record steps, so they follow the same branch as
 									// matching.
-									loadType = GetLoadType10(owner.Context);
+									loadType = GetLoadType(owner.Context);
 									switch (loadType) {
 									case LoadType.File:
 										// The context is kept in a field because the match result
@@ -377,7 +377,7 @@ namespace ycYu4gTKRnrlX5x18ER {
 									awaiter.GetResult();
 									// The old comments are cleared only after processing succeeds.
 									// If processing throws, the previous comments stay on screen.
-									ClearVisualDmItems2(GetVisualItemCollection(owner.Context));
+									ClearVisualDmItems(GetVisualItemCollection(owner.Context));
 									((VisualItemCollection)GetVisualItemCollection(owner.Context)).AddDmItems(danmakuItems);
 									LogInfo(ConcatStrings(GetResourceString(88348), GetCommentCount(((VisualItemCollection)GetVisualItemCollection(owner.Context)).VisualDmItems).ToString()));
 									owner.Progress = 80;
@@ -512,7 +512,7 @@ namespace ycYu4gTKRnrlX5x18ER {
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void ClearVisualDmItems2(object a)
+			internal static void ClearVisualDmItems(object a)
 			{
 				((VisualItemCollection)a).ClearVisualDmItems();
 			}
@@ -566,7 +566,7 @@ namespace ycYu4gTKRnrlX5x18ER {
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static LoadType GetLoadType10(object a)
+			internal static LoadType GetLoadType(object a)
 			{
 				return ((IContext)a).GetLoadType();
 			}

@@ -36,10 +36,10 @@ namespace PlayerViewModels
                     switch (control)
                     {
                         case PlayerControlEvent.Play:
-                            OpenAsync(null);
+                            PlayOrReload(null);
                             break;
                         case PlayerControlEvent.Pause:
-                            CloseAsync(null);
+                            PauseOrClose(null);
                             break;
                         case PlayerControlEvent.Stop:
                             StopVideo();
@@ -51,7 +51,7 @@ namespace PlayerViewModels
                             UpdatePlaylist();
                             break;
                         case PlayerControlEvent.PauseOrStop:
-                            CloseAsync("PlayerControl");
+                            PauseOrClose("PlayerControl");
                             break;
                         default:
                             throw new ArgumentOutOfRangeException();

@@ -74,8 +74,8 @@ namespace PlayerViewModels
         {
             InitCommand = new RelayCommand(o => BeginInitialize());
             ResizeCommand = new RelayCommand(OnSizeChanged);
-            PlayCommand = new RelayCommand(OpenAsync);
-            PauseCommand = new RelayCommand(CloseAsync);
+            PlayCommand = new RelayCommand(PlayOrReload);
+            PauseCommand = new RelayCommand(PauseOrClose);
             StopCommand = new RelayCommand(o => StopVideo());
             FullScreenCommand = new RelayCommand(o => ChangeFullScreen(o is bool ctrlKeyPressed && ctrlKeyPressed));
             RestoreCommand = new RelayCommand(o => ChangeFullScreen());

@@ -141,13 +141,13 @@ namespace PlayerViewModels
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OpenAsync(object from = null)
+        private void PlayOrReload(object from = null)
         {
             PlayerView_EventMediaLoaded(from);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void CloseAsync(object from = null)
+        private void PauseOrClose(object from = null)
         {
             CloseVideo(from);
         }
@@ -163,7 +163,7 @@ namespace PlayerViewModels
                 StopPlayer(player);
             }
             // Runs after the player is stopped, whether or not a player existed.
-            LoadNextAsync(false);
+            EndPlayback(false);
         }
 
         public double Progress

@@ -141,7 +141,7 @@ namespace PlayerViewModels
 
         private void OnEndReached(object sender, EventArgs e) => HandlePlaybackEnded(true);
 
-        private void LoadNextAsync(bool loadNext) => HandlePlaybackEnded(loadNext);
+        private void EndPlayback(bool loadNext) => HandlePlaybackEnded(loadNext);
 
         private void ShareScreen(object preferNative)
         {

@@ -144,7 +144,8 @@ namespace Zensatec.Player.WmpPlayer
       mediaPlayer.MediaOpened += (media, arg) =>
       {
         Seekable = true;
-        OnDurationChanged(new MediaDurationChangedEventArgs(Convert.ToInt64(mediaPlayer.NaturalDuration.TimeSpan.TotalMilliseconds)));
+        if (mediaPlayer.NaturalDuration.HasTimeSpan)
+          OnDurationChanged(new MediaDurationChangedEventArgs(Convert.ToInt64(mediaPlayer.NaturalDuration.TimeSpan.TotalMilliseconds)));
         this.Status = MediaStatus.Playing;
         OnStateChanged(new MediaStateChangedEventArgs(Status));
       };
@@ -259,7 +260,7 @@ namespace Zensatec.Player.WmpPlayer
       {
         if (!Seekable)
           return;
-        if (mediaPlayer != null)
+        if (mediaPlayer != null && mediaPlayer.NaturalDuration.HasTimeSpan)
         {
           playerPosition = value;
           mediaPlayer.Position = TimeSpan.FromMilliseconds(playerPosition * mediaPlayer.NaturalDuration.TimeSpan.TotalMilliseconds);

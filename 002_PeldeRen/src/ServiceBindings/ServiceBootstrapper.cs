@@ -16,7 +16,7 @@ using RecentPlayClient;
 using RemoteMatching;
 using ThirdPartyProviders;
 using aWwC2bTCP6R6e8M2m3m;
-using ycYu4gTKRnrlX5x18ER;
+using CommentLoading;
 using AutoDownload;
 
 namespace ServiceBindings

@@ -37,7 +37,7 @@ namespace PeldeRen.Tests.Client
                     (typeof(ICommandManager), typeof(BackgroundCommands2.BackgroundCommandManager)),
                     (typeof(IUserManager), typeof(AccountManagement.UserManager)),
                     (typeof(IPlayListManager), typeof(PlayListControl.PlayListManager)),
-                    (typeof(ILoadManager), typeof(ycYu4gTKRnrlX5x18ER.LoadManager)),
+                    (typeof(ILoadManager), typeof(CommentLoading.LoadManager)),
                     (typeof(IThirdPartyManager), typeof(ThirdPartyProviders.ThirdPartyManager)),
                     (typeof(ITvManager), typeof(aWwC2bTCP6R6e8M2m3m.TvManager)),
                     (typeof(IRecentPlayManager), typeof(RecentPlayClient.RecentPlayManager)),

@@ -11,7 +11,7 @@ using PeldeRen.Tests.Services;
 using ThirdPartyProviders;
 using Torlatro.Injection;
 using Xunit;
-using ycYu4gTKRnrlX5x18ER;
+using CommentLoading;
 using Zensatec.ClientModel;
 using Zensatec.Configuration;
 using Zensatec.Entity;

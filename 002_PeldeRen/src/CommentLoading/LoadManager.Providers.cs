@@ -9,7 +9,7 @@ using Zensatec.Entity.ServiceEntity;
 using Zensatec.Provider;
 using Torlatro.DmEngine;
 
-namespace ycYu4gTKRnrlX5x18ER
+namespace CommentLoading
 {
     internal partial class LoadManager : Torlatro.Injection.GeneralInjected, ILoadManager
     {

@@ -37,7 +37,7 @@ using System.Text.RegularExpressions;
 using System.Globalization;
 using System.Runtime.Caching;
 
-namespace ycYu4gTKRnrlX5x18ER
+namespace CommentLoading
 {
     partial class LoadManager: GeneralInjected , ILoadManager
     {

@@ -13,7 +13,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 
-namespace ycYu4gTKRnrlX5x18ER
+namespace CommentLoading
 {
     partial class CommentProvider : GeneralInjected, ILoadManager
     {

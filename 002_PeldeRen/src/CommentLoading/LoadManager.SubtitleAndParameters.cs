@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
-namespace ycYu4gTKRnrlX5x18ER
+namespace CommentLoading
 {
     internal partial class LoadManager : GeneralInjected, ILoadManager
     {

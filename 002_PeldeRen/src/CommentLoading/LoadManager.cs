@@ -18,7 +18,7 @@ using Torlatro.DmEngine;
 using Torlatro.Injection;
 using FirstFloor.ModernUI;
 
-namespace ycYu4gTKRnrlX5x18ER
+namespace CommentLoading
 {
     internal partial class LoadManager : GeneralInjected, ILoadManager
     {

@@ -11,7 +11,7 @@ using Zensatec.Entity.ServiceEntity;
 using Torlatro.DmEngine;
 using Torlatro.Injection;
 
-namespace ycYu4gTKRnrlX5x18ER {
+namespace CommentLoading {
 	
 	internal partial class LoadManager : Torlatro.Injection.GeneralInjected, Zensatec.ClientModel.ILoadManager
 	{

@@ -11,7 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
-namespace ycYu4gTKRnrlX5x18ER
+namespace CommentLoading
 {
     partial class LoadManager : GeneralInjected, ILoadManager
     {

@@ -14,7 +14,7 @@ using Torlatro.Injection;
 using Torlatro.Log;
 using ICommentProvider = Zensatec.Provider.ICommentProvider;
 using ILocalCommentFileProvider = Zensatec.Provider.ILocalCommentFileProvider;
-namespace ycYu4gTKRnrlX5x18ER
+namespace CommentLoading
 {
     internal partial class LoadManager : GeneralInjected, ILoadManager
     {

@@ -29,7 +29,7 @@ using Torlatro.Injection;
 
 using Torlatro.Log;
 
-namespace ycYu4gTKRnrlX5x18ER{    internal partial class LoadManager:GeneralInjected, ILoadManager    {
+namespace CommentLoading{    internal partial class LoadManager:GeneralInjected, ILoadManager    {
         /// <summary>
         /// Collects extra comments from related sources; any exception is logged and swallowed, so
         /// callers get an empty list rather than a failure.

@@ -8,7 +8,7 @@ using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 
-namespace ycYu4gTKRnrlX5x18ER
+namespace CommentLoading
 {
     partial class LoadManager:Torlatro.Injection.GeneralInjected, Zensatec.ClientModel.ILoadManager
     {

@@ -17,7 +17,7 @@ namespace PeldeRen.ClientLibrary.Service
 
         private static readonly Lazy<global::CommentClient.CommentService> CommentInstance = new Lazy<global::CommentClient.CommentService>(LazyThreadSafetyMode.PublicationOnly);
 
-        private static readonly Lazy<global::doZWOvLUGNWuAoXlQM.MatchService> MatchInstance = new Lazy<global::doZWOvLUGNWuAoXlQM.MatchService>(LazyThreadSafetyMode.PublicationOnly);
+        private static readonly Lazy<global::MatchServices.MatchService> MatchInstance = new Lazy<global::MatchServices.MatchService>(LazyThreadSafetyMode.PublicationOnly);
 
         private static readonly Lazy<global::DistributionTaskServices.DistributionTaskService> EpTaskInstance = new Lazy<global::DistributionTaskServices.DistributionTaskService>(LazyThreadSafetyMode.PublicationOnly);
 

@@ -8,7 +8,7 @@ using PeldeRen.ClientLibrary.Properties;
 using UrlExtensions;
 using Tool = PeldeRen.ClientLibrary.Tool;
 
-namespace doZWOvLUGNWuAoXlQM
+namespace MatchServices
 {
   internal partial class MatchService
   {

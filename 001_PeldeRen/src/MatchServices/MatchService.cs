@@ -12,7 +12,7 @@ using PeldeRen.ClientLibrary.Service;
 using UrlExtensions;
 using Tool = PeldeRen.ClientLibrary.Tool;
 
-namespace doZWOvLUGNWuAoXlQM
+namespace MatchServices
 {
   internal partial class MatchService : IMatchService
   {

@@ -1,7 +1,7 @@
 using AccountManagement;
 using BackgroundCommands2;
 using CacheEntityManagement;
-using Ch7kDoTnUZLQNe7nLxV;
+using FrameNavigation;
 using DanmakuComments;
 using Zensatec.Cache.Accessor;
 using Zensatec.ClientModel;

@@ -10,7 +10,7 @@ using Torlatro.Injection;
 using Torlatro.Log;
 using Zensatec.ClientModel;
 
-namespace Ch7kDoTnUZLQNe7nLxV
+namespace FrameNavigation
 {
     /// <summary>
     /// The main window's page frame. A page opened through Navigate finds its parameter under the

@@ -16,7 +16,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
-using VV1MEpCds6drUuOCml;
+using LiveChannelBindings;
 
 
 namespace CanvasOverlay

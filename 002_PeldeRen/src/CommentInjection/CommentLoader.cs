@@ -17,7 +17,7 @@ using PeldeRen.Client.Player;
 using Torlatro.EventService;
 using Torlatro.EventService.Event;
 using Torlatro.Injection;
-using VV1MEpCds6drUuOCml;
+using LiveChannelBindings;
 using StringResources = Resources2.StringResources;
 
 namespace CommentInjection

@@ -113,7 +113,7 @@ namespace CommentLoading
         /// </summary>
         private async Task<bool> PrepareBigScreenAsync()
         {
-            var rank = VV1MEpCds6drUuOCml.AppHost.GetSelectedIndex();
+            var rank = LiveChannelBindings.AppHost.GetSelectedIndex();
             Context.PlayerKernel = PlayerGenerator.GetPlayerKernel(rank == 2 || rank == 3 ? PlayerKernel.TransparentTrail : PlayerKernel.Transparent);
             return await Task.Run(() => TryInitializeNetworkKernel());
         }

@@ -23,7 +23,7 @@ using LiveResolver;
 using ResolverErrors;
 using Resources2;
 using StreamModels;
-using VV1MEpCds6drUuOCml;
+using LiveChannelBindings;
 
 namespace TvChannels
 {

@@ -17,7 +17,7 @@ using StreamModels;
 using ProcessingOptions;
 using LiveResolver;
 using System.Threading.Tasks;
-using VV1MEpCds6drUuOCml;
+using LiveChannelBindings;
 
 namespace PeldeRen.Client.AppWindow
 {

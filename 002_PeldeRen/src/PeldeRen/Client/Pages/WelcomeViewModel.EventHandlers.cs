@@ -7,7 +7,7 @@ using Torlatro.Injection.ModernUI;
 using Torlatro.Log;
 using Linking;
 using LiveResolver;
-using VV1MEpCds6drUuOCml;
+using LiveChannelBindings;
 using ResolverErrors;
 using StreamModels;
 using System;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Linking;
 
-namespace VV1MEpCds6drUuOCml
+namespace LiveChannelBindings
 {
     /// <summary>
     /// What the live channel being played binds: its comment sources and its rank.

@@ -15,7 +15,7 @@ using ProductUpdates;
 using RecentPlayClient;
 using RemoteMatching;
 using ThirdPartyProviders;
-using aWwC2bTCP6R6e8M2m3m;
+using TvManagement;
 using CommentLoading;
 using AutoDownload;
 

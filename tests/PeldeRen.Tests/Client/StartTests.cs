@@ -39,7 +39,7 @@ namespace PeldeRen.Tests.Client
                     (typeof(IPlayListManager), typeof(PlayListControl.PlayListManager)),
                     (typeof(ILoadManager), typeof(CommentLoading.LoadManager)),
                     (typeof(IThirdPartyManager), typeof(ThirdPartyProviders.ThirdPartyManager)),
-                    (typeof(ITvManager), typeof(aWwC2bTCP6R6e8M2m3m.TvManager)),
+                    (typeof(ITvManager), typeof(TvManagement.TvManager)),
                     (typeof(IRecentPlayManager), typeof(RecentPlayClient.RecentPlayManager)),
                     (typeof(ILibraryManager), typeof(LibraryManagement.LibraryManager)),
                     (typeof(IAutoDownloadManager), typeof(AutoDownload.AutoDownloadManager)),

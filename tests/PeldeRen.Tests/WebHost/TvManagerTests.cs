@@ -14,7 +14,7 @@ namespace PeldeRen.Tests.WebHost
                 request == "GET /tv/room?token=key" ? "{\"Address\":\"http://127.0.0.1/live\",\"StartTime\":\"1\",\"EndTime\":\"2\",\"Rank\":3}" : null);
             Settings1.Default["TvChannelInfoApi"] = site.Address + "tv/{channelId}?token={token}";
 
-            var info = await new aWwC2bTCP6R6e8M2m3m.TvManager().GetChannelInfo("room", "key");
+            var info = await new TvManagement.TvManager().GetChannelInfo("room", "key");
 
             Assert.Equal("http://127.0.0.1/live", info.Address);
             Assert.Equal("2", info.EndTime);

@@ -3,7 +3,7 @@ using PeldeRen.ClientLibrary.Service;
 using Zensatec.ClientModel;
 using Zensatec.Entity.ServiceEntity;
 
-namespace aWwC2bTCP6R6e8M2m3m
+namespace TvManagement
 {
     /// <summary>
     /// The TV channels of the service, handed on to the service client.

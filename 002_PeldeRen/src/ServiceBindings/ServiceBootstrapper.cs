@@ -7,7 +7,7 @@ using Zensatec.Cache.Accessor;
 using Zensatec.ClientModel;
 using EpisodeDistribution;
 using Torlatro.Injection;
-using kF4kISTZLc9n9DNSiPq;
+using FilterManagement;
 using LibraryManagement;
 using PlaybackSession;
 using PlayListControl;

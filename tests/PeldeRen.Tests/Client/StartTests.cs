@@ -32,7 +32,7 @@ namespace PeldeRen.Tests.Client
                     (typeof(ICommentManager), typeof(DanmakuComments.CommentManager)),
                     (typeof(ICacheEntityManager), typeof(CacheEntityManagement.CacheEntityManager)),
                     (typeof(IUpdateManager), typeof(ProductUpdates.UpdateManager)),
-                    (typeof(IFilterManager), typeof(kF4kISTZLc9n9DNSiPq.FilterManager)),
+                    (typeof(IFilterManager), typeof(FilterManagement.FilterManager)),
                     (typeof(IDistributionTaskManager), typeof(EpisodeDistribution.EpisodeTaskExecutor)),
                     (typeof(ICommandManager), typeof(BackgroundCommands2.BackgroundCommandManager)),
                     (typeof(IUserManager), typeof(AccountManagement.UserManager)),

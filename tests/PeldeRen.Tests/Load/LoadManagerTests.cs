@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using CacheEntityManagement;
 using IO.Swagger.Client;
-using kF4kISTZLc9n9DNSiPq;
+using FilterManagement;
 using PeldeRen.Tests.Cache;
 using PeldeRen.Tests.Services;
 using ThirdPartyProviders;

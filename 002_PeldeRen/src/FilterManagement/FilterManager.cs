@@ -12,7 +12,7 @@ using Zensatec.ClientModel;
 using Zensatec.Configuration;
 using Zensatec.Entity;
 
-namespace kF4kISTZLc9n9DNSiPq
+namespace FilterManagement
 {
     /// <summary>
     /// Marks comments Ignored by the filter settings: the user's rules, the server's rules (fetched

@@ -16,7 +16,7 @@ using Zensatec.ClientModel;
 using Torlatro.EventService;
 using Torlatro.EventService.Event;
 using LibraryViewModels;
-using nK1IaYTa1MeyeQUshfG;
+using Telemetry;
 
 namespace BackgroundCommands3
 {

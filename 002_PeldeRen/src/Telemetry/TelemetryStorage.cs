@@ -1,6 +1,6 @@
 using System.IO;
 
-namespace nK1IaYTa1MeyeQUshfG
+namespace Telemetry
 {
     /// <summary>
     /// Telemetry waiting for upload; nothing in the tree records any, so the stream stays empty.

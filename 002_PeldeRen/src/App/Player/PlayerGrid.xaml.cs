@@ -10,7 +10,7 @@ using PeldeRen.Client.Player;
 using Torlatro.Injection.ModernUI;
 using Torlatro.Log;
 using TabPages;
-using ntCCwAJHnm71ijnQyY;
+using FullScreenPlayer;
 
 namespace App.Player
 {

@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using App.Notifications;
 using FirstFloor.ModernUI.Windows.Controls;
-using ntCCwAJHnm71ijnQyY;
+using FullScreenPlayer;
 using PeldeRen.Client.Player;
 using PlayerViewModels;
 using TabPages;

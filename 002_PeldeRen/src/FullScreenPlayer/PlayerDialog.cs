@@ -5,7 +5,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using PeldeRen.Client.Player;
 
-namespace ntCCwAJHnm71ijnQyY
+namespace FullScreenPlayer
 {
     /// <summary>
     /// Full-screen window that borrows the player's panel until it closes, then gives it back.

@@ -9,7 +9,7 @@ using Zensatec.ClientModel.Cache;
 using Zensatec.Configuration;
 using Torlatro.DmEngine;
 using System.IO;
-using ouINORTjxtepdotAFhv;
+using DanmakuXmlExport;
 
 namespace PeldeRen.Client.WebHost
 {

@@ -196,7 +196,7 @@ namespace PeldeRen.Client.AppWindow.BilibiliMobile
             string outXml = Path.Combine(folder, vid.ToString(), "1", "danmaku.xml");
             // The Android comment file is written with 0 as the last argument; the UWP variant
             // passes the id instead.
-            await ouINORTjxtepdotAFhv.DanmakuXmlWriter.SaveAsync(comments, outXml, 0);
+            await DanmakuXmlExport.DanmakuXmlWriter.SaveAsync(comments, outXml, 0);
         }
 
         private async Task ExportUwpDanmakuAsync(string folder, int vid, FileInfo file)
@@ -205,7 +205,7 @@ namespace PeldeRen.Client.AppWindow.BilibiliMobile
                    await LoadManager.LoadCommentsAsync(file.FullName, new MatchContext(), true);
 
             string outXml = Path.Combine(folder, vid.ToString(), "1", vid + ".xml");
-            await ouINORTjxtepdotAFhv.DanmakuXmlWriter.SaveAsync(comments, outXml, vid);
+            await DanmakuXmlExport.DanmakuXmlWriter.SaveAsync(comments, outXml, vid);
         }
 
         private async Task CopyVideoAsync(string videoPath, int vid, FileInfo file, Action<int> updateProgress)

@@ -8,7 +8,7 @@ using System.Xml.Serialization;
 using PeldeRen.Client.Model.Utility;
 using Torlatro.DmEngine;
 
-namespace ouINORTjxtepdotAFhv
+namespace DanmakuXmlExport
 {
     internal static class DanmakuXmlWriter
     {

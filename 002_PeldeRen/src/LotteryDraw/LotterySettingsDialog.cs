@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using PeldeRen.Client.AppWindow.Tv;
 
-namespace pokXul71hVJY0LoZEn1
+namespace LotteryDraw
 {
     /// <summary>
     /// Draws a winner from the collected comments under the chosen lottery settings.

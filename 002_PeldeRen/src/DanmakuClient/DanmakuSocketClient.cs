@@ -7,7 +7,7 @@ using Torlatro.DmEngine;
 using Newtonsoft.Json;
 using ProviderEvents;
 using Resources2;
-using rLwqEwrHdx1PfoRhCvS;
+using DanmakuConnections;
 using StreamExtensions;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using KeyValueEncoding;
 using PackageFiltering;
 using ProviderEvents;
 using Resources2;
-using rLwqEwrHdx1PfoRhCvS;
+using DanmakuConnections;
 using SocketPackets;
 using SuperSocket.ClientEngine;
 using System;

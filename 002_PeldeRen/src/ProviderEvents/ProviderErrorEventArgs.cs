@@ -1,7 +1,7 @@
 namespace ProviderEvents
 {
     using System;
-    using rLwqEwrHdx1PfoRhCvS;
+    using DanmakuConnections;
 
     /// <summary>
     /// Event data that pairs the exception from a provider with that provider object.
@@ -10,7 +10,7 @@ namespace ProviderEvents
     {
         private System.Exception error;
 
-        private rLwqEwrHdx1PfoRhCvS.hBienTrNBrsmNafv7Zy provider;
+        private DanmakuConnections.hBienTrNBrsmNafv7Zy provider;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         [System.Runtime.CompilerServices.SpecialName]
@@ -26,7 +26,7 @@ namespace ProviderEvents
             error = value;
         }
 
-        public rLwqEwrHdx1PfoRhCvS.hBienTrNBrsmNafv7Zy Provider
+        public DanmakuConnections.hBienTrNBrsmNafv7Zy Provider
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
@@ -44,7 +44,7 @@ namespace ProviderEvents
         /// Stores both arguments as given; neither is checked for null.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public ProviderErrorEventArgs(rLwqEwrHdx1PfoRhCvS.hBienTrNBrsmNafv7Zy provider, System.Exception error)
+        public ProviderErrorEventArgs(DanmakuConnections.hBienTrNBrsmNafv7Zy provider, System.Exception error)
         {
             SetError(error);
             Provider = provider;

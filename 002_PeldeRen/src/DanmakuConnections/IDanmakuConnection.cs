@@ -1,4 +1,4 @@
-namespace rLwqEwrHdx1PfoRhCvS
+namespace DanmakuConnections
 {
     using DanmakuEvents;
     using ProviderEvents;

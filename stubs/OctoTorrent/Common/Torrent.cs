@@ -6,9 +6,12 @@ namespace OctoTorrent.Common
         private Torrent(MonoTorrent.Torrent torrent)
         {
             Name = torrent.Name;
+            InfoHash = torrent.InfoHash;
         }
 
         public string Name { get; }
+
+        public MonoTorrent.InfoHash InfoHash { get; }
 
         /// <summary>
         /// True when the file reads as a torrent.

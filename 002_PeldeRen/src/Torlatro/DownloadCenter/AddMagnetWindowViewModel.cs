@@ -164,15 +164,16 @@ namespace Torlatro.DownloadCenter
                         if (!torrentExists)
                         {
                             // The service is asked to return the torrent file for the magnet link;
-                            // its body is written as the file unchecked.
+                            // its body is kept only when it is a torrent with the link's info hash.
                             var result = await HttpClientFactory.Default.GetHttpClient().PostAsync(@"http://api.example/api/v2/magnet/info", new StringContent(magnetStr));
                             if (result.IsSuccessStatusCode)
                             {
                                 var resultBytes = await result.Content.ReadAsByteArrayAsync();
                                 File.WriteAllBytes(parseResult.TorrentFilePath, resultBytes);
                             }
-                            else
+                            if (!result.IsSuccessStatusCode || !(Torrent.TryLoad(parseResult.TorrentFilePath, out torrent) && torrent.InfoHash.ToHex() == hash))
                             {
+                                File.Delete(parseResult.TorrentFilePath);
                                 parseResult.ParseSuccessed = false;
                                 parseResult.ErrorMessage = @"无法获取关于此链接的详细信息，请稍后再试。";
                                 Logger.Info(@"磁力链接解析失败，请稍后再试：Hash：" + parseResult.Hash);

@@ -41,7 +41,8 @@ namespace PeldeRen.Tests.ClientLibrary
                 : request.StartsWith("GET /x/web-interface/view?aid=") && request.EndsWith("&cid=1") ? "{\"cid\":\"77\",\"pages\":1,\"title\":\"One\"}"
                 : request.Contains("seg.so?type=1&oid=77&segment_index=1") ? segment.ToArray()
                 : request.Contains("seg.so?type=1&oid=77&segment_index=2") ? new byte[0]
-                : null, "bangumi.bilibili.com", "api.bilibili.com");
+                : request == "GET /video/ep12" ? "<script>window.__INITIAL_STATE__={\"epInfo\":{\"id\":12,\"aid\":5,\"cid\":77,\"i\":0}};</script>"
+                : null, "bangumi.bilibili.com", "api.bilibili.com", "www.bilibili.com");
             ClientConfiguration.Current.CasEndPoint = site.Address;
             try
             {
@@ -54,6 +55,8 @@ namespace PeldeRen.Tests.ClientLibrary
                 Assert.Equal(new[] { "top", "pool" }, items.Select(i => i.Message));
                 Assert.Equal("Top,Bottom", string.Join(",", items.Select(i => i.Mode)));
                 Assert.Equal(1.5f, items[0].Time);
+                // An episode address finds its comments through the page's episode number.
+                Assert.Equal(2, (await provider.GetComments("https://www.bilibili.com/video/ep12")).Count);
                 Assert.NotEqual(provider.GetHash("https://www.bilibili.com/video/BV1Q541167Qg"), provider.GetHash("https://www.bilibili.com/video/BV1xx411c7mD"));
             }
             finally
@@ -86,7 +89,7 @@ namespace PeldeRen.Tests.ClientLibrary
         {
             using var site = Site((request, body) =>
                 request.StartsWith("GET /search?keyword=k") ? "看全部相关视频{\"success\":true,\"data\":{\"page\":{\"ai\":[{\"contentId\":\"5\",\"title\":\"A\",\"views\":4,\"videoIds\":[\"71\",\"72\"],\"groupIds\":[\"8\",\"8\"],\"episodeName\":[\"e1\",\"e2\"]}],\"list\":[{\"contentId\":\"6\",\"title\":\"B\",\"parentChannelId\":1},{\"contentId\":\"7\",\"parentChannelId\":63}]}}};"
-                : request == "GET /bangumi/aa6" ? "<script>window.videoInfo ={\"id\":6,\"videoList\":[{\"index\":0,\"id\":71},{\"index\":1,\"id\":72}]};</script>"
+                : request == "GET /v/ac6" ? "<script>window.videoInfo ={\"id\":6,\"videoList\":[{\"index\":0,\"id\":71},{\"index\":1,\"id\":72}]};</script>"
                 : request == "GET /v/ac6_2_72" ? "<script>\nwindow.videoInfo = {\"currentVideoInfo\":\n{\"id\":\"72\"}};\n</script>"
                 : request.StartsWith("POST /rest/pc-direct/new-danmaku/list") && body.Contains("vid=72") && body.Contains("position=0&") ? "{\"danmakus\":[{\"danmakuType\":0,\"danmakuId\":3,\"mode\":4,\"position\":12500,\"body\":\"hi\",\"userId\":9}]}"
                 : request.StartsWith("POST /rest/pc-direct/new-danmaku/list") ? "{\"danmakus\":[]}"

@@ -623,7 +623,7 @@ namespace PeldeRen.ClientLibrary.Provider.Bilibili
                 return new Tuple<string, string, string>(aid, page, null);
             }
 
-            var ep = Regex.Match(searchResultUrl, @"/video(?:/(?<int>[a-zA-Z]{2}[0-9]+))", RegexOptions.IgnoreCase);
+            var ep = Regex.Match(searchResultUrl, @"/video(?:/[a-zA-Z]{2}(?<int>[0-9]+))", RegexOptions.IgnoreCase);
             if (ep.Success)
             {
                 var epId = ep.Groups["int"].Value;

@@ -134,7 +134,7 @@ namespace PeldeRen.ClientLibrary.Provider.Fentaro
             // request.
             searchResult1 = searchResponse.Data.Page.AiEntries.Select(a => new SearchResult()
             {
-                Url = "http://www.fentaro.cn/v/ac" + a.contentId,
+                Url = "http://www.fentaro.cn/bangumi/aa" + a.contentId,
                 Title = "【番剧】" + a.title,
                 Details = a.description,
                 ImageUrl = a.titleImg,
@@ -150,7 +150,7 @@ namespace PeldeRen.ClientLibrary.Provider.Fentaro
             // Items in parent channel 63 are dropped from the plain result list.
             searchResult2 = searchResponse.Data.Page.ListEntries.Where(a => a.parentChannelId != 63).Select(a => new SearchResult()
             {
-                Url = "http://www.fentaro.cn/bangumi/aa" + a.contentId,
+                Url = "http://www.fentaro.cn/v/ac" + a.contentId,
                 Title = a.title,
                 Details = a.description,
                 ImageUrl = a.titleImg,

@@ -89,7 +89,7 @@ namespace App.Player
                 else
                 {
                     gestureState = GestureState.VolumeDown;
-                    playerHost.Volume = Math.Min(baseProgress - (int)(changeValue * 200), 100);
+                    playerHost.Volume = Math.Max(baseProgress - (int)(changeValue * 200), 0);
                 }
                 EventHub.Enqueue(EventNames.AppEvent.Player.ShowProgessHint, playerHost.VolumeText, null);
             }

@@ -137,12 +137,11 @@ namespace App.Player
             }
             else if (button == MouseButton.Middle)
             {
-                // The middle button takes the opposite branch from the double click: in full
-                // screen it sends FullScreenCommand, otherwise ExitFullScreenCommand.
+                // The middle button toggles full screen as the double click does.
                 if (playerHost.IsInFullScreen)
-                    playerHost.FullScreenCommand.Execute(null);
-                else
                     playerHost.RestoreCommand.Execute(null);
+                else
+                    playerHost.FullScreenCommand.Execute(null);
             }
         }
 

@@ -107,13 +107,13 @@ namespace HttpStreaming
                 // when a read returns no bytes, and it is checked again after every chunk.
                 while (p < CurrentFileStreamer.TotalLength && !NeedCancelOperation)
                 {
-                    long tryed = CurrentFileStreamer.GetDownloadedBytes(start);
+                    long tryed = CurrentFileStreamer.GetDownloadedBytes(p);
                     // Near the end of the file the remaining bytes are fewer than one buffer, so
-                    // the loop waits until everything from start has been downloaded. Elsewhere it
-                    // waits until at least one full buffer (1048576 bytes) is available.
+                    // the loop waits until everything from p has been downloaded. Elsewhere it
+                    // waits until at least one full buffer (1048576 bytes) from p is available.
                     if (CurrentFileStreamer.TotalLength - p < buffer.Length)
                     {
-                        if (tryed < CurrentFileStreamer.TotalLength - start)
+                        if (tryed < CurrentFileStreamer.TotalLength - p)
                         {
                             if (NeedCancelOperation)
                             {

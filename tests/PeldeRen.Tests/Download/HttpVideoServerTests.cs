@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
@@ -44,19 +45,53 @@ namespace PeldeRen.Tests.Download
             }
         }
 
+        [Fact]
+        public async Task WaitsForTheBytesAfterWhatItHasSentToBeDownloaded()
+        {
+            // A file of two chunks and five bytes, of which the first chunk and five bytes are on disk.
+            var content = Enumerable.Range(0, 2 * 1048576 + 5).Select(i => (byte)(i % 251)).ToArray();
+            File.WriteAllBytes(file, content.Take(1048576 + 5).ToArray());
+            var streamer = new FileStreamer(file) { Length = content.Length };
+            IHttpVideoServer server = new HttpVideoServer();
+            server.Initialize(streamer);
+            try
+            {
+                using (var client = new HttpClient())
+                {
+                    var response = await client.GetAsync(server.Url + "video", HttpCompletionOption.ResponseHeadersRead);
+                    var stream = await response.Content.ReadAsStreamAsync();
+                    var received = new MemoryStream();
+                    var buffer = new byte[65536];
+                    while (received.Length < 1048576)
+                        received.Write(buffer, 0, await stream.ReadAsync(buffer, 0, buffer.Length));
+                    // The rest arrives once the first chunk has been sent.
+                    using (var rest = new FileStream(file, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
+                        rest.Write(content, 1048576 + 5, 1048576);
+                    streamer.Length = null;
+                    await stream.CopyToAsync(received);
+                    Assert.Equal(content, received.ToArray());
+                }
+            }
+            finally
+            {
+                server.StopCurrent();
+            }
+        }
+
         /// <summary>
-        /// A finished download: every byte is on disk.
+        /// A download whose bytes are on disk up to the file's current end; a finished one when no length is set.
         /// </summary>
         private class FileStreamer : IStreamer
         {
             public FileStreamer(string path) { FilePath = path; }
             public string FilePath { get; }
-            public long TotalLength => new FileInfo(FilePath).Length;
+            public long? Length;
+            public long TotalLength => Length ?? new FileInfo(FilePath).Length;
             public string Hash => "0";
             public bool IsCancellationRequested { get; private set; }
             public Task EnsureBeginStatus(Action<int> reportSpeed) => Task.CompletedTask;
             public void SetStreamRequest(long startPosition) { }
-            public long GetDownloadedBytes(long startPosition) => TotalLength - startPosition;
+            public long GetDownloadedBytes(long startPosition) => Math.Max(0, new FileInfo(FilePath).Length - startPosition);
             public void RequestCancel() => IsCancellationRequested = true;
         }
     }

@@ -68,11 +68,11 @@ namespace PeldeRen.Client.AppWindow.BilibiliMobile
             }
             try
             {
-                // Creates the target if absent; an invalid or unreachable drive surfaces as
-                // DirectoryNotFoundException and stops the export before any file is written.
+                // Creates the target if absent; an empty, invalid or unreachable path, or one that
+                // may not be created, stops the export before any file is written.
                 Directory.CreateDirectory(path);
             }
-            catch (DirectoryNotFoundException)
+            catch (Exception ex) when (ex is IOException || ex is ArgumentException || ex is NotSupportedException || ex is UnauthorizedAccessException)
             {
                 ModernDialog.ShowMessage(Properties.Resources.BilibiliExportWindow_StartButton_Click_下载目录不存在请选择一个有效的目录, Properties.Resources.BilibiliExportWindow_StartButton_Click_MesTitle, MessageBoxButton.OK);
                 return;
@@ -211,7 +211,7 @@ namespace PeldeRen.Client.AppWindow.BilibiliMobile
         private async Task CopyVideoAsync(string videoPath, int vid, FileInfo file, Action<int> updateProgress)
         {
             using (FileStream outStream = new FileStream(videoPath, FileMode.Create))
-            using (FileStream readStream = new FileStream(file.FullName, FileMode.Open))
+            using (FileStream readStream = new FileStream(file.FullName, FileMode.Open, FileAccess.Read))
             {
                 long copied = 0;
 

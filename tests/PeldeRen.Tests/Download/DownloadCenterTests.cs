@@ -90,6 +90,21 @@ namespace PeldeRen.Tests.Download
         }
 
         [Fact]
+        public void ATaskWhoseTorrentIsGoneLeavesTheOtherSavedTasksInPlace()
+        {
+            var list = Path.Combine(folder, "Torrent", Resources2.StringResources.GetString(8232));
+            var serializer = new XmlSerializer(typeof(List<TaskItem>));
+            List<TaskItem> saved;
+            using (var stream = File.OpenRead(list)) saved = (List<TaskItem>)serializer.Deserialize(stream);
+            saved.Insert(0, new TaskItem { Id = "GONE", Title = "gone", SavePath = saveFolder, Ignore = "" });
+            using (var stream = File.Create(list)) serializer.Serialize(stream, saved);
+
+            var centre = StartCentre();
+            Assert.Equal(new[] { "gone", "show" }, centre.AllTasks.Select(t => t.Title).OrderBy(t => t));
+            using (var stream = File.OpenRead(list)) Assert.Equal(2, ((List<TaskItem>)serializer.Deserialize(stream)).Count);
+        }
+
+        [Fact]
         public void ClearingTheSearchShowsEveryTask()
         {
             var centre = StartCentre();

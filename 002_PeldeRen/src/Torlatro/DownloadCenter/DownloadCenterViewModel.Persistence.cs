@@ -145,21 +145,31 @@ namespace Torlatro.DownloadCenter
                         // Tasks whose LazyLoad is already true are restored without a downloader,
                         // and their Downloader stays null. Downloading, DownloadingFilePaths and
                         // Shutdown all skip tasks whose Downloader is null.
+                        // A task whose downloader can't be made, such as one whose stored torrent
+                        // is gone, stays in the list without one, and the rest still load.
                         if (!task.LazyLoad)
                         {
-                            var torrentPath = Path.Combine(dataDirectory, (string)GetIndexedValue(7734), task.Id + ".torrent");
-                            task.Downloader = downloadEngine.CreateDownloader(torrentPath, task.SavePath,
-                                new Dictionary<string, string> { { (string)GetIndexedValue(7814), task.Ignore } }).GetAwaiter().GetResult();
-                            task.Files = task.Downloader.GetFiles();
-                            // A new downloader reports Stopped, which the queue takes for waiting,
-                            // so a paused task is paused again.
-                            if (task.DownloadState == DownloadState.Paused)
+                            try
                             {
-                                task.Downloader.Pause().GetAwaiter().GetResult();
+                                var torrentPath = Path.Combine(dataDirectory, (string)GetIndexedValue(7734), task.Id + ".torrent");
+                                task.Downloader = downloadEngine.CreateDownloader(torrentPath, task.SavePath,
+                                    new Dictionary<string, string> { { (string)GetIndexedValue(7814), task.Ignore } }).GetAwaiter().GetResult();
+                                task.Files = task.Downloader.GetFiles();
+                                // A new downloader reports Stopped, which the queue takes for waiting,
+                                // so a paused task is paused again.
+                                if (task.DownloadState == DownloadState.Paused)
+                                {
+                                    task.Downloader.Pause().GetAwaiter().GetResult();
+                                }
+                                // After this the task counts as loaded. It is saved that way by the
+                                // SaveTasks call below, so the next start skips this step for it.
+                                task.LazyLoad = true;
                             }
-                            // After this the task counts as loaded. It is saved that way by the
-                            // SaveTasks call below, so the next start skips this step for it.
-                            task.LazyLoad = true;
+                            catch (Exception ex)
+                            {
+                                task.Downloader = null;
+                                Logger.Warning(ex, "加载保存的任务时发生错误", ".\\Modules\\DownloadModule.cs", 911);
+                            }
                         }
 
                         task.Ignore = task.Ignore ?? "";
@@ -187,9 +197,8 @@ namespace Torlatro.DownloadCenter
             {
                 Logger.Warning(ex, "加载保存的任务时发生错误", ".\\Modules\\DownloadModule.cs", 911);
             }
-            // This runs even after a load error, so the in-memory list, which may hold only the
-            // tasks read before the failure, overwrites the file. It also stores the Stopped
-            // states and defaults set above.
+            // This runs even after a load error, so a task file that could not be read is replaced
+            // by the in-memory list. It also stores the Stopped states and defaults set above.
             SaveTasks();
             RefreshTaskCollection();
         }

@@ -449,16 +449,18 @@ namespace PeldeRen.Client
             // whether or not a file was written.
             try
             {
-                Bitmap image = new Bitmap(width, height);
+                using Bitmap image = new Bitmap(width, height);
 
-                Graphics graphics = Graphics.FromImage(image);
+                using Graphics graphics = Graphics.FromImage(image);
                 IntPtr hdc = graphics.GetHdc();
                 // The copy comes from whichever window is in the foreground, starting at its
                 // top-left corner, with the size computed above.
-                IntPtr sourceDC = NativeMethods.GetWindowDC(NativeMethods.GetForegroundWindow());
+                IntPtr foregroundWindow = NativeMethods.GetForegroundWindow();
+                IntPtr sourceDC = NativeMethods.GetWindowDC(foregroundWindow);
 
                 NativeMethods.BitBlt(hdc, 0, 0, width, height, sourceDC, 0, 0, 0x00CC0020);
 
+                NativeMethods.ReleaseDC(foregroundWindow, sourceDC);
                 graphics.ReleaseHdc(hdc);
 
                 // Format matching ignores case. Any value other than PNG or BMP is saved as JPEG.
@@ -487,6 +489,9 @@ namespace PeldeRen.Client
 
             [DllImport("user32.dll")]
             public static extern IntPtr GetWindowDC(IntPtr hWnd);
+
+            [DllImport("user32.dll")]
+            public static extern int ReleaseDC(IntPtr hWnd, IntPtr hDC);
 
             [DllImport("user32.dll", ExactSpelling = true, CharSet = CharSet.Auto)]
             public static extern IntPtr GetForegroundWindow();

@@ -30,7 +30,7 @@ namespace AutoDownload
             var requestAddress = (string)NetConfig.AutoSearchApiServer + "?keyword=" + Uri.EscapeDataString(rule.Keyword);
             if (rule.SubgroupId != null)
             {
-                requestAddress += "&sortId=" + rule.SubgroupId.ToString();
+                requestAddress += "&subgroup=" + rule.SubgroupId.ToString();
             }
             if (rule.TypeId != null)
             {

@@ -82,8 +82,9 @@ namespace PeldeRen.Client.Pages
                 }
             }
             RefreshRelatedAsync();
-            // Files are added back one at a time in the new order, so the reloaded list follows
-            // the sort.
+            // The list is emptied and the files are added back one at a time in the new order,
+            // so the reloaded list follows the sort.
+            PlayListManager.ClearPlayList();
             foreach (string file in files) {
                 PlayListManager.AddFile(file);
                 await AddFilesAsync(new string[] { file });

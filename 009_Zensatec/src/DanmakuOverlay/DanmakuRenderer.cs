@@ -119,10 +119,10 @@ namespace DanmakuOverlay
                     commentsCanvas.Dispatcher.Invoke(() => displayedDms.ForEach(ShowItem));
                     activeDanmakus.AddRange(displayedDms);
                 }
-                var displayDuration = (float)GlobalConfig.CommentAppearance.Config.Duration / screenChangingRate;
+                var displayDuration = (float)GlobalConfig.CommentAppearance.Config.Duration * (GlobalConfig.CommentAppearance.Config.IsFixedRate ? 1f : screenChangingRate);
                 var waitingToRemove = new List<DanmakuItemHolder>(activeDanmakus.Count);
-                // Expiry uses Duration divided by the rate: Duration 8 and rate 2 give 4 seconds
-                // on screen.
+                // Expiry uses the same length as layout and animation: Duration 8 and rate 2 give
+                // 16 seconds on screen.
                 waitingToRemove.AddRange(activeDanmakus.ToArray().Where(dm => dm.Item.Time + dm.Item.MeasureItemWidth(displayDuration) < CurrentTime));
                 activeDanmakus.RemoveAll(waitingToRemove.Contains);
                 if (waitingToRemove.Count > 0)
@@ -184,7 +184,7 @@ namespace DanmakuOverlay
             // Every bound element goes back to its pool after the canvas is cleared, so reattached
             // comments draw from full pools.
             vDi.Values.ToList().ForEach(ReturnToPool);
-            var displayDuration = (float)GlobalConfig.CommentAppearance.Config.Duration / screenChangingRate;
+            var displayDuration = (float)GlobalConfig.CommentAppearance.Config.Duration * (GlobalConfig.CommentAppearance.Config.IsFixedRate ? 1f : screenChangingRate);
             vDi.Values.Where(dm => (dm.ForceDisplay || (!dm.Ignored && !string.IsNullOrEmpty(dm.Message)))
                 && dm.Time < CurrentTime && CurrentTime < dm.Time + dm.MeasureItemWidth(displayDuration)).ToList().ForEach(ReattachItem);
             // Playback restarts only if it was running before the seek, so a seek while paused
@@ -266,6 +266,10 @@ namespace DanmakuOverlay
                 foreach (var item in removedItems)
                 {
                     var element = item.UIElement as UIElement;
+                    // The comment leaves the active list too, so its expiry does not hide the
+                    // element again once another comment has taken it from the pool.
+                    item.UIElement = null;
+                    activeDanmakus.FindAll(dm => dm.Item == item).ForEach(dm => { dm.Visual?.Stop(); activeDanmakus.Remove(dm); });
                     if (element == null || !commentsCanvas.Children.Contains(element)) continue;
                     try
                     {

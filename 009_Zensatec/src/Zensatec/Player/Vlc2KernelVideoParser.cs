@@ -51,7 +51,8 @@ namespace Zensatec.Player
 
         public VideoParseResult ParseVideo(string videoFile, string thumbnailFilePath, bool parseThumbnail)
         {
-            VideoParseResult result = new VideoParseResult();
+            // Counts as failed until a snapshot is taken.
+            VideoParseResult result = new VideoParseResult { ThumbnailFailed = true };
             // play主要是parse视频 获取信息
             MediaPlayer.LoadMedia(videoFile);
             MediaPlayer.Play();
@@ -84,6 +85,7 @@ namespace Zensatec.Player
                 if (MediaPlayer.State == MediaState.Playing)
                 {
                     MediaPlayer.VlcMediaPlayer.TakeSnapshot(thumbnailFilePath, 400u, 225u);
+                    result.ThumbnailFailed = false;
                 }
             }
 

@@ -67,7 +67,6 @@ namespace PeldeRen.Tests.Download
                     // The rest arrives once the first chunk has been sent.
                     using (var rest = new FileStream(file, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
                         rest.Write(content, 1048576 + 5, 1048576);
-                    streamer.Length = null;
                     await stream.CopyToAsync(received);
                     Assert.Equal(content, received.ToArray());
                 }

@@ -108,9 +108,9 @@ namespace AnimeList
                 if (!IsFavorited || FavoriteStatus == FavoriteStatus.abandoned)
                     return false;
                 // Counts alone can mark a series watched: 12 of 12, or 13 of 12, is true with any
-                // status. The nonzero check keeps 0 of 0, an unknown or empty total, from
-                // counting.
-                if (EpisodeWatched >= EpisodeTotal && EpisodeWatched != 0)
+                // status. The nonzero check keeps an unknown or empty total (0) from counting,
+                // however many episodes are watched.
+                if (EpisodeWatched >= EpisodeTotal && EpisodeTotal != 0)
                     return true;
                 // Without enough watched episodes, only an explicit Finished status marks the
                 // series watched.

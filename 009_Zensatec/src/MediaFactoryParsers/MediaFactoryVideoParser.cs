@@ -11,8 +11,8 @@ using System.Threading;
 namespace MediaFactoryParsers
 {
     /// <summary>
-    /// Parses with a fresh player per call from one shared factory; the state loop has no time
-    /// limit.
+    /// Parses with a fresh player per call from one shared factory; the state loop gives up after
+    /// five seconds.
     /// </summary>
     internal class MediaFactoryVideoParser : IVideoParser
     {
@@ -59,13 +59,21 @@ namespace MediaFactoryParsers
                     player.Mute = true;
                     player.Play();
                     player.Position = 0.2f;
-                    // Waits with no limit until playing, ended or failed; a media that stays in
-                    // another state blocks here.
+                    // Waits until playing, ended or failed; after the count passes 5000 the player
+                    // is stopped and the result marked as timed out.
+                    int ptr = 0;
                     while (media.State != MediaState.Playing
                            && media.State != MediaState.Ended
                            && media.State != MediaState.Error)
                     {
                         System.Threading.Thread.Sleep(100);
+                        ptr += 100;
+                        if (ptr > 5000)
+                        {
+                            player.Stop();
+                            result.IsTimeout = true;
+                            return result;
+                        }
                     }
 
                     result.Duration = TimeSpan.FromMilliseconds(player.Length);

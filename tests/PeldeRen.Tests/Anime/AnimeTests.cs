@@ -151,7 +151,7 @@ namespace PeldeRen.Tests.Anime
         }
 
         [Theory]
-        [InlineData(ModeFlag.None, "A,B,C,D")]
+        [InlineData(ModeFlag.None, "A,B,C,D,E")]
         [InlineData(ModeFlag.OnAir | ModeFlag.Watching, "A")]
         [InlineData(ModeFlag.NotOnAir | ModeFlag.Finished, "B")]
         [InlineData(ModeFlag.Finished, "B,D")]
@@ -164,7 +164,8 @@ namespace PeldeRen.Tests.Anime
                   "{\"animeTitle\":\"A\",\"isOnAir\":true,\"episodeTotal\":12,\"episodeWatched\":3,\"lastFavoriteTime\":\"2020-04-01T00:00:00\"}," +
                   "{\"animeTitle\":\"B\",\"episodeTotal\":12,\"episodeWatched\":12,\"lastFavoriteTime\":\"2020-03-01T00:00:00\"}," +
                   "{\"animeTitle\":\"C\",\"episodeTotal\":12,\"episodeWatched\":2,\"favoriteStatus\":2,\"lastFavoriteTime\":\"2020-02-01T00:00:00\"}," +
-                  "{\"animeTitle\":\"D\",\"isOnAir\":true,\"episodeTotal\":12,\"episodeWatched\":5,\"favoriteStatus\":1,\"lastFavoriteTime\":\"2020-01-01T00:00:00\"}]}" : null,
+                  "{\"animeTitle\":\"D\",\"isOnAir\":true,\"episodeTotal\":12,\"episodeWatched\":5,\"favoriteStatus\":1,\"lastFavoriteTime\":\"2020-01-01T00:00:00\"}," +
+                  "{\"animeTitle\":\"E\",\"episodeWatched\":3,\"lastFavoriteTime\":\"2019-01-01T00:00:00\"}]}" : null,
                 async m =>
                 {
                     model.UserManager = m;

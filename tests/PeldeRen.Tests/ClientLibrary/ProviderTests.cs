@@ -38,7 +38,7 @@ namespace PeldeRen.Tests.ClientLibrary
             using var site = Site((request, body) =>
                 request.Contains("/search/all/v2?keyword=K%20O") ? "{\"result\":{\"bangumi\":[{\"title\":\"KO\",\"typeurl\":\"https://www.bilibili.com/bangumi/media/ss33/\",\"cover\":\"//i0/a.jpg\",\"danmaku_count\":9}]}}"
                 : request.StartsWith("GET /jsonp/seasoninfo/33") ? "{\"result\":{\"main_section\":{\"episodes\":[{\"title\":\"1\",\"long_title\":\"One\",\"bvid\":\"BV17x411w7KC\"}]}}}"
-                : request.StartsWith("GET /x/web-interface/view?aid=") && request.EndsWith("&cid=1") ? "{\"cid\":\"77\",\"pages\":1,\"title\":\"One\"}"
+                : request == "GET /x/web-interface/view?aid=170001&page=1" ? "{\"cid\":\"77\",\"pages\":1,\"title\":\"One\"}"
                 : request.Contains("seg.so?type=1&oid=77&segment_index=1") ? segment.ToArray()
                 : request.Contains("seg.so?type=1&oid=77&segment_index=2") ? new byte[0]
                 : request == "GET /video/ep12" ? "<script>window.__INITIAL_STATE__={\"epInfo\":{\"id\":12,\"aid\":5,\"cid\":77,\"i\":0}};</script>"
@@ -69,13 +69,15 @@ namespace PeldeRen.Tests.ClientLibrary
         public async Task Tucao()
         {
             using var site = Site((request, body) =>
-                request.StartsWith("GET /index.php?m=search") ? "<div class='searchresult'><ul><li><div class='lazyload'><img data-original='http://img/a.jpg'/></div><div class='title'><a href='https://www.tucao.tv/play/h4012345/'>Title</a><p>sub</p></div></li></ul></div>"
+                request.StartsWith("GET /index.php?m=search") && request.EndsWith("keyword=none") ? "<p>none</p>"
+                : request.StartsWith("GET /index.php?m=search") ? "<div class='searchresult'><ul><li><div class='lazyload'><img data-original='http://img/a.jpg'/></div><div class='title'><a href='https://www.tucao.tv/play/h4012345/'>Title</a><p>sub</p></div></li></ul></div>"
                 : request.StartsWith("GET /api/playurl?") && request.EndsWith("&id=4012345") ? "<videoinfo><result><item>a</item><item>b</item></result></videoinfo>"
                 : request.StartsWith("GET /api/playurl_n?") && request.Contains("time=4012345") ? "<i><d p=\"1.5,5,25,255,100\">hello there</d><d p=\"2,1,25,255,100\">one</d></i>"
                 : null, "www.tucao.tv", "api.tucao.tv");
             var provider = For("tucao:c4012345p1");
             var found = await provider.Search(new SearchConditions { Keyword = "t" });
             Assert.Equal("https://www.tucao.tv/play/h4012345/", found.Single().Url);
+            Assert.Empty(await provider.Search(new SearchConditions { Keyword = "none" }));
             var parts = await provider.GetSubResults(found.Single());
             Assert.Equal("https://www.tucao.tv/play/h4012345/p2", parts[1].Url);
             var items = await provider.GetComments(parts[1].Url);

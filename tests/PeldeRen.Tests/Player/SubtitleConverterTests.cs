@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Xunit;
 using Zensatec.Player.Subtitle;
 
@@ -32,6 +33,7 @@ namespace PeldeRen.Tests.Player
             Assert.Equal("Bye ", items[1].Text);
             Assert.Equal("WEBVTT\r\n\r\n00:00:01.500 --> 00:00:03.000\r\nHello &lt;b&gt;&amp;\r\nsecond line\r\n\r\n" +
                          "00:01:02.250 --> 00:01:04.000\r\nBye\r\n", converter.CreateVtt(items));
+            Assert.StartsWith("1\r\n00:00:01,500 --> 00:00:03,000\r\n", converter.CreateSrt(items));
         }
 
         [Fact]
@@ -48,6 +50,7 @@ namespace PeldeRen.Tests.Player
             try
             {
                 Assert.True(converter.IsDanmakuAss(ass));
+                Assert.Equal(new[] { "a", "b", "c" }, converter.ConvertAssToDmItems(ass).Select(d => d.Message));
                 File.WriteAllText(m_file, File.ReadAllText(ass));
                 Assert.False(converter.IsDanmakuAss(m_file));
             }

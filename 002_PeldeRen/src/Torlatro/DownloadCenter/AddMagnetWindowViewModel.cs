@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
@@ -126,9 +127,18 @@ namespace Torlatro.DownloadCenter
                     var magnetStr = s.Trim();
                     if (magnetStr.StartsWith(@"thunder://"))
                     {
-                        // Only the scheme prefix is removed; the rest of the line is used as it
-                        // stands.
+                        // The rest of the line is Base64 of "AA" + link + "ZZ" and is decoded back
+                        // to the link; a payload that does not decode is used as it stands.
                         magnetStr = magnetStr.Replace(@"thunder://", "");
+                        try
+                        {
+                            var link = Encoding.UTF8.GetString(Convert.FromBase64String(magnetStr));
+                            if (link.StartsWith("AA") && link.EndsWith("ZZ"))
+                                magnetStr = link.Substring(2, link.Length - 4);
+                        }
+                        catch (FormatException)
+                        {
+                        }
                     }
                     // A line that is not yet a magnet link and holds a 40-character uppercase hex
                     // string or 32 word characters is turned into a btih magnet link.

@@ -106,9 +106,10 @@ namespace Zensatec.Player.Subtitle
                     // opener and a closing brace are present.
                     item.Text = timeReg.Replace(item.Text, string.Empty);
                 }
+                // The text runs up to the first closing brace left in it, or to its end.
                 if (textReg.IsMatch(item.Text))
                 {
-                    item.Text = string.Empty;
+                    item.Text = textReg.Match(item.Text).Value;
                 }
                 if (item.Text.Contains("{\\"))
                 {
@@ -156,8 +157,8 @@ namespace Zensatec.Player.Subtitle
                 var item = subtitleItems[i];
                 // Cue numbers start at 1, as SubRip expects.
                 output.Add($"{i + 1}");
-                output.Add(item.StartTime.ToString(@"hh\:mm\:ss\.fff") + " --> " +
-                           item.EndTime.ToString(@"hh\:mm\:ss\.fff"));
+                output.Add(item.StartTime.ToString(@"hh\:mm\:ss\,fff") + " --> " +
+                           item.EndTime.ToString(@"hh\:mm\:ss\,fff"));
                 output.Add(item.Text.Trim());
                 output.Add(string.Empty);
             }

@@ -35,7 +35,7 @@ namespace PeldeRen.ClientLibrary.Provider.Bilibili
 
         private static string ParseWithoutListUrl
         {
-            get { return (string.IsNullOrWhiteSpace(ClientConfiguration.Current.CasEndPoint) ? "http://api.bilibili.com/" : ClientConfiguration.Current.CasEndPoint) + "x/web-interface/view?aid={0}&cid={1}"; }
+            get { return (string.IsNullOrWhiteSpace(ClientConfiguration.Current.CasEndPoint) ? "http://api.bilibili.com/" : ClientConfiguration.Current.CasEndPoint) + "x/web-interface/view?aid={0}&page={1}"; }
         }
 
         private static string ParseEpUrl
@@ -60,7 +60,7 @@ namespace PeldeRen.ClientLibrary.Provider.Bilibili
         static long dec(string x)
         {
             long r = 0;
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < 6; i++)
             {
                 r += tr[x[s[i]]] * (long)Math.Pow(58, i);
             }
@@ -76,7 +76,7 @@ namespace PeldeRen.ClientLibrary.Provider.Bilibili
         {
             x = (x ^ xor) + add;
             char[] r = "BV1  4 1 7  ".ToCharArray();
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < 6; i++)
             {
                 r[s[i]] = table[(int)(x / (long)Math.Pow(58, i) % 58)];
             }
@@ -85,8 +85,8 @@ namespace PeldeRen.ClientLibrary.Provider.Bilibili
 
         /// <summary>
         /// Builds the reverse lookup tr from table so that dec can map a character back to its
-        /// digit. s must stay a permutation of 0 to 9 for dec and EncodeId to stay inverses of each
-        /// other.
+        /// digit. s lists the six positions of the id that carry digits; the others are the fixed
+        /// "BV1", "4", "1" and "7" of the template in EncodeId.
         /// </summary>
         static BilibiliProvider()
         {
@@ -96,9 +96,9 @@ namespace PeldeRen.ClientLibrary.Provider.Bilibili
             {
                 tr[table[i]] = i;
             }
-            s = new int[] { 9, 8, 1, 6, 2, 4, 0, 7, 3, 5 };
+            s = new int[] { 11, 10, 3, 8, 4, 6 };
             xor = 177451812;
-            add = 100618342136696320;
+            add = 8728348608;
         }
 
         /// <summary>

@@ -121,7 +121,8 @@ namespace PeldeRen.ClientLibrary.Provider.Tucao
             // the page order.
             int count = 1;
 
-            var resultArray = searchResults.Select(
+            // A page without result items gives no node list and no results.
+            var resultArray = searchResults?.Select(
                 (node) => {
                     string imageUrl;
                     string url;
@@ -176,7 +177,7 @@ namespace PeldeRen.ClientLibrary.Provider.Tucao
                 }
                 ).ToArray();
 
-            return resultArray;
+            return resultArray ?? Array.Empty<SearchResult>();
         }
 
         /// <summary>
